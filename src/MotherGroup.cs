@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Ire
+{
+	[System.Serializable]
+	public class MotherGroup : MonoBehaviour {
+		
+		public int questIndex;
+
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+
+namespace Ire
+{
+	public class PartsViewer : MonoBehaviour
+	{
+		private void Awake()
+		{
+			Destroy(this);
+		}
+	}
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+using BMNet;
+using BM;
+
+namespace Ire
+{
+	public class PlunderSpawner : ObjectSpawner
+	{
+		protected int index = -1;
+
+		public override void Init()
+		{
+			SDataMonster sMonster = null;
+
+			if (index != 0)
+			{
+				sMonster = SystemDataMgr.Instance.MonsterMgr.Find(index);
+
+				if (sMonster != null)
+				{
+					prefab = ResourcesMgr.LoadResource( Util.AppendString("Monster/", sMonster.Resource) ) as GameObject;
+
+					SetCachedTransform();
+					Pooling();
+
+					mother = GetComponentInParent<Mother>();
+					mother.Tribe = sMonster.Tribe;
+
+					SetState(State.Idle);
+				}
+				else
+				{
+					Destroy(gameObject);
+				}
+			}
+			else
+			{
+				Destroy(gameObject);
+			}
+		}
+
+		public void OnSpawn()
+		{
+			Spawn();
+		}
+
+		public void OnDespawn()
+		{
+			Despawn();
+		}
+
+		public override GameObject Spawn()
+		{
+			base.Spawn();
+
+			PlunderController controller = spawned.GetComponentInChildren<PlunderController>();
+			if ( controller != null )
+			{
+				controller.Spawner = this;
+				controller.MonsterIndex = index;
+				controller.OnSpawned();
+			}
+
+			return spawned;
+		}
+
+		public void OnDieDefender()
+		{
+			if(spawned != null)
+			{
+				PlunderController controller = spawned.GetComponentInChildren<PlunderController>();
+				if(controller != null)
+				{
+					controller.OnShieldDamage();
+				}
+			}
+		}
+		
+		public override void ImportMapInfo<T>(T data)
+		{
+			SpawnObjectData obj_data = data as SpawnObjectData;
+			
+			index = obj_data.index;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace Ire
+{
+	public class Scene_DevLogin : Scene_Login
+	{
+	}
+}

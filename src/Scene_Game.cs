@@ -1,0 +1,4 @@
+namespace Ire
+{
+	public class Scene_Game : Scene { }
+}

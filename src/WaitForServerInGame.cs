@@ -1,0 +1,11 @@
+namespace Ire
+{
+    public class WaitForServerInGame : Popup
+    {
+        protected override void StartPopup()
+        {
+            Fade = null;
+            panel.IsInteractive = false;
+        }
+    }
+}
