@@ -1,0 +1,7 @@
+// Stand-in for MecanimEventDataEntry (Mecanim Event System plug-in): which animator controller, layer and state one set of events belongs to.
+public class MecanimEventDataEntry
+{
+	public UnityEngine.Object animatorController;
+	public int layer;
+	public int stateNameHash;
+}

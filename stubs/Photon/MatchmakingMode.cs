@@ -1,0 +1,5 @@
+// Stand-in for MatchmakingMode (Photon PUN): how JoinRandomRoom picks among the matching rooms.
+public enum MatchmakingMode : byte
+{
+	FillRoom = 0,
+}

@@ -1,0 +1,37 @@
+// Stand-in for UnityEngine.Application (Unity engine): an Android player in the device's language; OpenURL only logs, Quit tells StandIn.Engine.
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public static int targetFrameRate = -1;
+		public static bool runInBackground;
+
+		public static string persistentDataPath
+		{
+			get { return Engine.PersistentFolder; }
+		}
+
+		public static RuntimePlatform platform
+		{
+			get { return RuntimePlatform.Android; }
+		}
+
+		public static SystemLanguage systemLanguage
+		{
+			get { return SystemLanguage.English; }
+		}
+
+		// No browser here: the address is logged.
+		public static void OpenURL(string url)
+		{
+			Debug.Log("OpenURL " + url);
+		}
+
+		public static void Quit()
+		{
+			Engine.QuitRequested = true;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Texture (Unity engine): an image's size; there are no pixels to draw.
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		internal int m_Width;
+		internal int m_Height;
+
+		public int width { get { return m_Width; } }
+		public int height { get { return m_Height; } }
+	}
+}

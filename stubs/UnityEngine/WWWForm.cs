@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.WWWForm (Unity engine): form fields sent url-encoded as the body of a WWW POST.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class WWWForm
+	{
+		readonly StringBuilder m_Body = new StringBuilder();
+
+		public void AddField(string fieldName, string value)
+		{
+			if (m_Body.Length > 0)
+				m_Body.Append('&');
+			m_Body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
+		}
+
+		public byte[] data
+		{
+			get { return Encoding.UTF8.GetBytes(m_Body.ToString()); }
+		}
+
+		public Dictionary<string, string> headers
+		{
+			get
+			{
+				Dictionary<string, string> h = new Dictionary<string, string>();
+				h["Content-Type"] = "application/x-www-form-urlencoded";
+				return h;
+			}
+		}
+	}
+}
