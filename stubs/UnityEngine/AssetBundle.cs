@@ -49,18 +49,8 @@ namespace UnityEngine
 			return bundle;
 		}
 
+		// The asset of that name (case ignored), or null if the bundle has none.
 		public Object LoadAsset(string name)
-		{
-			return LoadAsset(name, typeof(Object));
-		}
-
-		public T LoadAsset<T>(string name) where T : Object
-		{
-			return LoadAsset(name, typeof(T)) as T;
-		}
-
-		// The asset of that name (case ignored), or null if the bundle has none of that type.
-		public Object LoadAsset(string name, Type type)
 		{
 			if (m_Json == null)
 				return null;
@@ -73,21 +63,7 @@ namespace UnityEngine
 				asset = Create(property.Name, property.Value as JObject);
 				m_Loaded[name] = asset;
 			}
-			return asset != null && type.IsInstanceOfType(asset) ? asset : null;
-		}
-
-		public Object[] LoadAllAssets()
-		{
-			List<Object> all = new List<Object>();
-			if (m_Json == null)
-				return all.ToArray();
-			foreach (JProperty property in m_Json.Properties())
-			{
-				Object asset = LoadAsset(property.Name);
-				if (asset != null)
-					all.Add(asset);
-			}
-			return all.ToArray();
+			return asset;
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)

@@ -137,21 +137,11 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(Type type)
+		internal Component GetComponent(Type type)
 		{
 			foreach (Component c in m_Components)
 			{
 				if (type.IsInstanceOfType(c))
-					return c;
-			}
-			return null;
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-			{
-				if (c.GetType().Name == type)
 					return c;
 			}
 			return null;
@@ -168,38 +158,11 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> found = new List<Component>();
-			foreach (Component c in m_Components)
-			{
-				if (type.IsInstanceOfType(c))
-					found.Add(c);
-			}
-			return found.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
-			return GetComponentInChildren<T>(false);
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			Component c = GetComponentInChildren(typeof(T), includeInactive);
-			return c == null ? default(T) : (T)(object)c;
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
 			List<Component> found = new List<Component>();
-			CollectInChildren(type, includeInactive, found, true);
-			return found.Count > 0 ? found[0] : null;
+			CollectInChildren(typeof(T), false, found, true);
+			return found.Count > 0 ? (T)(object)found[0] : default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -215,18 +178,6 @@ namespace UnityEngine
 			for (int i = 0; i < found.Count; i++)
 				result[i] = (T)(object)found[i];
 			return result;
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> found = new List<Component>();
-			CollectInChildren(type, includeInactive, found, false);
-			return found.ToArray();
 		}
 
 		// Depth first, this object first; inactive objects are skipped unless asked for.
@@ -253,31 +204,20 @@ namespace UnityEngine
 
 		public T GetComponentInParent<T>()
 		{
-			Component c = GetComponentInParent(typeof(T));
-			return c == null ? default(T) : (T)(object)c;
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
 			for (Transform t = m_Transform; t != null; t = t.parent)
 			{
 				if (!t.gameObject.activeInHierarchy)
 					continue;
-				Component c = t.gameObject.GetComponent(type);
+				T c = t.gameObject.GetComponent<T>();
 				if (c != null)
 					return c;
 			}
-			return null;
+			return default(T);
 		}
 
 		public void SendMessage(string methodName)
 		{
 			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)

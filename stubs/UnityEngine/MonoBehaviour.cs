@@ -15,28 +15,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
 				return null;
 			}
-			return Coroutines.Start(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			IEnumerator routine = Messages.CallForEnumerator(this, methodName, value);
-			if (routine == null)
-			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-				return null;
-			}
-			if (!gameObject.activeInHierarchy)
-			{
-				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
-				return null;
-			}
-			return Coroutines.Start(this, routine, methodName);
+			return Coroutines.Start(this, routine);
 		}
 
 		public void StopCoroutine(IEnumerator routine)
@@ -47,11 +26,6 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine)
 		{
 			Coroutines.Stop(this, routine);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			Coroutines.Stop(this, methodName);
 		}
 
 		public void StopAllCoroutines()
@@ -77,11 +51,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			Invokes.Cancel(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return Invokes.IsInvoking(this, null);
 		}
 
 		public bool IsInvoking(string methodName)

@@ -69,34 +69,25 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return Cloner.Clone(original, null, null, null);
+			return Cloner.Clone(original, null, null);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			return Cloner.Clone(original, position, rotation, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Clone(original, null, null, parent);
+			return Cloner.Clone(original, position, rotation);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Cloner.Clone(original, null, null, null);
+			return (T)Cloner.Clone(original, null, null);
 		}
 
+		// Unity destroys at the end of the frame.
 		public static void Destroy(Object obj)
-		{
-			Destroy(obj, 0f);
-		}
-
-		public static void Destroy(Object obj, float t)
 		{
 			if (IsNull(obj))
 				return;
-			Engine.ScheduleDestroy(obj, t);
+			Engine.ScheduleDestroy(obj);
 		}
 
 		public static void DestroyObject(Object obj)
@@ -138,11 +129,6 @@ namespace UnityEngine
 			foreach (Object o in FindLive(typeof(T)))
 				found.Add((T)o);
 			return found.ToArray();
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(FindLive(type)).ToArray();
 		}
 
 		// Objects of the type on active GameObjects of the loaded scenes, in creation order.

@@ -50,13 +50,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles
 		{
 			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
 		}
 
 		// The world scale, ignoring the skew a rotated parent would give.
@@ -215,11 +208,6 @@ namespace UnityEngine
 			Vector3 direction = worldPosition - position;
 			if (direction.x != 0f || direction.y != 0f || direction.z != 0f)
 				rotation = Quaternion.LookRotation(direction);
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position);
 		}
 
 		public IEnumerator GetEnumerator()

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -22,18 +21,6 @@ namespace UnityEngine
 		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
 		AssetBundle m_AssetBundle;
 		bool m_AssetBundleLoaded;
-
-		public WWW(string url) : this(url, null, null)
-		{
-		}
-
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-		{
-		}
-
-		public WWW(string url, byte[] postData) : this(url, postData, null)
-		{
-		}
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -113,11 +100,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string url
-		{
-			get { return m_Url; }
-		}
-
 		public bool isDone
 		{
 			get
@@ -133,11 +115,6 @@ namespace UnityEngine
 			}
 		}
 
-		public float progress
-		{
-			get { return m_Task.IsCompleted ? 1f : 0f; }
-		}
-
 		public string error
 		{
 			get { return isDone ? m_Error : null; }
@@ -146,11 +123,6 @@ namespace UnityEngine
 		public byte[] bytes
 		{
 			get { return isDone ? m_Bytes : new byte[0]; }
-		}
-
-		public string text
-		{
-			get { return Encoding.UTF8.GetString(bytes); }
 		}
 
 		public Dictionary<string, string> responseHeaders

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.WWWForm (Unity engine): form fields sent url-encoded as the body of a WWW POST.
 using System;
-using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine
@@ -19,16 +18,6 @@ namespace UnityEngine
 		public byte[] data
 		{
 			get { return Encoding.UTF8.GetBytes(m_Body.ToString()); }
-		}
-
-		public Dictionary<string, string> headers
-		{
-			get
-			{
-				Dictionary<string, string> h = new Dictionary<string, string>();
-				h["Content-Type"] = "application/x-www-form-urlencoded";
-				return h;
-			}
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace UnityEngine.StandIn
 {
 	internal static class Cloner
 	{
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (original == null)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -28,8 +28,6 @@ namespace UnityEngine.StandIn
 				CopyFields(pair.Key, pair.Value, map);
 
 			root.name = source.name + "(Clone)";
-			if (parent != null)
-				root.transform.SetParent(parent, false);
 			if (position.HasValue)
 				root.transform.position = position.Value;
 			if (rotation.HasValue)

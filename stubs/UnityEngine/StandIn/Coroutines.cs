@@ -9,12 +9,11 @@ namespace UnityEngine.StandIn
 	{
 		static readonly List<Coroutine> s_Running = new List<Coroutine>();
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			Coroutine co = new Coroutine();
 			co.m_Owner = owner;
 			co.m_Routine = routine;
-			co.m_MethodName = methodName;
 			co.m_Stack.Push(routine);
 			s_Running.Add(co);
 			Advance(co);
@@ -114,15 +113,6 @@ namespace UnityEngine.StandIn
 		{
 			if (routine != null && ReferenceEquals(routine.m_Owner, owner))
 				routine.m_Done = true;
-		}
-
-		internal static void Stop(MonoBehaviour owner, string methodName)
-		{
-			foreach (Coroutine co in s_Running)
-			{
-				if (ReferenceEquals(co.m_Owner, owner) && co.m_MethodName == methodName)
-					co.m_Done = true;
-			}
 		}
 
 		internal static void StopAll(MonoBehaviour owner)

@@ -22,7 +22,7 @@ namespace UnityEngine.StandIn
 		// Live GameObjects and the components with per-frame messages, in creation order.
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<Component> s_Components = new List<Component>();
-		static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
+		static readonly List<Object> s_DestroyQueue = new List<Object>();
 		static readonly List<SceneRequest> s_SceneQueue = new List<SceneRequest>();
 		static readonly List<Scene> s_LoadedScenes = new List<Scene>();
 		static Scene s_ActiveScene;
@@ -218,9 +218,10 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		internal static void ScheduleDestroy(Object obj, float delay)
+		internal static void ScheduleDestroy(Object obj)
 		{
-			s_DestroyQueue.Add(new KeyValuePair<Object, double>(obj, s_Time + delay));
+			if (!s_DestroyQueue.Contains(obj))
+				s_DestroyQueue.Add(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -230,13 +231,12 @@ namespace UnityEngine.StandIn
 
 		static void RunDestroyQueue()
 		{
-			foreach (KeyValuePair<Object, double> entry in s_DestroyQueue.ToArray())
+			// Objects destroyed from an OnDestroy here go in this same pass.
+			while (s_DestroyQueue.Count > 0)
 			{
-				if (entry.Value <= s_Time)
-				{
-					s_DestroyQueue.Remove(entry);
-					Lifecycle.Destroy(entry.Key);
-				}
+				Object obj = s_DestroyQueue[0];
+				s_DestroyQueue.RemoveAt(0);
+				Lifecycle.Destroy(obj);
 			}
 		}
 
@@ -305,7 +305,7 @@ namespace UnityEngine.StandIn
 						Lifecycle.Destroy(go);
 				}
 				s_LoadedScenes.Clear();
-				s_DestroyQueue.RemoveAll(e => e.Key.m_Destroyed);
+				s_DestroyQueue.RemoveAll(o => o.m_Destroyed);
 			}
 			Scene scene = new Scene(name, index);
 			s_LoadedScenes.Add(scene);

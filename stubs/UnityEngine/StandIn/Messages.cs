@@ -73,16 +73,6 @@ namespace UnityEngine.StandIn
 			return true;
 		}
 
-		// StartCoroutine("Name"[, value]): calls the method and gives back its IEnumerator.
-		internal static IEnumerator CallForEnumerator(MonoBehaviour target, string name, object value)
-		{
-			MethodInfo method = FindWithArgument(target.GetType(), name, value);
-			if (method == null)
-				return null;
-			object[] args = method.GetParameters().Length == 0 ? null : new object[] { value };
-			return Invoke(method, target, args) as IEnumerator;
-		}
-
 		static MethodInfo FindWithArgument(Type type, string name, object value)
 		{
 			for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)

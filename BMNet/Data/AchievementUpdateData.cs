@@ -1,0 +1,9 @@
+namespace BMNet
+{
+	public class AchievementUpdateData
+	{
+		public int index;
+		public int grade;
+		public int count;
+	}
+}

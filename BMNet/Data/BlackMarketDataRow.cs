@@ -1,0 +1,7 @@
+namespace BMNet
+{
+	public class BlackMarketDataRow
+	{
+		public int Index;
+	}
+}

@@ -1,0 +1,9 @@
+namespace BMNet
+{
+	public class ComradeCombatData
+	{
+		public long character_sn;
+		public int damageByCorrupt;
+		public int killByCorrupts;
+	}
+}

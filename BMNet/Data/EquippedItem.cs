@@ -1,0 +1,8 @@
+namespace BMNet
+{
+	public class EquippedItem
+	{
+		public int item_type;
+		public int item_index;
+	}
+}

@@ -1,0 +1,9 @@
+namespace BMNet
+{
+	public class ItemData_Transcendence
+	{
+		public long inven_sn;
+		public int item_index;
+		public int item_count;
+	}
+}

@@ -1,0 +1,7 @@
+namespace BMNet
+{
+	public class MyAchievementData
+	{
+		public int index;
+	}
+}

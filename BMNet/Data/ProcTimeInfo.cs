@@ -1,0 +1,7 @@
+namespace BMNet
+{
+	public class ProcTimeInfo
+	{
+		public int remain_sec;
+	}
+}

@@ -1,0 +1,9 @@
+namespace BMNet
+{
+	public enum SnsType : byte
+	{
+		OWN = 0,
+		GOOGLE = 1,
+		EMAIL = 2
+	}
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace BMNet
+{
+	// PROTOCOL_CRACK_QUEST_SUCCESS_REQ
+	public class Req_SuccessCrack : RequestBase
+	{
+		public int add_reward_gold;
+		public int add_reward_exp;
+		public int add_reward_item;
+		public List<AchievementUpdateData> achieve_update_datas;
+		public List<ItemData> items_drop;
+		public int recovery_use_count;
+		public bool[] quest;
+	}
+
+	// PROTOCOL_CRACK_QUEST_SUCCESS_RES
+	public class Res_SuccessCrack : ResponseBase
+	{
+		public List<MyAchievementData> achieve_update_datas;
+		public int clear_rank;
+		public int get_gold;
+		public int reward_gold;
+		public long get_exp;
+		public long reward_exp;
+		public int shop_index;
+		public List<InventoryData> total_remain_items;
+		public List<ItemData> get_items_drop;
+		public List<ItemData> get_quest_Items;
+		public int remain_gold;
+		public long remain_exp;
+	}
+}

@@ -1,0 +1,7 @@
+namespace BMNet
+{
+	// What every request (Req_*) is.
+	public class RequestBase
+	{
+	}
+}
