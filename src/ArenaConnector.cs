@@ -725,7 +725,6 @@ namespace Ire {
 			
 			for (int i = 0 ; i < ArenaNetworkMgr.Instance.allPlayers.Length ; i++)
 			{
-				object playerinfo;
 				if (ArenaNetworkMgr.Instance.allPlayers[i] != ArenaNetworkMgr.Instance.myPlayerKey && 
 				    ArenaNetworkMgr.Instance.GetRoomProperties().TryGetValue(ArenaNetworkMgr.Instance.allPlayers[i], out playerinfo) 
 				    && playerinfo.GetType() != typeof(int))

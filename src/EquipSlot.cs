@@ -13,5 +13,8 @@ namespace Ire
 		Gloves,
 		Boots,
 		Cape,
+		Bracelet,
+		Earring,
+		Necklace,
 	}
 }

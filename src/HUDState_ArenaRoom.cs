@@ -592,7 +592,7 @@ namespace Ire
                     if (sprite != null && slots[i].m_player != null && slots[i].m_player.listEquipped != null)
                     {
                         // 머리 장비를 찾아 상태창 머리를 변경한다.
-                        List<BMNet.EquippedItem> _list = slots[i].m_player.listEquipped;
+                        List<BMNet.InventoryData> _list = slots[i].m_player.listEquipped;
                         int itemIndex = 0;
                         
 

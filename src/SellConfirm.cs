@@ -121,7 +121,7 @@ namespace Ire
 				Ire.SellConfirm.SellInventoryData	sell_inven_data	= new SellInventoryData(inven_data);
 				SDataItem							idata			= SystemDataMgr.Instance.ItemMgr.Find(sell_inven_data.InvenData.item_index, false);
 
-				if(sell_inven_data.InvenData == target && sell_inven_data.InvenData.item_state == 0 && idata.SellType != -1)
+				if(sell_inven_data.InvenData == target && sell_inven_data.InvenData.item_state == 0 && (int)idata.SellType != -1)
 				{
 					sell_inven_data.SellAll();
 					sum								= sell_inven_data.SellPrice();
@@ -185,7 +185,7 @@ namespace Ire
 
 			if(inven_data.SellAmount == 0  && curCount > 0)
 			{
-                if (inven_data.InvenData.item_state != 0 || item.SellType == -1)
+                if (inven_data.InvenData.item_state != 0 || (int)item.SellType == -1)
                 {
                     CampMgr.Instance.AddToast(Util.LocalizedContentsString("CANTSELECT"));
                     return;
@@ -263,7 +263,7 @@ namespace Ire
 
 			if(inven_data.SellAmount == 0)
 			{
-                if (inven_data.InvenData.item_state != 0 || item.SellType == -1)
+                if (inven_data.InvenData.item_state != 0 || (int)item.SellType == -1)
                 {
                     CampMgr.Instance.AddToast(Util.LocalizedContentsString("CANTSELECT"));
                     return;
@@ -538,7 +538,7 @@ namespace Ire
 				SellInventoryData	inven_data	= invens[i];
 				SDataItem			idata		= SystemDataMgr.Instance.ItemMgr.Find(inven_data.InvenData.item_index, false);
 
-                if(inven_data.InvenData.item_state == 0 && idata.SellType != -1 && idata.Grade <= 5)
+                if(inven_data.InvenData.item_state == 0 && (int)idata.SellType != -1 && idata.Grade <= 5)
 				{
 					dfControl control			= null;
                     if(!target_controls.TryGetValue(inven_data, out control))

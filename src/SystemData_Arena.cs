@@ -5,6 +5,7 @@ namespace Ire
     using System.IO;
     using System.Xml.Serialization;
     using BMNet;
+    using MatchType = BMNet.MatchType;
     using Random = UnityEngine.Random;
     
     [System.Serializable]

@@ -21,8 +21,9 @@ namespace Ire
 		// 플레이어가 쓰는 아이템 그룹
 		[SerializeField]
 		public string ItemGroup;
+		// 로컬라이즈 키
 		[SerializeField]
-		public int PlayerCharacter;
+		public string PlayerCharacter;
 		[SerializeField]
 		public string PlayerTexture;
 		[SerializeField]

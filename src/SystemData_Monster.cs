@@ -21,7 +21,7 @@ namespace Ire
 		public string Name;
 		// 로컬라이즈 키
 		[SerializeField]
-		public int Localize;
+		public string Localize;
 		// 프리팹 (Monster/)
 		[SerializeField]
 		public string Resource;

@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using System.Security.Cryptography;
 using BMNet;
+using MatchType = BMNet.MatchType;
 using SA.Common.Pattern;
 using System;
 using System.Linq;

@@ -23,4 +23,11 @@ public class PhotonHandler : MonoBehaviour
 	{
 		PhotonNetwork.DispatchPending();
 	}
+
+	/// <summary>Without its handler the client is gone, as when the application quits: it leaves the server.</summary>
+	void OnDestroy()
+	{
+		if (sp == this)
+			PhotonNetwork.Shutdown();
+	}
 }

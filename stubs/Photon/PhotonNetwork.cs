@@ -211,6 +211,26 @@ public static class PhotonNetwork
 		Enqueue(delegate { SendMonoMessage("OnDisconnectedFromPhoton"); });
 	}
 
+	/// <summary>The client quits: its connection, room and queued answers are gone, and the server, with no client left, has no rooms.</summary>
+	internal static void Shutdown()
+	{
+		session++;
+		pending.Clear();
+		rooms.Clear();
+		currentRoom = null;
+		currentLobby = null;
+		inLobby = false;
+		allocatedViewIds.Clear();
+		localPlayer.ID = -1;
+		localPlayer.NickName = string.Empty;
+		localPlayer.TagObject = null;
+		localPlayer.CustomProperties.Clear();
+		networkingPeer = new NetworkingPeer();
+		autoJoinLobby = true;
+		sendRate = 20;
+		sendRateOnSerialize = 10;
+	}
+
 	#endregion
 
 	#region Lobby

@@ -1,0 +1,15 @@
+namespace Ire
+{
+	/// <summary>
+	/// 프리미엄 상점 카테고리 (상점 탭 순서)
+	/// </summary>
+	public enum PremiumShopCategory
+	{
+		RECOMMENDED = 0,
+		EXTINCTION,
+		RACE,
+		WASTELAND,
+		ACT,
+		TEMPLE,
+	}
+}

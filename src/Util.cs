@@ -1,6 +1,0 @@
-namespace Ire
-{
-	public static class Util
-	{
-	}
-}

@@ -1,0 +1,114 @@
+// Stand-in for the game's server: one player's account as the server keeps it (character, currencies, inventory, quests, ...).
+using System;
+using System.Collections.Generic;
+using BMNet;
+
+namespace GameServer
+{
+	public class Account
+	{
+		// What a new character starts with.
+		public const int StartGold = 1000;
+		public const int StartGem = 100;
+		public const int StartBone = 100;
+
+		// The device (or SNS id) that logs into this account.
+		public readonly string DeviceKey;
+
+		// The character; CharacterSn 0 while none is created. Its level follows from Exp (the client's player table).
+		public long CharacterSn;
+		public string CharacterName;
+		public ItemType Weapon;
+		public long Exp;
+
+		public int Gold;
+		public int Gem;
+		public int Bone;
+		public int Mileage;
+
+		public readonly List<InventoryData> Inventory = new List<InventoryData>();
+		public int InvenIndex;
+		public int PresetSlotCount;
+		long lastInvenSn;
+
+		public readonly List<MyQuestData> Quests = new List<MyQuestData>();
+		public readonly List<MyAchievementData> Achievements = new List<MyAchievementData>();
+		public readonly List<CharacterBuff> Buffs = new List<CharacterBuff>();
+		public MyPushAgreeData Push = new MyPushAgreeData();
+
+		// Attendance days and the returning-player gift step, and the day of the last login.
+		public int AttendCount;
+		public int LeteCount;
+		public DateTime LastLoginDay;
+
+		public Account(string deviceKey)
+		{
+			DeviceKey = deviceKey;
+		}
+
+		public bool HasCharacter
+		{
+			get { return CharacterSn != 0; }
+		}
+
+		// A new character: starting currencies, the weapon of its type equipped, all push options on, first attendance day.
+		public void CreateCharacter(long sn, string name, ItemType weapon, int weaponIndex, int invenIndex, int presetSlotCount)
+		{
+			CharacterSn = sn;
+			CharacterName = name;
+			Weapon = weapon;
+			Exp = 0;
+			Gold = StartGold;
+			Gem = StartGem;
+			Bone = StartBone;
+			Mileage = 0;
+			InvenIndex = invenIndex;
+			PresetSlotCount = presetSlotCount;
+			Push = new MyPushAgreeData { push_all = true, push_night = true };
+			AttendCount = 1;
+			LeteCount = 1;
+			LastLoginDay = DateTime.Now.Date;
+
+			AddItem(weaponIndex, (int)weapon, 1).item_state = 1;
+		}
+
+		// Counts today's login: true the first time on a new day (and the attendance goes up a day).
+		public bool LoginToday()
+		{
+			DateTime today = DateTime.Now.Date;
+			if (LastLoginDay == today)
+				return false;
+			LastLoginDay = today;
+			AttendCount++;
+			return true;
+		}
+
+		public InventoryData AddItem(int itemIndex, int itemType, int count)
+		{
+			InventoryData item = new InventoryData();
+			item.inven_sn = ++lastInvenSn;
+			item.item_index = itemIndex;
+			item.item_type = itemType;
+			item.item_count = count;
+			item.items_skill = new List<SkillData>();
+			item.items_socket = new List<SocketData>();
+			Inventory.Add(item);
+			return item;
+		}
+
+		public LoginCharacterData CharacterData()
+		{
+			LoginCharacterData data = new LoginCharacterData();
+			data.character_sn = CharacterSn;
+			data.character_name = CharacterName;
+			data.character_exp = Exp;
+			data.character_gold = Gold;
+			data.character_bone = Bone;
+			data.character_gem = Gem;
+			data.character_mileage = Mileage;
+			data.guild_name = string.Empty;
+			data.guild_emblem = 0;
+			return data;
+		}
+	}
+}

@@ -1,0 +1,178 @@
+// Stand-in for the game's server: answers each Req_* with its Res_*, one handler per request, from the accounts it keeps.
+using System;
+using System.Collections.Generic;
+using BMNet;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public class Handlers
+	{
+		// The answer to a request the server can't serve: the client shows it (a popup, or a toast in the camp).
+		const SERVER_ERROR CannotServe = SERVER_ERROR.MAINTENANCE;
+
+		delegate ResponseBase Handler(Session session, PurePacket request);
+
+		readonly Dictionary<Type, Handler> table = new Dictionary<Type, Handler>();
+		readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+		readonly GameData data;
+		readonly string fileUrl;
+		long lastCharacterSn;
+
+		public Handlers(GameData data, string fileUrl)
+		{
+			this.data = data;
+			this.fileUrl = fileUrl;
+
+			Add<Req_CheckVersion>(CheckVersion);
+			Add<Req_Login>(Login);
+			Add<Req_CharacterCreate>(CharacterCreate);
+			Add<Req_GetMyCharacterData>(GetMyCharacterData);
+			Add<Req_GetInventoryData>(GetInventoryData);
+			Add<Req_Campzone>(Campzone);
+			Add<Req_Worldzone>(Worldzone);
+			Add<Req_GetMyQuestList>(GetMyQuestList);
+		}
+
+		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
+		{
+			table[typeof(TReq)] = (session, request) => handler(session, request.GetPacket<TReq>());
+		}
+
+		// The answer packet to a request packet.
+		public PurePacket Answer(Session session, PurePacket request)
+		{
+			Type type = PurePacket.GetPacketType(request.pid);
+			Handler handler;
+			ResponseBase response = type != null && table.TryGetValue(type, out handler) ? handler(session, request) : Refuse();
+
+			if (response.GetType() != typeof(ResponseBase))
+				return PurePacket.Create(response);
+
+			// A refusal carries the error code alone, under the answer's id.
+			PurePacket refusal = new PurePacket();
+			refusal.pid = request.pid + 1;
+			refusal.packet = JObject.FromObject(response);
+			return refusal;
+		}
+
+		static ResponseBase Refuse()
+		{
+			return new ResponseBase { error_code = (int)CannotServe };
+		}
+
+		// The account with a character that the session logged into, or null.
+		static Account Character(Session session)
+		{
+			return session.Account != null && session.Account.HasCharacter ? session.Account : null;
+		}
+
+		ResponseBase CheckVersion(Session session, Req_CheckVersion req)
+		{
+			Res_CheckVersion res = new Res_CheckVersion();
+			res.file_url = fileUrl;
+			res.isag = false;
+			res.udid = string.Empty;
+			return res;
+		}
+
+		ResponseBase Login(Session session, Req_Login req)
+		{
+			string key = req.sns_type != (byte)SnsType.OWN && !string.IsNullOrEmpty(req.sns_sn) ? "sns:" + req.sns_sn : "device:" + req.android_uid;
+			Account account;
+			if (!accounts.TryGetValue(key, out account))
+			{
+				account = new Account(key);
+				accounts.Add(key, account);
+			}
+			session.Account = account;
+
+			Res_Login res = new Res_Login();
+			res.character_sn = account.CharacterSn;
+			return res;
+		}
+
+		ResponseBase CharacterCreate(Session session, Req_CharacterCreate req)
+		{
+			Account account = session.Account;
+			ItemType weapon = (ItemType)req.weapon_item_type;
+			if (account == null || account.HasCharacter)
+				return Refuse();
+
+			account.CreateCharacter(++lastCharacterSn, req.character_name, weapon, data.StartingWeapon(weapon),
+				data.FirstSlot("SystemData_InventorySlot", 1), Math.Max(1, data.FirstSlot("SystemData_PresetSlot", 1)));
+
+			Res_CharacterCreate res = new Res_CharacterCreate();
+			res.character_data = account.CharacterData();
+			res.achievement_list = account.Achievements;
+			res.strore_key = string.Empty;
+			return res;
+		}
+
+		ResponseBase GetMyCharacterData(Session session, Req_GetMyCharacterData req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_GetMyCharacterData res = new Res_GetMyCharacterData();
+			res.is_today_first_login = account.LoginToday();
+			res.character_data = account.CharacterData();
+			res.achievement_list = account.Achievements;
+			res.strore_key = string.Empty;
+			res.push_data = account.Push;
+			res.ad_count = 0;
+			res.attend_count = account.AttendCount;
+			res.lete_count = account.LeteCount;
+			return res;
+		}
+
+		ResponseBase GetInventoryData(Session session, Req_GetInventoryData req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_GetInventoryData res = new Res_GetInventoryData();
+			res.inven_data = account.Inventory;
+			res.presetslot_count = account.PresetSlotCount;
+			res.inven_index = account.InvenIndex;
+			return res;
+		}
+
+		ResponseBase Campzone(Session session, Req_Campzone req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_Campzone res = new Res_Campzone();
+			res.character_buff = account.Buffs;
+			res.freebuy_remind_sec = 0;
+			return res;
+		}
+
+		ResponseBase Worldzone(Session session, Req_Worldzone req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_Worldzone res = new Res_Worldzone();
+			res.issalvationsseasonend = false;
+			res.eco_expedition = 0;
+			return res;
+		}
+
+		ResponseBase GetMyQuestList(Session session, Req_GetMyQuestList req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_GetMyQuestList res = new Res_GetMyQuestList();
+			res.quest_info = account.Quests;
+			return res;
+		}
+	}
+}
