@@ -171,8 +171,8 @@ public class ChangeTargetItemConfirm : MonoBehaviour
                     if (item.MaxCount > 1)
                     {
                         obj.IsVisible = true;
-                        dfLabel count = obj as dfLabel;
-                        count.Text = Util.AppendString("x", inven.item_count);
+                        dfLabel count_label = obj as dfLabel;
+                        count_label.Text = Util.AppendString("x", inven.item_count);
                     }
                     else
                     {

@@ -869,7 +869,7 @@ namespace Ire
                 int nQuestIndex = Convert.ToInt32(arrQuest[0]);
                 int nQuestLevel = Convert.ToInt32(arrQuest[1]);
 
-                SDataQuest[] info = SystemDataMgr.Instance.QuestMgr.Find(nQuestIndex);
+                SDataQuest[] info = SystemDataMgr.Instance.QuestMgr.GetAllQuest().FindAll(q => q.Index == nQuestIndex).ToArray();
                 if( info.Length > 0 )
                 {
                     int[] routeData = new int[3];

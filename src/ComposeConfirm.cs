@@ -1271,9 +1271,9 @@ namespace Ire
             SetComposeConfirm(inven);
         }
 
-        private void BuyMaterial<T>(T data)
+        private void BuyMaterial<T>(T material_data)
         {
-            cur_material = data as ComposeInventoryData;
+            cur_material = material_data as ComposeInventoryData;
 
             int amount = cur_material.TargetAmount + cur_material.DefaultMainAmount * composeCurCounts - (cur_material.InvenData == null ? 0 : cur_material.InvenData.item_count);
             if (amount > 0)

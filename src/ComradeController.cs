@@ -898,7 +898,7 @@ namespace Ire
 
 		public override void ReleaseGroggy()
 		{
-			if(null != partAttackBy)
+			if(null != this.partAttackBy)
 			{
 				return;
 			}

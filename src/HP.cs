@@ -233,7 +233,7 @@ namespace Ire
 			curBlinkTime = 0.0f;
 		}
 		
-		public void OnDamage(Affect_Damage affect, bool is_suspend)
+		public void OnDamage(Affect_Damage affect, bool is_suspend = false)
 		{
 			if (false == IsAlive)
 				return;

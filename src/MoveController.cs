@@ -1258,7 +1258,7 @@ namespace Ire
         public virtual void MakeStun(float hold_time) { }
         public virtual void ReleaseStun() { }
 
-        public virtual bool StartSkillCoolTime(Command cmd, float cool_time) { return false; }
+        public virtual bool StartSkillCoolTime(Command cmd, float cool_time = 0f) { return false; }
 
         public virtual void Move(Vector3 move)
         {

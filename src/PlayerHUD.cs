@@ -135,7 +135,7 @@ namespace Ire
 
 		#region public method
 		public virtual void InitHP(MoveController controller){}
-		public virtual void UpdateHP(MoveController controller, Affect_Damage affect, Ability ability){}
+		public virtual void UpdateHP(MoveController controller, Affect_Damage affect = null, Ability ability = null){}
 		public virtual void RemoveHP(MoveController controller){}
 		public virtual void RefreshBoneCount(){}
 		public virtual void RefreshPotionCount(){}
@@ -477,7 +477,7 @@ namespace Ire
 				toast.Clear();
 		}
 
-		public void AddEventToast(string[] messages)
+		public void AddEventToast(params string[] messages)
 		{
 			event_toast.AddToast(messages);
 		}
@@ -1143,7 +1143,7 @@ namespace Ire
 		#endregion
 
 		#region method FadeInOut
-		public IEnumerator FadeIn(float delay, float duration, Color color, System.Action receive)
+		public IEnumerator FadeIn(float delay, float duration, Color color, System.Action receive = null)
 		{
 			fade.Color = color;
 			fade.IsInteractive = true;
@@ -1167,7 +1167,7 @@ namespace Ire
 			receive = null;
 			fade.Opacity = 0f;
 		}
-		public IEnumerator FadeOut(float duration, float opacity, Color color, System.Action receive)
+		public IEnumerator FadeOut(float duration, float opacity, Color color, System.Action receive = null)
 		{
 			if(fade.Opacity == 0f)
 			{

@@ -114,9 +114,9 @@ namespace Ire
 								((bone == 0) ? string.Empty : Util.AppendString(Util.SpriteMarkup("Icon_Bone"), bone)));
 		}
 		
-		private void OnGetPlunder<T>(T data)
+		private void OnGetPlunder<T>(T res_data)
 		{
-			BMNet.Res_GetPlunder res = data as BMNet.Res_GetPlunder;
+			BMNet.Res_GetPlunder res = res_data as BMNet.Res_GetPlunder;
 			cur_msg = res.plunder_massage;
 			msg.Text = Util.GetPlunderMessage(cur_msg);
 

@@ -15,7 +15,7 @@ namespace Ire
 
         private static byte wait = 0;
 
-        public static Popup AddPopup(PopupType type, System.Action<bool> receiver)
+        public static Popup AddPopup(PopupType type, System.Action<bool> receiver = null)
         {
             SDataPopup popupData = SystemDataMgr.Instance.PopupMgr.Find(type);
 

@@ -275,8 +275,8 @@ namespace Ire
                                                     break;
 
                                                 case "Count":
-                                                    dfLabel count = rc as dfLabel;
-                                                    count.Text = Util.AppendString('x', data.RewardAmount);
+                                                    dfLabel count_label = rc as dfLabel;
+                                                    count_label.Text = Util.AppendString('x', data.RewardAmount);
                                                     break;
                                             }
                                         }

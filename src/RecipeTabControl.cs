@@ -2,6 +2,7 @@ namespace Ire
 {
     using System.Collections.Generic;
     using BMNet;
+    using InvenItem = BMNet.InventoryData;
     using UnityEngine;
 
     public class RecipeTabControl : TabControl

@@ -16,7 +16,7 @@ namespace Ire
 
 		private System.Action receiver = null;
 
-		public void Init(InventoryData reward, System.Action receiver)
+		public void Init(InventoryData reward, System.Action receiver = null)
 		{
 			if (reward.item_count > 0)
 			{

@@ -43,7 +43,7 @@ namespace Ire
 			StopRecover();
 		}
 		
-		public bool IsEnough(float need)
+		public bool IsEnough(float need = 0f)
 		{
 			if (stamina > need)
 				return true;

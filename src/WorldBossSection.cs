@@ -254,7 +254,7 @@ namespace Ire
                 {
                     case "Exp":
                         var exp = control as dfLabel;
-                        var revised_exp = quest.EXP;
+                        float revised_exp = quest.EXP;
                         if (player_revision != 0)
                         {
                             revised_exp += revised_exp * player_revision;
@@ -264,7 +264,7 @@ namespace Ire
                         break;
                     case "Gold":
                         var gold = control as dfLabel;
-                        var revised_gold = quest.Gold;
+                        float revised_gold = quest.Gold;
                         if (revised_gold != 0)
                         {
                             revised_gold += revised_gold * player_revision;

@@ -8,6 +8,12 @@ public class AudioController : MonoBehaviour
 
 	private static readonly List<AudioObject> playing = new List<AudioObject>();
 	private static AudioObject music;
+	private static readonly Dictionary<string, float> categoryVolumes = new Dictionary<string, float>();
+
+	public static void SetCategoryVolume(string name, float volume)
+	{
+		categoryVolumes[name] = volume;
+	}
 
 	public static AudioObject Play(string audioID)
 	{

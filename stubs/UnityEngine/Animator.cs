@@ -106,10 +106,12 @@ namespace UnityEngine
 		}
 
 		// Plays the state, reporting a transition for transitionDuration (a fraction of the state's length).
-		public void CrossFade(int stateNameHash, float transitionDuration)
+		public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1)
 		{
-			Play(stateNameHash, 0, 0f);
-			GetLayer(0).transitionEnd = Time.time + transitionDuration * StateLength;
+			if (layer < 0)
+				layer = 0;
+			Play(stateNameHash, layer, 0f);
+			GetLayer(layer).transitionEnd = Time.time + transitionDuration * StateLength;
 		}
 
 		public bool IsInTransition(int layerIndex)

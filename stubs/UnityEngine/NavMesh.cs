@@ -14,5 +14,12 @@ namespace UnityEngine
 			hit.hit = true;
 			return true;
 		}
+	
+		// The navigation mesh covers everywhere: the path is the straight line between the points.
+		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
+		{
+			path.corners = new Vector3[] { sourcePosition, targetPosition };
+			return true;
+		}
 	}
 }

@@ -28,6 +28,11 @@ public class iTween : MonoBehaviour
 		tween.onComplete = args.ContainsKey("oncomplete") ? (string)args["oncomplete"] : null;
 	}
 
+	// A shake ends where it began, and nothing is drawn: the object stays where it is.
+	public static void ShakePosition(GameObject target, Vector3 amount, float time)
+	{
+	}
+
 	void Update()
 	{
 		if (!started)

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Ire.Host
+{
+	/// <summary>
+	/// The start. Options: --server URL (or IRE_SERVER), --data-folder DIR (or IRE_DATA_FOLDER) for the
+	/// player's saved data. Reads commands from standard input, one a line:
+	///   call Component.Method [args...] | look | wait seconds | quit
+	/// </summary>
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string server = Option(args, "--server", "IRE_SERVER");
+			string folder = Option(args, "--data-folder", "IRE_DATA_FOLDER");
+			if (server == null)
+			{
+				Console.Error.WriteLine("usage: Host --server http://127.0.0.1:PORT/ [--data-folder DIR] < commands");
+				return 2;
+			}
+			var console = new Commands(Console.Out);
+			Engine.SceneLoaded += name => Console.WriteLine("== scene " + name);
+			Scenes.Start(server, folder);
+			console.Settle();
+			string line;
+			while ((line = Console.ReadLine()) != null && !Engine.QuitRequested)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+				Console.WriteLine("> " + line);
+				if (line == "quit")
+					break;
+				try
+				{
+					console.Run(line);
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("! " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e).Message);
+				}
+				console.Settle();
+			}
+			return 0;
+		}
+
+		static string Option(string[] args, string name, string env)
+		{
+			int i = Array.IndexOf(args, name);
+			if (i >= 0 && i + 1 < args.Length)
+				return args[i + 1];
+			return Environment.GetEnvironmentVariable(env);
+		}
+	}
+
+	/// <summary>A person's input and what they see: the commands of the start, usable from tests too.</summary>
+	public class Commands
+	{
+		readonly System.IO.TextWriter output;
+		readonly HashSet<Popup> shownPopups = new HashSet<Popup>();
+
+		public Commands(System.IO.TextWriter output)
+		{
+			this.output = output;
+		}
+
+		public void Run(string line)
+		{
+			string[] words = Words(line);
+			switch (words[0])
+			{
+			case "look":
+				Look();
+				break;
+			case "wait":
+				Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+				break;
+			case "call":
+				Call(words[1], words.Skip(2).ToArray());
+				break;
+			default:
+				output.WriteLine("! unknown command: " + words[0]);
+				break;
+			}
+		}
+
+		/// <summary>Runs frames for the given seconds, printing popups as they open.</summary>
+		public void Wait(float seconds)
+		{
+			int frames = (int)Math.Ceiling(seconds / Engine.FrameTime);
+			for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+			{
+				Engine.Tick();
+				ShowPopups();
+			}
+		}
+
+		/// <summary>Runs a second of frames, as a person waits for the screen to answer.</summary>
+		public void Settle()
+		{
+			Wait(1f);
+		}
+
+		/// <summary>Calls a public method on the live component, as the button bound to it would.</summary>
+		public object Call(string target, params string[] args)
+		{
+			int dot = target.LastIndexOf('.');
+			string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+			Component component = Engine.AllObjects.SelectMany(go => go.GetComponents<Component>())
+				.FirstOrDefault(c => c != null && c.GetType().Name == typeName && c.gameObject.activeInHierarchy)
+				?? Engine.AllObjects.SelectMany(go => go.GetComponents<Component>()).FirstOrDefault(c => c != null && c.GetType().Name == typeName);
+			if (component == null)
+				throw new Exception("no live " + typeName);
+			MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				.Where(m => m.Name == methodName)
+				.OrderBy(m => Math.Abs(m.GetParameters().Count(p => !IsBlank(p.ParameterType)) - args.Length))
+				.FirstOrDefault();
+			if (method == null)
+				throw new Exception(typeName + " has no public " + methodName);
+			ParameterInfo[] parameters = method.GetParameters();
+			object[] values = new object[parameters.Length];
+			int next = 0;
+			for (int i = 0; i < parameters.Length; i++)
+			{
+				Type type = parameters[i].ParameterType;
+				if (IsBlank(type))
+					values[i] = Blank(type, component);
+				else if (next < args.Length)
+					values[i] = Convert(args[next++], type, component);
+				else if (parameters[i].HasDefaultValue)
+					values[i] = parameters[i].DefaultValue;
+			}
+			object result = method.Invoke(component, values);
+			if (result is System.Collections.IEnumerator routine && component is MonoBehaviour mb)
+				mb.StartCoroutine(routine);
+			return result;
+		}
+
+		static bool IsBlank(Type type)
+		{
+			return typeof(dfControlEventArgs).IsAssignableFrom(type) || type == typeof(EventArgs);
+		}
+
+		static object Blank(Type type, Component component)
+		{
+			var control = component.GetComponent<dfControl>();
+			var ctor = type.GetConstructors().OrderBy(c => c.GetParameters().Length).First();
+			return ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsInstanceOfType(control) ? control : Default(p.ParameterType)).ToArray());
+		}
+
+		static object Default(Type type)
+		{
+			return type.IsValueType ? Activator.CreateInstance(type) : null;
+		}
+
+		static object Convert(string text, Type type, Component component)
+		{
+			if (type == typeof(string))
+				return text;
+			if (type.IsEnum)
+				return Enum.Parse(type, text, true);
+			if (typeof(Component).IsAssignableFrom(type))
+				return Engine.AllObjects.Where(go => go.name == text).Select(go => go.GetComponent(type)).FirstOrDefault(c => c != null);
+			if (type == typeof(GameObject))
+				return Engine.AllObjects.FirstOrDefault(go => go.name == text);
+			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Prints the loaded scenes' visible controls with their texts, and the open popups.</summary>
+		public void Look()
+		{
+			foreach (string line in VisibleTexts())
+				output.WriteLine("  " + line);
+			if (PopupMgr.curPopup != null)
+				output.WriteLine("  [popup " + PopupMgr.curPopup.PopupType + "]");
+		}
+
+		/// <summary>The visible controls that show a text, as "name: text".</summary>
+		public static List<string> VisibleTexts()
+		{
+			var lines = new List<string>();
+			foreach (GameObject go in Engine.AllObjects)
+			{
+				var control = go.GetComponent<dfControl>();
+				if (control == null || !control.GetIsVisibleRecursive())
+					continue;
+				string text = TextOf(control);
+				if (!string.IsNullOrEmpty(text))
+					lines.Add(go.name + ": " + text);
+			}
+			return lines;
+		}
+
+		static string TextOf(dfControl control)
+		{
+			if (control is dfLabel label) return label.Text;
+			if (control is dfButton button) return button.Text;
+			if (control is dfTextbox box) return box.Text;
+			return null;
+		}
+
+		void ShowPopups()
+		{
+			foreach (Popup popup in UnityEngine.Object.FindObjectsOfType<Popup>())
+			{
+				if (!shownPopups.Add(popup))
+					continue;
+				string texts = string.Join(" | ", popup.GetComponentsInChildren<dfLabel>().Select(l => l.Text).Where(t => !string.IsNullOrEmpty(t)));
+				output.WriteLine("== popup " + (popup.PopupData != null ? popup.PopupType.ToString() : popup.GetType().Name) + (texts.Length > 0 ? ": " + texts : ""));
+			}
+		}
+
+		static string[] Words(string line)
+		{
+			var words = new List<string>();
+			var word = new System.Text.StringBuilder();
+			bool quoted = false;
+			foreach (char c in line)
+			{
+				if (c == '"') { quoted = !quoted; continue; }
+				if (char.IsWhiteSpace(c) && !quoted)
+				{
+					if (word.Length > 0) { words.Add(word.ToString()); word.Clear(); }
+					continue;
+				}
+				word.Append(c);
+			}
+			if (word.Length > 0)
+				words.Add(word.ToString());
+			return words.ToArray();
+		}
+	}
+}

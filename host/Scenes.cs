@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+
+namespace Ire.Host
+{
+	/// <summary>
+	/// What the game's scenes hold: the host builds each scene's root objects, as Unity loads them
+	/// from the scene files. The tests build scenes through this class too.
+	/// </summary>
+	public static class Scenes
+	{
+		public const string BundleVersion = "1.0.0";
+
+		/// <summary>Sets the engine up (scene list, builder, data folders) and loads the first scene.</summary>
+		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null)
+		{
+			Engine.Reset();
+			if (persistentFolder != null)
+				Engine.PersistentFolder = persistentFolder;
+			if (dataFolder != null)
+				Engine.DataFolder = dataFolder;
+			ServerUrl = serverUrl;
+			Engine.SceneNames = Enum.GetValues(typeof(SCENE_ID)).Cast<SCENE_ID>()
+				.Where(id => id >= 0).OrderBy(id => (int)id)
+				.Select(id => id.ToString().Substring("Scene_".Length)).ToArray();
+			Engine.SceneBuilder = Build;
+			SceneManager.LoadScene(0);
+			Engine.Tick();
+		}
+
+		/// <summary>The game server the client is pointed at (WebController.SetServer), from a setting.</summary>
+		public static string ServerUrl;
+
+		static void Build(string scene)
+		{
+			switch (scene)
+			{
+			case "Init":
+				var core = Root<GameCore>("GameCore");
+				core.bundleversion = BundleVersion;
+				var sceneMgr = Root<SceneMgr>("SceneMgr");
+				sceneMgr.all_scenes.AddRange(Enum.GetNames(typeof(SCENE_ID)).Where(n => n != "Scene_None"));
+				var web = Root<WebController>("WebController");
+				Root<ServerSetting>("ServerSetting").web = web;
+				Root<InitGUI>("InitGUI");
+				break;
+			case "Update":
+				Root<UpdateGUI>("UpdateGUI");
+				break;
+			case "CreateCharacter":
+				Root<CreateCharacterGUI>("CreateCharacterGUI");
+				break;
+			case "Loading":
+				Root<LoadingGUI>("LoadingGUI");
+				break;
+			case "Camp":
+				Root<CampMgr>("CampMgr");
+				break;
+			case "Guild":
+				Root<GuildGUI>("GuildGUI");
+				break;
+			}
+			Root<dfPanel>("PopupPanel");
+		}
+
+		static T Root<T>(string name) where T : Component
+		{
+			return new GameObject(name).AddComponent<T>();
+		}
+	}
+
+	/// <summary>
+	/// The server address is a setting of this build: WebController's own defaults name fixed hosts.
+	/// Points the client at the configured server once WebController has started.
+	/// </summary>
+	public class ServerSetting : MonoBehaviour
+	{
+		public WebController web;
+
+		void Start()
+		{
+			StartCoroutine(Apply());
+		}
+
+		System.Collections.IEnumerator Apply()
+		{
+			while (WebController.Instance == null)
+				yield return null;
+			if (!string.IsNullOrEmpty(Scenes.ServerUrl))
+				web.SetServer(Scenes.ServerUrl);
+			Destroy(gameObject);
+		}
+	}
+}
