@@ -25,11 +25,15 @@ namespace Ire.Host
 			ServerUrl = serverUrl;
 			Engine.SceneNames = Enum.GetValues(typeof(SCENE_ID)).Cast<SCENE_ID>()
 				.Where(id => id >= 0).OrderBy(id => (int)id)
-				.Select(id => id.ToString().Substring("Scene_".Length)).ToArray();
+				.Select(id => id.ToString().Substring("Scene_".Length))
+				.Concat(AdditiveScenes).ToArray();
 			Engine.SceneBuilder = Build;
 			SceneManager.LoadScene(0);
 			Engine.Tick();
 		}
+
+		/// <summary>Scenes loaded by name on top of another one.</summary>
+		static readonly string[] AdditiveScenes = { "DespairUI", "CollectBooksUI" };
 
 		/// <summary>The game server the client is pointed at (WebController.SetServer), from a setting.</summary>
 		public static string ServerUrl;
@@ -58,10 +62,17 @@ namespace Ire.Host
 				break;
 			case "Camp":
 				Root<CampMgr>("CampMgr");
+				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":
 				Root<GuildGUI>("GuildGUI");
-				break;
+				return;
+			case "DespairUI":
+				Root<DespairUIMgr>("DespairUIMgr");
+				return;
+			case "CollectBooksUI":
+				Root<CollectBooksMgr>("CollectBooksMgr");
+				return;
 			}
 			Root<dfPanel>("PopupPanel");
 		}

@@ -8,6 +8,7 @@ namespace Ire {
 		public dfPanel panel;
 		public enum StateDespairViews {
 			None = 0,
+			Main = None,
 			ViewLists,
 			ViewGuide,
 			ViewRank,

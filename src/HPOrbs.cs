@@ -1,5 +1,4 @@
 using UnityEngine;
-using BMData;
 using BMNet;
 
 namespace Ire {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using BM;
 using BMNet;
 
 namespace Ire

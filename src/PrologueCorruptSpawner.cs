@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using BM;
 using BMNet;
 
 namespace Ire

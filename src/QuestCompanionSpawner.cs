@@ -1,6 +1,5 @@
 using UnityEngine;
 using BMNet;
-using BM;
 
 namespace Ire
 {

@@ -1,4 +1,3 @@
-using BM;
 using BMNet;
 using System;
 using System.Collections;

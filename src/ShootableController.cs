@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using BMDef;
-using Protocol;
 using BMNet;
 
 namespace Ire

@@ -23,6 +23,8 @@ namespace Ire
 		[SerializeField]
 		public AchievementSubject Subject;
 		[SerializeField]
+		public int SubjectCount;
+		[SerializeField]
 		public RewardType RewardType;
 		[SerializeField]
 		public int RewardIndex;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using BM;
 using BMNet;
 
 namespace Ire

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using BMNet;
 using System;
-using PN;
 
 namespace Ire
 {

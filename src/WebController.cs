@@ -850,7 +850,7 @@ namespace Ire
         }
 
         // 퀘스트 소모품 아이템
-        public void UseConsumable(ItemType item_type, TradeType trade_type, Action<object> receiver)
+        public void UseConsumable(ItemType item_type, TradeType trade_type, Action<object> receiver = null)
         {
             Req_UseConsumable req = new Req_UseConsumable();
             req.use_type = (int)item_type;

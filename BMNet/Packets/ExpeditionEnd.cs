@@ -13,5 +13,6 @@ namespace BMNet
 		public CharacterBuff get_buff;
 		public InventoryData get_item;
 		public int remain_gold;
+		public int remain_bone;
 	}
 }

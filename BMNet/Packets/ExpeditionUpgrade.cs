@@ -15,5 +15,6 @@ namespace BMNet
 		public InventoryData get_item;
 		public int remain_gold;
 		public int remain_gem;
+		public int remain_bone;
 	}
 }

@@ -16,11 +16,13 @@ namespace BMNet
 		public int member_count;
 		public int limit_count;
 		public string notice;
+		public string introduce;
 		public int coin;
 		public int rank_no;
 		public int fame;
 		public int grade;
 		public int attend_time;
+		public int reward_level;
 		public List<GuildPostData> post;
 	}
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace BMNet
 {
 	// PROTOCOL_WORLDZONE_REQ
@@ -10,5 +12,11 @@ namespace BMNet
 	{
 		public bool issalvationsseasonend;
 		public int eco_expedition;
+		public List<ExpeditionInfo> expedition_list;
+		public List<WorldBossDataRow> worldboss_list;
+		public int bm_index;
+		public int bm_status;
+		public int bm_remain_sec;
+		public int bloodyday_remain_sec;
 	}
 }

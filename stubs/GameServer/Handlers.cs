@@ -10,6 +10,8 @@ namespace GameServer
 	{
 		// The answer to a request the server can't serve: the client shows it (a popup, or a toast in the camp).
 		const SERVER_ERROR CannotServe = SERVER_ERROR.MAINTENANCE;
+		// The blood memory season state the client reads as "no season open" (its ExpeditionMgr.State.Pass).
+		const int NoBloodMemorySeason = 3;
 
 		delegate ResponseBase Handler(Session session, PurePacket request);
 
@@ -161,6 +163,13 @@ namespace GameServer
 			Res_Worldzone res = new Res_Worldzone();
 			res.issalvationsseasonend = false;
 			res.eco_expedition = 0;
+			// No building is out on an expedition, no world boss is up, no blood memory season is open, no bloody day runs.
+			res.expedition_list = new List<ExpeditionInfo>();
+			res.worldboss_list = new List<WorldBossDataRow>();
+			res.bm_index = 0;
+			res.bm_status = NoBloodMemorySeason;
+			res.bm_remain_sec = 0;
+			res.bloodyday_remain_sec = 0;
 			return res;
 		}
 

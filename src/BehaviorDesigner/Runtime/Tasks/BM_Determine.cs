@@ -221,7 +221,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                     }
                 case NeedsNumeric.IS_GAME_END:
                     {                        
-                        return CompareValue(gm.CurProcess >= Ire.GameMgr.PROCESS_TYPE.SUCCESS ? 1 : 0); 
+                        return CompareValue(gm.CurProcess >= Ire.GameMgr.GameProcess.WaitEnd ? 1 : 0); 
                     }
 
                 case NeedsNumeric.GAME_PROCESS:

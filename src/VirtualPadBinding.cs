@@ -1,0 +1,65 @@
+using UnityEngine;
+using BMNet;
+
+namespace Ire
+{
+	/// <summary>
+	/// 가상 패드(공격/방어/아이템 버튼)의 입력을 로컬 플레이어의 명령(SetCommand)으로 전한다.
+	/// 한 번 누르는 명령은 다음 프레임에 한 번 보내고, 방어는 버튼을 뗄 때까지 계속 보낸다.
+	/// </summary>
+	public class VirtualPadBinding : MonoBehaviour
+	{
+		Command reserved = Command.None;
+		bool guarding = false;
+
+		public void Attack(Command cmd)
+		{
+			if (cmd == Command.Guard)
+			{
+				guarding = true;
+			}
+
+			reserved = cmd;
+		}
+
+		public void StopGuard()
+		{
+			guarding = false;
+		}
+
+		// 물약 버튼 - 남은 물약이 있고 재사용 시간이 지났을 때만
+		public void UseItem(ItemType item)
+		{
+			GameMgr gm = Util.GetGameManager();
+			if (gm == null || gm.Recovery <= 0)
+				return;
+
+			PlayerHUD hud = PlayerHUD.Instance;
+			if (hud != null && hud.CheckCooltime(Command.UsePortion) == false)
+				return;
+
+			reserved = Command.UsePortion;
+		}
+
+		void Update()
+		{
+			GameMgr gm = Util.GetGameManager();
+			if (gm == null)
+				return;
+
+			PlayerController player = gm.LocalPlayer;
+			if (player == null)
+				return;
+
+			Command cmd = reserved;
+			reserved = Command.None;
+
+			if (cmd == Command.None && guarding)
+			{
+				cmd = Command.Guard;
+			}
+
+			player.SetCommand(Vector3.zero, cmd, true);
+		}
+	}
+}
