@@ -166,7 +166,7 @@ namespace Ire.Host
 			if (type.IsEnum)
 				return Enum.Parse(type, text, true);
 			if (typeof(Component).IsAssignableFrom(type))
-				return Engine.AllObjects.Where(go => go.name == text).Select(go => go.GetComponent(type)).FirstOrDefault(c => c != null);
+				return Engine.AllObjects.Where(go => go.name == text).SelectMany(go => go.GetComponents<Component>()).FirstOrDefault(c => type.IsInstanceOfType(c));
 			if (type == typeof(GameObject))
 				return Engine.AllObjects.FirstOrDefault(go => go.name == text);
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
@@ -188,13 +188,26 @@ namespace Ire.Host
 			foreach (GameObject go in Engine.AllObjects)
 			{
 				var control = go.GetComponent<dfControl>();
-				if (control == null || !control.GetIsVisibleRecursive())
+				if (control == null || !Visible(control))
 					continue;
 				string text = TextOf(control);
 				if (!string.IsNullOrEmpty(text))
 					lines.Add(go.name + ": " + text);
+				else if (control is dfButton || control is dfTextbox || control is dfCheckbox || control is dfTabstrip || control is dfSlider)
+					lines.Add(go.name + " (" + control.GetType().Name + ")");
 			}
 			return lines;
+		}
+
+		static bool Visible(dfControl control)
+		{
+			for (Transform t = control.transform; t != null; t = t.parent)
+			{
+				var c = t.GetComponent<dfControl>();
+				if (!t.gameObject.activeSelf || (c != null && !c.IsVisible))
+					return false;
+			}
+			return true;
 		}
 
 		static string TextOf(dfControl control)

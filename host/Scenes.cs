@@ -28,6 +28,7 @@ namespace Ire.Host
 				.Select(id => id.ToString().Substring("Scene_".Length))
 				.Concat(AdditiveScenes).ToArray();
 			Engine.SceneBuilder = Build;
+			Engine.PrefabBuilder = Prefabs.Build;
 			SceneManager.LoadScene(0);
 			Engine.Tick();
 		}

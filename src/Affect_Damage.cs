@@ -1,5 +1,4 @@
 using UnityEngine;
-using BMNet;
 
 namespace Ire
 {
@@ -11,7 +10,7 @@ namespace Ire
 	/// </summary>
 	public class Affect_Damage : Affect
 	{
-		const float CRITICAL_RATE_BASE = 10000f;	// 치명타 확률의 분모 (만분율)
+		const int CRITICAL_RATE_BASE = 10000;	// 치명타 확률의 분모 (만분율)
 		const float CRITICAL_POWER = 1.5f;			// 치명타 기본 배율
 		const float BROKEN_GUARD_RATE = 0.5f;		// 방어가 뚫렸을 때 들어오는 데미지 비율
 		const float GUARD_STAMINA = 50f;			// 방어에 성공할 때마다 깎이는 스태미너
@@ -117,7 +116,7 @@ namespace Ire
 			if (guarded == false && creator != null)
 			{
 				int critical_rate = creator.GetCriticalRate();
-				if (critical_rate > 0 && Random.Range(0f, CRITICAL_RATE_BASE) < critical_rate)
+				if (critical_rate > 0 && Random.Range(0, CRITICAL_RATE_BASE) < critical_rate)
 				{
 					critical = true;
 				}
@@ -154,12 +153,7 @@ namespace Ire
 			// 치명타
 			if (critical)
 			{
-				float power = CRITICAL_POWER;
-				if (creator.Ability != null)
-				{
-					power += creator.Ability.GetSkillValue(SkillType.CriticalPow) * 0.0001f;
-				}
-				damage *= power;
+				damage *= CRITICAL_POWER;
 			}
 
 			// 광폭화 (HP 가 적을 때 공격력 증가)

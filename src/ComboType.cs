@@ -5,8 +5,7 @@ namespace Ire
 	/// </summary>
 	public enum ComboType
 	{
-		None = 0,
-		Start,
+		Start = 0,
 		Mid,
 		End,
 		DASH,

@@ -36,11 +36,6 @@ namespace Ire.StateMachine
 			this.hash = hash;
 		}
 
-		public float GetNormalizedTime()
-		{
-			return normalizedTime;
-		}
-
 		public static void Invoke(List<Action> actions)
 		{
 			// 이벤트 안에서 다른 이벤트가 등록될 수 있으므로 복사해서 실행

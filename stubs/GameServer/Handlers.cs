@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using BMNet;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -21,10 +22,20 @@ namespace GameServer
 		readonly string fileUrl;
 		long lastCharacterSn;
 
-		public Handlers(GameData data, string fileUrl)
+		// Where the accounts are kept between runs (null: in memory only).
+		readonly string stateFile;
+
+		public Handlers(GameData data, string fileUrl, string stateFile = null)
 		{
 			this.data = data;
 			this.fileUrl = fileUrl;
+			this.stateFile = stateFile;
+			if (stateFile != null && System.IO.File.Exists(stateFile))
+			{
+				JsonConvert.PopulateObject(System.IO.File.ReadAllText(stateFile), accounts);
+				foreach (Account account in accounts.Values)
+					lastCharacterSn = Math.Max(lastCharacterSn, account.CharacterSn);
+			}
 
 			Add<Req_CheckVersion>(CheckVersion);
 			Add<Req_Login>(Login);
@@ -47,6 +58,8 @@ namespace GameServer
 			Type type = PurePacket.GetPacketType(request.pid);
 			Handler handler;
 			ResponseBase response = type != null && table.TryGetValue(type, out handler) ? handler(session, request) : Refuse();
+			if (stateFile != null)
+				System.IO.File.WriteAllText(stateFile, JsonConvert.SerializeObject(accounts));
 
 			if (response.GetType() != typeof(ResponseBase))
 				return PurePacket.Create(response);

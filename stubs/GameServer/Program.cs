@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the command line. Options: --port N (or IRE_SERVER_PORT; 0 = a free port), --file-url URL (or IRE_FILE_URL).
+// Stand-in for the game's server: the command line. Options: --port N (or IRE_SERVER_PORT; 0 = a free port), --file-url URL (or IRE_FILE_URL), --state FILE (or IRE_SERVER_STATE: keeps the accounts between runs).
 using System;
 
 namespace GameServer
@@ -10,6 +10,7 @@ namespace GameServer
 			string port = Option(args, "--port", "IRE_SERVER_PORT") ?? "0";
 			Server server = new Server();
 			server.FileUrl = Option(args, "--file-url", "IRE_FILE_URL");
+			server.StateFile = Option(args, "--state", "IRE_SERVER_STATE");
 			server.Start(int.Parse(port));
 			Console.WriteLine("listening on " + server.Url);
 			Console.Out.Flush();

@@ -19,6 +19,9 @@ namespace GameServer
 		// Where the client downloads its asset bundles (Res_CheckVersion.file_url); null gives http://127.0.0.1:PORT/bundles/.
 		public string FileUrl;
 
+		// The file that keeps the accounts between runs; null keeps them in memory only.
+		public string StateFile;
+
 		HttpListener listener;
 		Thread loop;
 		Handlers handlers;
@@ -49,7 +52,7 @@ namespace GameServer
 				}
 			}
 
-			handlers = new Handlers(GameData.Load(), FileUrl ?? Url + "bundles/");
+			handlers = new Handlers(GameData.Load(), FileUrl ?? Url + "bundles/", StateFile);
 			loop = new Thread(Listen) { IsBackground = true, Name = "GameServer" };
 			loop.Start();
 			return Url;

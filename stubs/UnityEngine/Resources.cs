@@ -6,6 +6,8 @@
 using System;
 using System.Collections.Generic;
 
+using UnityEngine.StandIn;
+
 namespace UnityEngine
 {
 	public static class Resources
@@ -62,6 +64,8 @@ namespace UnityEngine
 					return null;
 				GameObject template = new GameObject(name);
 				template.m_IsTemplate = true;
+				if (Engine.PrefabBuilder != null)
+					Engine.PrefabBuilder(path, template);
 				if (type == typeof(Object) || type == typeof(GameObject))
 					return template;
 				return typeof(Transform) == type ? template.transform : template.AddComponent(type);

@@ -52,6 +52,9 @@ namespace UnityEngine.StandIn
 		/// <summary>Builds the root objects of the named scene; the host sets it.</summary>
 		public static Action<string> SceneBuilder;
 
+		/// <summary>Fills a prefab the project does not ship (path, blank template); the host sets it, as it builds scenes.</summary>
+		public static Action<string, GameObject> PrefabBuilder;
+
 		/// <summary>Raised after a scene has been built (single or additive).</summary>
 		public static event Action<string> SceneLoaded;
 
