@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 
 namespace BMNet
 {
@@ -11,14 +12,15 @@ namespace BMNet
 	public class PurePacket
 	{
 		public int pid;
-		public JObject packet;
+		public JsonObject packet;
 
-		static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+		// Public fields are the packets' members; enums go as numbers.
+		static readonly JsonSerializerOptions options = new JsonSerializerOptions
 		{
-			ObjectCreationHandling = ObjectCreationHandling.Replace,
-			DateTimeZoneHandling = DateTimeZoneHandling.RoundtripKind,
+			IncludeFields = true,
+			PropertyNameCaseInsensitive = true,
+			NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
 		};
-		static readonly JsonSerializer serializer = JsonSerializer.Create(settings);
 
 		public static PurePacket Create(object packet)
 		{
@@ -28,18 +30,18 @@ namespace BMNet
 
 			PurePacket pure = new PurePacket();
 			pure.pid = (int)id;
-			pure.packet = JObject.FromObject(packet, serializer);
+			pure.packet = JsonSerializer.SerializeToNode(packet, packet.GetType(), options).AsObject();
 			return pure;
 		}
 
 		public string Serialize()
 		{
-			return JsonConvert.SerializeObject(this, Formatting.None, settings);
+			return JsonSerializer.Serialize(this, options);
 		}
 
 		public static PurePacket Deserialize(string json)
 		{
-			return JsonConvert.DeserializeObject<PurePacket>(json, settings);
+			return JsonSerializer.Deserialize<PurePacket>(json, options);
 		}
 
 		// The packet read as T (any packet class, or ResponseBase for the error code alone).
@@ -47,7 +49,7 @@ namespace BMNet
 		{
 			if (packet == null)
 				return default(T);
-			return packet.ToObject<T>(serializer);
+			return packet.Deserialize<T>(options);
 		}
 
 		// The packet class of an id (null for an id that carries no packet).

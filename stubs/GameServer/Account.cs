@@ -26,14 +26,14 @@ namespace GameServer
 		public int Bone;
 		public int Mileage;
 
-		public readonly List<InventoryData> Inventory = new List<InventoryData>();
+		public List<InventoryData> Inventory = new List<InventoryData>();
 		public int InvenIndex;
 		public int PresetSlotCount;
-		long lastInvenSn;
+		public long LastInvenSn;
 
-		public readonly List<MyQuestData> Quests = new List<MyQuestData>();
-		public readonly List<MyAchievementData> Achievements = new List<MyAchievementData>();
-		public readonly List<CharacterBuff> Buffs = new List<CharacterBuff>();
+		public List<MyQuestData> Quests = new List<MyQuestData>();
+		public List<MyAchievementData> Achievements = new List<MyAchievementData>();
+		public List<CharacterBuff> Buffs = new List<CharacterBuff>();
 		public MyPushAgreeData Push = new MyPushAgreeData();
 
 		// Attendance days and the returning-player gift step, and the day of the last login.
@@ -86,7 +86,7 @@ namespace GameServer
 		public InventoryData AddItem(int itemIndex, int itemType, int count)
 		{
 			InventoryData item = new InventoryData();
-			item.inven_sn = ++lastInvenSn;
+			item.inven_sn = ++LastInvenSn;
 			item.item_index = itemIndex;
 			item.item_type = itemType;
 			item.item_count = count;

@@ -2,7 +2,8 @@
 using System;
 using System.IO;
 using BMNet;
-using Newtonsoft.Json.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace GameServer
 {
@@ -28,15 +29,15 @@ namespace GameServer
 		}
 
 		// The rows ("data") of an asset of a bundle, e.g. Rows("defaultdata.telrenix", "SystemData_Item"); empty when data/ lacks them.
-		JArray Rows(string bundle, string asset)
+		JsonArray Rows(string bundle, string asset)
 		{
 			string path = Path.Combine(folder, bundle + ".json");
 			if (!File.Exists(path))
-				return new JArray();
-			JObject assets = JObject.Parse(File.ReadAllText(path));
-			JObject table = assets[asset] as JObject;
-			JArray rows = table == null ? null : table["data"] as JArray;
-			return rows ?? new JArray();
+				return new JsonArray();
+			JsonObject assets = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+			JsonObject table = assets[asset] as JsonObject;
+			JsonArray rows = table == null ? null : table["data"] as JsonArray;
+			return rows ?? new JsonArray();
 		}
 
 		// The item a new character of that weapon type starts with: the lowest-grade, lowest-index weapon row of the type,
@@ -44,7 +45,7 @@ namespace GameServer
 		public int StartingWeapon(ItemType weapon)
 		{
 			int best = 1000 + (int)weapon, bestGrade = int.MaxValue;
-			foreach (JToken row in Rows("defaultdata.telrenix", "SystemData_Item"))
+			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Item"))
 			{
 				if (Enum<ItemCategory>(row["Category"]) != ItemCategory.CATEGORY_WEAPON || Enum<ItemType>(row["Type"]) != weapon)
 					continue;
@@ -63,20 +64,20 @@ namespace GameServer
 		public int FirstSlot(string asset, int fallback)
 		{
 			int first = int.MaxValue;
-			foreach (JToken row in Rows("inventorydata.telrenix", asset))
+			foreach (JsonNode row in Rows("inventorydata.telrenix", asset))
 				first = Math.Min(first, (int?)row["Num"] ?? 0);
 			return first == int.MaxValue ? fallback : first;
 		}
 
 		// An enum field as written in the JSON: its number or its name.
-		static T Enum<T>(JToken value) where T : struct
+		static T Enum<T>(JsonNode value) where T : struct
 		{
 			T result;
 			if (value == null)
 				return default(T);
-			if (value.Type == JTokenType.Integer)
+			if (value.GetValueKind() == JsonValueKind.Number)
 				return (T)System.Enum.ToObject(typeof(T), (int)value);
-			return System.Enum.TryParse((string)value, true, out result) ? result : default(T);
+			return System.Enum.TryParse(value.ToString(), true, out result) ? result : default(T);
 		}
 	}
 }

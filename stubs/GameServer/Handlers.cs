@@ -1,9 +1,8 @@
 // Stand-in for the game's server: answers each Req_* with its Res_*, one handler per request, from the accounts it keeps.
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 using BMNet;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
@@ -25,6 +24,9 @@ namespace GameServer
 		// Where the accounts are kept between runs (null: in memory only).
 		readonly string stateFile;
 
+		// The accounts (and a refusal's packet) as JSON: their public fields.
+		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+
 		public Handlers(GameData data, string fileUrl, string stateFile = null)
 		{
 			this.data = data;
@@ -32,9 +34,11 @@ namespace GameServer
 			this.stateFile = stateFile;
 			if (stateFile != null && System.IO.File.Exists(stateFile))
 			{
-				JsonConvert.PopulateObject(System.IO.File.ReadAllText(stateFile), accounts);
-				foreach (Account account in accounts.Values)
-					lastCharacterSn = Math.Max(lastCharacterSn, account.CharacterSn);
+				foreach (KeyValuePair<string, Account> pair in JsonSerializer.Deserialize<Dictionary<string, Account>>(System.IO.File.ReadAllText(stateFile), options))
+				{
+					accounts[pair.Key] = pair.Value;
+					lastCharacterSn = Math.Max(lastCharacterSn, pair.Value.CharacterSn);
+				}
 			}
 
 			Add<Req_CheckVersion>(CheckVersion);
@@ -59,7 +63,7 @@ namespace GameServer
 			Handler handler;
 			ResponseBase response = type != null && table.TryGetValue(type, out handler) ? handler(session, request) : Refuse();
 			if (stateFile != null)
-				System.IO.File.WriteAllText(stateFile, JsonConvert.SerializeObject(accounts));
+				System.IO.File.WriteAllText(stateFile, JsonSerializer.Serialize(accounts, options));
 
 			if (response.GetType() != typeof(ResponseBase))
 				return PurePacket.Create(response);
@@ -67,7 +71,7 @@ namespace GameServer
 			// A refusal carries the error code alone, under the answer's id.
 			PurePacket refusal = new PurePacket();
 			refusal.pid = request.pid + 1;
-			refusal.packet = JObject.FromObject(response);
+			refusal.packet = JsonSerializer.SerializeToNode(response, options).AsObject();
 			return refusal;
 		}
 

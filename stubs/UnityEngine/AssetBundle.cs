@@ -3,23 +3,26 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Serialization;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
+using System.Text.Json.Serialization.Metadata;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
 	public class AssetBundle : Object
 	{
-		static readonly JsonSerializer s_Serializer = JsonSerializer.Create(new JsonSerializerSettings
+		// Enums may be given as numbers or as names.
+		static readonly JsonSerializerOptions s_Options = new JsonSerializerOptions
 		{
-			ContractResolver = new SerializedFieldsResolver(),
-			ObjectCreationHandling = ObjectCreationHandling.Replace,
-			MissingMemberHandling = MissingMemberHandling.Ignore
-		});
+			IncludeFields = true,
+			PropertyNameCaseInsensitive = true,
+			Converters = { new JsonStringEnumConverter() },
+			TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { AddSerializedFields } }
+		};
 
-		JObject m_Json;
+		JsonObject m_Json;
 		readonly Dictionary<string, Object> m_Loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
 		// The bundle name is the last segment of the path or URL, without any query.
@@ -45,7 +48,7 @@ namespace UnityEngine
 			}
 			AssetBundle bundle = new AssetBundle();
 			bundle.name = name;
-			bundle.m_Json = JObject.Parse(File.ReadAllText(file));
+			bundle.m_Json = JsonNode.Parse(File.ReadAllText(file)).AsObject();
 			return bundle;
 		}
 
@@ -57,10 +60,10 @@ namespace UnityEngine
 			Object asset;
 			if (!m_Loaded.TryGetValue(name, out asset))
 			{
-				JProperty property = FindProperty(name);
-				if (property == null)
+				string key = FindKey(name);
+				if (key == null)
 					return null;
-				asset = Create(property.Name, property.Value as JObject);
+				asset = Create(key, m_Json[key] as JsonObject);
 				m_Loaded[name] = asset;
 			}
 			return asset;
@@ -80,17 +83,17 @@ namespace UnityEngine
 			m_Json = null;
 		}
 
-		JProperty FindProperty(string name)
+		string FindKey(string name)
 		{
-			foreach (JProperty property in m_Json.Properties())
+			foreach (KeyValuePair<string, JsonNode> property in m_Json)
 			{
-				if (string.Equals(property.Name, name, StringComparison.OrdinalIgnoreCase))
-					return property;
+				if (string.Equals(property.Key, name, StringComparison.OrdinalIgnoreCase))
+					return property.Key;
 			}
 			return null;
 		}
 
-		static Object Create(string name, JObject data)
+		static Object Create(string name, JsonObject data)
 		{
 			if (data == null)
 				return null;
@@ -101,13 +104,9 @@ namespace UnityEngine
 				Debug.LogError("Asset " + name + ": unknown type " + typeName);
 				return null;
 			}
-			JObject fields = (JObject)data.DeepClone();
+			JsonObject fields = (JsonObject)data.DeepClone();
 			fields.Remove("$type");
-			Object asset = typeof(ScriptableObject).IsAssignableFrom(type)
-				? ScriptableObject.CreateInstance(type)
-				: (Object)Activator.CreateInstance(type, true);
-			using (JsonReader reader = fields.CreateReader())
-				s_Serializer.Populate(reader, asset);
+			Object asset = (Object)fields.Deserialize(type, s_Options);
 			asset.name = name;
 			return asset;
 		}
@@ -129,32 +128,29 @@ namespace UnityEngine
 			return found;
 		}
 
-		// Fills the fields Unity serializes: public ones and [SerializeField] ones.
-		class SerializedFieldsResolver : DefaultContractResolver
+		// Fills the fields Unity serializes: public ones and [SerializeField] ones. An asset itself is made as the engine makes it.
+		static void AddSerializedFields(JsonTypeInfo info)
 		{
-			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+			if (info.Kind != JsonTypeInfoKind.Object)
+				return;
+			Type type = info.Type;
+			if (typeof(Object).IsAssignableFrom(type))
 			{
-				List<MemberInfo> members = base.GetSerializableMembers(objectType);
-				for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
-				{
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						if (f.IsDefined(typeof(SerializeField), true) && !members.Contains(f))
-							members.Add(f);
-					}
-				}
-				return members;
+				info.CreateObject = () => typeof(ScriptableObject).IsAssignableFrom(type)
+					? ScriptableObject.CreateInstance(type)
+					: Activator.CreateInstance(type, true);
 			}
-
-			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 			{
-				JsonProperty property = base.CreateProperty(member, memberSerialization);
-				if (member is FieldInfo && member.IsDefined(typeof(SerializeField), true))
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					property.Readable = true;
-					property.Writable = true;
+					if (!f.IsDefined(typeof(SerializeField), true))
+						continue;
+					JsonPropertyInfo property = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
+					property.Get = f.GetValue;
+					property.Set = f.SetValue;
+					info.Properties.Add(property);
 				}
-				return property;
 			}
 		}
 	}

@@ -1,13 +1,14 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity engine): keys and values kept in PlayerPrefs.json under StandIn.Engine.PersistentFolder, written on every change.
 using System.Collections.Generic;
 using System.IO;
-using Newtonsoft.Json;
+using System.Text.Json;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
+		static readonly JsonSerializerOptions s_Indented = new JsonSerializerOptions { WriteIndented = true };
 		static Dictionary<string, int> s_Ints;
 
 		static string FilePath
@@ -23,7 +24,7 @@ namespace UnityEngine
 				{
 					string path = FilePath;
 					s_Ints = File.Exists(path)
-						? JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(path)) ?? new Dictionary<string, int>()
+						? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(path)) ?? new Dictionary<string, int>()
 						: new Dictionary<string, int>();
 				}
 				return s_Ints;
@@ -44,7 +45,7 @@ namespace UnityEngine
 		public static void SetInt(string key, int value)
 		{
 			Ints[key] = value;
-			File.WriteAllText(FilePath, JsonConvert.SerializeObject(Ints, Formatting.Indented));
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(Ints, s_Indented));
 		}
 
 		// The persistent folder changed: read the file there next time.
