@@ -43,7 +43,7 @@ namespace Ire.Host
 				}
 				catch (Exception e)
 				{
-					Console.WriteLine("! " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e).Message);
+					Console.WriteLine("! " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e).Message); Console.Error.WriteLine(e.InnerException ?? e);
 				}
 				console.Settle();
 			}

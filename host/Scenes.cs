@@ -29,6 +29,8 @@ namespace Ire.Host
 				.Concat(AdditiveScenes).ToArray();
 			Engine.SceneBuilder = Build;
 			Engine.PrefabBuilder = Prefabs.Build;
+			Engine.SceneLoaded -= Wire;
+			Engine.SceneLoaded += Wire;
 			SceneManager.LoadScene(0);
 			Engine.Tick();
 		}
@@ -76,6 +78,22 @@ namespace Ire.Host
 				return;
 			}
 			Root<dfPanel>("PopupPanel");
+		}
+
+		// A section's controls stand under its root, which stays hidden until the section is viewed; the
+		// engine's placeholders for them are made beside it, so they are moved under it as the scene holds them.
+		static void Wire(string scene)
+		{
+			foreach (Section section in UnityEngine.Object.FindObjectsOfType<Section>())
+			{
+				if (section.root == null || section.root.transform.parent != section.transform)
+					continue;
+				foreach (Transform child in section.transform.Cast<Transform>().ToArray())
+				{
+					if (child != section.root.transform)
+						child.SetParent(section.root.transform, false);
+				}
+			}
 		}
 
 		static T Root<T>(string name) where T : Component

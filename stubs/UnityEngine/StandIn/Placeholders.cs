@@ -15,7 +15,7 @@ namespace UnityEngine.StandIn
 {
 	internal static class Placeholders
 	{
-		internal const int MaxDepth = 2;
+		internal const int MaxDepth = 4;
 
 		internal static void Fill(Component c)
 		{
