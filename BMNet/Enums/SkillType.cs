@@ -8,7 +8,7 @@ namespace BMNet
 		Undefined = None,
 		InvalidSkillType = None,
 
-		// abilities
+		// abilities: Ability keeps their values in 40 slots indexed by these numbers (Ability.GetSkillValue)
 		HP = 1,
 		ST = 2,
 		AttackPower = 3,
@@ -59,9 +59,9 @@ namespace BMNet
 		skill_cooltime_down = 35,
 		ExtendInvincible = 36,
 		ResumeRate = 37,
-		UseOneMore = 38,
+		IncreaseSTGauge = 38,
 		IncreaseHPGauge = 39,
-		IncreaseSTGauge = 40,
+		UseOneMore = 40,
 
 		// item skills
 		PVE_ADD_REWARD_QUEST_GOLD = 41,
