@@ -11,7 +11,7 @@ namespace Ire.Host
 	/// <summary>
 	/// The start. Options: --server URL (or IRE_SERVER), --data-folder DIR (or IRE_DATA_FOLDER) for the
 	/// player's saved data. Reads commands from standard input, one a line:
-	///   call Component.Method [args...] | look | wait seconds | quit
+	///   call Component.Method [args...] | click NAME [n] | look | wait seconds | quit
 	/// </summary>
 	public static class Program
 	{
@@ -84,6 +84,9 @@ namespace Ire.Host
 			case "call":
 				Call(words[1], words.Skip(2).ToArray());
 				break;
+			case "click":
+				Click(words[1], words.Length > 2 ? int.Parse(words[2], CultureInfo.InvariantCulture) : 1);
+				break;
 			default:
 				output.WriteLine("! unknown command: " + words[0]);
 				break;
@@ -142,6 +145,16 @@ namespace Ire.Host
 			return result;
 		}
 
+		/// <summary>Taps the n-th (from 1) visible control of that name, as a person does: mouse down, up and click.</summary>
+		public void Click(string name, int n = 1)
+		{
+			dfControl control = VisibleControls().Where(c => c.name == name).Skip(n - 1).FirstOrDefault();
+			if (control == null)
+				throw new Exception("no visible " + name + (n > 1 ? " #" + n : ""));
+			if (!control.DoClick())
+				throw new Exception(name + " can't be tapped now");
+		}
+
 		static bool IsBlank(Type type)
 		{
 			return typeof(dfControlEventArgs).IsAssignableFrom(type) || type == typeof(EventArgs);
@@ -181,22 +194,46 @@ namespace Ire.Host
 				output.WriteLine("  [popup " + PopupMgr.curPopup.PopupType + "]");
 		}
 
-		/// <summary>The visible controls that show a text, as "name: text".</summary>
+		/// <summary>
+		/// The visible controls that show a text, as "name: text", or are input controls, as "name (type)";
+		/// those a person can tap end in " [tap]", and a name shown more than once gets " #n" for `click name n`.
+		/// </summary>
 		public static List<string> VisibleTexts()
 		{
 			var lines = new List<string>();
-			foreach (GameObject go in Engine.AllObjects)
+			var seen = new Dictionary<string, int>();
+			foreach (dfControl control in VisibleControls())
 			{
-				var control = go.GetComponent<dfControl>();
-				if (control == null || !Visible(control))
-					continue;
+				string name = control.name;
+				int count;
+				seen[name] = count = seen.TryGetValue(name, out count) ? count + 1 : 1;
 				string text = TextOf(control);
+				bool tap = Tappable(control);
+				string line;
 				if (!string.IsNullOrEmpty(text))
-					lines.Add(go.name + ": " + text);
-				else if (control is dfButton || control is dfTextbox || control is dfCheckbox || control is dfTabstrip || control is dfSlider)
-					lines.Add(go.name + " (" + control.GetType().Name + ")");
+					line = ": " + text;
+				else if (tap || control is dfTextbox || control is dfCheckbox || control is dfTabstrip || control is dfSlider)
+					line = " (" + control.GetType().Name + ")";
+				else
+					continue;
+				lines.Add(name + (count > 1 ? " #" + count : "") + line + (tap ? " [tap]" : ""));
 			}
 			return lines;
+		}
+
+		static IEnumerable<dfControl> VisibleControls()
+		{
+			return Engine.AllObjects.Select(go => go.GetComponent<dfControl>()).Where(c => c != null && Visible(c));
+		}
+
+		static readonly FieldInfo clickEvent = typeof(dfControl).GetField("Click", BindingFlags.NonPublic | BindingFlags.Instance);
+
+		// A control a tap does something on: a button, a slot with its ButtonDataBinding, or one whose Click a script or binding listens to.
+		static bool Tappable(dfControl control)
+		{
+			if (!control.IsEnabled || !control.IsInteractive)
+				return false;
+			return control is dfButton || control is dfCheckbox || control.GetComponent<ButtonDataBinding>() != null || clickEvent.GetValue(control) != null;
 		}
 
 		static bool Visible(dfControl control)

@@ -29,6 +29,7 @@ namespace Ire.Host
 				.Concat(AdditiveScenes).ToArray();
 			Engine.SceneBuilder = Build;
 			Engine.PrefabBuilder = Prefabs.Build;
+			Engine.PlaceholderBuilder = Control;
 			Engine.SceneLoaded -= Wire;
 			Engine.SceneLoaded += Wire;
 			SceneManager.LoadScene(0);
@@ -94,6 +95,18 @@ namespace Ire.Host
 						child.SetParent(section.root.transform, false);
 				}
 			}
+		}
+
+		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button),
+		// which they take in their Awake: a script's placeholder gets one too.
+		static void Control(Type type, GameObject placeholder)
+		{
+			if (type.Assembly != typeof(CampMgr).Assembly || typeof(dfControl).IsAssignableFrom(type))
+				return;
+			if (typeof(ButtonDataBinding).IsAssignableFrom(type))
+				placeholder.AddComponent<dfButton>();
+			else
+				placeholder.AddComponent<dfPanel>();
 		}
 
 		static T Root<T>(string name) where T : Component

@@ -12,7 +12,7 @@ namespace Ire
 {
     public class GameCore : MonoBehaviour
     {
-        public static ConfigSettings config;
+        public static ConfigSettings config = new ConfigSettings();
         public static bool IsInitialized = false;
 
         public static bool IsArenaOptimize = true;

@@ -6,7 +6,7 @@ using BMNet;
 
 namespace GameServer
 {
-	public class Handlers
+	public partial class Handlers
 	{
 		// The answer to a request the server can't serve: the client shows it (a popup, or a toast in the camp).
 		const SERVER_ERROR CannotServe = SERVER_ERROR.MAINTENANCE;

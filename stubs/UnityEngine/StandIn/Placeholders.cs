@@ -36,6 +36,8 @@ namespace UnityEngine.StandIn
 					if (!makeObjects || t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour))
 						continue;
 					GameObject child = MakeChild(c, f.Name);
+					if (Engine.PlaceholderBuilder != null && t != typeof(Transform))
+						Engine.PlaceholderBuilder(t, child);
 					value = t == typeof(Transform) ? child.transform : child.AddComponent(t);
 				}
 				else if (t == typeof(GameObject))
