@@ -95,6 +95,8 @@ namespace Ire.Host
 						child.SetParent(section.root.transform, false);
 				}
 			}
+			foreach (Option option in UnityEngine.Object.FindObjectsOfType<Option>())
+				DeviceLinkPanels.Build(option.link);
 		}
 
 		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button),

@@ -70,6 +70,15 @@ namespace Ire
 			SelectChannel(ChatMgr.ChannelType.Guild);
 		}
 
+		/// <summary>
+		/// 다른 공개 채널로 옮긴다 (채널 변경). 들어가서 지난 대화를 받으면 OnQueryLastMessage 로 다시 채운다.
+		/// </summary>
+		public void ChangeChannel(string channel_url)
+		{
+			channel = ChatMgr.ChannelType.Public;
+			ChatMgr.EnterOpenChannel(channel_url, true);
+		}
+
 		private void SelectChannel(ChatMgr.ChannelType type)
 		{
 			channel = type;
@@ -135,6 +144,14 @@ namespace Ire
 
 			input.Text = string.Empty;
 			chat.IsVisible = false;
+		}
+
+		/// <summary>
+		/// 입력 창에 말을 적는다
+		/// </summary>
+		public void SetText(string text)
+		{
+			input.Text = text;
 		}
 
 		/// <summary>

@@ -41,6 +41,11 @@ namespace GameServer
 		public int LeteCount;
 		public DateTime LastLoginDay;
 
+		// The code another device gives in to log into this account (empty while none is asked for), and the
+		// keys of the devices (or SNS ids) that were linked to it so.
+		public string CertCode = string.Empty;
+		public List<string> LinkedKeys = new List<string>();
+
 		public Account(string deviceKey)
 		{
 			DeviceKey = deviceKey;

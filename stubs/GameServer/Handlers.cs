@@ -39,6 +39,7 @@ namespace GameServer
 					accounts[pair.Key] = pair.Value;
 					lastCharacterSn = Math.Max(lastCharacterSn, pair.Value.CharacterSn);
 				}
+				LinkDevices();
 			}
 
 			Add<Req_CheckVersion>(CheckVersion);
@@ -49,6 +50,8 @@ namespace GameServer
 			Add<Req_Campzone>(Campzone);
 			Add<Req_Worldzone>(Worldzone);
 			Add<Req_GetMyQuestList>(GetMyQuestList);
+			Add<Req_DeviceCertCode>(DeviceCertCode);
+			Add<Req_AddDevice>(AddDevice);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -1,4 +1,4 @@
-// Stand-in for OneSignal (OneSignal push SDK): there is no push service here, so it keeps the settings and tags it is given and never reports ids or notifications.
+// Stand-in for OneSignal (OneSignal push SDK): there is no push service here, so it keeps the settings and tags it is given, never reports ids, and a notification arrives only by a test's own call (ReceiveNotificationForTest).
 using System;
 using System.Collections.Generic;
 
@@ -53,6 +53,13 @@ public class OneSignal
 	public static void IdsAvailable(Action<string, string> inIdsAvailableDelegate)
 	{
 		idsAvailableDelegate = inIdsAvailableDelegate;
+	}
+
+	// A push the service sends arrives at the handler the game set up; only a test's own call sends one here.
+	public static void ReceiveNotificationForTest(string body)
+	{
+		if (builder != null && builder.notificationReceivedDelegate != null)
+			builder.notificationReceivedDelegate(new OSNotification { payload = new OSNotificationPayload { body = body } });
 	}
 
 	public static void SendTags(Dictionary<string, string> newTags)
