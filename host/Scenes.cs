@@ -18,6 +18,8 @@ namespace Ire.Host
 		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null)
 		{
 			Engine.Reset();
+			// A start is a new launch: the game's settings are read again from the data folder (InitGUI).
+			GameCore.IsInitialized = false;
 			if (persistentFolder != null)
 				Engine.PersistentFolder = persistentFolder;
 			if (dataFolder != null)
