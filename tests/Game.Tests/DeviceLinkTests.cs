@@ -11,7 +11,7 @@ namespace Game.Tests
 	public class DeviceLinkTests : CampJob
 	{
 		[Fact]
-		public void WithoutGooglePlayTheLinkButtonsLeaveTheFirstStep()
+		public void WithoutGooglePlayTheLinkButtonsStayOnTheFirstStep()
 		{
 			Do("call CampMgr.ViewOption");
 			Do("click Export");
