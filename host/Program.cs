@@ -11,7 +11,7 @@ namespace Ire.Host
 	/// <summary>
 	/// The start. Options: --server URL (or IRE_SERVER), --data-folder DIR (or IRE_DATA_FOLDER) for the
 	/// player's saved data. Reads commands from standard input, one a line:
-	///   call Component.Method [args...] | click NAME [n] | look | wait seconds | quit
+	///   call Component.Method [args...] | click NAME [n] | drag NAME value | look | wait seconds | quit
 	/// </summary>
 	public static class Program
 	{
@@ -26,6 +26,7 @@ namespace Ire.Host
 			}
 			var console = new Commands(Console.Out);
 			Engine.SceneLoaded += name => Console.WriteLine("== scene " + name);
+			Engine.PageOpened += page => Console.WriteLine("== page " + page);
 			Scenes.Start(server, folder);
 			console.Settle();
 			string line;
@@ -86,6 +87,9 @@ namespace Ire.Host
 				break;
 			case "click":
 				Click(words[1], words.Length > 2 ? int.Parse(words[2], CultureInfo.InvariantCulture) : 1);
+				break;
+			case "drag":
+				Drag(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
 				break;
 			default:
 				output.WriteLine("! unknown command: " + words[0]);
@@ -155,6 +159,15 @@ namespace Ire.Host
 				throw new Exception(name + " can't be tapped now");
 		}
 
+		/// <summary>Drags the thumb of the visible slider of that name to the value, as a person does.</summary>
+		public void Drag(string name, float value)
+		{
+			dfSlider slider = VisibleControls().OfType<dfSlider>().FirstOrDefault(c => c.name == name);
+			if (slider == null)
+				throw new Exception("no visible slider " + name);
+			slider.Value = value;
+		}
+
 		static bool IsBlank(Type type)
 		{
 			return typeof(dfControlEventArgs).IsAssignableFrom(type) || type == typeof(EventArgs);
@@ -213,7 +226,7 @@ namespace Ire.Host
 				if (!string.IsNullOrEmpty(text))
 					line = ": " + text;
 				else if (tap || control is dfTextbox || control is dfCheckbox || control is dfTabstrip || control is dfSlider)
-					line = " (" + control.GetType().Name + ")";
+					line = " (" + control.GetType().Name + State(control) + ")";
 				else
 					continue;
 				lines.Add(name + (count > 1 ? " #" + count : "") + line + (tap ? " [tap]" : ""));
@@ -245,6 +258,14 @@ namespace Ire.Host
 					return false;
 			}
 			return true;
+		}
+
+		// What a slider or a checkbox is set to.
+		static string State(dfControl control)
+		{
+			if (control is dfSlider slider) return " " + slider.Value.ToString(CultureInfo.InvariantCulture);
+			if (control is dfCheckbox box) return box.IsChecked ? " on" : " off";
+			return "";
 		}
 
 		static string TextOf(dfControl control)

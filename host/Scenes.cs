@@ -85,6 +85,8 @@ namespace Ire.Host
 		// engine's placeholders for them are made beside it, so they are moved under it as the scene holds them.
 		static void Wire(string scene)
 		{
+			if (scene == "Camp")
+				OptionSection.Build(UnityEngine.Object.FindObjectOfType<Option>());
 			foreach (Section section in UnityEngine.Object.FindObjectsOfType<Section>())
 			{
 				if (section.root == null || section.root.transform.parent != section.transform)

@@ -35,6 +35,8 @@ namespace GameServer
 		public List<MyAchievementData> Achievements = new List<MyAchievementData>();
 		public List<CharacterBuff> Buffs = new List<CharacterBuff>();
 		public MyPushAgreeData Push = new MyPushAgreeData();
+		// The game language the device last told (Req_OptionControl's language_type, a GameLanguage).
+		public int Language;
 
 		// Attendance days and the returning-player gift step, and the day of the last login.
 		public int AttendCount;

@@ -49,6 +49,8 @@ namespace GameServer
 			Add<Req_Campzone>(Campzone);
 			Add<Req_Worldzone>(Worldzone);
 			Add<Req_GetMyQuestList>(GetMyQuestList);
+			Add<Req_OptionControl>(OptionControl);
+			Add<Req_CharacternameChange>(CharacternameChange);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

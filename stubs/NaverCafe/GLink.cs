@@ -1,4 +1,4 @@
-// Stand-in for GLink (Naver Cafe SDK): the cafe cannot be opened here; it keeps the settings it is given and opens nothing.
+// Stand-in for GLink (Naver Cafe SDK): keeps the settings it is given; the cafe's home or an article opens outside the game (StandIn.Engine.PageOpened).
 public class GLink
 {
 	private static GLink shared;
@@ -37,10 +37,12 @@ public class GLink
 
 	public void executeHome()
 	{
+		UnityEngine.StandIn.Engine.OpenPage("cafe " + channelCode + " home");
 	}
 
 	public void executeArticle(int articleId)
 	{
+		UnityEngine.StandIn.Engine.OpenPage("cafe " + channelCode + " article " + articleId);
 	}
 
 	public void stop()

@@ -1,4 +1,4 @@
-// Stand-in for UniWebView (web view plug-in): no web page can be shown here, so Load reports at once that loading failed and the view stays hidden.
+// Stand-in for UniWebView (web view plug-in): Load opens the address (StandIn.Engine.PageOpened), but no web page can be fetched or shown here, so it reports at once that loading failed and the view stays hidden.
 using System;
 using UnityEngine;
 
@@ -15,6 +15,7 @@ public class UniWebView : MonoBehaviour
 
 	public void Load()
 	{
+		UnityEngine.StandIn.Engine.OpenPage("web view " + url);
 		if (OnLoadComplete != null)
 			OnLoadComplete(this, false, "No web view is available to load " + url);
 	}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application (Unity engine): an Android player in the device's language; OpenURL only logs, Quit tells StandIn.Engine.
+// Stand-in for UnityEngine.Application (Unity engine): an Android player in the device's language; OpenURL hands the address to the device's browser (StandIn.Engine.PageOpened), Quit tells StandIn.Engine.
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -23,10 +23,10 @@ namespace UnityEngine
 			get { return SystemLanguage.English; }
 		}
 
-		// No browser here: the address is logged.
+		// The device's browser opens the address, outside the game.
 		public static void OpenURL(string url)
 		{
-			Debug.Log("OpenURL " + url);
+			Engine.OpenPage("browser " + url);
 		}
 
 		public static void Quit()

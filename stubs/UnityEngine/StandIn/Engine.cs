@@ -61,6 +61,15 @@ namespace UnityEngine.StandIn
 		/// <summary>Raised after a scene has been built (single or additive).</summary>
 		public static event Action<string> SceneLoaded;
 
+		/// <summary>Raised when a page opens outside the game's screens (the browser, a web view, the cafe), with what and where.</summary>
+		public static event Action<string> PageOpened;
+
+		internal static void OpenPage(string page)
+		{
+			if (PageOpened != null)
+				PageOpened(page);
+		}
+
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
 
