@@ -11,7 +11,7 @@ namespace Ire.Host
 	/// <summary>
 	/// The start. Options: --server URL (or IRE_SERVER), --data-folder DIR (or IRE_DATA_FOLDER) for the
 	/// player's saved data. Reads commands from standard input, one a line:
-	///   call Component.Method [args...] | click NAME [n] | drag NAME value | look | wait seconds | quit
+	///   call Component.Method [args...] | click NAME [n] | drag NAME value | type NAME text | look | wait seconds | quit
 	/// </summary>
 	public static class Program
 	{
@@ -91,6 +91,9 @@ namespace Ire.Host
 			case "drag":
 				Drag(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
 				break;
+			case "type":
+				TypeText(words[1], words.Length > 2 ? words[2] : "");
+				break;
 			default:
 				output.WriteLine("! unknown command: " + words[0]);
 				break;
@@ -166,6 +169,15 @@ namespace Ire.Host
 			if (slider == null)
 				throw new Exception("no visible slider " + name);
 			slider.Value = value;
+		}
+
+		/// <summary>Types the text into the visible text box of that name, as a person does: a tap, then the text in place of what it held.</summary>
+		public void TypeText(string name, string text)
+		{
+			dfTextbox box = VisibleControls().OfType<dfTextbox>().FirstOrDefault(c => c.name == name);
+			if (box == null || !box.DoClick())
+				throw new Exception("no visible text box " + name);
+			box.Text = text;
 		}
 
 		static bool IsBlank(Type type)

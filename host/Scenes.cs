@@ -18,6 +18,8 @@ namespace Ire.Host
 		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null)
 		{
 			Engine.Reset();
+			// A start is a new run of the game: its settings are read again from the saved data.
+			GameCore.IsInitialized = false;
 			if (persistentFolder != null)
 				Engine.PersistentFolder = persistentFolder;
 			if (dataFolder != null)

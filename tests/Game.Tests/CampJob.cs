@@ -18,6 +18,8 @@ namespace Game.Tests
 
 		protected CampJob()
 		{
+			Directory.CreateDirectory(folder);
+			server.StateFile = Path.Combine(folder, "server.json");
 			url = server.Start(0);
 			person = new Commands(screen);
 			Scenes.Start(url, folder);
