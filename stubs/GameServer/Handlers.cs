@@ -52,6 +52,8 @@ namespace GameServer
 			Add<Req_GetMyQuestList>(GetMyQuestList);
 			Add<Req_DeviceCertCode>(DeviceCertCode);
 			Add<Req_AddDevice>(AddDevice);
+			Add<Req_OptionControl>(OptionControl);
+			Add<Req_CharacternameChange>(CharacternameChange);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
