@@ -24,9 +24,20 @@ namespace Ire.Host
 			template.AddComponent<dfPanel>();
 			Child<dfLabel>(template, "Name");
 			Child<dfLabel>(template, "Contents");
-			Child<dfButton>(template, "OK");
-			Child<dfButton>(template, "Cancel");
-			template.AddComponent(PopupScript(name));
+			var ok = Child<dfButton>(template, "OK");
+			var cancel = Child<dfButton>(template, "Cancel");
+			var popup = template.AddComponent(PopupScript(name));
+			Bind(ok, "Click", popup, "OnOK");
+			Bind(cancel, "Click", popup, "OnCancel");
+		}
+
+		// A binding of the prefab: the source's event calls the target's method.
+		static void Bind(Component source, string sourceEvent, Component target, string method)
+		{
+			var binding = source.gameObject.AddComponent<dfEventBinding>();
+			binding.DataSource = new dfComponentMemberInfo { Component = source, MemberName = sourceEvent };
+			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
+			binding.Bind();
 		}
 
 		// The popup's own script: the class named as the prefab (e.g. PREMIUMSHOPPopup is PremiumShopPopup,
