@@ -5,7 +5,7 @@ using BMNet;
 
 namespace GameServer
 {
-	public class Account
+	public partial class Account
 	{
 		// What a new character starts with.
 		public const int StartGold = 1000;
@@ -72,7 +72,8 @@ namespace GameServer
 			AddItem(weaponIndex, (int)weapon, 1).item_state = 1;
 		}
 
-		// Counts today's login: true the first time on a new day (and the attendance goes up a day).
+		// Counts today's login: true the first time on a new day (the attendance goes up a day, and the gift step
+		// until it is past its last day).
 		public bool LoginToday()
 		{
 			DateTime today = DateTime.Now.Date;
@@ -80,6 +81,8 @@ namespace GameServer
 				return false;
 			LastLoginDay = today;
 			AttendCount++;
+			if (LeteCount <= LeteGiftDays)
+				LeteCount++;
 			return true;
 		}
 

@@ -49,6 +49,12 @@ namespace GameServer
 			Add<Req_Campzone>(Campzone);
 			Add<Req_Worldzone>(Worldzone);
 			Add<Req_GetMyQuestList>(GetMyQuestList);
+			Add<Req_PostList>(PostList);
+			Add<Req_PostAttachReceive>(PostAttachReceive);
+			Add<Req_UpdateAchieve>(UpdateAchieve);
+			Add<Req_GetAchieveReward>(GetAchieveReward);
+			Add<Req_CollectionList>(CollectionList);
+			Add<Req_CollectionSuccess>(CollectionSuccess);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
@@ -120,10 +126,11 @@ namespace GameServer
 
 			account.CreateCharacter(++lastCharacterSn, req.character_name, weapon, data.StartingWeapon(weapon),
 				data.FirstSlot("SystemData_InventorySlot", 1), Math.Max(1, data.FirstSlot("SystemData_PresetSlot", 1)));
+			SendDayMails(account);
 
 			Res_CharacterCreate res = new Res_CharacterCreate();
 			res.character_data = account.CharacterData();
-			res.achievement_list = account.Achievements;
+			res.achievement_list = AchievementList(account);
 			res.strore_key = string.Empty;
 			return res;
 		}
@@ -135,9 +142,9 @@ namespace GameServer
 				return Refuse();
 
 			Res_GetMyCharacterData res = new Res_GetMyCharacterData();
-			res.is_today_first_login = account.LoginToday();
+			res.is_today_first_login = FirstLoginOfDay(account);
 			res.character_data = account.CharacterData();
-			res.achievement_list = account.Achievements;
+			res.achievement_list = AchievementList(account);
 			res.strore_key = string.Empty;
 			res.push_data = account.Push;
 			res.ad_count = 0;
