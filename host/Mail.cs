@@ -55,7 +55,7 @@ namespace Ire.Host
 				Child<dfLabel>(template, "Progress");
 				Child<dfLabel>(template, "Reward");
 				Button(template, "Button", string.Empty);
-				Child<dfLabel>(template, "Complete").Text = "Complete";
+				Complete(template);
 				break;
 			case "UI/Camp/RewardItem":
 				// Also used by other screens' reward confirms: built once.
@@ -77,7 +77,7 @@ namespace Ire.Host
 				for (int i = 0; i < 3; i++)
 					Button<dfSprite>(items.gameObject, "Item");
 				Button(template, "Get", "Get");
-				Child<dfLabel>(template, "Complete").Text = "Complete";
+				Complete(template);
 				break;
 			case "UI/Camp/CollectRoute":
 				comCollectRoute route = template.AddComponent<comCollectRoute>();
@@ -89,6 +89,14 @@ namespace Ire.Host
 				template.AddComponent<ButtonDataBinding>();
 				break;
 			}
+		}
+
+		// The mark of a slot done, hidden until the screen shows it.
+		static void Complete(GameObject slot)
+		{
+			dfLabel complete = Child<dfLabel>(slot, "Complete");
+			complete.Text = "Complete";
+			complete.IsVisible = false;
 		}
 
 		// A list slot's height and a list's: a list shows a few slots at a time.
@@ -172,7 +180,10 @@ namespace Ire.Host
 			dfScrollPanel list = page.AddComponent<dfScrollPanel>();
 			list.Height = ListHeight;
 			list.IsVisible = pages.Controls.Count == 1;
-			page.AddComponent<T>().category = category;
+			// The lists keep their slots between tabs (use_step): a tab's slots are its tab control's to reuse.
+			T tab = page.AddComponent<T>();
+			tab.category = category;
+			tab.use_step = true;
 		}
 
 		// The collection books: the views under the books' panel, the main view's book buttons, the lists' back buttons,
