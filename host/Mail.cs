@@ -84,6 +84,16 @@ namespace Ire.Host
 				Object.Destroy(route.resRoute);
 				route.resRoute = Resources.Load("UI/Camp/CollectRouteLine") as GameObject;
 				break;
+			default:
+				// The player's figure the books' preview shows (also the camp's lobby figure): built once.
+				if (path.StartsWith("Player/") && path.EndsWith("/Dummy") && template.GetComponentInChildren<DummyController>() == null)
+				{
+					Child<Animator>(template, "Body").gameObject.AddComponent<DummyAnimation>();
+					Child<Light>(template, "Light");
+					template.AddComponent<HP>();
+					template.AddComponent<DummyController>();
+				}
+				break;
 			case "UI/Camp/CollectRouteLine":
 				template.AddComponent<dfLabel>();
 				template.AddComponent<ButtonDataBinding>();
