@@ -206,6 +206,8 @@ namespace Ire.Host
 			Under(books.panelCollect, books.labelCollectTitle, books.panelCollectList);
 			Under(books.panelCollectList, books.scrollCollectLists);
 			Under(books.panelItemInfo, books.scrollRouteItems, books.scrollItemAbility, books.scrollSkillPoints);
+			books.controlPreview.transform.SetParent(books.panelCollect.transform, false);
+			books.itemInfo.transform.SetParent(books.panelItemInfo.transform, false);
 
 			Bound(books.panelMain, "Weapons", books.OpenWeaponBooks);
 			Bound(books.panelMain, "Armors", books.OpenArmorBooks);
