@@ -18,6 +18,8 @@ namespace Ire.Host
 		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null)
 		{
 			Engine.Reset();
+			// Each start is a new run of the game: its settings are read anew from the data folder.
+			GameCore.IsInitialized = false;
 			if (persistentFolder != null)
 				Engine.PersistentFolder = persistentFolder;
 			if (dataFolder != null)

@@ -36,6 +36,9 @@ namespace GameServer
 		public List<CharacterBuff> Buffs = new List<CharacterBuff>();
 		public MyPushAgreeData Push = new MyPushAgreeData();
 
+		// The server's clock (a try may set it forward to pass a day).
+		public static Func<DateTime> Clock = () => DateTime.Now;
+
 		// Attendance days and the returning-player gift step, and the day of the last login.
 		public int AttendCount;
 		public int LeteCount;
@@ -67,7 +70,7 @@ namespace GameServer
 			Push = new MyPushAgreeData { push_all = true, push_night = true };
 			AttendCount = 1;
 			LeteCount = 1;
-			LastLoginDay = DateTime.Now.Date;
+			LastLoginDay = Clock().Date;
 
 			AddItem(weaponIndex, (int)weapon, 1).item_state = 1;
 		}
@@ -76,7 +79,7 @@ namespace GameServer
 		// until it is past its last day).
 		public bool LoginToday()
 		{
-			DateTime today = DateTime.Now.Date;
+			DateTime today = Clock().Date;
 			if (LastLoginDay == today)
 				return false;
 			LastLoginDay = today;

@@ -47,13 +47,13 @@ namespace GameServer
 			post.attach_type = (int)(reward == RewardType.ITEM ? RewardType.EQUIPMENT : reward);
 			post.attach_item_index = (int?)row["RewardIndex"] ?? 0;
 			post.attach_item_count = (int?)row["RewardAmount"] ?? 0;
-			account.SendMail(post, DateTime.Now + MailLife);
+			account.SendMail(post, Account.Clock() + MailLife);
 		}
 
 		// The mails still in the box, with their time left.
 		static List<PostData> Posts(Account account)
 		{
-			DateTime now = DateTime.Now;
+			DateTime now = Account.Clock();
 			account.Mails.RemoveAll(m => m.Expires <= now);
 			return account.Mails.Select(m =>
 			{
