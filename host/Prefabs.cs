@@ -12,6 +12,8 @@ namespace Ire.Host
 	{
 		public static void Build(string path, GameObject template)
 		{
+			if (BarracksScene.Prefab(path, template))
+				return;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (path.StartsWith("UI/") && name.EndsWith("Popup"))
 				Popup(template, name);

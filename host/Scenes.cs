@@ -66,6 +66,7 @@ namespace Ire.Host
 				break;
 			case "Camp":
 				Root<CampMgr>("CampMgr");
+				BarracksScene.Build(UnityEngine.Object.FindObjectOfType<CampMgr>());
 				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":

@@ -14,13 +14,10 @@ namespace Ire
 			List<InventoryData> changed = new List<InventoryData>(equipped);
 
 			SDataItem data = SystemDataMgr.Instance.ItemMgr.Find(item.item_index);
-			if (data.Category == ItemCategory.NORMAL || data.Category == ItemCategory.CHARACTER)
+			EquipSlot slot = data.Type.GetEquipSlot();
+			if (slot != EquipSlot.None)
 			{
-				changed.RemoveAll(x =>
-				{
-					SDataItem equip = SystemDataMgr.Instance.ItemMgr.Find(x.item_index);
-					return equip.Type == data.Type || (equip.Category == ItemCategory.NORMAL && data.Category == ItemCategory.NORMAL);
-				});
+				changed.RemoveAll(x => SystemDataMgr.Instance.ItemMgr.Find(x.item_index).Type.GetEquipSlot() == slot);
 				changed.Add(item);
 			}
 

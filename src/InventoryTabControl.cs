@@ -66,7 +66,7 @@ namespace Ire
 			controls.Clear();
 
 			items.Clear();
-			List<InventoryData> owns = Player.Instance.InvenMgr.GetOwnItemsByCategory(itemCategory);
+			List<InventoryData> owns = Player.Instance.InvenMgr.GetOwnItemsByCategory(itemCategory) ?? new List<InventoryData>();
 			for (int i = 0, count = owns.Count; i < count; ++i)
 			{
 				if (barracks.ItemType != (ItemType)(-1))

@@ -69,6 +69,44 @@ namespace GameServer
 			return first == int.MaxValue ? fallback : first;
 		}
 
+		// The item row of that index (defaultdata's SystemData_Item), or null.
+		public JsonNode Item(int index)
+		{
+			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Item"))
+			{
+				if ((int?)row["Index"] == index)
+					return row;
+			}
+			return null;
+		}
+
+		// An int field of an item row (0 when absent), and its category and type.
+		public static int Int(JsonNode row, string field)
+		{
+			return row == null ? 0 : (int?)row[field] ?? 0;
+		}
+
+		public static ItemCategory Category(JsonNode row)
+		{
+			return row == null ? ItemCategory.UNKNOWN : Enum<ItemCategory>(row["Category"]);
+		}
+
+		public static ItemType Type(JsonNode row)
+		{
+			return row == null ? ItemType.None : Enum<ItemType>(row["Type"]);
+		}
+
+		// The row of a slot table of inventorydata with that Num (SystemData_InventorySlot, SystemData_PresetSlot), or null.
+		public JsonNode Slot(string asset, int num)
+		{
+			foreach (JsonNode row in Rows("inventorydata.telrenix", asset))
+			{
+				if ((int?)row["Num"] == num)
+					return row;
+			}
+			return null;
+		}
+
 		// An enum field as written in the JSON: its number or its name.
 		static T Enum<T>(JsonNode value) where T : struct
 		{

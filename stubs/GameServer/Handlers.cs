@@ -49,6 +49,12 @@ namespace GameServer
 			Add<Req_Campzone>(Campzone);
 			Add<Req_Worldzone>(Worldzone);
 			Add<Req_GetMyQuestList>(GetMyQuestList);
+			Add<Req_ItemChange>(ItemChange);
+			Add<Req_ItemLock>(ItemLock);
+			Add<Req_ItemSell>(ItemSell);
+			Add<Req_DisAssembleItem>(DisAssembleItem);
+			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
+			Add<Req_SetInventorySlot>(SetInventorySlot);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -27,6 +27,12 @@ namespace GameServer
 		Handlers handlers;
 		readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
 
+		// What answers the requests, with the accounts it keeps (null until started).
+		public Handlers Handlers
+		{
+			get { return handlers; }
+		}
+
 		// The address the client posts to, e.g. http://127.0.0.1:5123/ (null until started).
 		public string Url { get; private set; }
 
