@@ -168,13 +168,14 @@ namespace Ire.Host
 				return true;
 			case "UI/Camp/SellList":
 			case "UI/Camp/DisassembleList":
-				Row<dfPanel>(template, true, "Name:L", "Icon:S", "Background:S", "Skill:P", "Count:L", "Grade:L", "Step:L", "Equip:S");
+				Row<dfPanel>(template, true, "Name:L", "Icon:S", "Background:S", "Skill:P3", "Count:L", "Grade:L", "Step:L", "Equip:S");
 				return true;
 			case "UI/Camp/DisaasembleRewardList":
 				Row<dfSprite>(template, false, "Icon:SB", "Grade:L", "Step:L", "Count:L");
 				return true;
 			case "UI/Camp/RewardItem":
 				Row<dfPanel>(template, false, "Name:L", "Count:L", "Icon:S", "IconBack:S", "Grade:L", "Step:L");
+				template.AddComponent<dfTweenGroup>();
 				return true;
 			case "UI/Camp/GetExpItem":
 				Row<dfPanel>(template, false, "IconBack:S", "Icon:S", "ItemName:L", "Grade:L", "OwnCount:L", "UseButton:BB");
@@ -192,7 +193,8 @@ namespace Ire.Host
 		}
 
 		// A row: its root control (with a ButtonDataBinding when tapping it does something) and its parts,
-		// "Name:kind" where kind is L (label), S (sprite), P (panel) or B (button), and a trailing B for a binding.
+		// "Name:kind" where kind is L (label), S (sprite), P (panel) or B (button), then B for a binding or the number of
+		// sprites the part holds.
 		static void Row<T>(GameObject template, bool binding, params string[] parts) where T : dfControl
 		{
 			template.AddComponent<T>().Size = new Vector2(100, 100);
@@ -210,8 +212,13 @@ namespace Ire.Host
 				case 'P': child.AddComponent<dfPanel>(); break;
 				default: child.AddComponent<dfButton>(); break;
 				}
-				if (words[1].Length > 1)
+				if (words[1].EndsWith("B") && words[1].Length > 1)
 					child.AddComponent<ButtonDataBinding>();
+				else if (words[1].Length > 1)
+				{
+					for (int i = 0; i < words[1][1] - '0'; i++)
+						new GameObject(words[0] + i).AddComponent<dfSprite>().transform.SetParent(child.transform, false);
+				}
 			}
 		}
 
