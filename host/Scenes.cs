@@ -18,6 +18,8 @@ namespace Ire.Host
 		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null)
 		{
 			Engine.Reset();
+			// A start is a new run of the game: nothing of an earlier one (a test's) is initialized.
+			GameCore.IsInitialized = false;
 			if (persistentFolder != null)
 				Engine.PersistentFolder = persistentFolder;
 			if (dataFolder != null)
@@ -131,7 +133,7 @@ namespace Ire.Host
 
 		System.Collections.IEnumerator Apply()
 		{
-			while (WebController.Instance == null)
+			while (WebController.Instance != web)
 				yield return null;
 			if (!string.IsNullOrEmpty(Scenes.ServerUrl))
 				web.SetServer(Scenes.ServerUrl);
