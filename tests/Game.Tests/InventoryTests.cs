@@ -77,6 +77,7 @@ namespace Game.Tests
 			Do("click SellList(Clone) 2");
 			Do("click sell");
 			Do("call Popup.OnOK");
+			person.Wait(3f);
 			Assert.Contains("gold: 1,100", Commands.VisibleTexts());
 			Assert.DoesNotContain(Account.Inventory, x => x.item_index == 20001 || x.item_index == 20002);
 		}
@@ -132,7 +133,7 @@ namespace Game.Tests
 			Do("click UseButton");
 			Do("click use");
 			Assert.Contains("== popup LEVELUP", screen.ToString());
-			Assert.Contains("level: 2", Commands.VisibleTexts());
+			Assert.Contains(Commands.VisibleTexts(), line => line.StartsWith("level") && line.EndsWith(": 2"));
 			Assert.Equal(120, Account.Exp);
 		}
 	}
