@@ -158,38 +158,42 @@ namespace Ire.Host
 		}
 
 		// The list prefabs of the barracks screens: the control each list row is, its named parts and
-		// the binding a tap on it runs. True when the path is one of them.
-		public static bool Prefab(string path, GameObject template)
+		// the binding a tap on it runs; and the gold and gem buttons of the popup that asks how to pay.
+		public static void Prefab(string path, GameObject template)
 		{
 			switch (path)
 			{
+			case "UI/USEGOLDGEMPopup":
+				var pay = template.GetComponent<UseGoldGem>();
+				Bind(pay.gold, pay, "OnOK");
+				Bind(pay.gem, pay, "OnCancel");
+				break;
 			case "UI/Camp/InventoryItem":
 				Row<dfPanel>(template, true, "Name:L", "Icon:S", "IconBack:S", "Grade:L", "Count:L", "Lock:S", "Equip:S");
-				return true;
+				break;
 			case "UI/Camp/SellList":
 			case "UI/Camp/DisassembleList":
 				Row<dfPanel>(template, true, "Name:L", "Icon:S", "Background:S", "Skill:P3", "Count:L", "Grade:L", "Step:L", "Equip:S");
-				return true;
+				break;
 			case "UI/Camp/DisaasembleRewardList":
 				Row<dfSprite>(template, false, "Icon:SB", "Grade:L", "Step:L", "Count:L");
-				return true;
+				break;
 			case "UI/Camp/RewardItem":
 				Row<dfPanel>(template, false, "Name:L", "Count:L", "Icon:S", "IconBack:S", "Grade:L", "Step:L");
 				template.AddComponent<dfTweenGroup>();
-				return true;
+				break;
 			case "UI/Camp/GetExpItem":
 				Row<dfPanel>(template, false, "IconBack:S", "Icon:S", "ItemName:L", "Grade:L", "OwnCount:L", "UseButton:BB");
-				return true;
+				break;
 			case "UI/Camp/Ability":
 				Row<dfPanel>(template, false, "Ability:L", "Value:L", "Sprite:S");
-				return true;
+				break;
 			case "UI/Camp/SkillPoint":
 			case "UI/Camp/InventorySkillPoint":
 			case "UI/Camp/ShardSkillPoint":
 				Row<dfPanel>(template, false, "Icon:S", "Description:L", "Bonus:S", "Upgrade:BB", "Lock:S", "Grade:L");
-				return true;
+				break;
 			}
-			return false;
 		}
 
 		// A row: its root control (with a ButtonDataBinding when tapping it does something) and its parts,

@@ -12,11 +12,10 @@ namespace Ire.Host
 	{
 		public static void Build(string path, GameObject template)
 		{
-			if (BarracksScene.Prefab(path, template))
-				return;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (path.StartsWith("UI/") && name.EndsWith("Popup"))
 				Popup(template, name);
+			BarracksScene.Prefab(path, template);
 		}
 
 		// A popup (PopupMgr loads "UI/<PopupType>Popup"): a panel carrying the popup's script, with its

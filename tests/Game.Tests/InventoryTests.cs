@@ -114,10 +114,10 @@ namespace Game.Tests
 		{
 			Do("call CampMgr.ViewBarracks");
 			Do("click add_slot");
-			Do("call UseGoldGem.OnOK");
+			Do("click gold 2");
 			Assert.True(Shows("You do not have enough gold."));
 			Do("click add_slot");
-			Do("call UseGoldGem.OnCancel");
+			Do("click gem 2");
 			Assert.Contains("limit_inven: 1 / 60", Commands.VisibleTexts());
 			Assert.Contains("gem: 50", Commands.VisibleTexts());
 		}
