@@ -16,6 +16,7 @@ namespace Ire.Host
 			if (path.StartsWith("UI/") && name.EndsWith("Popup"))
 				Popup(template, name);
 			Mail.Prefab(path, template);
+			BarracksScene.Prefab(path, template);
 		}
 
 		// A popup (PopupMgr loads "UI/<PopupType>Popup"): a panel carrying the popup's script, with its

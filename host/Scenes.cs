@@ -68,6 +68,7 @@ namespace Ire.Host
 				break;
 			case "Camp":
 				Root<CampMgr>("CampMgr");
+				BarracksScene.Build(UnityEngine.Object.FindObjectOfType<CampMgr>());
 				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":
@@ -137,7 +138,7 @@ namespace Ire.Host
 
 		System.Collections.IEnumerator Apply()
 		{
-			while (WebController.Instance == null)
+			while (WebController.Instance != web)
 				yield return null;
 			if (!string.IsNullOrEmpty(Scenes.ServerUrl))
 				web.SetServer(Scenes.ServerUrl);

@@ -18,27 +18,6 @@ namespace GameServer
 			return null;
 		}
 
-		// The item row of that index, or null.
-		public JsonNode Item(int index)
-		{
-			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Item"))
-			{
-				if (((int?)row["Index"] ?? 0) == index)
-					return row;
-			}
-			return null;
-		}
-
-		public ItemCategory ItemCategoryOf(JsonNode item)
-		{
-			return Enum<ItemCategory>(item["Category"]);
-		}
-
-		public ItemType ItemTypeOf(JsonNode item)
-		{
-			return Enum<ItemType>(item["Type"]);
-		}
-
 		// The achievements: per index its grade rows in order (grade 1 first).
 		public Dictionary<int, List<JsonNode>> Achievements()
 		{

@@ -60,6 +60,12 @@ namespace GameServer
 			Add<Req_GetAchieveReward>(GetAchieveReward);
 			Add<Req_CollectionList>(CollectionList);
 			Add<Req_CollectionSuccess>(CollectionSuccess);
+			Add<Req_ItemChange>(ItemChange);
+			Add<Req_ItemLock>(ItemLock);
+			Add<Req_ItemSell>(ItemSell);
+			Add<Req_DisAssembleItem>(DisAssembleItem);
+			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
+			Add<Req_SetInventorySlot>(SetInventorySlot);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -112,14 +112,14 @@ namespace GameServer
 				JsonNode row = data.Item(index);
 				if (row == null || amount <= 0)
 					return null;
-				if (data.ItemCategoryOf(row) == ItemCategory.CURRENCY)
+				if (GameData.Category(row) == ItemCategory.CURRENCY)
 				{
 					AddCurrency(account, (string)row["Localize"], amount);
 					return new InventoryData { item_index = index, item_count = amount, get_item_count = amount, items_skill = new List<SkillData>(), items_socket = new List<SocketData>() };
 				}
 				InventoryData stack = ((int?)row["MaxCount"] ?? 1) > 1 ? account.Inventory.FirstOrDefault(i => i.item_index == index) : null;
 				if (stack == null)
-					stack = account.AddItem(index, (int)data.ItemTypeOf(row), amount);
+					stack = account.AddItem(index, (int)GameData.Type(row), amount);
 				else
 					stack.item_count += amount;
 				stack.get_item_count = amount;
@@ -230,7 +230,7 @@ namespace GameServer
 
 			JsonNode book = data.Collection(req.collection_index, req.collection_grade);
 			CollectionData taken = account.Collections.FirstOrDefault(c => c.collect_type == req.collection_type && c.collect_index == req.collection_index);
-			if (book == null || (int)data.ItemCategoryOf(book) != req.collection_type + 1 || (taken == null ? 0 : taken.collect_grade) != req.collection_grade - 1 || !Collected(account, book))
+			if (book == null || (int)GameData.Category(book) != req.collection_type + 1 || (taken == null ? 0 : taken.collect_grade) != req.collection_grade - 1 || !Collected(account, book))
 				return Refuse();
 
 			if (taken == null)
