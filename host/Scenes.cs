@@ -24,7 +24,7 @@ namespace Ire.Host
 				Engine.PersistentFolder = persistentFolder;
 			if (dataFolder != null)
 				Engine.DataFolder = dataFolder;
-			ServerUrl = serverUrl;
+			ServerUrl = serverUrl + "," + Arena.Servers;
 			Engine.SceneNames = Enum.GetValues(typeof(SCENE_ID)).Cast<SCENE_ID>()
 				.Where(id => id >= 0).OrderBy(id => (int)id)
 				.Select(id => id.ToString().Substring("Scene_".Length))
@@ -41,7 +41,7 @@ namespace Ire.Host
 		/// <summary>Scenes loaded by name on top of another one.</summary>
 		static readonly string[] AdditiveScenes = { "DespairUI", "CollectBooksUI" };
 
-		/// <summary>The game server the client is pointed at (WebController.SetServer), from a setting.</summary>
+		/// <summary>The game server the client is pointed at, then the arena servers (WebController.SetServer), from settings.</summary>
 		public static string ServerUrl;
 
 		static void Build(string scene)
@@ -103,6 +103,7 @@ namespace Ire.Host
 			foreach (Option option in UnityEngine.Object.FindObjectsOfType<Option>())
 				DeviceLinkPanels.Build(option.link);
 			Mail.Build(scene);
+			Arena.Build(scene);
 		}
 
 		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button),

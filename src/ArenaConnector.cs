@@ -132,7 +132,7 @@ namespace Ire {
 				ResourcesMgr.UnloadAssetBundle(local_key);
 			}
 			
-			string data_key = "arenadata.10birds";
+			string data_key = "arenadata.telrenix";
 			yield return ResourcesMgr.LoadAssetBundle(data_key);
 			SystemData_Arena ArenaData = ResourcesMgr.GetAssetBundle(data_key, "SystemData_Arena") as SystemData_Arena;
 			SystemDataMgr.Instance.ArenaMgr.Initialize(ArenaData.data);

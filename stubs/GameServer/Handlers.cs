@@ -66,6 +66,8 @@ namespace GameServer
 			Add<Req_DisAssembleItem>(DisAssembleItem);
 			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
 			Add<Req_SetInventorySlot>(SetInventorySlot);
+			Add<Req_ArenaData>(ArenaData);
+			Add<Req_ArenaEnd>(ArenaEnd);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -1,0 +1,218 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Ire.Host
+{
+	/// <summary>
+	/// What the camp scene holds for the arena: the arena server list (one row per arena server the game
+	/// knows) and the arena section (the HUD states connecting, lobby, create room and room, with the
+	/// connector that receives the network's callbacks), as the scene wires them; and the arena servers'
+	/// addresses, a setting like the game server's.
+	/// </summary>
+	public static class Arena
+	{
+		/// <summary>
+		/// The arena servers (comma-separated addresses or region codes) that follow the game server in
+		/// WebController.SetServer: --arena-servers LIST or IRE_ARENA_SERVERS; by default this machine.
+		/// </summary>
+		public static string Servers
+		{
+			get
+			{
+				string[] args = Environment.GetCommandLineArgs();
+				int i = Array.IndexOf(args, "--arena-servers");
+				if (i >= 0 && i + 1 < args.Length)
+					return args[i + 1];
+				return Environment.GetEnvironmentVariable("IRE_ARENA_SERVERS") ?? "http://127.0.0.1";
+			}
+		}
+
+		// Seconds the room's invite button waits between two invitations, and the start countdown.
+		const float InviteDelay = 30f;
+		const float ReadyCount = 5f;
+
+		public static void Build(string scene)
+		{
+			if (scene != "Camp")
+				return;
+			CampMgr camp = CampMgr.Instance;
+			ServerList(camp.arenaServerList);
+			Section(camp.arena);
+		}
+
+		// The list panel's script, and its row prefab: name, ping and the button that goes to the arena.
+		static void ServerList(dfPanel list)
+		{
+			var control = list.gameObject.AddComponent<ArenaServerListControll>();
+			var row = Resources.Load("UI/Camp/ArenaServer") as GameObject;
+			if (row.GetComponent<ArenaServerState>() == null)
+			{
+				var panel = row.AddComponent<dfPanel>();
+				var state = row.AddComponent<ArenaServerState>();
+				UnityEngine.Object.DestroyImmediate(state.panel.gameObject);
+				state.panel = panel;
+				state.buttonSelect.name = "select";
+				state.buttonSelect.Text = "Select";
+				Bind(state.buttonSelect, state, "GotoArena");
+			}
+			control.goArenaServerPanel = row;
+		}
+
+		// The arena section: the HUD states under its root, all reaching the one connector.
+		static void Section(Section arena)
+		{
+			GameObject root = arena.root;
+			var connector = new GameObject("ArenaConnector").AddComponent<ArenaConnector>();
+			connector.transform.SetParent(root.transform, false);
+			var hud = new GameObject("HudMng").AddComponent<HudMng>();
+			hud.transform.SetParent(root.transform, false);
+
+			var connecting = State<HUDState_ArenaConnecting>(hud, connector);
+			connecting.labelConnect.Text = "Connecting";
+
+			var lobby = State<HUDState_ArenaLobby>(hud, connector);
+			Text(lobby.m_btFriendship, "Friendship");
+			Text(lobby.m_btDeathMatch, "Deathmatch");
+			Text(lobby.m_btRank, "Rank");
+			Text(lobby.m_btCreate, "Create");
+
+			var create = State<HUDState_PopupCreateRoom>(hud, connector);
+			Text(create.m_btOK, "OK");
+			Text(create.m_btCancel, "Cancel");
+
+			Room(State<HUDState_ArenaRoom>(hud, connector));
+		}
+
+		// A HUD state on its own object: its controls under its panel (hidden until the state shows it),
+		// named as the person sees them (the field's name without "m_"), its connector the section's one.
+		static T State<T>(HudMng hud, ArenaConnector connector) where T : HUDState
+		{
+			var go = new GameObject(typeof(T).Name);
+			go.transform.SetParent(hud.transform, false);
+			T state = go.AddComponent<T>();
+			FieldInfo field = typeof(T).GetField("m_netConnector");
+			UnityEngine.Object.DestroyImmediate(((Component)field.GetValue(state)).gameObject);
+			field.SetValue(state, connector);
+			Under(state, state.m_panel);
+			state.m_panel.IsVisible = false;
+			hud.m_listHudStates.Add(state);
+			return state;
+		}
+
+		// The room: seats of both teams, the heads' panels, the ready/start and invite buttons, the kick dialog and the room chat.
+		static void Room(HUDState_ArenaRoom room)
+		{
+			GameObject panel = room.m_panel.gameObject;
+			room.m_timeInviteDelay = InviteDelay;
+			room.m_timeReadyCount = ReadyCount;
+			room.m_sndCountor = new[] { "Count", "CountEnd" };
+			room.m_btReady = Button(panel, "btReady");
+			room.m_btInvite = Button(panel, "btInvite");
+			room.m_btInvite.button.Text = "Invite";
+			room.m_btCompulsoryLeaving = Button(room.m_panelCompulsoryLeaving.gameObject, "btCompulsoryLeaving");
+			room.m_btCompulsoryLeaving.button.Text = "Kick";
+			room.m_btCompulsoryCancel = Button(room.m_panelCompulsoryLeaving.gameObject, "btCompulsoryCancel");
+			room.m_btCompulsoryCancel.button.Text = "Cancel";
+			room.m_panelCompulsoryLeaving.IsVisible = false;
+			room.m_labelReadyCount.IsVisible = false;
+			for (int i = 0; i < 3; i++)
+			{
+				room.m_listBlueSlots.Add(Slot(panel, "blue" + (i + 1)));
+				room.m_listRedSlots.Add(Slot(panel, "red" + (i + 1)));
+				room.m_listBlueHead.Add(Head(room.m_panelBlueHead.gameObject, "blueHead" + (i + 1)));
+				room.m_listRedHead.Add(Head(room.m_panelRedHead.gameObject, "redHead" + (i + 1)));
+			}
+			Chat(room.m_chatViewer);
+		}
+
+		// A seat: its empty panel with the move button, its filled panel with the player's guild, level and name, marks and ping,
+		// and the kick and information buttons.
+		static ArenaPlayerSlot Slot(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			go.AddComponent<dfPanel>();
+			var slot = go.AddComponent<ArenaPlayerSlot>();
+			Under(slot.panelEmpty, slot.buttonMove);
+			Text(slot.buttonMove, "Move");
+			Under(slot.panelFilled, slot.spriteGuildFlag, slot.labelGuildName, slot.labelLevelAndName, slot.spriteCreator,
+				slot.spriteReady, slot.labelPing, slot.sprPing);
+			slot.buttonCompulsoryLeaving = Button(slot.panelFilled.gameObject, "kick");
+			slot.buttonCompulsoryLeaving.button.Text = "Kick";
+			slot.buttonInfo = Button(slot.panelFilled.gameObject, "info");
+			slot.buttonInfo.button.Text = "Info";
+			slot.panelEmpty.IsVisible = false;
+			slot.panelFilled.IsVisible = false;
+			return slot;
+		}
+
+		// A head sprite of the optimized room view, with the name label under it.
+		static dfSprite Head(GameObject parent, string name)
+		{
+			var head = Child<dfSprite>(parent, name);
+			Child<dfLabel>(head.gameObject, "name");
+			head.IsVisible = false;
+			return head;
+		}
+
+		// The room chat: its panel (the list and the text box, with the send key) opened by the chat button, the preview label beside.
+		static void Chat(ArenaRoomChatViewer chat)
+		{
+			Under(chat.panelChat, chat.textboxChat, chat.scrollListChat);
+			chat.panelChat.IsVisible = false;
+			chat.labelPreviewChat.IsVisible = false;
+			Bind(Child<dfButton>(chat.gameObject, "chat"), chat, "ToggleChatting");
+			var send = Child<dfButton>(chat.panelChat.gameObject, "send");
+			send.Text = "Send";
+			Bind(send, chat.textboxChat, "OnSubmit");
+		}
+
+		// A button with its data binding, as HUDState.StHUDButton holds them.
+		static HUDState.StHUDButton Button(GameObject parent, string name)
+		{
+			var button = Child<dfButton>(parent, name);
+			return new HUDState.StHUDButton { button = button, bind = button.gameObject.AddComponent<ButtonDataBinding>() };
+		}
+
+		static void Text(ButtonDataBinding binding, string text)
+		{
+			binding.GetComponent<dfButton>().Text = text;
+		}
+
+		// Moves the component's other placeholders under the panel, named without "m_".
+		static void Under(Component owner, dfControl panel)
+		{
+			foreach (Transform child in owner.transform.Cast<Transform>().ToArray())
+			{
+				if (child.name.StartsWith("m_"))
+					child.name = child.name.Substring(2);
+				if (child != panel.transform)
+					child.SetParent(panel.transform, false);
+			}
+		}
+
+		static void Under(dfControl panel, params Component[] controls)
+		{
+			foreach (Component control in controls)
+				control.transform.SetParent(panel.transform, false);
+		}
+
+		// A binding of the scene: the source's Click calls the target's method.
+		static void Bind(dfControl source, Component target, string method)
+		{
+			var binding = source.gameObject.AddComponent<dfEventBinding>();
+			binding.DataSource = new dfComponentMemberInfo { Component = source, MemberName = "Click" };
+			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
+			binding.Bind();
+		}
+
+		static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			var child = new GameObject(name);
+			child.transform.SetParent(parent.transform, false);
+			return child.AddComponent<T>();
+		}
+	}
+}
