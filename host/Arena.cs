@@ -135,9 +135,9 @@ namespace Ire.Host
 			go.transform.SetParent(parent.transform, false);
 			go.AddComponent<dfPanel>();
 			var slot = go.AddComponent<ArenaPlayerSlot>();
-			Under(slot.panelEmpty, slot.buttonMove);
+			Into(slot.panelEmpty, slot.buttonMove);
 			Text(slot.buttonMove, "Move");
-			Under(slot.panelFilled, slot.spriteGuildFlag, slot.labelGuildName, slot.labelLevelAndName, slot.spriteCreator,
+			Into(slot.panelFilled, slot.spriteGuildFlag, slot.labelGuildName, slot.labelLevelAndName, slot.spriteCreator,
 				slot.spriteReady, slot.labelPing, slot.sprPing);
 			slot.buttonCompulsoryLeaving = Button(slot.panelFilled.gameObject, "kick");
 			slot.buttonCompulsoryLeaving.button.Text = "Kick";
@@ -157,14 +157,15 @@ namespace Ire.Host
 			return head;
 		}
 
-		// The room chat: its panel (the list and the text box, with the send key) opened by the chat button, the preview label beside.
+		// The room chat: its panel (the list of lines) opened by the chat button; the text box with its send key (the keyboard's
+		// Enter) and the preview label below it.
 		static void Chat(ArenaRoomChatViewer chat)
 		{
-			Under(chat.panelChat, chat.textboxChat, chat.scrollListChat);
+			Into(chat.panelChat, chat.scrollListChat);
 			chat.panelChat.IsVisible = false;
 			chat.labelPreviewChat.IsVisible = false;
 			Bind(Child<dfButton>(chat.gameObject, "chat"), chat, "ToggleChatting");
-			var send = Child<dfButton>(chat.panelChat.gameObject, "send");
+			var send = Child<dfButton>(chat.gameObject, "send");
 			send.Text = "Send";
 			Bind(send, chat.textboxChat, "OnSubmit");
 		}
@@ -193,7 +194,7 @@ namespace Ire.Host
 			}
 		}
 
-		static void Under(dfControl panel, params Component[] controls)
+		static void Into(dfControl panel, params Component[] controls)
 		{
 			foreach (Component control in controls)
 				control.transform.SetParent(panel.transform, false);

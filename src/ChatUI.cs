@@ -25,6 +25,7 @@ namespace Ire
 
 		private ChatMgr.ChannelType channel = ChatMgr.ChannelType.Public;
 		private List<string> lines = new List<string>();
+		private string invite;			// 받은 아레나 초대 ("<아레나 서버>|<방 이름>")
 
 		void Awake()
 		{
@@ -181,7 +182,13 @@ namespace Ire
 			string line = null;
 
 			UserMessage user_msg = msg as UserMessage;
-			if (user_msg != null)
+			if (user_msg != null && IsArenaInvite(user_msg))
+			{
+				// 아레나 초대: 보낸 사람의 레벨과 "<아레나 서버>|<방 이름>"
+				line = string.Format(Util.LocalizedContentsString(user_msg.CustomType), user_msg.Message, user_msg.Sender.Nickname);
+				invite = user_msg.Data;
+			}
+			else if (user_msg != null)
 			{
 				line = Util.AppendString(user_msg.Sender.Nickname, " : ", user_msg.Message);
 			}
@@ -198,6 +205,28 @@ namespace Ire
 			lines.Add(line);
 			if (lines.Count > maxLines)
 				lines.RemoveAt(0);
+		}
+
+		private static bool IsArenaInvite(UserMessage msg)
+		{
+			return (msg.CustomType == "ARENAINVITE" || msg.CustomType == "DEATHMATCHINVITE") && string.IsNullOrEmpty(msg.Data) == false && msg.Data.Contains("|");
+		}
+
+		/// <summary>
+		/// 채팅의 마지막 아레나 초대를 받아 그 방에 들어간다 (초대 줄을 누름): 그 아레나 서버로 접속해 로비에 들어가면 방에 들어간다.
+		/// </summary>
+		public void JoinInvite()
+		{
+			if (string.IsNullOrEmpty(invite) || CampMgr.Instance == null)
+				return;
+
+			int split = invite.LastIndexOf('|');
+			ArenaNetworkMgr.Instance.SetServerUrl(invite.Substring(0, split));
+			ArenaNetworkMgr.Instance.SetInvitedRoomName(invite.Substring(split + 1));
+			invite = null;
+
+			CloseChat();
+			CampMgr.Instance.ClickArena();
 		}
 
 		private void Refresh()

@@ -162,10 +162,33 @@ public static class PhotonNetwork
 		return Connect("loopback master server (" + region + ")", gameVersion);
 	}
 
+	/// <summary>The loopback server is this machine's master server: an address of another machine can't be reached (OnFailedToConnectToPhoton).</summary>
 	public static bool ConnectToMaster(string masterServerAddress, int port, string appID, string gameVersion)
 	{
 		networkingPeer.SetApp(appID, gameVersion);
-		return Connect(masterServerAddress + ":" + port, gameVersion);
+		if (IsThisMachine(masterServerAddress))
+			return Connect(masterServerAddress + ":" + port, gameVersion);
+		if (networkingPeer.State != ClientState.PeerCreated)
+			return false;
+
+		networkingPeer.ServerAddress = masterServerAddress + ":" + port;
+		networkingPeer.State = ClientState.ConnectingToMasterserver;
+		EnqueueInSession(delegate
+		{
+			networkingPeer.State = ClientState.PeerCreated;
+			SendMonoMessage("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
+		});
+		return true;
+	}
+
+	static bool IsThisMachine(string address)
+	{
+		string host = address.Contains("://") ? address.Substring(address.IndexOf("://") + 3) : address;
+		host = host.Split('/', ':')[0];
+		System.Net.IPAddress ip;
+		if (string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase) || string.Equals(host, System.Net.Dns.GetHostName(), StringComparison.OrdinalIgnoreCase))
+			return true;
+		return System.Net.IPAddress.TryParse(host, out ip) && System.Net.IPAddress.IsLoopback(ip);
 	}
 
 	static bool Connect(string address, string gameVersion)

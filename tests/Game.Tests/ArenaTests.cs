@@ -1,0 +1,135 @@
+using System;
+using System.Linq;
+using Ire;
+using Ire.Host;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The arena from a new character in the camp: the arena servers are this machine's loopback Photon stand-in.
+	[Collection("Engine")]
+	public class ArenaTests : CampJob
+	{
+		public override void Dispose()
+		{
+			Environment.SetEnvironmentVariable("IRE_ARENA_SERVERS", null);
+			base.Dispose();
+		}
+
+		// The server list's row, then the lobby it connects to.
+		void Lobby()
+		{
+			Do("click close");	// the day's attendance board
+			Do("click close");	// the day's Lete gift board
+			Do("call CampMgr.ViewArenaServerList");
+			Do("click select");
+			Do("wait 1");
+		}
+
+		[Fact]
+		public void TheServerListShowsTheArenaServerAndItsPingAndItsRowOpensTheArena()
+		{
+			Do("click close");
+			Do("click close");
+			Do("call CampMgr.ViewArenaServerList");
+			var texts = Commands.VisibleTexts();
+			Assert.Contains("labelName: Arena", texts);
+			Assert.Contains(texts, t => t.StartsWith("labelPing: Ping : ") && t.EndsWith("ms"));
+
+			Do("click select");
+			Assert.Equal("http://127.0.0.1", ArenaNetworkMgr.Instance.GetServerUrl());
+			Assert.Contains("btFriendship: Friendship [tap]", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void TheLobbyShowsTheAccountsArenaCoinsAndAFailedConnectionItsError()
+		{
+			Lobby();
+			Assert.True(PhotonNetwork.insideLobby);
+			Assert.Contains("labelArenaCoins: 100 / 100", Commands.VisibleTexts());
+			Assert.Contains(Commands.VisibleTexts(), t => t.StartsWith("labelArenaCoinsTime: Coins renew in "));
+
+			// an arena server on another machine can't be reached from here
+			Environment.SetEnvironmentVariable("IRE_ARENA_SERVERS", "http://192.0.2.1");
+			Scenes.Start(url, folder);
+			person.Wait(3f);
+			Do("call UpdateGUI.TabToContinue");
+			Do("wait 3");
+			Do("call CampMgr.ViewArenaServerList");
+			Do("click select");
+			var texts = Commands.VisibleTexts();
+			Assert.Contains("labelStatus: CODE : 1023", texts);
+			Assert.Contains("labelDescription: The arena can't be played now. Try again later.", texts);
+		}
+
+		[Fact]
+		public void QuickMatchFindsNoRoomAndCreatesOneWithThePlayerSeated()
+		{
+			Lobby();
+			Do("click btFriendship");
+			var texts = Commands.VisibleTexts();
+			Assert.Contains("labelTitle: Friendship match", texts);
+			Assert.Contains("labelLevelAndName: [color #FFEB04]Lv 1[/color] Hero", texts);
+			Assert.Contains("btReady: Start", texts);	// alone: not tappable
+			Assert.Equal(0, PhotonNetwork.room.CustomProperties["C1"]);
+		}
+
+		[Fact]
+		public void APrivateDeathmatchRoomShowsItsSeatsAndLeavingReturnsToTheLobby()
+		{
+			Lobby();
+			Do("click btCreate");
+			Do("click checkDeathmatch");
+			Do("click checkPrivate");
+			Do("click btOK");
+			var texts = Commands.VisibleTexts();
+			Assert.Contains("labelTitle: Deathmatch", texts);
+			Assert.Contains("checkPrivate (dfCheckbox on) [tap]", texts);
+			Assert.Equal(5, texts.Count(t => t.StartsWith("buttonMove")));
+			Assert.False(PhotonNetwork.room.IsVisible);
+			Assert.Equal(6, PhotonNetwork.room.MaxPlayers);
+
+			Do("click close");
+			Assert.Null(PhotonNetwork.room);
+			Assert.Contains("btCreate: Create [tap]", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void AnInvitationShowsInTheChatAndItsJoinGoesForThatRoom()
+		{
+			Lobby();
+			Do("click btFriendship");
+			string room = PhotonNetwork.room.Name;
+			Do("click btInvite");
+			Assert.Contains("lastMessage: [Lv 1] Hero invites you to a friendship match.", Commands.VisibleTexts());
+			Assert.Contains("btInvite: Invite", Commands.VisibleTexts());	// no second one for a while
+
+			// a next start (the room closed with its one player gone) still has it in the chat; its join goes for that room
+			Scenes.Start(url, folder);
+			person.Wait(3f);
+			Do("call UpdateGUI.TabToContinue");
+			Do("wait 3");
+			Assert.Contains(Commands.VisibleTexts(), t => t.Contains("[Lv 1] Hero invites you to a friendship match."));
+			Do("call ChatUI.JoinInvite");
+			Do("wait 1");
+			Assert.Equal(string.Empty, ArenaNetworkMgr.Instance.GetInvitedRoomName());
+			// no such room: as written, the failed join makes a room of the player's own
+			Assert.NotEqual(room, PhotonNetwork.room.Name);
+			Assert.Contains("labelTitle: Friendship match", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void ARoomChatLineReachesThePlayerWithItsPreviewAndBlockedWordsHidden()
+		{
+			Lobby();
+			Do("click btFriendship");
+			Do("type textboxChat \"hello shit\"");
+			Do("click send");
+			Assert.Contains("labelPreviewChat: Hero: hello ****", Commands.VisibleTexts());
+			Do("wait 3");
+			Assert.DoesNotContain("labelPreviewChat: Hero: hello ****", Commands.VisibleTexts());
+			Do("click chat");
+			Assert.Contains(Commands.VisibleTexts(), t => t.EndsWith(": Hero: hello ****"));
+		}
+	}
+}
