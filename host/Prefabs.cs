@@ -15,6 +15,28 @@ namespace Ire.Host
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (path.StartsWith("UI/") && name.EndsWith("Popup"))
 				Popup(template, name);
+			else if (path.StartsWith("Player/") && name == "Dummy")
+				Dummy(template, path.Split('/')[1]);
+		}
+
+		// A weapon type's lobby figure (DummySpawner loads "Player/<ItemType>/Dummy"): the body with its animator, the
+		// weapon type's animation, the dummy's controller, the right-hand weapon bone and the figure's point light.
+		static void Dummy(GameObject template, string itemType)
+		{
+			template.AddComponent<Animator>();
+			new GameObject("Weapon_R").transform.SetParent(template.transform, false);
+			Child<Light>(template, "Light");
+			template.AddComponent(PlayerAnimation((BMNet.ItemType)Enum.Parse(typeof(BMNet.ItemType), itemType)));
+			template.AddComponent<HP>();
+			template.AddComponent<DummyController>();
+		}
+
+		// The animation a weapon type's figure plays (BladePlayerAnimation for blades, ...).
+		static Type PlayerAnimation(BMNet.ItemType type)
+		{
+			BMNet.ItemType weapon;
+			return typeof(PlayerAnimation).Assembly.GetTypes().FirstOrDefault(t => typeof(PlayerAnimation).IsAssignableFrom(t) && !t.IsAbstract
+				&& Enum.TryParse(t.Name.Substring(0, t.Name.Length - "PlayerAnimation".Length), true, out weapon) && weapon == type) ?? typeof(DummyAnimation);
 		}
 
 		// A popup (PopupMgr loads "UI/<PopupType>Popup"): a panel carrying the popup's script, with its

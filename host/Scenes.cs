@@ -65,6 +65,9 @@ namespace Ire.Host
 				Root<LoadingGUI>("LoadingGUI");
 				break;
 			case "Camp":
+				// The lobby and preview figures are characters (MoveController): the camp holds the game manager
+				// they read, the viewer one that runs no quest.
+				Root<CharacterViewerMgr>("CharacterViewerMgr");
 				Root<CampMgr>("CampMgr");
 				Root<ChatUI>("ChatUI");
 				break;
