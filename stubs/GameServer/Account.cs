@@ -35,6 +35,22 @@ namespace GameServer
 		public List<MyAchievementData> Achievements = new List<MyAchievementData>();
 		public List<CharacterBuff> Buffs = new List<CharacterBuff>();
 		public MyPushAgreeData Push = new MyPushAgreeData();
+		// The camp's buildings (mine, catacomb, refinery, temple, gate of eco): level and expedition state.
+		public List<ExpeditionInfo> Expeditions = new List<ExpeditionInfo>();
+		public Dictionary<int, DateTime> ExpeditionStarts = new Dictionary<int, DateTime>();
+
+		// The buildings with the time left of their runs, as of now.
+		public List<ExpeditionInfo> RunExpeditions(DateTime now)
+		{
+			foreach (ExpeditionInfo info in Expeditions)
+			{
+				DateTime start;
+				if (!ExpeditionStarts.TryGetValue(info.expedition_index, out start))
+					ExpeditionStarts[info.expedition_index] = start = now;
+				info.remain_sec = Math.Max(0, info.total_sec - (int)(now - start).TotalSeconds);
+			}
+			return Expeditions;
+		}
 
 		// Attendance days and the returning-player gift step, and the day of the last login.
 		public int AttendCount;

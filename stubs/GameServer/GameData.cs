@@ -69,6 +69,28 @@ namespace GameServer
 			return first == int.MaxValue ? fallback : first;
 		}
 
+		// The camp's buildings a new character has (SystemData_Expedition): each building at its first level, its first run
+		// (PlayTime seconds) just started.
+		public System.Collections.Generic.List<ExpeditionInfo> FirstExpeditions()
+		{
+			var first = new System.Collections.Generic.SortedDictionary<int, JsonNode>();
+			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Expedition"))
+			{
+				int index = (int?)row["Index"] ?? 0;
+				JsonNode known;
+				if (!first.TryGetValue(index, out known) || ((int?)row["Level"] ?? 0) < ((int?)known["Level"] ?? 0))
+					first[index] = row;
+			}
+			var list = new System.Collections.Generic.List<ExpeditionInfo>();
+			foreach (var pair in first)
+			{
+				int time = (int?)pair.Value["PlayTime"] ?? 0;
+				list.Add(new ExpeditionInfo { expedition_index = pair.Key, expedition_level = (int?)pair.Value["Level"] ?? 0,
+					plunder_name = string.Empty, total_sec = time, remain_sec = time });
+			}
+			return list;
+		}
+
 		// An enum field as written in the JSON: its number or its name.
 		static T Enum<T>(JsonNode value) where T : struct
 		{

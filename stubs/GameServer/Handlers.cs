@@ -180,8 +180,11 @@ namespace GameServer
 			Res_Worldzone res = new Res_Worldzone();
 			res.issalvationsseasonend = false;
 			res.eco_expedition = 0;
-			// No building is out on an expedition, no world boss is up, no blood memory season is open, no bloody day runs.
-			res.expedition_list = new List<ExpeditionInfo>();
+			// The character's buildings (their first runs start with the first look at the world), with the time their
+			// runs have left; no world boss is up, no blood memory season is open, no bloody day runs.
+			if (account.Expeditions.Count == 0)
+				account.Expeditions = data.FirstExpeditions();
+			res.expedition_list = account.RunExpeditions(DateTime.Now);
 			res.worldboss_list = new List<WorldBossDataRow>();
 			res.bm_index = 0;
 			res.bm_status = NoBloodMemorySeason;
