@@ -98,6 +98,7 @@ namespace Ire.Host
 						child.SetParent(section.root.transform, false);
 				}
 			}
+			Sections.Build(scene);
 		}
 
 		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button),

@@ -38,6 +38,8 @@ namespace GameServer
 		// The camp's buildings (mine, catacomb, refinery, temple, gate of eco): level and expedition state.
 		public List<ExpeditionInfo> Expeditions = new List<ExpeditionInfo>();
 		public Dictionary<int, DateTime> ExpeditionStarts = new Dictionary<int, DateTime>();
+		// The dungeons the character has opened (none until one is opened).
+		public List<DungeonListData> Dungeons = new List<DungeonListData>();
 
 		// The buildings with the time left of their runs, as of now.
 		public List<ExpeditionInfo> RunExpeditions(DateTime now)

@@ -49,6 +49,7 @@ namespace GameServer
 			Add<Req_Campzone>(Campzone);
 			Add<Req_Worldzone>(Worldzone);
 			Add<Req_GetMyQuestList>(GetMyQuestList);
+			Add<Req_GetDungeonList>(GetDungeonList);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
