@@ -40,6 +40,8 @@ namespace GameServer
 		public Dictionary<int, DateTime> ExpeditionStarts = new Dictionary<int, DateTime>();
 		// The dungeons the character has opened (none until one is opened).
 		public List<DungeonListData> Dungeons = new List<DungeonListData>();
+		// The time cracks the character opened or was shared (none until one is opened).
+		public List<CrackData> Cracks = new List<CrackData>();
 
 		// The buildings with the time left of their runs, as of now.
 		public List<ExpeditionInfo> RunExpeditions(DateTime now)

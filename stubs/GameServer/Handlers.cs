@@ -50,6 +50,7 @@ namespace GameServer
 			Add<Req_Worldzone>(Worldzone);
 			Add<Req_GetMyQuestList>(GetMyQuestList);
 			Add<Req_GetDungeonList>(GetDungeonList);
+			Add<Req_CrackList>(CrackList);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

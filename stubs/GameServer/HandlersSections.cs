@@ -17,5 +17,16 @@ namespace GameServer
 			res.dungeon_list = account.Dungeons;
 			return res;
 		}
+
+		ResponseBase CrackList(Session session, Req_CrackList req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_CrackList res = new Res_CrackList();
+			res.cracks_data = account.Cracks;
+			return res;
+		}
 	}
 }
