@@ -42,6 +42,11 @@ namespace GameServer
 		public List<DungeonListData> Dungeons = new List<DungeonListData>();
 		// The time cracks the character opened or was shared (none until one is opened).
 		public List<CrackData> Cracks = new List<CrackData>();
+		// The salvation (corrupt hunt) league the character plays in (SalvationLeagueType: 1 bronze, the first).
+		public byte SalvationLeague = 1;
+		// Plunder: the taunt the character leaves its victims, and the other players' buildings it is plundering (none yet).
+		public byte PlunderMessage;
+		public List<ExpeditionInfo> Plunders = new List<ExpeditionInfo>();
 
 		// The buildings with the time left of their runs, as of now.
 		public List<ExpeditionInfo> RunExpeditions(DateTime now)

@@ -51,6 +51,8 @@ namespace GameServer
 			Add<Req_GetMyQuestList>(GetMyQuestList);
 			Add<Req_GetDungeonList>(GetDungeonList);
 			Add<Req_CrackList>(CrackList);
+			Add<Req_GetSalvationList>(GetSalvationList);
+			Add<Req_GetPlunder>(GetPlunder);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

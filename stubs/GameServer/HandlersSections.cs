@@ -28,5 +28,41 @@ namespace GameServer
 			res.cracks_data = account.Cracks;
 			return res;
 		}
+
+		ResponseBase GetPlunder(Session session, Req_GetPlunder req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_GetPlunder res = new Res_GetPlunder();
+			res.plunder_massage = account.PlunderMessage;
+			res.plunder = account.Plunders;
+			return res;
+		}
+
+		// The character's league; the season runs to the end of the week; no hunt played yet, so no rank and no
+		// corrupt players drawn to hunt.
+		ResponseBase GetSalvationList(Session session, Req_GetSalvationList req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_GetSalvationList res = new Res_GetSalvationList();
+			res.league_type = account.SalvationLeague;
+			res.remain_season_end_sec = SecondsToWeekEnd(DateTime.Now);
+			res.my_rank = null;
+			res.salvation_data = new List<SalvationData>();
+			return res;
+		}
+
+		// Seconds from now to the start of next Monday.
+		static int SecondsToWeekEnd(DateTime now)
+		{
+			int days = ((int)DayOfWeek.Monday - (int)now.DayOfWeek + 7) % 7;
+			DateTime end = now.Date.AddDays(days == 0 ? 7 : days);
+			return (int)(end - now).TotalSeconds;
+		}
 	}
 }

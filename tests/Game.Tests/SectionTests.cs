@@ -36,9 +36,9 @@ namespace Game.Tests
 				("ViewLoginEvent", c => c.loginEvent), ("ViewLeteGift", c => c.leteGift), ("ViewAltar", c => c.altar),
 				("ViewDungeon", c => c.dungeon), ("ViewPlunder", c => c.plunder), ("ViewMine", c => c.mine),
 				("ViewCatacomb", c => c.catacomb), ("ViewRefinery", c => c.refinery), ("ViewTemple", c => c.temple),
-				("ViewGateOfEco", c => c.gateOfEco), ("ViewCrack", c => c.crack), ("ViewWorldBoss worldBossTask", c => c.worldBoss),
+				("ViewGateOfEco", c => c.gateOfEco), ("ViewCrack", c => c.crack),
 				("ViewDespair", c => c.despair), ("ViewBlackmarket", c => c.blackMarket), ("ViewSalvation", c => c.salvation),
-				("ViewBloodMemory", c => c.bloodMemory), ("ViewCollectBooks", c => c.collectBooks),
+				("ViewBloodMemory", c => c.bloodMemory), ("ViewCollectBooks", c => c.collectBooks), ("ViewWorldBoss worldBossTask", c => c.worldBoss),
 			};
 			var failures = new List<string>();
 			foreach (var (view, section) in sections)
