@@ -101,7 +101,8 @@ namespace Ire.Host
 			Sections.Build(scene);
 		}
 
-		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button),
+		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button, a tab's list
+		// on its scroll panel),
 		// which they take in their Awake: a script's placeholder gets one too.
 		static void Control(Type type, GameObject placeholder)
 		{
@@ -109,6 +110,8 @@ namespace Ire.Host
 				return;
 			if (typeof(ButtonDataBinding).IsAssignableFrom(type))
 				placeholder.AddComponent<dfButton>();
+			else if (typeof(TabControl).IsAssignableFrom(type))
+				placeholder.AddComponent<dfScrollPanel>();
 			else
 				placeholder.AddComponent<dfPanel>();
 		}

@@ -47,6 +47,9 @@ namespace GameServer
 		// Plunder: the taunt the character leaves its victims, and the other players' buildings it is plundering (none yet).
 		public byte PlunderMessage;
 		public List<ExpeditionInfo> Plunders = new List<ExpeditionInfo>();
+		// Despair: the floor reached (0: none yet) and the souls earned there.
+		public int DespairFloor;
+		public int DespairSoul;
 
 		// The buildings with the time left of their runs, as of now.
 		public List<ExpeditionInfo> RunExpeditions(DateTime now)

@@ -53,6 +53,7 @@ namespace GameServer
 			Add<Req_CrackList>(CrackList);
 			Add<Req_GetSalvationList>(GetSalvationList);
 			Add<Req_GetPlunder>(GetPlunder);
+			Add<Req_GetDespairList>(GetDespairList);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -57,6 +57,24 @@ namespace GameServer
 			return res;
 		}
 
+		// The floor the character reached and its souls, in its league (the salvation one); the season runs to the end of
+		// the week; no try made and no rank yet.
+		ResponseBase GetDespairList(Session session, Req_GetDespairList req)
+		{
+			Account account = Character(session);
+			if (account == null)
+				return Refuse();
+
+			Res_GetDespairList res = new Res_GetDespairList();
+			res.floor_status = account.DespairFloor;
+			res.soul_point = account.DespairSoul;
+			res.try_count = 0;
+			res.league_type = account.SalvationLeague;
+			res.remaind_sec = SecondsToWeekEnd(DateTime.Now);
+			res.my_rank = 0;
+			return res;
+		}
+
 		// Seconds from now to the start of next Monday.
 		static int SecondsToWeekEnd(DateTime now)
 		{
