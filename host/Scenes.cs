@@ -18,6 +18,8 @@ namespace Ire.Host
 		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null)
 		{
 			Engine.Reset();
+			// A start is a new launch: the game's settings are read again from the data folder (InitGUI).
+			GameCore.IsInitialized = false;
 			if (persistentFolder != null)
 				Engine.PersistentFolder = persistentFolder;
 			if (dataFolder != null)
@@ -88,6 +90,8 @@ namespace Ire.Host
 		// engine's placeholders for them are made beside it, so they are moved under it as the scene holds them.
 		static void Wire(string scene)
 		{
+			if (scene == "Camp")
+				OptionSection.Build(UnityEngine.Object.FindObjectOfType<Option>());
 			foreach (Section section in UnityEngine.Object.FindObjectsOfType<Section>())
 			{
 				if (section.root == null || section.root.transform.parent != section.transform)
@@ -98,6 +102,8 @@ namespace Ire.Host
 						child.SetParent(section.root.transform, false);
 				}
 			}
+			foreach (Option option in UnityEngine.Object.FindObjectsOfType<Option>())
+				DeviceLinkPanels.Build(option.link);
 			Sections.Build(scene);
 		}
 

@@ -35,6 +35,8 @@ namespace GameServer
 		public List<MyAchievementData> Achievements = new List<MyAchievementData>();
 		public List<CharacterBuff> Buffs = new List<CharacterBuff>();
 		public MyPushAgreeData Push = new MyPushAgreeData();
+		// The game language the device last told (Req_OptionControl's language_type, a GameLanguage).
+		public int Language;
 		// The camp's buildings (mine, catacomb, refinery, temple, gate of eco): level and expedition state.
 		public List<ExpeditionInfo> Expeditions = new List<ExpeditionInfo>();
 		public Dictionary<int, DateTime> ExpeditionStarts = new Dictionary<int, DateTime>();
@@ -68,6 +70,11 @@ namespace GameServer
 		public int AttendCount;
 		public int LeteCount;
 		public DateTime LastLoginDay;
+
+		// The code another device gives in to log into this account (empty while none is asked for), and the
+		// keys of the devices (or SNS ids) that were linked to it so.
+		public string CertCode = string.Empty;
+		public List<string> LinkedKeys = new List<string>();
 
 		public Account(string deviceKey)
 		{

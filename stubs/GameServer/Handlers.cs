@@ -39,6 +39,7 @@ namespace GameServer
 					accounts[pair.Key] = pair.Value;
 					lastCharacterSn = Math.Max(lastCharacterSn, pair.Value.CharacterSn);
 				}
+				LinkDevices();
 			}
 
 			Add<Req_CheckVersion>(CheckVersion);
@@ -49,6 +50,10 @@ namespace GameServer
 			Add<Req_Campzone>(Campzone);
 			Add<Req_Worldzone>(Worldzone);
 			Add<Req_GetMyQuestList>(GetMyQuestList);
+			Add<Req_DeviceCertCode>(DeviceCertCode);
+			Add<Req_AddDevice>(AddDevice);
+			Add<Req_OptionControl>(OptionControl);
+			Add<Req_CharacternameChange>(CharacternameChange);
 			Add<Req_GetDungeonList>(GetDungeonList);
 			Add<Req_CrackList>(CrackList);
 			Add<Req_GetSalvationList>(GetSalvationList);
