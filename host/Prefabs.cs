@@ -17,6 +17,17 @@ namespace Ire.Host
 				Popup(template, name);
 			else if (path.StartsWith("Player/") && name == "Dummy")
 				Dummy(template, path.Split('/')[1]);
+			else
+				Sections.Prefab(path, template);
+		}
+
+		// The folders of the game's pictures (textures); everything else a path names is a prefab.
+		static readonly string[] PictureFolders = { "UI/Section/", "UI/Monster/", "UI/NPC/", "UI/Plunder/", "UI/Dungeon/",
+			"UI/HUD/PlunderIcon/", "Item/Textures/", "Monster/Textures/" };
+
+		public static Type AssetType(string path)
+		{
+			return PictureFolders.Any(folder => path.StartsWith(folder)) ? typeof(Texture2D) : null;
 		}
 
 		// A weapon type's lobby figure (DummySpawner loads "Player/<ItemType>/Dummy"): the body with its animator, the

@@ -31,6 +31,7 @@ namespace Ire.Host
 				.Concat(AdditiveScenes).ToArray();
 			Engine.SceneBuilder = Build;
 			Engine.PrefabBuilder = Prefabs.Build;
+			Engine.AssetTypeOf = Prefabs.AssetType;
 			Engine.PlaceholderBuilder = Control;
 			Engine.SceneLoaded -= Wire;
 			Engine.SceneLoaded += Wire;

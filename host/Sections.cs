@@ -9,12 +9,17 @@ namespace Ire.Host
 	/// </summary>
 	public static class Sections
 	{
+		// The world boss the camp's world map shows (SystemData_WorldBoss).
+		const int WorldBoss = 600001;
+
 		public static void Build(string scene)
 		{
 			if (scene != "Camp")
 				return;
 			CampMgr camp = UnityEngine.Object.FindObjectOfType<CampMgr>();
 			Dungeon(camp.dungeon);
+			// The world map's world boss stands for the scene's boss.
+			camp.worldBossTask.bossIndex = WorldBoss;
 		}
 
 		// The dungeon map: an area tab per area, three dungeon slots (title, boss picture, opening price) a tap opens.
@@ -31,8 +36,31 @@ namespace Ire.Host
 			}
 		}
 
+		// The slots the sections instantiate (their prefabs under "UI/Camp/").
+		public static void Prefab(string path, GameObject template)
+		{
+			switch (path)
+			{
+			case "UI/Camp/DropItem":
+				// An item a quest drops: icon, rarity frame, name, grade and step; a tap shows the item.
+				template.AddComponent<dfPanel>();
+				template.AddComponent<ButtonDataBinding>();
+				Control<dfSprite>(template, "Icon");
+				Control<dfSprite>(template, "IconBack");
+				Control<dfLabel>(template, "Name");
+				Control<dfLabel>(template, "Grade");
+				Control<dfLabel>(template, "Step");
+				break;
+			}
+		}
+
 		// A named control under a panel.
 		static T Control<T>(dfControl parent, string name) where T : dfControl
+		{
+			return Control<T>(parent.gameObject, name);
+		}
+
+		static T Control<T>(GameObject parent, string name) where T : dfControl
 		{
 			GameObject child = new GameObject(name);
 			child.transform.SetParent(parent.transform, false);

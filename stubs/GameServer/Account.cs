@@ -52,6 +52,8 @@ namespace GameServer
 		// Despair: the floor reached (0: none yet) and the souls earned there.
 		public int DespairFloor;
 		public int DespairSoul;
+		// World bosses: the grade the character fights each at (index -> grade; a boss not fought yet is at its lowest).
+		public Dictionary<int, int> WorldBossGrades = new Dictionary<int, int>();
 
 		// The buildings with the time left of their runs, as of now.
 		public List<ExpeditionInfo> RunExpeditions(DateTime now)

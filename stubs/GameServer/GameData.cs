@@ -91,6 +91,19 @@ namespace GameServer
 			return list;
 		}
 
+		// The world bosses (SystemData_WorldBoss) and the lowest grade of each.
+		public System.Collections.Generic.SortedDictionary<int, int> WorldBosses()
+		{
+			var bosses = new System.Collections.Generic.SortedDictionary<int, int>();
+			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_WorldBoss"))
+			{
+				int index = (int?)row["Index"] ?? 0, grade = (int?)row["BossGrade"] ?? 0, known;
+				if (!bosses.TryGetValue(index, out known) || grade < known)
+					bosses[index] = grade;
+			}
+			return bosses;
+		}
+
 		// An enum field as written in the JSON: its number or its name.
 		static T Enum<T>(JsonNode value) where T : struct
 		{

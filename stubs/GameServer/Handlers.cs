@@ -59,6 +59,7 @@ namespace GameServer
 			Add<Req_GetSalvationList>(GetSalvationList);
 			Add<Req_GetPlunder>(GetPlunder);
 			Add<Req_GetDespairList>(GetDespairList);
+			Add<Req_GetWorldboss>(GetWorldboss);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
@@ -191,11 +192,13 @@ namespace GameServer
 			res.issalvationsseasonend = false;
 			res.eco_expedition = 0;
 			// The character's buildings (their first runs start with the first look at the world), with the time their
-			// runs have left; no world boss is up, no blood memory season is open, no bloody day runs.
+			// runs have left; every world boss is up until the day ends; no blood memory season is open, no bloody day runs.
 			if (account.Expeditions.Count == 0)
 				account.Expeditions = data.FirstExpeditions();
 			res.expedition_list = account.RunExpeditions(DateTime.Now);
 			res.worldboss_list = new List<WorldBossDataRow>();
+			foreach (int boss in data.WorldBosses().Keys)
+				res.worldboss_list.Add(new WorldBossDataRow { index = boss, remain_sec = (int)(DateTime.Now.Date.AddDays(1) - DateTime.Now).TotalSeconds });
 			res.bm_index = 0;
 			res.bm_status = NoBloodMemorySeason;
 			res.bm_remain_sec = 0;

@@ -75,6 +75,26 @@ namespace GameServer
 			return res;
 		}
 
+		// The grade the character fights the boss at (its lowest until a clear raises it); no clear at that grade yet, no
+		// free level-down waiting.
+		ResponseBase GetWorldboss(Session session, Req_GetWorldboss req)
+		{
+			Account account = Character(session);
+			int lowest;
+			if (account == null || !data.WorldBosses().TryGetValue(req.boss_index, out lowest))
+				return Refuse();
+
+			int grade;
+			if (!account.WorldBossGrades.TryGetValue(req.boss_index, out grade))
+				grade = lowest;
+			Res_GetWorldboss res = new Res_GetWorldboss();
+			res.boss_grade = (byte)grade;
+			res.boss_top_grade = (byte)grade;
+			res.clear_count = 0;
+			res.remain_free_level_down_sec = 0;
+			return res;
+		}
+
 		// Seconds from now to the start of next Monday.
 		static int SecondsToWeekEnd(DateTime now)
 		{

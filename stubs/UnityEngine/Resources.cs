@@ -14,9 +14,11 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
 
+		// An untyped load finds what the path holds: a picture (the host names picture folders) or a prefab.
 		public static Object Load(string path)
 		{
-			return Load(path, typeof(Object));
+			Type asset = Engine.AssetTypeOf != null ? Engine.AssetTypeOf(path) : null;
+			return Load(path, asset ?? typeof(Object));
 		}
 
 		public static Object Load(string path, Type systemTypeInstance)

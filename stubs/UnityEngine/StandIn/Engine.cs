@@ -55,6 +55,9 @@ namespace UnityEngine.StandIn
 		/// <summary>Fills a prefab the project does not ship (path, blank template); the host sets it, as it builds scenes.</summary>
 		public static Action<string, GameObject> PrefabBuilder;
 
+		/// <summary>The type of asset an untyped Resources.Load of the path finds (e.g. Texture2D for a picture), or null for a prefab; the host sets it.</summary>
+		public static Func<string, Type> AssetTypeOf;
+
 		/// <summary>Readies a placeholder object before a component of the given type is put on it (e.g. the control a GUI script stands on); the host sets it.</summary>
 		public static Action<Type, GameObject> PlaceholderBuilder;
 
