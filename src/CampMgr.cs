@@ -893,10 +893,14 @@ namespace Ire
 		#endregion
 
 		#region Arena
+		// 아레나 서버 목록: 닫기 버튼과 뒤로 가기로 닫는다.
 		public void ViewArenaServerList()
 		{
 			arenaServerList.IsVisible = true;
+			arenaServerList.BringToFront();
 			escape = CloseArenaServerList;
+			close_action = CloseArenaServerList;
+			close.IsVisible = true;
 		}
 
 		public void CloseArenaServerList()
@@ -907,6 +911,10 @@ namespace Ire
 			arenaServerList.IsVisible = false;
 			if (escape == (System.Action)CloseArenaServerList)
 				escape = null;
+			if (close_action == (System.Action)CloseArenaServerList)
+				close_action = null;
+			if (cur_section == null)
+				close.IsVisible = false;
 		}
 
 		public void ClickArena()
