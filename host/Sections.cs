@@ -18,6 +18,9 @@ namespace Ire.Host
 				return;
 			CampMgr camp = UnityEngine.Object.FindObjectOfType<CampMgr>();
 			Dungeon(camp.dungeon);
+			// The buildings, bosses and events stand on the world map, shown when the camp goes to the world.
+			foreach (TaskViewer viewer in UnityEngine.Object.FindObjectsOfType<TaskViewer>())
+				viewer.transform.SetParent(camp.world.transform, false);
 			// The world map's world boss stands for the scene's boss.
 			camp.worldBossTask.bossIndex = WorldBoss;
 		}
