@@ -19,6 +19,8 @@ namespace BMNet
 		JAIL_BROKEN_USER = 131,
 		USE_CONSUMABLE_FAIL = 308,
 		TIME_OVER = 324,
+		// a shop product bought up to its limit, or a black-market ware already sold
+		SOLD_OUT = 401,
 		// 901 and above: an in-app purchase was refused
 		PURCHASE_FAIL = 901,
 		GUILD_JOINED = 1106,

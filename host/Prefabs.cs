@@ -15,6 +15,7 @@ namespace Ire.Host
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (path.StartsWith("UI/") && name.EndsWith("Popup"))
 				Popup(template, name);
+			ShopScreens.Prefab(path, template);
 		}
 
 		// A popup (PopupMgr loads "UI/<PopupType>Popup"): a panel carrying the popup's script, with its

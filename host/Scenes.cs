@@ -66,6 +66,7 @@ namespace Ire.Host
 				break;
 			case "Camp":
 				Root<CampMgr>("CampMgr");
+				ShopScreens.Build();
 				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":

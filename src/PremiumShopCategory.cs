@@ -11,5 +11,6 @@ namespace Ire
 		WASTELAND,
 		ACT,
 		TEMPLE,
+		BLACKMARKET,		// 수상한 인물의 상점 (탭 없음)
 	}
 }

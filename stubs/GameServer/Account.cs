@@ -5,7 +5,7 @@ using BMNet;
 
 namespace GameServer
 {
-	public class Account
+	public partial class Account
 	{
 		// What a new character starts with.
 		public const int StartGold = 1000;

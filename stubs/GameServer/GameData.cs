@@ -7,7 +7,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-	public class GameData
+	public partial class GameData
 	{
 		readonly string folder;
 

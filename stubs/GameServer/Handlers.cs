@@ -49,6 +49,11 @@ namespace GameServer
 			Add<Req_Campzone>(Campzone);
 			Add<Req_Worldzone>(Worldzone);
 			Add<Req_GetMyQuestList>(GetMyQuestList);
+			Add<Req_MyShopInfo>(MyShopInfo);
+			Add<Req_PremiumShopBuyItem>(PremiumShopBuyItem);
+			Add<Req_InAppPurchase>(InAppPurchase);
+			Add<Req_BlackMarketList>(BlackMarketList);
+			Add<Req_BlackMarketRefresh>(BlackMarketRefresh);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
