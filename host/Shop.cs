@@ -149,9 +149,11 @@ namespace Ire.Host
 			}
 		}
 
-		// An item's slot: icon first (the reward screens play their effect on the first child), then its texts.
+		// An item's slot: its appearing tween (the reward screens "Play" it), its icon first (they put their effect
+		// on the first child), then its texts.
 		static void ItemSlot(GameObject go)
 		{
+			go.AddComponent<dfTweenGroup>();
 			Child<dfSprite>(go, "Icon");
 			Child<dfSprite>(go, "IconBack");
 			Child<dfLabel>(go, "Name");
