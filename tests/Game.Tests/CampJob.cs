@@ -20,6 +20,8 @@ namespace Game.Tests
 		{
 			url = server.Start(0);
 			person = new Commands(screen);
+			// A new start in this process: the game core loads its settings again, as in a new process.
+			Ire.GameCore.IsInitialized = false;
 			Scenes.Start(url, folder);
 			person.Wait(3f);
 			person.Call("CreateCharacterGUI.SetName", "Hero");
