@@ -77,6 +77,11 @@ namespace Game.Tests
 			Assert.Contains("gem: 200", shown);
 			Assert.Contains("mileage: 100", shown);
 			Assert.Empty(AndroidInAppPurchaseManager.Client.Inventory.Purchases);
+
+			// "Receive" finds nothing paid and not yet consumed: its button stays hidden.
+			Do("call CampMgr.ViewShop");
+			Assert.Contains("Name: Gold pack", Commands.VisibleTexts());
+			Assert.DoesNotContain(Commands.VisibleTexts(), line => line.StartsWith("paymentButton"));
 		}
 
 		[Fact]
