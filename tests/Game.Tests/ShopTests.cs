@@ -79,6 +79,7 @@ namespace Game.Tests
 			Assert.Empty(AndroidInAppPurchaseManager.Client.Inventory.Purchases);
 
 			// "Receive" finds nothing paid and not yet consumed: its button stays hidden.
+			Do("click OK");
 			Do("call CampMgr.ViewShop");
 			Assert.Contains("Name: Gold pack", Commands.VisibleTexts());
 			Assert.DoesNotContain(Commands.VisibleTexts(), line => line.StartsWith("paymentButton"));
