@@ -67,11 +67,6 @@ namespace GameServer
 			return Enum<RewardType>(value);
 		}
 
-		public static ItemCategory CategoryOf(JsonNode value)
-		{
-			return Enum<ItemCategory>(value);
-		}
-
 		public static ItemType ItemTypeOf(JsonNode value)
 		{
 			return Enum<ItemType>(value);
