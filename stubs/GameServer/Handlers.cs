@@ -66,6 +66,11 @@ namespace GameServer
 			Add<Req_DisAssembleItem>(DisAssembleItem);
 			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
 			Add<Req_SetInventorySlot>(SetInventorySlot);
+			Add<Req_MyShopInfo>(MyShopInfo);
+			Add<Req_PremiumShopBuyItem>(PremiumShopBuyItem);
+			Add<Req_InAppPurchase>(InAppPurchase);
+			Add<Req_BlackMarketList>(BlackMarketList);
+			Add<Req_BlackMarketRefresh>(BlackMarketRefresh);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -42,7 +42,7 @@ namespace GameServer
 			post.post_type = type;
 			post.day_count = day;
 			post.target_character_name = string.Empty;
-			RewardType reward = GameData.RewardTypeOf(row);
+			RewardType reward = GameData.RewardTypeOf(row["RewardType"]);
 			// An item is attached as itself; other rewards by their kind.
 			post.attach_type = (int)(reward == RewardType.ITEM ? RewardType.EQUIPMENT : reward);
 			post.attach_item_index = (int?)row["RewardIndex"] ?? 0;
@@ -200,7 +200,7 @@ namespace GameServer
 
 			mine.grade++;
 			Res_GetAchieveReward res = new Res_GetAchieveReward();
-			res.item = Grant(account, GameData.RewardTypeOf(row), (int?)row["RewardIndex"] ?? 0, (int?)row["RewardAmount"] ?? 0);
+			res.item = Grant(account, GameData.RewardTypeOf(row["RewardType"]), (int?)row["RewardIndex"] ?? 0, (int?)row["RewardAmount"] ?? 0);
 			res.remain_gem = account.Gem;
 			res.remain_gold = account.Gold;
 			res.remain_bone = account.Bone;
