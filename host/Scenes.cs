@@ -72,6 +72,8 @@ namespace Ire.Host
 				// they read, the viewer one that runs no quest.
 				Root<CharacterViewerMgr>("CharacterViewerMgr");
 				Root<CampMgr>("CampMgr");
+				BarracksScene.Build(UnityEngine.Object.FindObjectOfType<CampMgr>());
+				ShopScreens.Build();
 				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":
@@ -105,6 +107,7 @@ namespace Ire.Host
 			}
 			foreach (Option option in UnityEngine.Object.FindObjectsOfType<Option>())
 				DeviceLinkPanels.Build(option.link);
+			Mail.Build(scene);
 			Sections.Build(scene);
 		}
 
@@ -144,7 +147,7 @@ namespace Ire.Host
 
 		System.Collections.IEnumerator Apply()
 		{
-			while (WebController.Instance == null)
+			while (WebController.Instance != web)
 				yield return null;
 			if (!string.IsNullOrEmpty(Scenes.ServerUrl))
 				web.SetServer(Scenes.ServerUrl);

@@ -5,7 +5,7 @@ using BMNet;
 
 namespace GameServer
 {
-	public class Account
+	public partial class Account
 	{
 		// What a new character starts with.
 		public const int StartGold = 1000;
@@ -68,6 +68,9 @@ namespace GameServer
 			return Expeditions;
 		}
 
+		// The server's clock (a try may set it forward to pass a day).
+		public static Func<DateTime> Clock = () => DateTime.Now;
+
 		// Attendance days and the returning-player gift step, and the day of the last login.
 		public int AttendCount;
 		public int LeteCount;
@@ -104,19 +107,22 @@ namespace GameServer
 			Push = new MyPushAgreeData { push_all = true, push_night = true };
 			AttendCount = 1;
 			LeteCount = 1;
-			LastLoginDay = DateTime.Now.Date;
+			LastLoginDay = Clock().Date;
 
 			AddItem(weaponIndex, (int)weapon, 1).item_state = 1;
 		}
 
-		// Counts today's login: true the first time on a new day (and the attendance goes up a day).
+		// Counts today's login: true the first time on a new day (the attendance goes up a day, and the gift step
+		// until it is past its last day).
 		public bool LoginToday()
 		{
-			DateTime today = DateTime.Now.Date;
+			DateTime today = Clock().Date;
 			if (LastLoginDay == today)
 				return false;
 			LastLoginDay = today;
 			AttendCount++;
+			if (LeteCount <= LeteGiftDays)
+				LeteCount++;
 			return true;
 		}
 

@@ -54,6 +54,23 @@ namespace GameServer
 			Add<Req_AddDevice>(AddDevice);
 			Add<Req_OptionControl>(OptionControl);
 			Add<Req_CharacternameChange>(CharacternameChange);
+			Add<Req_PostList>(PostList);
+			Add<Req_PostAttachReceive>(PostAttachReceive);
+			Add<Req_UpdateAchieve>(UpdateAchieve);
+			Add<Req_GetAchieveReward>(GetAchieveReward);
+			Add<Req_CollectionList>(CollectionList);
+			Add<Req_CollectionSuccess>(CollectionSuccess);
+			Add<Req_ItemChange>(ItemChange);
+			Add<Req_ItemLock>(ItemLock);
+			Add<Req_ItemSell>(ItemSell);
+			Add<Req_DisAssembleItem>(DisAssembleItem);
+			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
+			Add<Req_SetInventorySlot>(SetInventorySlot);
+			Add<Req_MyShopInfo>(MyShopInfo);
+			Add<Req_PremiumShopBuyItem>(PremiumShopBuyItem);
+			Add<Req_InAppPurchase>(InAppPurchase);
+			Add<Req_BlackMarketList>(BlackMarketList);
+			Add<Req_BlackMarketRefresh>(BlackMarketRefresh);
 			Add<Req_GetDungeonList>(GetDungeonList);
 			Add<Req_CrackList>(CrackList);
 			Add<Req_GetSalvationList>(GetSalvationList);
@@ -131,10 +148,11 @@ namespace GameServer
 
 			account.CreateCharacter(++lastCharacterSn, req.character_name, weapon, data.StartingWeapon(weapon),
 				data.FirstSlot("SystemData_InventorySlot", 1), Math.Max(1, data.FirstSlot("SystemData_PresetSlot", 1)));
+			SendDayMails(account);
 
 			Res_CharacterCreate res = new Res_CharacterCreate();
 			res.character_data = account.CharacterData();
-			res.achievement_list = account.Achievements;
+			res.achievement_list = AchievementList(account);
 			res.strore_key = string.Empty;
 			return res;
 		}
@@ -146,9 +164,9 @@ namespace GameServer
 				return Refuse();
 
 			Res_GetMyCharacterData res = new Res_GetMyCharacterData();
-			res.is_today_first_login = account.LoginToday();
+			res.is_today_first_login = FirstLoginOfDay(account);
 			res.character_data = account.CharacterData();
-			res.achievement_list = account.Achievements;
+			res.achievement_list = AchievementList(account);
 			res.strore_key = string.Empty;
 			res.push_data = account.Push;
 			res.ad_count = 0;
