@@ -105,6 +105,8 @@ namespace GameServer
 					return row;
 			}
 			return null;
+		}
+
 		// The camp's buildings a new character has (SystemData_Expedition): each building at its first level, its first run
 		// (PlayTime seconds) just started.
 		public System.Collections.Generic.List<ExpeditionInfo> FirstExpeditions()
