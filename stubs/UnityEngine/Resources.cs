@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources (Unity engine): the project ships no Resources assets, so Load gives a blank placeholder of the asked type named after the path.
 //
-// A GameObject (or Object) asked for is an inactive-template GameObject (a prefab: nothing on it runs until it is instantiated);
+// A GameObject (or Object) asked for is an inactive-template GameObject (a prefab: nothing on it runs until it is instantiated),
+// unless the host says the path names a picture (Engine.AssetTypeOf): then an untyped load gives that asset type;
 // a component type is such a template carrying that component; a ScriptableObject or other asset type is a new blank one.
 // The same path and type give the same placeholder until UnloadUnusedAssets.
 using System;

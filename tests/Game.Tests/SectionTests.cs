@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Ire;
+using Ire.Host;
 using Xunit;
 
 namespace Game.Tests
@@ -42,7 +43,8 @@ namespace Game.Tests
 			CampMgr camp = CampMgr.Instance;
 			var sections = new List<(string view, Func<bool> shows)>
 			{
-				("ViewBarracks", () => Shows(camp.barracks)), ("ViewPostBox", () => Shows(camp.postBox)),
+				("ViewBarracks", () => Shows(camp.barracks)), ("ViewShop", () => Shows(camp.shop)),
+				("ViewEventShop", () => Shows(camp.shop)), ("ViewPostBox", () => Shows(camp.postBox)),
 				("ViewOption", () => Shows(camp.option)), ("ViewFriends", () => Shows(camp.friends)),
 				("ViewGuild", () => GuildGUI.Instance != null && GuildGUI.Instance.panel.IsVisible),
 				("ViewAchievement", () => Shows(camp.achievement)), ("ViewGuide", () => camp.CurSection == camp.guide),
@@ -52,7 +54,8 @@ namespace Game.Tests
 				("ViewCatacomb", () => Shows(camp.catacomb)), ("ViewRefinery", () => Shows(camp.refinery)),
 				("ViewTemple", () => Shows(camp.temple)), ("ViewGateOfEco", () => Shows(camp.gateOfEco)),
 				("ViewCrack", () => Shows(camp.crack)), ("ViewWorldBoss worldBossTask", () => Shows(camp.worldBoss)),
-				("ViewDespair", () => Shows(camp.despair)), ("ViewSalvation", () => Shows(camp.salvation)),
+				("ViewDespair", () => Shows(camp.despair)), ("ViewBlackmarket", () => Shows(camp.blackMarket)),
+				("ViewSalvation", () => Shows(camp.salvation)), ("ViewCollectBooks", () => Shows(camp.collectBooks)),
 				("ViewArenaServerList", () => camp.arenaServerList.IsVisible),
 			};
 			foreach (var (view, shows) in sections)
@@ -64,17 +67,10 @@ namespace Game.Tests
 				Assert.Null(camp.CurSection);
 			}
 
-			// Sections whose data the server doesn't give yet (shop, black market, collection books) or that have no
-			// season open (blood memory) show the code's refusal, a toast, and the camp is back.
-			foreach (string view in new[] { "ViewShop", "ViewEventShop", "ViewBlackmarket", "ViewBloodMemory", "ViewCollectBooks" })
-			{
-				Do("call CampMgr." + view);
-				if (!camp.close.IsVisible)
-					Assert.True(camp.toast.IsVisible, view + " refused");
-				if (camp.CurSection != null)
-					Do("call CampMgr.OnClickClose");
-				Assert.Null(camp.CurSection);
-			}
+			// No blood memory season is open: the code's own toast, and the section closes itself.
+			Do("call CampMgr.ViewBloodMemory");
+			Assert.Contains("toast: No season is open now.", Commands.VisibleTexts());
+			Assert.Null(camp.CurSection);
 			Assert.DoesNotContain("Exception", errors.ToString());
 		}
 	}
