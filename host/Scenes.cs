@@ -31,6 +31,7 @@ namespace Ire.Host
 				.Concat(AdditiveScenes).ToArray();
 			Engine.SceneBuilder = Build;
 			Engine.PrefabBuilder = Prefabs.Build;
+			Engine.AssetTypeOf = Prefabs.AssetType;
 			Engine.PlaceholderBuilder = Control;
 			Engine.SceneLoaded -= Wire;
 			Engine.SceneLoaded += Wire;
@@ -67,8 +68,12 @@ namespace Ire.Host
 				Root<LoadingGUI>("LoadingGUI");
 				break;
 			case "Camp":
+				// The lobby and preview figures are characters (MoveController): the camp holds the game manager
+				// they read, the viewer one that runs no quest.
+				Root<CharacterViewerMgr>("CharacterViewerMgr");
 				Root<CampMgr>("CampMgr");
 				BarracksScene.Build(UnityEngine.Object.FindObjectOfType<CampMgr>());
+				ShopScreens.Build();
 				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":
@@ -103,10 +108,12 @@ namespace Ire.Host
 			foreach (Option option in UnityEngine.Object.FindObjectsOfType<Option>())
 				DeviceLinkPanels.Build(option.link);
 			Mail.Build(scene);
+			Sections.Build(scene);
 			Arena.Build(scene);
 		}
 
-		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button),
+		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button, a tab's list
+		// on its scroll panel),
 		// which they take in their Awake: a script's placeholder gets one too.
 		static void Control(Type type, GameObject placeholder)
 		{
@@ -114,6 +121,8 @@ namespace Ire.Host
 				return;
 			if (typeof(ButtonDataBinding).IsAssignableFrom(type))
 				placeholder.AddComponent<dfButton>();
+			else if (typeof(TabControl).IsAssignableFrom(type))
+				placeholder.AddComponent<dfScrollPanel>();
 			else
 				placeholder.AddComponent<dfPanel>();
 		}

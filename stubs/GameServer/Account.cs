@@ -37,6 +37,36 @@ namespace GameServer
 		public MyPushAgreeData Push = new MyPushAgreeData();
 		// The game language the device last told (Req_OptionControl's language_type, a GameLanguage).
 		public int Language;
+		// The camp's buildings (mine, catacomb, refinery, temple, gate of eco): level and expedition state.
+		public List<ExpeditionInfo> Expeditions = new List<ExpeditionInfo>();
+		public Dictionary<int, DateTime> ExpeditionStarts = new Dictionary<int, DateTime>();
+		// The dungeons the character has opened (none until one is opened).
+		public List<DungeonListData> Dungeons = new List<DungeonListData>();
+		// The time cracks the character opened or was shared (none until one is opened).
+		public List<CrackData> Cracks = new List<CrackData>();
+		// The salvation (corrupt hunt) league the character plays in (SalvationLeagueType: 1 bronze, the first).
+		public byte SalvationLeague = 1;
+		// Plunder: the taunt the character leaves its victims, and the other players' buildings it is plundering (none yet).
+		public byte PlunderMessage;
+		public List<ExpeditionInfo> Plunders = new List<ExpeditionInfo>();
+		// Despair: the floor reached (0: none yet) and the souls earned there.
+		public int DespairFloor;
+		public int DespairSoul;
+		// World bosses: the grade the character fights each at (index -> grade; a boss not fought yet is at its lowest).
+		public Dictionary<int, int> WorldBossGrades = new Dictionary<int, int>();
+
+		// The buildings with the time left of their runs, as of now.
+		public List<ExpeditionInfo> RunExpeditions(DateTime now)
+		{
+			foreach (ExpeditionInfo info in Expeditions)
+			{
+				DateTime start;
+				if (!ExpeditionStarts.TryGetValue(info.expedition_index, out start))
+					ExpeditionStarts[info.expedition_index] = start = now;
+				info.remain_sec = Math.Max(0, info.total_sec - (int)(now - start).TotalSeconds);
+			}
+			return Expeditions;
+		}
 
 		// The server's clock (a try may set it forward to pass a day).
 		public static Func<DateTime> Clock = () => DateTime.Now;

@@ -33,11 +33,6 @@ namespace GameServer
 			return result;
 		}
 
-		public static RewardType RewardTypeOf(JsonNode row)
-		{
-			return Enum<RewardType>(row["RewardType"]);
-		}
-
 		// The collection book row of that index and grade, or null.
 		public JsonNode Collection(int index, int grade)
 		{

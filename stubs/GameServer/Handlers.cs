@@ -66,6 +66,17 @@ namespace GameServer
 			Add<Req_DisAssembleItem>(DisAssembleItem);
 			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
 			Add<Req_SetInventorySlot>(SetInventorySlot);
+			Add<Req_MyShopInfo>(MyShopInfo);
+			Add<Req_PremiumShopBuyItem>(PremiumShopBuyItem);
+			Add<Req_InAppPurchase>(InAppPurchase);
+			Add<Req_BlackMarketList>(BlackMarketList);
+			Add<Req_BlackMarketRefresh>(BlackMarketRefresh);
+			Add<Req_GetDungeonList>(GetDungeonList);
+			Add<Req_CrackList>(CrackList);
+			Add<Req_GetSalvationList>(GetSalvationList);
+			Add<Req_GetPlunder>(GetPlunder);
+			Add<Req_GetDespairList>(GetDespairList);
+			Add<Req_GetWorldboss>(GetWorldboss);
 			Add<Req_ArenaData>(ArenaData);
 			Add<Req_ArenaEnd>(ArenaEnd);
 		}
@@ -200,9 +211,14 @@ namespace GameServer
 			Res_Worldzone res = new Res_Worldzone();
 			res.issalvationsseasonend = false;
 			res.eco_expedition = 0;
-			// No building is out on an expedition, no world boss is up, no blood memory season is open, no bloody day runs.
-			res.expedition_list = new List<ExpeditionInfo>();
+			// The character's buildings (their first runs start with the first look at the world), with the time their
+			// runs have left; every world boss is up until the day ends; no blood memory season is open, no bloody day runs.
+			if (account.Expeditions.Count == 0)
+				account.Expeditions = data.FirstExpeditions();
+			res.expedition_list = account.RunExpeditions(DateTime.Now);
 			res.worldboss_list = new List<WorldBossDataRow>();
+			foreach (int boss in data.WorldBosses().Keys)
+				res.worldboss_list.Add(new WorldBossDataRow { index = boss, remain_sec = (int)(DateTime.Now.Date.AddDays(1) - DateTime.Now).TotalSeconds });
 			res.bm_index = 0;
 			res.bm_status = NoBloodMemorySeason;
 			res.bm_remain_sec = 0;
