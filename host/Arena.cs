@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Ire.Host
 {
@@ -33,13 +34,49 @@ namespace Ire.Host
 		const float InviteDelay = 30f;
 		const float ReadyCount = 5f;
 
+		// The match levels the room loads by their quest's index: friendship (1 against 1) and deathmatch ones.
+		static readonly string[] FriendshipLevels = { "250000", "250001" };
+		static readonly string[] DeathmatchLevels = { "250003", "250004" };
+
 		public static void Build(string scene)
 		{
-			if (scene != "Camp")
-				return;
-			CampMgr camp = CampMgr.Instance;
-			ServerList(camp.arenaServerList);
-			Section(camp.arena);
+			if (scene == "Init")
+			{
+				// the levels are scenes of the build
+				Engine.SceneNames = Engine.SceneNames.Concat(FriendshipLevels).Concat(DeathmatchLevels).ToArray();
+			}
+			else if (scene == "Camp")
+			{
+				CampMgr camp = CampMgr.Instance;
+				ServerList(camp.arenaServerList);
+				Section(camp.arena);
+			}
+			else if (FriendshipLevels.Contains(scene))
+				Match<FriendShipMatchMgr, PvPHUD>(1);
+			else if (DeathmatchLevels.Contains(scene))
+				Match<DeathMatchMgr, DeathmatchHUD>(3);
+		}
+
+		// A match level: the camera, the mode's HUD with its chat, the teams' spawners and the mode's match manager (whose own
+		// placeholder is the local player's spawner). The player's figure (Player/<type>/Player) is not built here, so no
+		// local player spawns and the camera is a plain one: its CameraMan would follow that player.
+		static void Match<TMgr, THud>(int seats) where TMgr : NetMatchMgr where THud : PlayerHUD
+		{
+			var camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			new GameObject("ChatUI").AddComponent<ChatUI>();	// the chat the HUD holds
+			new GameObject("PlayerHUD").AddComponent<THud>();
+			var blue = new NetPlayerSpawner[seats];
+			var red = new NetPlayerSpawner[seats];
+			for (int i = 0; i < seats; i++)
+			{
+				blue[i] = new GameObject("BlueSpawner" + (i + 1)).AddComponent<NetPlayerSpawner>();
+				red[i] = new GameObject("RedSpawner" + (i + 1)).AddComponent<NetPlayerSpawner>();
+			}
+			var manager = new GameObject("GameMgr").AddComponent<TMgr>();
+			manager.blueTeamSpawners = blue;
+			manager.redTeamSpawners = red;
 		}
 
 		// The list panel's script, and its row prefab: name, ping and the button that goes to the arena.

@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Ire;
 using Ire.Host;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -130,6 +132,23 @@ namespace Game.Tests
 			Assert.DoesNotContain("labelPreviewChat: Hero: hello ****", Commands.VisibleTexts());
 			Do("click chat");
 			Assert.Contains(Commands.VisibleTexts(), t => t.EndsWith(": Hero: hello ****"));
+		}
+	
+		[Fact]
+		public void AMatchAloneWaitsForTheOtherPlayerAndLeavesAfterItsMinute()
+		{
+			Lobby();
+			Do("click btFriendship");
+			// the countdown's end (it needs even teams: a second player, which never arrives here)
+			var room = UnityEngine.Object.FindObjectOfType<HUDState_ArenaRoom>();
+			typeof(HUDState_ArenaRoom).GetMethod("OnNextScene", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(room, new object[] { null });
+			Do("wait 3");
+			Assert.Equal("250000", SceneManager.GetActiveScene().name);
+			Assert.Contains("== popup PVPWAIT: Waiting for the other players... 60", screen.ToString());
+
+			Do("wait 60");
+			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
+			Assert.True(PhotonNetwork.inRoom);
 		}
 	}
 }
