@@ -22,7 +22,7 @@ namespace GameServer
 			return res;
 		}
 
-		// A match's result: the win or loss counted, and the match type's reward (its win or lose amount of the reward
+		// A match's result: the achievements' progress and the win or loss counted, and the match type's reward (its win or lose amount of the reward
 		// item, no more than what today's limit leaves) given; the reward entry answered with the count given.
 		ResponseBase ArenaEnd(Session session, Req_ArenaEnd req)
 		{
@@ -32,6 +32,7 @@ namespace GameServer
 			if (account == null || row == null || limit == null || data.Item(GameData.Int(row, "RewardIndex")) == null)
 				return Refuse();
 
+			UpdateAchievements(account, req.achieve_update_datas);
 			if (req.is_win)
 				account.ArenaWins++;
 			else

@@ -171,16 +171,22 @@ namespace GameServer
 			if (account == null)
 				return Refuse();
 
+			Res_UpdateAchieve res = new Res_UpdateAchieve();
+			res.achieves = UpdateAchievements(account, req.update_datas);
+			return res;
+		}
+
+		// Counts the achievements' progress the client sends (of their current grade); the account's list.
+		List<MyAchievementData> UpdateAchievements(Account account, List<AchievementUpdateData> updates)
+		{
 			List<MyAchievementData> list = AchievementList(account);
-			foreach (AchievementUpdateData update in req.update_datas ?? new List<AchievementUpdateData>())
+			foreach (AchievementUpdateData update in updates ?? new List<AchievementUpdateData>())
 			{
 				MyAchievementData mine = list.FirstOrDefault(a => a.index == update.index);
 				if (mine != null && mine.grade == update.grade)
 					mine.count = Math.Max(mine.count, update.count);
 			}
-			Res_UpdateAchieve res = new Res_UpdateAchieve();
-			res.achieves = list;
-			return res;
+			return list;
 		}
 
 		// The reward of a completed grade not yet taken: the grade's reward is granted and the achievement goes to the next grade.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Ire;
@@ -149,6 +150,23 @@ namespace Game.Tests
 			Do("wait 60");
 			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
 			Assert.True(PhotonNetwork.inRoom);
+		}
+	
+		[Fact]
+		public void MatchesGiveArenaCoinsUpToTheDaysLimit()
+		{
+			object answer = null;
+			for (int i = 0; i < 6; i++)
+			{
+				answer = null;
+				WebController.Instance.RequestArenaEnd(true, BMNet.MatchType.Arena_Death_Large, new List<Achievement>(), res => answer = res);
+				Do("wait 1");
+			}
+			// five wins of 20 coins reach the day's 100: the sixth gives none
+			Assert.Equal(0, ((BMNet.Res_ArenaEnd)answer).get_item.get_item_count);
+			Assert.Equal(100, ((BMNet.Res_ArenaEnd)answer).get_item.item_count);
+			Lobby();
+			Assert.Contains("labelArenaCoins: 0 / 100", Commands.VisibleTexts());
 		}
 	}
 }
