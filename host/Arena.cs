@@ -7,10 +7,10 @@ using UnityEngine.StandIn;
 namespace Ire.Host
 {
 	/// <summary>
-	/// What the camp scene holds for the arena: the arena server list (one row per arena server the game
-	/// knows) and the arena section (the HUD states connecting, lobby, create room and room, with the
-	/// connector that receives the network's callbacks), as the scene wires them; and the arena servers'
-	/// addresses, a setting like the game server's.
+	/// What the scenes hold for the arena: in the camp, the arena server list (one row per arena server the
+	/// game knows) and the arena section (the HUD states connecting, lobby, create room and room, with the
+	/// connector that receives the network's callbacks), as the scene wires them; the match levels; and the
+	/// arena servers' addresses, a setting like the game server's.
 	/// </summary>
 	public static class Arena
 	{
@@ -92,7 +92,7 @@ namespace Ire.Host
 				state.panel = panel;
 				state.buttonSelect.name = "select";
 				state.buttonSelect.Text = "Select";
-				Bind(state.buttonSelect, state, "GotoArena");
+				Prefabs.Bind(state.buttonSelect, "Click", state, "GotoArena");
 			}
 			control.goArenaServerPanel = row;
 		}
@@ -100,11 +100,8 @@ namespace Ire.Host
 		// The arena section: the HUD states under its root, all reaching the one connector.
 		static void Section(Section arena)
 		{
-			GameObject root = arena.root;
-			var connector = new GameObject("ArenaConnector").AddComponent<ArenaConnector>();
-			connector.transform.SetParent(root.transform, false);
-			var hud = new GameObject("HudMng").AddComponent<HudMng>();
-			hud.transform.SetParent(root.transform, false);
+			var connector = Prefabs.Child<ArenaConnector>(arena.root, "ArenaConnector");
+			var hud = Prefabs.Child<HudMng>(arena.root, "HudMng");
 
 			var connecting = State<HUDState_ArenaConnecting>(hud, connector);
 			connecting.labelConnect.Text = "Connecting";
@@ -126,9 +123,7 @@ namespace Ire.Host
 		// named as the person sees them (the field's name without "m_"), its connector the section's one.
 		static T State<T>(HudMng hud, ArenaConnector connector) where T : HUDState
 		{
-			var go = new GameObject(typeof(T).Name);
-			go.transform.SetParent(hud.transform, false);
-			T state = go.AddComponent<T>();
+			T state = Prefabs.Child<T>(hud.gameObject, typeof(T).Name);
 			FieldInfo field = typeof(T).GetField("m_netConnector");
 			UnityEngine.Object.DestroyImmediate(((Component)field.GetValue(state)).gameObject);
 			field.SetValue(state, connector);
@@ -168,10 +163,7 @@ namespace Ire.Host
 		// and the kick and information buttons.
 		static ArenaPlayerSlot Slot(GameObject parent, string name)
 		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			go.AddComponent<dfPanel>();
-			var slot = go.AddComponent<ArenaPlayerSlot>();
+			var slot = Prefabs.Child<dfPanel>(parent, name).gameObject.AddComponent<ArenaPlayerSlot>();
 			Into(slot.panelEmpty, slot.buttonMove);
 			Text(slot.buttonMove, "Move");
 			Into(slot.panelFilled, slot.spriteGuildFlag, slot.labelGuildName, slot.labelLevelAndName, slot.spriteCreator,
@@ -188,8 +180,8 @@ namespace Ire.Host
 		// A head sprite of the optimized room view, with the name label under it.
 		static dfSprite Head(GameObject parent, string name)
 		{
-			var head = Child<dfSprite>(parent, name);
-			Child<dfLabel>(head.gameObject, "name");
+			var head = Prefabs.Child<dfSprite>(parent, name);
+			Prefabs.Child<dfLabel>(head.gameObject, "name");
 			head.IsVisible = false;
 			return head;
 		}
@@ -201,16 +193,16 @@ namespace Ire.Host
 			Into(chat.panelChat, chat.scrollListChat);
 			chat.panelChat.IsVisible = false;
 			chat.labelPreviewChat.IsVisible = false;
-			Bind(Child<dfButton>(chat.gameObject, "chat"), chat, "ToggleChatting");
-			var send = Child<dfButton>(chat.gameObject, "send");
+			Prefabs.Bind(Prefabs.Child<dfButton>(chat.gameObject, "chat"), "Click", chat, "ToggleChatting");
+			var send = Prefabs.Child<dfButton>(chat.gameObject, "send");
 			send.Text = "Send";
-			Bind(send, chat.textboxChat, "OnSubmit");
+			Prefabs.Bind(send, "Click", chat.textboxChat, "OnSubmit");
 		}
 
 		// A button with its data binding, as HUDState.StHUDButton holds them.
 		static HUDState.StHUDButton Button(GameObject parent, string name)
 		{
-			var button = Child<dfButton>(parent, name);
+			var button = Prefabs.Child<dfButton>(parent, name);
 			return new HUDState.StHUDButton { button = button, bind = button.gameObject.AddComponent<ButtonDataBinding>() };
 		}
 
@@ -235,22 +227,6 @@ namespace Ire.Host
 		{
 			foreach (Component control in controls)
 				control.transform.SetParent(panel.transform, false);
-		}
-
-		// A binding of the scene: the source's Click calls the target's method.
-		static void Bind(dfControl source, Component target, string method)
-		{
-			var binding = source.gameObject.AddComponent<dfEventBinding>();
-			binding.DataSource = new dfComponentMemberInfo { Component = source, MemberName = "Click" };
-			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
-			binding.Bind();
-		}
-
-		static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			var child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent<T>();
 		}
 	}
 }

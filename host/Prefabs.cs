@@ -67,7 +67,7 @@ namespace Ire.Host
 		}
 
 		// A binding of the prefab: the source's event calls the target's method.
-		static void Bind(Component source, string sourceEvent, Component target, string method)
+		internal static void Bind(Component source, string sourceEvent, Component target, string method)
 		{
 			var binding = source.gameObject.AddComponent<dfEventBinding>();
 			binding.DataSource = new dfComponentMemberInfo { Component = source, MemberName = sourceEvent };
@@ -86,7 +86,7 @@ namespace Ire.Host
 				?? typeof(Popup);
 		}
 
-		static T Child<T>(GameObject parent, string name) where T : Component
+		internal static T Child<T>(GameObject parent, string name) where T : Component
 		{
 			var child = new GameObject(name);
 			child.transform.SetParent(parent.transform, false);
