@@ -113,13 +113,13 @@ namespace BMNet
 
 		// supplies
 		Supplies = 41,
-		TYPE_EXPENDABLE_FOOD = 42,
-		TYPE_EXPENDABLE_WARP = 43,
 		TYPE_EXPENDABLE_CONUMABLE = 44,
 		TYPE_EXPENDABLE_ACTIVE = 45,
 		TYPE_TRANSCENDENCE_MATERIAL = 46,
 		UpgradeStone_Weapon = 47,
+		TYPE_EXPENDABLE_FOOD = UpgradeStone_Weapon,
 		UpgradeStone_Armor = 48,
+		TYPE_EXPENDABLE_WARP = UpgradeStone_Armor,
 		SKILLEXPUPITEM = 49,
 		UPGRADEVARIABLE = 50,
 		Material = 51,

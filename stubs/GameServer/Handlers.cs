@@ -66,6 +66,19 @@ namespace GameServer
 			Add<Req_DisAssembleItem>(DisAssembleItem);
 			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
 			Add<Req_SetInventorySlot>(SetInventorySlot);
+			Add<Req_ItemUpgrade>(ItemUpgrade);
+			Add<Req_ItemEnchantReg>(ItemEnchantReg);
+			Add<Req_ItemEnchantDel>(ItemEnchantDel);
+			Add<Req_BuyShardSlot>(BuyShardSlot);
+			Add<Req_BuyLimitShardSlot>(BuyLimitShardSlot);
+			Add<Req_RecipeUnlockedList>(RecipeUnlockedList);
+			Add<Req_RecipeUnlock>(RecipeUnlock);
+			Add<Req_ComposeItem>(ComposeItem);
+			Add<Req_ItemMaterialBuy>(ItemMaterialBuy);
+			Add<Req_ChangeItemSkill>(ChangeItemSkill);
+			Add<Req_BounsReset>(BounsReset);
+			Add<Req_BonusPassiveUpgrade>(BonusPassiveUpgrade);
+			Add<Req_ItemTranscendence>(ItemTranscendence);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
