@@ -1500,7 +1500,8 @@ namespace Ire
         private void OnGetUnlockRecipes<T>(T data)
         {
             Res_RecipeUnlockedList res = data as Res_RecipeUnlockedList;
-            Player.Instance.unlocked_recipes = res.recipe_indexes;
+            if (res != null)
+                Player.Instance.unlocked_recipes = res.recipe_indexes;
 
             SetComposeData();
         }
