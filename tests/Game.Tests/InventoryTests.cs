@@ -7,18 +7,17 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The barracks jobs: Hero's account is given items on the server, the game starts again to load them,
+	// A barracks job: Hero's account is given items on the server, the game starts again to load them,
 	// and a person works the barracks (CampMgr.ViewBarracks) by taps.
-	[Collection("Engine")]
-	public class InventoryTests : CampJob
+	public abstract class BarracksJob : CampJob
 	{
-		GameServer.Account Account
+		protected GameServer.Account Account
 		{
 			get { return server.Handlers.Accounts.Single(); }
 		}
 
 		// The account gets the items (index, count), then the game starts again and opens the barracks.
-		void Barracks(params int[] items)
+		protected void Barracks(params int[] items)
 		{
 			for (int i = 0; i < items.Length; i += 2)
 				Account.AddItem(items[i], 0, items[i + 1]);
@@ -26,7 +25,7 @@ namespace Game.Tests
 			Do("call CampMgr.ViewBarracks");
 		}
 
-		void Restart()
+		protected void Restart()
 		{
 			Scenes.Start(url, folder);
 			person.Wait(3f);
@@ -34,10 +33,16 @@ namespace Game.Tests
 			person.Wait(3f);
 		}
 
-		bool Shows(string text)
+		protected bool Shows(string text)
 		{
 			return Commands.VisibleTexts().Any(line => line.Contains(text));
 		}
+	}
+
+	// The barracks jobs.
+	[Collection("Engine")]
+	public class InventoryTests : BarracksJob
+	{
 
 		[Fact]
 		public void EquippingAWeaponRaisesAttackAndIsKept()
