@@ -117,13 +117,7 @@ namespace GameServer
 					AddCurrency(account, (string)row["Localize"], amount);
 					return new InventoryData { item_index = index, item_count = amount, get_item_count = amount, items_skill = new List<SkillData>(), items_socket = new List<SocketData>() };
 				}
-				InventoryData stack = ((int?)row["MaxCount"] ?? 1) > 1 ? account.Inventory.FirstOrDefault(i => i.item_index == index) : null;
-				if (stack == null)
-					stack = account.AddItem(index, (int)GameData.Type(row), amount);
-				else
-					stack.item_count += amount;
-				stack.get_item_count = amount;
-				return stack;
+				return Give(account, index, amount);
 			case RewardType.money:
 			case RewardType.MINING:
 				account.Gold += amount;
