@@ -77,6 +77,19 @@ namespace GameServer
 			Add<Req_GetPlunder>(GetPlunder);
 			Add<Req_GetDespairList>(GetDespairList);
 			Add<Req_GetWorldboss>(GetWorldboss);
+			Add<Req_ItemUpgrade>(ItemUpgrade);
+			Add<Req_ItemEnchantReg>(ItemEnchantReg);
+			Add<Req_ItemEnchantDel>(ItemEnchantDel);
+			Add<Req_BuyShardSlot>(BuyShardSlot);
+			Add<Req_BuyLimitShardSlot>(BuyLimitShardSlot);
+			Add<Req_RecipeUnlockedList>(RecipeUnlockedList);
+			Add<Req_RecipeUnlock>(RecipeUnlock);
+			Add<Req_ComposeItem>(ComposeItem);
+			Add<Req_ItemMaterialBuy>(ItemMaterialBuy);
+			Add<Req_ChangeItemSkill>(ChangeItemSkill);
+			Add<Req_BounsReset>(BounsReset);
+			Add<Req_BonusPassiveUpgrade>(BonusPassiveUpgrade);
+			Add<Req_ItemTranscendence>(ItemTranscendence);
 			Add<Req_ArenaData>(ArenaData);
 			Add<Req_ArenaEnd>(ArenaEnd);
 		}
