@@ -209,7 +209,7 @@ namespace Ire
 
 		private static bool IsArenaInvite(UserMessage msg)
 		{
-			return (msg.CustomType == "ARENAINVITE" || msg.CustomType == "DEATHMATCHINVITE") && string.IsNullOrEmpty(msg.Data) == false && msg.Data.Contains("|");
+			return msg.CustomType == "ARENAINVITE" || msg.CustomType == "DEATHMATCHINVITE";
 		}
 
 		/// <summary>
