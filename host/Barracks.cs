@@ -108,7 +108,7 @@ namespace Ire.Host
 			return screen;
 		}
 
-		static dfPanel Hidden(GameObject parent, string name)
+		internal static dfPanel Hidden(GameObject parent, string name)
 		{
 			var panel = Child<dfPanel>(parent, name);
 			panel.IsVisible = false;
@@ -116,7 +116,7 @@ namespace Ire.Host
 		}
 
 		// The script's control fields not wired yet: controls of that type, named after the field, under the panel.
-		static void Parts(Component script, dfControl panel)
+		internal static void Parts(Component script, dfControl panel)
 		{
 			foreach (var field in script.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
 			{
@@ -130,7 +130,7 @@ namespace Ire.Host
 		}
 
 		// A tap on the control calls the method, as the scene's event binding does.
-		static void Bind(dfControl control, Component target, string method)
+		internal static void Bind(dfControl control, Component target, string method)
 		{
 			var binding = control.gameObject.AddComponent<dfEventBinding>();
 			binding.DataSource = new dfComponentMemberInfo { Component = control, MemberName = "Click" };
@@ -139,7 +139,7 @@ namespace Ire.Host
 
 		// A tab strip (carrying its TabController) with its tabs, and the tab pages beside it: scroll lists
 		// whose tab script the page function adds, returning the tab's name.
-		static TabController Tabs(dfPanel parent, string name, int count, Func<dfScrollPanel, int, string> page)
+		internal static TabController Tabs(dfPanel parent, string name, int count, Func<dfScrollPanel, int, string> page)
 		{
 			var strip = Child<dfTabstrip>(parent.gameObject, name);
 			var pages = Child<dfPanel>(parent.gameObject, name + "Pages");
@@ -199,7 +199,7 @@ namespace Ire.Host
 		// A row: its root control (with a ButtonDataBinding when tapping it does something) and its parts,
 		// "Name:kind" where kind is L (label), S (sprite), P (panel) or B (button), then B for a binding or the number of
 		// sprites the part holds.
-		static void Row<T>(GameObject template, bool binding, params string[] parts) where T : dfControl
+		internal static void Row<T>(GameObject template, bool binding, params string[] parts) where T : dfControl
 		{
 			template.AddComponent<T>().Size = new Vector2(100, 100);
 			if (binding)
@@ -226,7 +226,7 @@ namespace Ire.Host
 			}
 		}
 
-		static T Child<T>(GameObject parent, string name) where T : Component
+		internal static T Child<T>(GameObject parent, string name) where T : Component
 		{
 			return (T)Child(parent, name, typeof(T));
 		}

@@ -17,6 +17,7 @@ namespace Ire.Host
 				Popup(template, name);
 			Mail.Prefab(path, template);
 			BarracksScene.Prefab(path, template);
+			Social.Prefab(path, template);
 		}
 
 		// A popup (PopupMgr loads "UI/<PopupType>Popup"): a panel carrying the popup's script, with its

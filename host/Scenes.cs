@@ -69,6 +69,7 @@ namespace Ire.Host
 			case "Camp":
 				Root<CampMgr>("CampMgr");
 				BarracksScene.Build(UnityEngine.Object.FindObjectOfType<CampMgr>());
+				Social.Build(UnityEngine.Object.FindObjectOfType<CampMgr>());
 				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":

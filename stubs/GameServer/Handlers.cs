@@ -66,6 +66,15 @@ namespace GameServer
 			Add<Req_DisAssembleItem>(DisAssembleItem);
 			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
 			Add<Req_SetInventorySlot>(SetInventorySlot);
+			Add<Req_FriendList>(FriendList);
+			Add<Req_FriendRecommendList>(FriendRecommendList);
+			Add<Req_FriendSearch>(FriendSearch);
+			Add<Req_FriendRequest>(FriendRequest);
+			Add<Req_FriendRequestList>(FriendRequestList);
+			Add<Req_FriendAccept>(FriendAccept);
+			Add<Req_FriendDel>(FriendDel);
+			Add<Req_GetOtherCharacterData>(GetOtherCharacterData);
+			Add<Req_FriendSummonReset>(FriendSummonReset);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
@@ -122,6 +131,7 @@ namespace GameServer
 				accounts.Add(key, account);
 			}
 			session.Account = account;
+			online.Add(key);
 
 			Res_Login res = new Res_Login();
 			res.character_sn = account.CharacterSn;
@@ -155,6 +165,8 @@ namespace GameServer
 			Res_GetMyCharacterData res = new Res_GetMyCharacterData();
 			res.is_today_first_login = FirstLoginOfDay(account);
 			res.character_data = account.CharacterData();
+			res.character_data.guild_name = GuildName(account);
+			res.character_data.guild_emblem = GuildEmblem(account);
 			res.achievement_list = AchievementList(account);
 			res.strore_key = string.Empty;
 			res.push_data = account.Push;

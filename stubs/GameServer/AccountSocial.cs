@@ -1,0 +1,81 @@
+// Stand-in for the game's server: an account's friends, the friend requests it was sent, and its guild (the guild itself is kept on its master's account), as the server keeps them.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public partial class Account
+	{
+		// The friends (their character numbers) and when each can be summoned again.
+		public List<Friend> Friends = new List<Friend>();
+
+		// The friend requests other characters sent this one, waiting for an answer.
+		public List<FriendRequest> FriendRequests = new List<FriendRequest>();
+
+		// The guild this character belongs to (0: none) and its grade there (0 master, 1 vice master, 2 member).
+		public int GuildSn;
+		public int GuildGrade;
+		// The guild whose master this character is (null otherwise): its record moves with the master's seat.
+		public Guild Guild;
+
+		public Friend FindFriend(long characterSn)
+		{
+			return Friends.Find(f => f.CharacterSn == characterSn);
+		}
+	}
+
+	public class Friend
+	{
+		public long CharacterSn;
+		public DateTime SummonDate;
+	}
+
+	public class FriendRequest
+	{
+		public long RequestSn;
+		public long FromSn;
+	}
+
+	public class Guild
+	{
+		public int GuildSn;
+		public string Name;
+		public string Introduce;
+		public string Notice = string.Empty;
+		public int Emblem;
+		public int Level = 1;
+		public int Coin;
+		public int Fame;
+		public int LimitCount;
+		// The level whose reward the members took last (Res_GuildInfo.reward_level).
+		public int RewardLevel;
+		// Whether join requests are taken (Req_GuildJoinStauts).
+		public bool JoinOpen = true;
+		public List<GuildMember> Members = new List<GuildMember>();
+		// The characters that asked to join, and when.
+		public List<GuildJoin> Joins = new List<GuildJoin>();
+		public List<GuildPost> Posts = new List<GuildPost>();
+	}
+
+	public class GuildMember
+	{
+		public long CharacterSn;
+		public int Contribution;
+		public DateTime LastAttend;
+		public DateTime LastUpdate;
+	}
+
+	public class GuildJoin
+	{
+		public long CharacterSn;
+		public DateTime Date;
+	}
+
+	public class GuildPost
+	{
+		public long PostSn;
+		public int PostType;
+		public int RewardType;
+		public int RewardCount;
+	}
+}
