@@ -171,9 +171,15 @@ namespace Ire.Host
 			slider.Value = value;
 		}
 
-		/// <summary>Types the text into the visible text box of that name, as a person does: a tap, then the text in place of what it held.</summary>
+		/// <summary>Types the text into the visible text box of that name, as a person does: a tap, then the text in place of what it held;
+		/// "keyboard" types it on the on-screen keyboard the game opens next.</summary>
 		public void TypeText(string name, string text)
 		{
+			if (name == "keyboard")
+			{
+				TouchScreenKeyboard.Typed = text;	// what the on-screen keyboard the game opens next takes
+				return;
+			}
 			dfTextbox box = VisibleControls().OfType<dfTextbox>().FirstOrDefault(c => c.name == name);
 			if (box == null || !box.DoClick())
 				throw new Exception("no visible text box " + name);

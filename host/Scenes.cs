@@ -73,7 +73,7 @@ namespace Ire.Host
 				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":
-				Root<GuildGUI>("GuildGUI");
+				Social.Guild();
 				return;
 			case "DespairUI":
 				Root<DespairUIMgr>("DespairUIMgr");

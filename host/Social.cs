@@ -83,7 +83,135 @@ namespace Ire.Host
 			info.panel.IsVisible = false;
 		}
 
-		/// <summary>The list prefabs of the friends and profile screens.</summary>
+		/// <summary>
+		/// Builds the guild scene's GuildGUI (while the scene is built): the no-guild panel (list and creation tabs) and the
+		/// guild panel (information, members, raid tabs), the buttons that switch them, and each tab's parts and screens.
+		/// </summary>
+		public static void Guild()
+		{
+			var gui = new GameObject("GuildGUI").AddComponent<GuildGUI>();
+			gui.panel = gui.gameObject.AddComponent<dfPanel>();
+			gui.listPanel = Child<dfPanel>(gui.gameObject, "listPanel");
+			gui.guildPanel = Child<dfPanel>(gui.gameObject, "guildPanel");
+			gui.listTab = List(Pane<GuildListTabControl>(gui.listPanel, "listTab"), gui.panel);
+			gui.inceptionTab = Inception(Pane<GuildInceptionTabControl>(gui.listPanel, "inceptionTab"), gui.panel);
+			gui.infoTab = Info(Pane<GuildInfoTabControl>(gui.guildPanel, "infoTab"), gui.panel);
+			gui.memberTab = Pane<GuildMemberTabControl>(gui.guildPanel, "memberTab");
+			Child<dfScrollPanel>(gui.memberTab.gameObject, "members").Height = 400;
+			gui.raidTab = Pane<GuildRaidTabControl>(gui.guildPanel, "raidTab");
+			Button(gui.listPanel, "tabList", gui, "ViewList");
+			Button(gui.listPanel, "tabCreate", gui, "ViewInception");
+			Button(gui.guildPanel, "tabInfo", gui, "ViewInfo");
+			Button(gui.guildPanel, "tabMembers", gui, "ViewMembers");
+			Button(gui.guildPanel, "tabRaid", gui, "ViewRaid");
+		}
+
+		// A tab of the guild screen: its script on a panel, hidden until GuildGUI selects it.
+		static T Pane<T>(dfPanel parent, string name) where T : GuildTabControl
+		{
+			var pane = Child<dfPanel>(parent.gameObject, name);
+			pane.IsVisible = false;
+			return pane.gameObject.AddComponent<T>();
+		}
+
+		// A button that calls the method, showing its name.
+		static dfButton Button(dfControl parent, string name, Component target, string method)
+		{
+			var button = Child<dfButton>(parent.gameObject, name);
+			button.Text = name;
+			Bind(button, target, method);
+			return button;
+		}
+
+		// A screen over the guild's tabs: its script, its controls (named after its fields) on its hidden panel.
+		static T Screen<T>(dfPanel parent, string name) where T : Component
+		{
+			var panel = Hidden(parent.gameObject, name);
+			var screen = panel.gameObject.AddComponent<T>();
+			Parts(screen, panel);
+			return screen;
+		}
+
+		// The guild list: the search box and button, the list, and the screen of another guild's members.
+		static GuildListTabControl List(GuildListTabControl tab, dfPanel gui)
+		{
+			Child<dfScrollPanel>(tab.gameObject, "guilds").Height = 400;
+			tab.text = Child<dfTextbox>(tab.gameObject, "text");
+			tab.button = Button(tab.GetComponent<dfPanel>(), "search", tab, "SearchGuildList");
+			tab.memberConfirm = Screen<GuildMemberConfirm>(gui, "guildMembers");
+			Button(tab.memberConfirm.panel, "closeMembers", tab.memberConfirm, "Colose");
+			return tab;
+		}
+
+		// The guild creation: emblem, name box, introduction (typed on the keyboard), the emblem picker and the create button.
+		static GuildInceptionTabControl Inception(GuildInceptionTabControl tab, dfPanel gui)
+		{
+			Parts(tab, tab.GetComponent<dfPanel>());
+			tab.emblemSelector = Screen<GuildEmblemSelector>(gui, "emblemSelector");
+			for (int i = 1; i <= Emblems; i++)
+				Child<dfSprite>(tab.emblemSelector.emblems.gameObject, "emblem" + i);
+			Button(tab.GetComponent<dfPanel>(), "emblem", tab, "ChangeEmblem");
+			Button(tab.GetComponent<dfPanel>(), "introduce", tab, "EnterIntroduce");
+			Button(tab.GetComponent<dfPanel>(), "create", tab, "InceptionGuild");
+			return tab;
+		}
+
+		// The emblems a guild can take.
+		const int Emblems = 3;
+
+		// The guild information: its labels and buttons, and the screens it opens (donation, join requests, ranks,
+		// rank rewards, level rewards, settlement posts, the reward confirm).
+		static GuildInfoTabControl Info(GuildInfoTabControl tab, dfPanel gui)
+		{
+			var pane = tab.GetComponent<dfPanel>();
+			tab.noticeModify = Button(pane, "noticeModify", tab, "ChangeNotice");
+			Parts(tab, pane);
+			foreach (var button in new[] { tab.guildAttendance, tab.extendButton, tab.acceptButton, tab.introduceButton, tab.leaveButton })
+				button.Text = button.name;
+			Bind(tab.guildAttendance, tab, "Attendance");
+			Bind(tab.extendButton, tab, "ExtendMemberLimit");
+			Bind(tab.acceptButton, tab, "AcceptJoin");
+			Bind(tab.introduceButton, tab, "ChangeIntroduce");
+			Bind(tab.leaveButton, tab, "Leave");
+			Button(pane, "donateButton", tab, "Donate");
+			Button(pane, "levelRewardButton", tab, "LevelReward");
+			Button(pane, "rankButton", tab, "Rank");
+			Button(pane, "rankRewardButton", tab, "RankReward");
+
+			tab.reward_confirm = Reward(gui);
+			tab.donate = Screen<DonateGuildCoin>(gui, "donate");
+			foreach (var slider in new[] { tab.donate.goldAmountSlider, tab.donate.boneAmountSlider, tab.donate.gemAmountSlider })
+				slider.MaxValue = 100;
+			Button(tab.donate.panel, "donateGold", tab.donate, "DonateByGold");
+			Button(tab.donate.panel, "donateBone", tab.donate, "DonateByBone");
+			Button(tab.donate.panel, "donateGem", tab.donate, "DonateByGem");
+			tab.accept = Screen<AcceptGuildMember>(gui, "joinRequests");
+			tab.rankConfirm = Screen<GuildRankConfirm>(gui, "ranks");
+			tab.rankRewardConfirm = Screen<GuildRankRewardConfirm>(gui, "rankRewards");
+			tab.levelRewardConfirm = Screen<GuildLevelRewardConfirm>(gui, "levelRewards");
+			tab.levelRewardConfirm.rewardConfirm = tab.reward_confirm;
+			tab.calculateConfirm = Screen<GuildCalculateRewardConfirm>(gui, "posts");
+			Button(tab.calculateConfirm.panel, "closePosts", tab.calculateConfirm, "Close");
+			foreach (var list in gui.GetComponentsInChildren<dfScrollPanel>(true))
+				list.Height = 400;
+			return tab;
+		}
+
+		// A reward confirm, hidden until it shows rewards: its list and message, and a tap on it closes it.
+		static RewardConfirm Reward(dfPanel gui)
+		{
+			var confirm = Child<RewardConfirm>(gui.gameObject, "reward_confirm");
+			confirm.panel = Hidden(confirm.gameObject, "reward");
+			confirm.list = Child<dfPanel>(confirm.panel.gameObject, "list");
+			confirm.message = Child<dfLabel>(confirm.panel.gameObject, "message");
+			confirm.message.Text = "Tap to close";
+			confirm.binding = confirm.gameObject.AddComponent<dfEventBinding>();
+			confirm.binding.DataSource = new dfComponentMemberInfo { Component = confirm.panel, MemberName = "Click" };
+			confirm.binding.DataTarget = new dfComponentMemberInfo { Component = confirm, MemberName = "Close" };
+			return confirm;
+		}
+
+		/// <summary>The list prefabs of the friends, profile and guild screens, and the guild introduction popup's buttons.</summary>
 		public static void Prefab(string path, GameObject template)
 		{
 			switch (path)
@@ -101,6 +229,42 @@ namespace Ire.Host
 				break;
 			case "UI/Camp/FriendSkill":
 				Row<dfPanel>(template, false, "Sprite:S", "Name:L");
+				break;
+			case "UI/Guild/GuildList":
+				Row<dfPanel>(template, false, "Emblem:S", "Name:L", "Condition:L", "Member:L", "Join:BB", "Members:BB");
+				Texts(template, "Join", "Members");
+				break;
+			case "UI/Guild/GuildMemberList":
+				Row<dfPanel>(template, false, "Nickname:L", "Class:L", "Contribution:L", "Date:L", "Delegate:BB", "Demotion:BB", "Expel:BB", "Info:BB");
+				Texts(template, "Delegate", "Expel", "Info");
+				break;
+			case "UI/Guild/GuildMemberList2":
+				Row<dfPanel>(template, false, "Nickname:L", "Class:L", "Contribution:L", "Date:L", "Info:BB");
+				Texts(template, "Info");
+				break;
+			case "UI/Guild/GuildJoinRequestList":
+				Row<dfPanel>(template, false, "Nickname:L", "Level:L", "Date:L", "Info:BB", "Accept:BB", "Delete:BB");
+				Texts(template, "Info", "Accept", "Delete");
+				break;
+			case "UI/Guild/GuildRankList":
+				Row<dfPanel>(template, false, "Icon:S", "Rank:L", "Emblem:S", "Guild:L", "Nickname:L", "Fame:L", "Level:L", "Member:L", "Reward:L");
+				break;
+			case "UI/Guild/GuildRankRewardList":
+				Row<dfPanel>(template, false, "Icon:S", "Rank:L", "Nickname:L", "Fame:L", "GemReward:L", "Receive:BB");
+				Texts(template, "Receive");
+				break;
+			case "UI/Guild/GuildLevelRewardList":
+				Row<dfPanel>(template, false, "Level:L", "Icon:S", "Item:L", "Fame:L", "Coin:L", "Receive:BB");
+				Texts(template, "Receive");
+				break;
+			case "UI/Guild/CalculateRewardList":
+				Row<dfPanel>(template, false, "Icon:S", "Name:L", "Title:L", "Count:L", "Button:BB");
+				Texts(template, "Button");
+				break;
+			case "UI/GUILDINTRODUCEPopup":
+				var introduce = template.GetComponent<GuildIntroducePopup>();
+				Button(template.GetComponent<dfPanel>(), "enter", introduce, "EnterIntroduce");
+				Button(template.GetComponent<dfPanel>(), "change", introduce, "ChangeIntroduce");
 				break;
 			}
 		}

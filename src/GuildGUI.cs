@@ -175,12 +175,18 @@ namespace Ire
 				return;
 
 			if (cur_tab != null)
+			{
 				cur_tab.Unselect();
+				cur_tab.GetComponent<dfControl>().IsVisible = false;
+			}
 
 			cur_tab = tab;
 
 			if (cur_tab != null)
+			{
+				cur_tab.GetComponent<dfControl>().IsVisible = true;
 				cur_tab.Select();
+			}
 		}
 	}
 }

@@ -47,8 +47,6 @@ namespace GameServer
 		public int Coin;
 		public int Fame;
 		public int LimitCount;
-		// The level whose reward the members took last (Res_GuildInfo.reward_level).
-		public int RewardLevel;
 		// Whether join requests are taken (Req_GuildJoinStauts).
 		public bool JoinOpen = true;
 		public List<GuildMember> Members = new List<GuildMember>();
@@ -63,6 +61,9 @@ namespace GameServer
 		public int Contribution;
 		public DateTime LastAttend;
 		public DateTime LastUpdate;
+		// The next character level whose guild reward this member can take, and whether the rank reward is taken.
+		public int RewardLevel = 1;
+		public bool RankRewardTaken;
 	}
 
 	public class GuildJoin

@@ -75,6 +75,28 @@ namespace GameServer
 			Add<Req_FriendDel>(FriendDel);
 			Add<Req_GetOtherCharacterData>(GetOtherCharacterData);
 			Add<Req_FriendSummonReset>(FriendSummonReset);
+			Add<Req_GuildInfo>(GuildInfo);
+			Add<Req_GuildList>(GuildList);
+			Add<Req_GuildSearch>(GuildSearch);
+			Add<Req_OtherGuildMemberList>(OtherGuildMemberList);
+			Add<Req_GuildMemberList>(GuildMemberList);
+			Add<Req_GuildCreate>(GuildCreate);
+			Add<Req_GuildJoin>(GuildJoin);
+			Add<Req_GuildJoinList>(GuildJoinList);
+			Add<Req_GuildJoinStauts>(GuildJoinStauts);
+			Add<Req_GuildPermission>(GuildPermission);
+			Add<Req_GuildNotice>(GuildNotice);
+			Add<Req_GuildExtendMember>(GuildExtendMember);
+			Add<Req_GuildAttend>(GuildAttend);
+			Add<Req_GuildCoinGive>(GuildCoinGive);
+			Add<Req_GuildLevelReward>(GuildLevelReward);
+			Add<Req_GuildRankList>(GuildRankList);
+			Add<Req_GuildRankRewardList>(GuildRankRewardList);
+			Add<Req_GuildRankGetReward>(GuildRankGetReward);
+			Add<Req_GuildPostGet>(GuildPostGet);
+			Add<Req_GuildGrade>(GuildGrade);
+			Add<Req_GuildQuit>(GuildQuit);
+			Add<Req_GuildDelete>(GuildDelete);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

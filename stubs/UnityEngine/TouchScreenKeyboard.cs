@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.TouchScreenKeyboard (Unity engine): there is no on-screen keyboard here; an opened one is cancelled at once.
+// Stand-in for UnityEngine.TouchScreenKeyboard (Unity engine): there is no on-screen keyboard here; an opened one takes the text a person typed for it beforehand (Typed), or is cancelled at once when none was.
 namespace UnityEngine
 {
 	public enum TouchScreenKeyboardType
@@ -12,11 +12,16 @@ namespace UnityEngine
 		public bool done;
 		public bool wasCanceled;
 
+		// The text the next keyboard opened takes (the host's "type keyboard TEXT"); null: the next one is cancelled.
+		public static string Typed;
+
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline)
 		{
 			TouchScreenKeyboard keyboard = new TouchScreenKeyboard();
-			keyboard.text = text;
-			keyboard.wasCanceled = true;
+			keyboard.text = Typed ?? text;
+			keyboard.done = Typed != null;
+			keyboard.wasCanceled = Typed == null;
+			Typed = null;
 			return keyboard;
 		}
 	}

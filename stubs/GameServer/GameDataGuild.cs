@@ -1,0 +1,84 @@
+// Stand-in for the game's server: the system data of guilds it reads (guild levels, member limits, rank rewards) and the player levels.
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class GameData
+	{
+		const string DefaultData = "defaultdata.telrenix";
+
+		// The row of a defaultdata table whose int field has that value, or null.
+		JsonNode Row(string asset, string field, int value)
+		{
+			foreach (JsonNode row in Rows(DefaultData, asset))
+			{
+				if ((int?)row[field] == value)
+					return row;
+			}
+			return null;
+		}
+
+		// The player level row an amount of exp reaches (the highest row past its end), or null.
+		public JsonNode PlayerByExp(long exp)
+		{
+			JsonNode last = null;
+			foreach (JsonNode row in Rows(DefaultData, "SystemData_Player"))
+			{
+				if (exp >= (long)row["Start_Exp"] && exp < (long)row["End_Exp"])
+					return row;
+				if (last == null || Int(last, "Level") < Int(row, "Level"))
+					last = row;
+			}
+			return last;
+		}
+
+		public int Level(long exp)
+		{
+			return System.Math.Max(1, Int(PlayerByExp(exp), "Level"));
+		}
+
+		public JsonNode Player(int level)
+		{
+			return Row("SystemData_Player", "Level", level);
+		}
+
+		public JsonNode GuildLevel(int level)
+		{
+			return Row("SystemData_GuildLevel", "Level", level);
+		}
+
+		// The member limit step of that limit, and the first step above it (null past the last).
+		public JsonNode MemberLimit(int limit)
+		{
+			return Row("SystemData_GuildMemberLimit", "MemberLimit", limit);
+		}
+
+		public JsonNode NextMemberLimit(int limit)
+		{
+			foreach (JsonNode row in Rows(DefaultData, "SystemData_GuildMemberLimit"))
+			{
+				if (Int(row, "MemberLimit") > limit)
+					return row;
+			}
+			return null;
+		}
+
+		// The first member limit step: a new guild's limit.
+		public int FirstMemberLimit()
+		{
+			JsonArray rows = Rows(DefaultData, "SystemData_GuildMemberLimit");
+			return rows.Count == 0 ? 0 : Int(rows[0], "MemberLimit");
+		}
+
+		// The rank reward row covering that rank, or null.
+		public JsonNode GuildRank(int rank)
+		{
+			foreach (JsonNode row in Rows(DefaultData, "SystemData_GuildRank"))
+			{
+				if (Int(row, "MinRank") <= rank && rank <= Int(row, "MaxRank"))
+					return row;
+			}
+			return null;
+		}
+	}
+}
