@@ -1,4 +1,4 @@
-// Stand-in for SendBird.GroupChannel (SendBird SDK): a members-only channel (the guild's); the service creates them, so the local user is in none until one is made.
+// Stand-in for SendBird.GroupChannel (SendBird SDK): a members-only channel (the guild's); the game server has the service put a guild's members in it, which the local service stands for by making the user's channel when the user first looks for it.
 using System.Collections.Generic;
 
 namespace SendBird
@@ -17,6 +17,13 @@ namespace SendBird
 		public override bool IsGroupChannel()
 		{
 			return true;
+		}
+
+		// The channel the game server had the service put the current user in (the game asks for it once in a guild).
+		internal static void Join(User user)
+		{
+			if (myChannels.Count == 0 && user != null)
+				myChannels.Add(new GroupChannel("guild_" + user.UserId, "Guild"));
 		}
 
 		public static GroupChannelListQuery CreateMyGroupChannelListQuery()

@@ -21,6 +21,7 @@ namespace SendBird
 			List<GroupChannel> page = new List<GroupChannel>();
 			if (hasNext)
 			{
+				GroupChannel.Join(SendBirdClient.CurrentUser);
 				foreach (GroupChannel channel in GroupChannel.myChannels)
 					if (IncludeEmpty || channel.messages.Count > 0)
 						page.Add(channel);
