@@ -127,5 +127,148 @@ namespace Game.Tests
 			Assert.Contains("Name: [color #E5BD80]Nova[/color]", Commands.VisibleTexts());	// the friends, summonable again
 			Assert.True(Account("Hero").Friends[0].SummonDate < summoned);
 		}
+	
+		// Hero founds the guild Brave from the guild screen.
+		void CreateBrave()
+		{
+			Do("call CampMgr.ViewGuild");
+			Do("click tabCreate");
+			Do("type guildName Brave");
+			Do("click create");
+		}
+
+		// Nova is in Hero's guild, as a member (as the master's acceptance leaves it).
+		void NovaJoinsBrave()
+		{
+			GameServer.Guild guild = Account("Hero").Guild;
+			GameServer.Account nova = Account("Nova");
+			guild.Members.Add(new GameServer.GuildMember { CharacterSn = nova.CharacterSn });
+			nova.GuildSn = guild.GuildSn;
+			nova.GuildGrade = 2;
+		}
+
+		[Fact]
+		public void GuildCreateBrowseSearchJoin()
+		{
+			CreateBrave();
+			Assert.Contains("gem: 50", Commands.VisibleTexts());
+			Assert.Contains("guildMembers: Members 1 / 10", Commands.VisibleTexts());
+			Assert.NotNull(Ire.ChatMgr.GetChatChannel(Ire.ChatMgr.ChannelType.Guild));
+
+			Nova();
+			Do("call CampMgr.ViewGuild");
+			Assert.Contains("Name: Brave (Master: Hero)", Commands.VisibleTexts());
+			Do("type text Bra");
+			Do("click search");
+			Do("click Members");
+			Assert.Contains("Nickname: Lv 1 Hero", Commands.VisibleTexts());
+			Do("click closeMembers");
+			Do("click Join");
+			Assert.Contains("toast: Your request to join has been sent.", Commands.VisibleTexts());
+			Do("click Join");
+			person.Wait(1f);	// the first toast's time is up
+			Assert.Contains("toast: You have already asked to join this guild.", Commands.VisibleTexts());
+
+			Hero();
+			Do("call CampMgr.ViewGuild");
+			Do("click acceptButton");
+			Assert.Contains("Nickname: Nova", Commands.VisibleTexts());
+			Do("click Accept");
+			Do("click close");
+			Assert.Contains("guildMembers: Members 2 / 10", Commands.VisibleTexts());
+			Assert.Equal(Account("Hero").GuildSn, Account("Nova").GuildSn);
+		}
+
+		[Fact]
+		public void GuildInfo()
+		{
+			Account("Hero").Exp = 38200;	// level 30, which donations need
+			Hero();
+			CreateBrave();
+			Do("type keyboard \"Raid at nine\"");
+			Do("click noticeModify");
+			Do("click introduceButton");
+			Do("type keyboard \"We fight well\"");
+			Do("click enter");
+			Do("click change");
+			Do("click guildAttendance");
+			Assert.Contains("guildPoint: (10)", Commands.VisibleTexts());
+
+			Do("click donateButton");
+			Do("drag goldAmountSlider 1");
+			Do("click donateGold");
+			Do("click close");
+			Assert.Contains("guildPoint: (15)", Commands.VisibleTexts());
+			Assert.Contains("gold: 0", Commands.VisibleTexts());
+			Account("Hero").Guild.Coin = 100;	// the coin the next member limit step costs
+			Hero();
+			Do("call CampMgr.ViewGuild");
+			Do("click extendButton");
+			Do("click OK");
+			var texts = Commands.VisibleTexts();
+			Assert.Contains("guildMembers: Members 1 / 15", texts);
+			Assert.Contains("guildNotice: Raid at nine", texts);
+			Assert.Equal("We fight well", Account("Hero").Guild.Introduce);
+			Assert.Equal(0, Account("Hero").Guild.Coin);
+		}
+
+		[Fact]
+		public void GuildRewards()
+		{
+			CreateBrave();
+			Account("Hero").Guild.Posts.Add(new GameServer.GuildPost { PostSn = 1, PostType = 4, RewardType = 3, RewardCount = 20 });
+			Hero();
+			Do("call CampMgr.ViewGuild");
+			Assert.Contains("Title: Guild rank reward", Commands.VisibleTexts());
+			Do("click Button");
+			Do("wait 2");
+			Assert.Contains("gem: 70", Commands.VisibleTexts());
+			Do("click closePosts");
+
+			Do("click levelRewardButton");
+			Do("click Receive");
+			Assert.Contains(Account("Hero").Inventory, i => i.item_index == 97001);
+			Do("click reward");	// the reward screen, shown
+
+			Do("click close");
+			Do("click rankButton");
+			Assert.Contains("Guild: Brave", Commands.VisibleTexts());
+			Do("click close");
+			Do("click rankRewardButton");
+			Do("click Receive");
+			Do("wait 2");
+			Assert.Contains("gem: 120", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void GuildMembers()
+		{
+			CreateBrave();
+			Nova();
+			NovaJoinsBrave();
+			Hero();
+			Do("call CampMgr.ViewGuild");
+			Do("click tabMembers");
+			Assert.Contains("Class #2: Member", Commands.VisibleTexts());
+			Do("click Demotion");
+			Do("click OK");
+			Assert.Contains("Class #2: Vice master", Commands.VisibleTexts());
+			Do("click Delegate");
+			Do("click OK");
+			Assert.Equal(0, Account("Nova").GuildGrade);
+			Assert.Equal(2, Account("Hero").GuildGrade);
+
+			Do("click tabInfo");
+			Do("click leaveButton");
+			Do("click OK");
+			Assert.Contains("Name: Brave (Master: Nova)", Commands.VisibleTexts());
+			Assert.Equal(0, Account("Hero").GuildSn);
+
+			Nova();
+			Do("call CampMgr.ViewGuild");
+			Do("click leaveButton");
+			Do("click OK");
+			Assert.DoesNotContain(server.Handlers.Accounts, a => a.Guild != null);
+		}
 	}
 }
