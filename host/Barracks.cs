@@ -231,7 +231,7 @@ namespace Ire.Host
 			return (T)Child(parent, name, typeof(T));
 		}
 
-		static Component Child(GameObject parent, string name, Type type)
+		internal static Component Child(GameObject parent, string name, Type type)
 		{
 			var child = new GameObject(name);
 			child.transform.SetParent(parent.transform, false);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using static Ire.Host.BarracksScene;
 
@@ -98,7 +99,7 @@ namespace Ire.Host
 			gui.infoTab = Info(Pane<GuildInfoTabControl>(gui.guildPanel, "infoTab"), gui.panel);
 			gui.memberTab = Pane<GuildMemberTabControl>(gui.guildPanel, "memberTab");
 			Child<dfScrollPanel>(gui.memberTab.gameObject, "members").Height = 400;
-			gui.raidTab = Pane<GuildRaidTabControl>(gui.guildPanel, "raidTab");
+			gui.raidTab = Raid(Pane<GuildRaidTabControl>(gui.guildPanel, "raidTab"), gui.infoTab.reward_confirm);
 			Button(gui.listPanel, "tabList", gui, "ViewList");
 			Button(gui.listPanel, "tabCreate", gui, "ViewInception");
 			Button(gui.guildPanel, "tabInfo", gui, "ViewInfo");
@@ -197,6 +198,54 @@ namespace Ire.Host
 			return tab;
 		}
 
+		// The raid tab's views (summon, progress, result, members to take, contribution), each control under the view
+		// its field name starts with, and their buttons.
+		static GuildRaidTabControl Raid(GuildRaidTabControl tab, RewardConfirm reward)
+		{
+			var pane = tab.GetComponent<dfPanel>();
+			string[] views = { "summon", "progress", "result", "member", "contribution" };
+			var panels = new System.Collections.Generic.Dictionary<string, dfPanel>();
+			foreach (string view in views)
+			{
+				panels[view] = Child<dfPanel>(pane.gameObject, view);
+				typeof(GuildRaidTabControl).GetField(view).SetValue(tab, panels[view]);
+			}
+			foreach (var field in typeof(GuildRaidTabControl).GetFields())
+			{
+				if (typeof(dfControl).IsAssignableFrom(field.FieldType) && field.GetValue(tab) == null)
+				{
+					string view = views.Where(v => field.Name.StartsWith(v)).OrderByDescending(v => v.Length).First();
+					field.SetValue(tab, Child(panels[view].gameObject, field.Name, field.FieldType));
+				}
+			}
+			Child<dfLabel>(tab.summonButton.gameObject, "price");
+			tab.progressDifficultyButton = new dfButton[3];
+			for (int i = 0; i < 3; i++)
+				tab.progressDifficultyButton[i] = Button(tab.progress, "difficulty" + (i + 1), tab, "OnDifficulty" + (i + 1));
+			tab.contributionGroup = new dfControl[6];
+			for (int i = 0; i < 6; i++)
+			{
+				tab.contributionGroup[i] = Child<dfPanel>(tab.contributionList.gameObject, "group" + (i + 1));
+				Child<dfLabel>(tab.contributionGroup[i].gameObject, "Group");
+				Child<dfLabel>(tab.contributionGroup[i].gameObject, "Reward");
+			}
+			tab.resultRewardConfirm = reward;
+			tab.summonButton.Text = "summon";
+			Bind(tab.summonButton, tab, "SummonRaidBoss");
+			tab.progressButton.Text = "members";
+			Bind(tab.progressButton, tab, "SetSummonList");
+			tab.memberButton.Text = "enter";
+			Bind(tab.memberButton, tab, "CreateGuildRaid");
+			Bind(tab.resultButton, tab, "CloseRaidBoss");
+			Button(tab.summon, "raidPrev", tab, "PrevGuildRaid");
+			Button(tab.summon, "raidNext", tab, "NextGuildRaid");
+			Button(tab.progress, "raidRanking", tab, "GetRaidRankList");
+			Button(tab.result, "resultRanking", tab, "GetRaidRankList");
+			foreach (var list in new[] { tab.summonReward, tab.progressReward, tab.memberList, tab.contributionList })
+				list.Height = 400;
+			return tab;
+		}
+
 		// A reward confirm, hidden until it shows rewards: its list and message, and a tap on it closes it.
 		static RewardConfirm Reward(dfPanel gui)
 		{
@@ -260,6 +309,19 @@ namespace Ire.Host
 			case "UI/Guild/CalculateRewardList":
 				Row<dfPanel>(template, false, "Icon:S", "Name:L", "Title:L", "Count:L", "Button:BB");
 				Texts(template, "Button");
+				break;
+			case "UI/Camp/DropItem":
+				// Also used by other screens' drop lists: built once.
+				if (template.GetComponent<dfControl>() == null)
+					Row<dfPanel>(template, true, "Icon:S", "IconBack:S", "Name:L", "Grade:L", "Step:L");
+				break;
+			case "UI/Camp/SummonRaidMemberList":
+				Row<dfPanel>(template, false, "Name:L", "Level:L", "Limit:L", "Online:S", "Summon:BB", "Info:BB");
+				Texts(template, "Info");
+				break;
+			case "UI/Guild/GuildRaidRankList":
+				Row<dfPanel>(template, false, "Rank:L", "Name:L", "Contribution:L", "Info:BB");
+				Texts(template, "Info");
 				break;
 			case "UI/GUILDINTRODUCEPopup":
 				var introduce = template.GetComponent<GuildIntroducePopup>();

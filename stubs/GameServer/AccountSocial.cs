@@ -53,6 +53,17 @@ namespace GameServer
 		// The characters that asked to join, and when.
 		public List<GuildJoin> Joins = new List<GuildJoin>();
 		public List<GuildPost> Posts = new List<GuildPost>();
+		// The raid boss summoned (null while none is).
+		public GuildRaid Raid;
+	}
+
+	public class GuildRaid
+	{
+		public int BossIndex;
+		public int Difficulty;
+		public DateTime Summoned;
+		// The damage the members' raids dealt (the raid's games, played elsewhere, add to it).
+		public long Damage;
 	}
 
 	public class GuildMember
@@ -64,6 +75,13 @@ namespace GameServer
 		// The next character level whose guild reward this member can take, and whether the rank reward is taken.
 		public int RewardLevel = 1;
 		public bool RankRewardTaken;
+		// In the raid: the points from attacking and from helping (summoned by others), the raids played, the times
+		// summoned, and whether its reward is taken.
+		public int RaidAttack;
+		public int RaidHelp;
+		public int RaidPlays;
+		public int RaidSummoned;
+		public bool RaidRewardTaken;
 	}
 
 	public class GuildJoin

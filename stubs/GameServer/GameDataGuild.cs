@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the system data of guilds it reads (guild levels, member limits, rank rewards) and the player levels.
+// Stand-in for the game's server: the system data of guilds it reads (guild levels, member limits, rank rewards, raids and their rewards) and the player levels.
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -79,6 +79,22 @@ namespace GameServer
 					return row;
 			}
 			return null;
+		}
+	
+		// The raid row of a boss at a difficulty (from 1), or null.
+		public JsonNode GuildRaid(int bossIndex, int difficulty)
+		{
+			foreach (JsonNode row in Rows(DefaultData, "SystemData_GuildRaid"))
+			{
+				if (Int(row, "RaidIndex") == bossIndex && Int(row, "Difficulty") == difficulty)
+					return row;
+			}
+			return null;
+		}
+
+		public JsonNode GuildRaidReward(int index)
+		{
+			return Row("SystemData_GuildRaidReward", "Index", index);
 		}
 	}
 }

@@ -97,6 +97,12 @@ namespace GameServer
 			Add<Req_GuildGrade>(GuildGrade);
 			Add<Req_GuildQuit>(GuildQuit);
 			Add<Req_GuildDelete>(GuildDelete);
+			Add<Req_GuildRaidInfo>(GuildRaidInfo);
+			Add<Req_GuildRaidBossSpwan>(GuildRaidBossSpwan);
+			Add<Req_GuildRaidMemberList>(GuildRaidMemberList);
+			Add<Req_GuildRaidMemberContribution>(GuildRaidMemberContribution);
+			Add<Req_GuildRaidReward>(GuildRaidReward);
+			Add<Req_GuildRaidBossEnd>(GuildRaidBossEnd);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: guilds (create, list, search, join, info, notice, extend, attend, donate, rewards, members, grades, leave, disband).
+// Stand-in for the game's server: guilds (create, list, search, join, info, notice, extend, attend, donate, rewards, members, grades, leave, disband) and the guild raid's screen (info, summon, members, contribution, reward, close).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -505,6 +505,135 @@ namespace GameServer
 			account.GuildSn = 0;
 			account.GuildGrade = 0;
 			return new Res_GuildDelete();
+		}
+	
+		// The raid's state (GuildRaidType: 0 none, 1 on, 2 beaten, 3 time over) and its row.
+		int RaidState(GuildRaid raid, out JsonNode row)
+		{
+			row = raid == null ? null : data.GuildRaid(raid.BossIndex, raid.Difficulty);
+			if (row == null)
+				return 0;
+			if (raid.Damage >= (long)row["TotalHealthPoint"])
+				return 2;
+			return Account.Clock() < raid.Summoned.AddSeconds(GameData.Int(row, "BattleEndTimer")) ? 1 : 3;
+		}
+
+		// The members by raid points (attack and help), most first.
+		static List<GuildMember> RaidRanking(Guild guild)
+		{
+			return guild.Members.OrderByDescending(m => m.RaidAttack + m.RaidHelp).ToList();
+		}
+
+		ResponseBase GuildRaidInfo(Session session, Req_GuildRaidInfo req)
+		{
+			Guild guild;
+			GuildMember member = MemberOf(Character(session), out guild);
+			if (member == null)
+				return Refuse();
+			JsonNode row;
+			int state = RaidState(guild.Raid, out row);
+			Res_GuildRaidInfo res = new Res_GuildRaidInfo();
+			res.raid_type = (byte)state;
+			res.boss_spawn = new List<GuildBossSpwanData>();
+			if (state != 0)
+			{
+				res.raid_boss_index = guild.Raid.BossIndex;
+				res.remain_play_sec = Math.Max(0, (int)(guild.Raid.Summoned.AddSeconds(GameData.Int(row, "BattleEndTimer")) - Account.Clock()).TotalSeconds);
+				res.minus_boss_hp = (int)guild.Raid.Damage;
+				res.play_count = member.RaidPlays;
+				res.attack_point = member.RaidAttack;
+				res.help_point = member.RaidHelp;
+				res.my_rank = RaidRanking(guild).IndexOf(member) + 1;
+				res.getrewad = member.RaidRewardTaken;
+			}
+			return res;
+		}
+
+		// The master or vice master summons a boss while none is up, paying its summon price in guild coins.
+		ResponseBase GuildRaidBossSpwan(Session session, Req_GuildRaidBossSpwan req)
+		{
+			bool allowed;
+			Guild guild = RunGuild(Character(session), out allowed);
+			JsonNode row = data.GuildRaid(req.boss_index, req.boss_level);
+			if (guild == null || row == null || guild.Raid != null)
+				return Refuse();
+			if (!allowed)
+				return GuildRefusal(SERVER_ERROR.GUILD_NO_AUTHORITY);
+			if (guild.Coin < GameData.Int(row, "SummonPrice"))
+				return Refuse();
+
+			guild.Coin -= GameData.Int(row, "SummonPrice");
+			guild.Raid = new GuildRaid { BossIndex = req.boss_index, Difficulty = req.boss_level, Summoned = Account.Clock() };
+			return new Res_GuildRaidBossSpwan { remain_guild_coin = guild.Coin };
+		}
+
+		// The members one can take into the raid (how often each was summoned, who is online).
+		ResponseBase GuildRaidMemberList(Session session, Req_GuildRaidMemberList req)
+		{
+			Guild guild;
+			if (MemberOf(Character(session), out guild) == null)
+				return Refuse();
+			return new Res_GuildRaidMemberList
+			{
+				mem_list = guild.Members.Select(m => new { m, a = CharacterBySn(m.CharacterSn) }).Where(x => x.a != null).Select(x => new GuildBossMemberListData
+				{
+					character_sn = x.a.CharacterSn, character_name = x.a.CharacterName, character_level = data.Level(x.a.Exp),
+					islogin = online.Contains(x.a.DeviceKey), spwan_count = x.m.RaidSummoned
+				}).ToList()
+			};
+		}
+
+		ResponseBase GuildRaidMemberContribution(Session session, Req_GuildRaidMemberContribution req)
+		{
+			Guild guild;
+			if (MemberOf(Character(session), out guild) == null)
+				return Refuse();
+			return new Res_GuildRaidMemberContribution
+			{
+				mem_list = RaidRanking(guild).Select(m => new { m, a = CharacterBySn(m.CharacterSn) }).Where(x => x.a != null).Select(x => new GuildBossMemberContributionData
+				{
+					character_sn = x.a.CharacterSn, character_name = x.a.CharacterName, character_level = data.Level(x.a.Exp),
+					grade = x.a.GuildGrade, attack_point = x.m.RaidAttack, help_point = x.m.RaidHelp
+				}).ToList()
+			};
+		}
+
+		// A beaten boss's reward, once, for a member whose points reach a reward group: the group's item for the
+		// member and its fame for the guild.
+		ResponseBase GuildRaidReward(Session session, Req_GuildRaidReward req)
+		{
+			Account account = Character(session);
+			Guild guild;
+			GuildMember member = MemberOf(account, out guild);
+			JsonNode row;
+			if (member == null || member.RaidRewardTaken || RaidState(guild.Raid, out row) != 2)
+				return Refuse();
+			JsonNode reward = data.GuildRaidReward(GameData.Int(row, "RewardIndex"));
+			int points = member.RaidAttack + member.RaidHelp;
+			int group = Enumerable.Range(1, 5).FirstOrDefault(g => points >= GameData.Int(reward, "RewardCondition_Group" + g));
+			if (group == 0)
+				return Refuse();
+
+			int item = GameData.Int(reward, "RewardItemIndex_Group" + group);
+			member.RaidRewardTaken = true;
+			guild.Fame += GameData.Int(reward, "RewardGuildFame_Group" + group);
+			return new Res_GuildRaidReward { reward_item = account.AddItem(item, (int)GameData.Type(data.Item(item)), GameData.Int(reward, "RewardItemAmount_Group" + group)) };
+		}
+
+		// Closes a raid that is over (beaten or out of time): the next boss can be summoned and the points start again.
+		ResponseBase GuildRaidBossEnd(Session session, Req_GuildRaidBossEnd req)
+		{
+			Guild guild;
+			JsonNode row;
+			if (MemberOf(Character(session), out guild) == null || RaidState(guild.Raid, out row) < 2)
+				return Refuse();
+			guild.Raid = null;
+			foreach (GuildMember member in guild.Members)
+			{
+				member.RaidAttack = member.RaidHelp = member.RaidPlays = member.RaidSummoned = 0;
+				member.RaidRewardTaken = false;
+			}
+			return new Res_GuildRaidBossEnd();
 		}
 	}
 }

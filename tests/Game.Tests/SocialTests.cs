@@ -270,5 +270,44 @@ namespace Game.Tests
 			Do("click OK");
 			Assert.DoesNotContain(server.Handlers.Accounts, a => a.Guild != null);
 		}
+	
+		[Fact]
+		public void GuildRaidScreen()
+		{
+			CreateBrave();
+			Nova();
+			NovaJoinsBrave();
+			Account("Hero").Guild.Coin = 200;
+			Hero();
+			Do("call CampMgr.ViewGuild");
+			Do("click tabRaid");
+			Assert.Contains("summonName: Ogre chief", Commands.VisibleTexts());
+			Do("click summonButton");
+			Assert.Contains("progressHPLabel: 100,000 / 100,000", Commands.VisibleTexts());
+			Assert.Equal(150, Account("Hero").Guild.Coin);
+			Do("click progressButton");
+			Assert.Contains("Name: Nova", Commands.VisibleTexts());
+			Do("click close");
+
+			GameServer.Guild guild = Account("Hero").Guild;
+			guild.Raid.Damage = 100000;	// the members' raids beat the boss
+			guild.Members[0].RaidAttack = 600;
+			Do("click tabInfo");
+			Do("click tabRaid");
+			Assert.Contains("resultTitle: Raid cleared", Commands.VisibleTexts());
+			Do("click resultRanking");
+			Assert.Contains("Contribution: 600 (0)", Commands.VisibleTexts());
+			Do("click close");
+			Do("click resultButton");
+			Assert.Contains(Account("Hero").Inventory, i => i.item_index == 96101 && i.item_count == 2);
+			Do("click reward");
+
+			guild.Raid.Summoned = DateTime.Now.AddDays(-2);	// its time is over: it can be closed
+			Do("click tabInfo");
+			Do("click tabRaid");
+			Do("click resultButton");
+			Assert.Contains("summonName: Ogre chief", Commands.VisibleTexts());
+			Assert.Null(Account("Hero").Guild.Raid);
+		}
 	}
 }
