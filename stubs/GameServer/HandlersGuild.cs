@@ -199,22 +199,21 @@ namespace GameServer
 			return new Res_GuildJoin();
 		}
 
-		// The guild of a master or vice master (the grades that run it), or null.
-		Guild RunGuild(Account account, out bool allowed)
+		// The guild a master or vice master (the grades that run it) runs; else the refusal (a member's: no authority).
+		ResponseBase Running(Session session, out Guild guild)
 		{
-			Guild guild;
-			allowed = MemberOf(account, out guild) != null && account.GuildGrade <= ViceMaster;
-			return guild;
+			Account account = Character(session);
+			if (MemberOf(account, out guild) == null)
+				return Refuse();
+			return account.GuildGrade <= ViceMaster ? null : GuildRefusal(SERVER_ERROR.GUILD_NO_AUTHORITY);
 		}
 
 		ResponseBase GuildJoinList(Session session, Req_GuildJoinList req)
 		{
-			bool allowed;
-			Guild guild = RunGuild(Character(session), out allowed);
-			if (guild == null)
-				return Refuse();
-			if (!allowed)
-				return GuildRefusal(SERVER_ERROR.GUILD_NO_AUTHORITY);
+			Guild guild;
+			ResponseBase refusal = Running(session, out guild);
+			if (refusal != null)
+				return refusal;
 			return new Res_GuildJoinList
 			{
 				invate_able = guild.JoinOpen,
@@ -227,12 +226,10 @@ namespace GameServer
 
 		ResponseBase GuildJoinStauts(Session session, Req_GuildJoinStauts req)
 		{
-			bool allowed;
-			Guild guild = RunGuild(Character(session), out allowed);
-			if (guild == null)
-				return Refuse();
-			if (!allowed)
-				return GuildRefusal(SERVER_ERROR.GUILD_NO_AUTHORITY);
+			Guild guild;
+			ResponseBase refusal = Running(session, out guild);
+			if (refusal != null)
+				return refusal;
 			guild.JoinOpen = req.status;
 			return new Res_GuildJoinStauts();
 		}
@@ -241,14 +238,14 @@ namespace GameServer
 		// guild is full or it joined another guild meanwhile.
 		ResponseBase GuildPermission(Session session, Req_GuildPermission req)
 		{
-			bool allowed;
-			Guild guild = RunGuild(Character(session), out allowed);
-			GuildJoin join = guild == null ? null : guild.Joins.Find(j => j.CharacterSn == req.target_character_sn);
+			Guild guild;
+			ResponseBase refusal = Running(session, out guild);
+			if (refusal != null)
+				return refusal;
+			GuildJoin join = guild.Joins.Find(j => j.CharacterSn == req.target_character_sn);
 			Account target = CharacterBySn(req.target_character_sn);
 			if (join == null || target == null)
 				return Refuse();
-			if (!allowed)
-				return GuildRefusal(SERVER_ERROR.GUILD_NO_AUTHORITY);
 			guild.Joins.Remove(join);
 			if (req.proc_type != 0)
 				return new Res_GuildPermission();
@@ -268,12 +265,10 @@ namespace GameServer
 		// The notice (proc_type 0) or the introduction (1), by a master or vice master.
 		ResponseBase GuildNotice(Session session, Req_GuildNotice req)
 		{
-			bool allowed;
-			Guild guild = RunGuild(Character(session), out allowed);
-			if (guild == null)
-				return Refuse();
-			if (!allowed)
-				return GuildRefusal(SERVER_ERROR.GUILD_NO_AUTHORITY);
+			Guild guild;
+			ResponseBase refusal = Running(session, out guild);
+			if (refusal != null)
+				return refusal;
 			if (req.proc_type == 0)
 				guild.Notice = req.text_value ?? string.Empty;
 			else
@@ -284,12 +279,10 @@ namespace GameServer
 		// Raises the member limit to the next step, paying the current step's guild coin.
 		ResponseBase GuildExtendMember(Session session, Req_GuildExtendMember req)
 		{
-			bool allowed;
-			Guild guild = RunGuild(Character(session), out allowed);
-			if (guild == null)
-				return Refuse();
-			if (!allowed)
-				return GuildRefusal(SERVER_ERROR.GUILD_NO_AUTHORITY);
+			Guild guild;
+			ResponseBase refusal = Running(session, out guild);
+			if (refusal != null)
+				return refusal;
 			JsonNode step = data.MemberLimit(guild.LimitCount), next = data.NextMemberLimit(guild.LimitCount);
 			if (step == null || next == null || guild.Coin < GameData.Int(step, "GuildCoin"))
 				return Refuse();
@@ -552,14 +545,12 @@ namespace GameServer
 		// The master or vice master summons a boss while none is up, paying its summon price in guild coins.
 		ResponseBase GuildRaidBossSpwan(Session session, Req_GuildRaidBossSpwan req)
 		{
-			bool allowed;
-			Guild guild = RunGuild(Character(session), out allowed);
+			Guild guild;
+			ResponseBase refusal = Running(session, out guild);
+			if (refusal != null)
+				return refusal;
 			JsonNode row = data.GuildRaid(req.boss_index, req.boss_level);
-			if (guild == null || row == null || guild.Raid != null)
-				return Refuse();
-			if (!allowed)
-				return GuildRefusal(SERVER_ERROR.GUILD_NO_AUTHORITY);
-			if (guild.Coin < GameData.Int(row, "SummonPrice"))
+			if (row == null || guild.Raid != null || guild.Coin < GameData.Int(row, "SummonPrice"))
 				return Refuse();
 
 			guild.Coin -= GameData.Int(row, "SummonPrice");
