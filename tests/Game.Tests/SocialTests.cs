@@ -180,6 +180,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFullGuildRefusesToTakeARequest()
+		{
+			CreateBrave();
+			Account("Hero").Guild.LimitCount = 1;
+			Nova();
+			Do("call CampMgr.ViewGuild");
+			Do("click Join");
+			Assert.Contains("toast: The guild is full.", Commands.VisibleTexts());
+			Assert.Empty(Account("Hero").Guild.Joins);
+		}
+
+		[Fact]
 		public void GuildInfo()
 		{
 			Account("Hero").Exp = 38200;	// level 30, which donations need
