@@ -57,18 +57,6 @@ namespace Ire.Host
 				Button(template, "Button", string.Empty);
 				Complete(template);
 				break;
-			case "UI/Camp/RewardItem":
-				// Also used by other screens' reward confirms: built once.
-				if (template.GetComponent<dfControl>() != null)
-					break;
-				template.AddComponent<dfPanel>();
-				Child<dfSprite>(template, "IconBack");
-				Child<dfSprite>(template, "Icon");
-				Child<dfLabel>(template, "Name");
-				Child<dfLabel>(template, "Grade");
-				Child<dfLabel>(template, "Step");
-				Child<dfLabel>(template, "Count");
-				break;
 			case "UI/Camp/CollectList":
 				template.AddComponent<dfPanel>().Height = SlotHeight;
 				Child<dfLabel>(template, "Name");

@@ -74,10 +74,11 @@ namespace Ire.Host
 				Root<CampMgr>("CampMgr");
 				BarracksScene.Build(UnityEngine.Object.FindObjectOfType<CampMgr>());
 				ShopScreens.Build();
+				Social.Build(UnityEngine.Object.FindObjectOfType<CampMgr>());
 				Root<ChatUI>("ChatUI");
 				break;
 			case "Guild":
-				Root<GuildGUI>("GuildGUI");
+				Social.Guild();
 				return;
 			case "DespairUI":
 				Root<DespairUIMgr>("DespairUIMgr");

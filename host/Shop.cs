@@ -114,10 +114,7 @@ namespace Ire.Host
 				Child<dfSprite>(template, "Sprite");
 				break;
 			case "UI/Camp/PremiumRewardItem":
-			case "UI/Camp/RewardItem":
-				// An item of a reward screen's list.
-				if (template.GetComponent<dfControl>() != null)
-					break;
+				// An item of the shop's reward screen.
 				template.AddComponent<dfPanel>();
 				ItemSlot(template);
 				template.AddComponent<ButtonDataBinding>();

@@ -92,6 +92,43 @@ namespace GameServer
 			Add<Req_ItemTranscendence>(ItemTranscendence);
 			Add<Req_ArenaData>(ArenaData);
 			Add<Req_ArenaEnd>(ArenaEnd);
+			Add<Req_FriendList>(FriendList);
+			Add<Req_FriendRecommendList>(FriendRecommendList);
+			Add<Req_FriendSearch>(FriendSearch);
+			Add<Req_FriendRequest>(FriendRequest);
+			Add<Req_FriendRequestList>(FriendRequestList);
+			Add<Req_FriendAccept>(FriendAccept);
+			Add<Req_FriendDel>(FriendDel);
+			Add<Req_GetOtherCharacterData>(GetOtherCharacterData);
+			Add<Req_FriendSummonReset>(FriendSummonReset);
+			Add<Req_GuildInfo>(GuildInfo);
+			Add<Req_GuildList>(GuildList);
+			Add<Req_GuildSearch>(GuildSearch);
+			Add<Req_OtherGuildMemberList>(OtherGuildMemberList);
+			Add<Req_GuildMemberList>(GuildMemberList);
+			Add<Req_GuildCreate>(GuildCreate);
+			Add<Req_GuildJoin>(GuildJoin);
+			Add<Req_GuildJoinList>(GuildJoinList);
+			Add<Req_GuildJoinStauts>(GuildJoinStauts);
+			Add<Req_GuildPermission>(GuildPermission);
+			Add<Req_GuildNotice>(GuildNotice);
+			Add<Req_GuildExtendMember>(GuildExtendMember);
+			Add<Req_GuildAttend>(GuildAttend);
+			Add<Req_GuildCoinGive>(GuildCoinGive);
+			Add<Req_GuildLevelReward>(GuildLevelReward);
+			Add<Req_GuildRankList>(GuildRankList);
+			Add<Req_GuildRankRewardList>(GuildRankRewardList);
+			Add<Req_GuildRankGetReward>(GuildRankGetReward);
+			Add<Req_GuildPostGet>(GuildPostGet);
+			Add<Req_GuildGrade>(GuildGrade);
+			Add<Req_GuildQuit>(GuildQuit);
+			Add<Req_GuildDelete>(GuildDelete);
+			Add<Req_GuildRaidInfo>(GuildRaidInfo);
+			Add<Req_GuildRaidBossSpwan>(GuildRaidBossSpwan);
+			Add<Req_GuildRaidMemberList>(GuildRaidMemberList);
+			Add<Req_GuildRaidMemberContribution>(GuildRaidMemberContribution);
+			Add<Req_GuildRaidReward>(GuildRaidReward);
+			Add<Req_GuildRaidBossEnd>(GuildRaidBossEnd);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
@@ -148,6 +185,7 @@ namespace GameServer
 				accounts.Add(key, account);
 			}
 			session.Account = account;
+			online.Add(key);
 
 			Res_Login res = new Res_Login();
 			res.character_sn = account.CharacterSn;
@@ -181,6 +219,8 @@ namespace GameServer
 			Res_GetMyCharacterData res = new Res_GetMyCharacterData();
 			res.is_today_first_login = FirstLoginOfDay(account);
 			res.character_data = account.CharacterData();
+			res.character_data.guild_name = GuildName(account);
+			res.character_data.guild_emblem = GuildEmblem(account);
 			res.achievement_list = AchievementList(account);
 			res.strore_key = string.Empty;
 			res.push_data = account.Push;
