@@ -23,6 +23,7 @@ namespace Ire.Host
 				viewer.transform.SetParent(camp.world.transform, false);
 			// The world map's world boss stands for the scene's boss.
 			camp.worldBossTask.bossIndex = WorldBoss;
+			ExpeditionScene.Build(camp);
 		}
 
 		// The dungeon map: an area tab per area, three dungeon slots (title, boss picture, opening price) a tap opens.

@@ -79,7 +79,7 @@ namespace Ire
 		}
 
 		/// <summary>
-		/// 응답으로 바뀐 탐험 정보로 교체한다
+		/// 응답으로 바뀐 탐험 정보로 갱신한다 (작업 뷰어가 들고 있는 정보도 함께 바뀌도록 값만 옮긴다)
 		/// </summary>
 		public void SetExpedition(ExpeditionInfo info)
 		{
@@ -88,9 +88,15 @@ namespace Ire
 
 			for (int i = 0, count = expeditions.Count; i < count; ++i)
 			{
-				if (expeditions[i].expedition_index == info.expedition_index)
+				ExpeditionInfo current = expeditions[i];
+				if (current.expedition_index == info.expedition_index)
 				{
-					expeditions[i] = info;
+					current.expedition_level = info.expedition_level;
+					current.expedition_status = info.expedition_status;
+					current.plunder_name = info.plunder_name;
+					current.remain_sec = info.remain_sec;
+					current.total_sec = info.total_sec;
+					current.shield_remain_sec = info.shield_remain_sec;
 					return;
 				}
 			}

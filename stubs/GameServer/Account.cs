@@ -64,6 +64,8 @@ namespace GameServer
 				if (!ExpeditionStarts.TryGetValue(info.expedition_index, out start))
 					ExpeditionStarts[info.expedition_index] = start = now;
 				info.remain_sec = Math.Max(0, info.total_sec - (int)(now - start).TotalSeconds);
+				DateTime shieldEnd;
+				info.shield_remain_sec = ShieldEnds.TryGetValue(info.expedition_index, out shieldEnd) ? Math.Max(0, (int)(shieldEnd - now).TotalSeconds) : 0;
 			}
 			return Expeditions;
 		}

@@ -77,6 +77,11 @@ namespace GameServer
 			Add<Req_GetPlunder>(GetPlunder);
 			Add<Req_GetDespairList>(GetDespairList);
 			Add<Req_GetWorldboss>(GetWorldboss);
+			Add<Req_ExpeditionEnd>(ExpeditionEnd);
+			Add<Req_ExpeditionUpgrade>(ExpeditionUpgrade);
+			Add<Req_PlunderShield>(PlunderShield);
+			Add<Req_TempleBuffAD>(TempleBuffAD);
+			Add<Req_EcoBuffBuy>(EcoBuffBuy);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
@@ -195,7 +200,7 @@ namespace GameServer
 				return Refuse();
 
 			Res_Campzone res = new Res_Campzone();
-			res.character_buff = account.Buffs;
+			res.character_buff = account.CurrentBuffs(Account.Clock());
 			res.freebuy_remind_sec = 0;
 			return res;
 		}
@@ -208,12 +213,12 @@ namespace GameServer
 
 			Res_Worldzone res = new Res_Worldzone();
 			res.issalvationsseasonend = false;
-			res.eco_expedition = 0;
+			res.eco_expedition = account.EcoBuys;
 			// The character's buildings (their first runs start with the first look at the world), with the time their
 			// runs have left; every world boss is up until the day ends; no blood memory season is open, no bloody day runs.
 			if (account.Expeditions.Count == 0)
 				account.Expeditions = data.FirstExpeditions();
-			res.expedition_list = account.RunExpeditions(DateTime.Now);
+			res.expedition_list = account.RunExpeditions(Account.Clock());
 			res.worldboss_list = new List<WorldBossDataRow>();
 			foreach (int boss in data.WorldBosses().Keys)
 				res.worldboss_list.Add(new WorldBossDataRow { index = boss, remain_sec = (int)(DateTime.Now.Date.AddDays(1) - DateTime.Now).TotalSeconds });

@@ -1,0 +1,59 @@
+// Stand-in for the game's server: an account's camp buildings as the server keeps them (runs, time shields, buffs).
+using System;
+using System.Collections.Generic;
+using BMNet;
+
+namespace GameServer
+{
+	public partial class Account
+	{
+		// When each building's time shield ends (building index -> end).
+		public Dictionary<int, DateTime> ShieldEnds = new Dictionary<int, DateTime>();
+		// When each of the character's buffs ends (buff type -> end).
+		public Dictionary<int, DateTime> BuffEnds = new Dictionary<int, DateTime>();
+		// The eco buffs bought since the gate of eco last ended.
+		public int EcoBuys;
+
+		// The building of that index, or null.
+		public ExpeditionInfo Building(int index)
+		{
+			return Expeditions.Find(e => e.expedition_index == index);
+		}
+
+		// A building's next run starts now, running the given seconds.
+		public void StartRun(ExpeditionInfo building, int seconds, DateTime now)
+		{
+			ExpeditionStarts[building.expedition_index] = now;
+			building.total_sec = seconds;
+			building.remain_sec = seconds;
+		}
+
+		// Gives a buff for that long from now: it takes the place of the same buff (the temple's blessings, 225-235, are one).
+		public CharacterBuff GiveBuff(int type, int seconds, DateTime now)
+		{
+			bool temple = type >= 225 && type <= 235;
+			Buffs.RemoveAll(b => b.type == type || (temple && b.type >= 225 && b.type <= 235));
+			foreach (int known in new List<int>(BuffEnds.Keys))
+			{
+				if (known == type || (temple && known >= 225 && known <= 235))
+					BuffEnds.Remove(known);
+			}
+			CharacterBuff buff = new CharacterBuff { type = type, remain_sec = seconds };
+			Buffs.Add(buff);
+			BuffEnds[type] = now.AddSeconds(seconds);
+			return buff;
+		}
+
+		// The character's buffs with the time they have left, as of now.
+		public List<CharacterBuff> CurrentBuffs(DateTime now)
+		{
+			foreach (CharacterBuff buff in Buffs)
+			{
+				DateTime end;
+				if (BuffEnds.TryGetValue(buff.type, out end))
+					buff.remain_sec = Math.Max(0, (int)(end - now).TotalSeconds);
+			}
+			return Buffs;
+		}
+	}
+}
