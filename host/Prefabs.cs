@@ -21,6 +21,7 @@ namespace Ire.Host
 			BarracksScene.Prefab(path, template);
 			ShopScreens.Prefab(path, template);
 			Sections.Prefab(path, template);
+			ExpeditionScene.Prefab(path, template);
 		}
 
 		// The folders of the game's pictures (textures); everything else a path names is a prefab.

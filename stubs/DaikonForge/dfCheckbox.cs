@@ -1,4 +1,4 @@
-// Stand-in for Daikon Forge's dfCheckbox (GUI plug-in): a checked state that a click toggles; a change raises CheckChanged. Nothing is drawn.
+// Stand-in for Daikon Forge's dfCheckbox (GUI plug-in): a checked state that a click toggles (or, in a radio group, sets); a change raises CheckChanged. Nothing is drawn.
 using UnityEngine;
 
 public class dfCheckbox : dfControl
@@ -7,6 +7,9 @@ public class dfCheckbox : dfControl
 
 	// The checkbox's caption.
 	public dfLabel Label;
+
+	// The control whose checkboxes form a radio group with this one (null: a plain checkbox).
+	public dfControl GroupContainer;
 
 	public event PropertyChangedEventHandler<bool> CheckChanged;
 
@@ -23,10 +26,22 @@ public class dfCheckbox : dfControl
 		}
 	}
 
-	// A click on the checkbox or on any of its parts toggles it.
+	// A click on the checkbox or on any of its parts toggles it; in a radio group it checks it and unchecks the others.
 	public override void OnClick(dfMouseEventArgs args)
 	{
-		IsChecked = !IsChecked;
+		if (GroupContainer == null)
+		{
+			IsChecked = !IsChecked;
+		}
+		else
+		{
+			foreach (dfCheckbox other in GroupContainer.GetComponentsInChildren<dfCheckbox>())
+			{
+				if (other != this && other.GroupContainer == GroupContainer)
+					other.IsChecked = false;
+			}
+			IsChecked = true;
+		}
 		base.OnClick(args);
 	}
 }

@@ -46,9 +46,8 @@ namespace GameServer
 		public List<CrackData> Cracks = new List<CrackData>();
 		// The salvation (corrupt hunt) league the character plays in (SalvationLeagueType: 1 bronze, the first).
 		public byte SalvationLeague = 1;
-		// Plunder: the taunt the character leaves its victims, and the other players' buildings it is plundering (none yet).
+		// Plunder: the taunt the character leaves its victims (the rest is kept with the buildings).
 		public byte PlunderMessage;
-		public List<ExpeditionInfo> Plunders = new List<ExpeditionInfo>();
 		// Despair: the floor reached (0: none yet) and the souls earned there.
 		public int DespairFloor;
 		public int DespairSoul;

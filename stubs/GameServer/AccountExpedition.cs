@@ -14,6 +14,17 @@ namespace GameServer
 		// The eco buffs bought since the gate of eco last ended.
 		public int EcoBuys;
 
+		// Plunder, the attacker's side: the character (its number) whose building of each kind it plunders, and the loot
+		// it takes there (what the building had made when the plunder began); the building fought for now (0: none)
+		// and whether that fight retakes the character's own building.
+		public Dictionary<int, long> PlunderTargets = new Dictionary<int, long>();
+		public Dictionary<int, int> PlunderLoots = new Dictionary<int, int>();
+		public int Fighting;
+		public bool Retaking;
+		// Plunder, the defender's side: who plunders each of the character's buildings, and what they take.
+		public Dictionary<int, long> Invaders = new Dictionary<int, long>();
+		public Dictionary<int, int> Taken = new Dictionary<int, int>();
+
 		// The building of that index, or null.
 		public ExpeditionInfo Building(int index)
 		{
@@ -42,6 +53,13 @@ namespace GameServer
 			Buffs.Add(buff);
 			BuffEnds[type] = now.AddSeconds(seconds);
 			return buff;
+		}
+
+		// The character's plunder of a building of that kind is over.
+		public void EndPlunder(int index)
+		{
+			PlunderTargets.Remove(index);
+			PlunderLoots.Remove(index);
 		}
 
 		// The character's buffs with the time they have left, as of now.

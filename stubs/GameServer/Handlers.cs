@@ -82,6 +82,13 @@ namespace GameServer
 			Add<Req_PlunderShield>(PlunderShield);
 			Add<Req_TempleBuffAD>(TempleBuffAD);
 			Add<Req_EcoBuffBuy>(EcoBuffBuy);
+			Add<Req_GetPlunderTarget>(GetPlunderTarget);
+			Add<Req_PlunderCreate>(PlunderCreate);
+			Add<Req_PlunderSuccess>(PlunderSuccess);
+			Add<Req_PlunderAttackerEnd>(PlunderAttackerEnd);
+			Add<Req_PlunderDefenderEnd>(PlunderDefenderEnd);
+			Add<Req_PlunderTaskInfo>(PlunderTaskInfo);
+			Add<Req_PlunderMessage>(PlunderMessage);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -37,7 +37,7 @@ namespace GameServer
 
 			Res_GetPlunder res = new Res_GetPlunder();
 			res.plunder_massage = account.PlunderMessage;
-			res.plunder = account.Plunders;
+			res.plunder = Plunders(account, Account.Clock());
 			return res;
 		}
 
