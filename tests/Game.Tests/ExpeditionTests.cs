@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Ire;
 using Ire.Host;
@@ -19,15 +20,67 @@ namespace Game.Tests
 			Do("call CampMgr.GoToWorld");	// the buildings' first runs start
 		}
 
+		// A second device, its own player: the plunderer.
+		readonly string raiderFolder = Path.Combine(Path.GetTempPath(), "ire-job-" + Guid.NewGuid().ToString("N"));
+
 		public override void Dispose()
 		{
 			GameServer.Account.Clock = () => DateTime.Now;
+			if (Directory.Exists(raiderFolder))
+				Directory.Delete(raiderFolder, true);
 			base.Dispose();
 		}
 
 		GameServer.Account Hero
 		{
-			get { return server.Handlers.Accounts.Single(); }
+			get { return server.Handlers.Accounts.Single(a => a.CharacterName == "Hero"); }
+		}
+
+		GameServer.Account Raider
+		{
+			get { return server.Handlers.Accounts.Single(a => a.CharacterName == "Raider"); }
+		}
+
+		// Starts a device again on the camp's world map (the second one makes its player, Raider, the first time).
+		void StartDevice(string dataFolder)
+		{
+			bool first = !Directory.Exists(raiderFolder) && dataFolder == raiderFolder;
+			Directory.CreateDirectory(dataFolder);
+			Scenes.Start(url, dataFolder);
+			person.Wait(3f);
+			if (first)
+			{
+				Do("call CreateCharacterGUI.SetName Raider");
+				Do("call CreateCharacterGUI.SelectWeapon 1");
+				Do("call CreateCharacterGUI.Create");
+				Do("wait 3");
+				Do("click close");	// the day's attendance board
+				Do("click close");	// the day's Lete gift board
+			}
+			else
+			{
+				Do("call UpdateGUI.TabToContinue");
+				Do("wait 3");
+			}
+			Do("call CampMgr.GoToWorld");
+		}
+
+		// Raider finds Hero's catacomb half way through its run and starts plundering it.
+		void PlunderHerosCatacomb()
+		{
+			Pass(TimeSpan.FromMinutes(30));
+			StartDevice(raiderFolder);
+			Do("call CampMgr.ViewPlunder");
+			Do("click Search 2");
+			Do("click Start");
+			Do("click Plunder");
+		}
+
+		// The fight is won: the answer the game scene's plunder gets (Req_PlunderSuccess).
+		void WinTheFight(GameServer.Account player)
+		{
+			var request = new BMNet.Req_PlunderSuccess { quest = new bool[0], achieve_update_datas = new System.Collections.Generic.List<BMNet.AchievementUpdateData>() };
+			server.Handlers.Answer(new GameServer.Session("fight") { Account = player }, BMNet.PurePacket.Create(request));
 		}
 
 		// The server's clock goes on by that long, and the world map is looked at again.
@@ -102,6 +155,65 @@ namespace Game.Tests
 			Assert.Equal(GameServer.Account.StartGem - 10, Hero.Gem);
 			Assert.Contains(Hero.Buffs, b => b.type == EcoBuff);
 			Assert.Equal(1, Player.Instance.BuyEco);
+		}
+	
+		[Fact]
+		public void APlunderSearchFindsAnotherPlayersBuildingOnceItHasMadeSomething()
+		{
+			StartDevice(raiderFolder);
+			Do("call CampMgr.ViewPlunder");
+			Do("click Search 2");
+			Assert.DoesNotContain("Name: Hero", Commands.VisibleTexts());	// nothing made yet: none found
+			Assert.Equal(GameServer.Account.StartBone - 50, Raider.Bone);
+
+			GameServer.Account.Clock = () => DateTime.Now.AddMinutes(30);
+			Do("click Research");
+			Assert.Contains("Name: Hero", Commands.VisibleTexts());
+			Assert.Contains("Reward: [sprite \"Icon_CATACOMB\"] 50 / 100", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void AWonPlunderGivesTheAttackerTheLootAndTheOwnerWhatIsLeft()
+		{
+			PlunderHerosCatacomb();
+			Assert.Equal("Loading", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);	// on its way to the fight
+			Assert.Equal(1, Hero.Building(2).expedition_status);
+			WinTheFight(Raider);
+
+			GameServer.Account.Clock = () => DateTime.Now.AddHours(1);	// the run's end
+			StartDevice(raiderFolder);
+			Do("call CampMgr.ViewPlunder");
+			Assert.Contains("Name: Hero", Commands.VisibleTexts());
+			Do("click Get");
+			Assert.Equal(GameServer.Account.StartBone, Raider.Bone);	// the search's 50, then the loot's 50
+
+			StartDevice(folder);
+			Do("call CatacombTaskViewer.GetReward");
+			Assert.Contains("toast: The invader has left: what remained is yours again.", Commands.VisibleTexts());
+			Assert.Equal(GameServer.Account.StartBone + 50, Hero.Bone);
+			Assert.Equal(0, Hero.Building(2).expedition_status);
+		}
+
+		[Fact]
+		public void ThePlunderersTauntShowsToThePlunderedOwnerWhoCanRetake()
+		{
+			StartDevice(raiderFolder);
+			Do("call CampMgr.ViewPlunder");
+			Do("click Message");
+			Do("click Taunt2");
+			Do("click SetMessage");
+			Assert.Contains("msg: Guard your gold better next time.", Commands.VisibleTexts());
+			Do("click close");
+			PlunderHerosCatacomb();
+			WinTheFight(Raider);
+
+			StartDevice(folder);
+			Do("call CatacombTaskViewer.ViewSection");
+			Assert.Contains("plunderName: Raider", Commands.VisibleTexts());
+			Assert.Contains("plunderMessage: Guard your gold better next time.", Commands.VisibleTexts());
+			Do("click reclaim");
+			Assert.Equal(2, Hero.Fighting);
+			Assert.True(Hero.Retaking);
 		}
 	}
 }
