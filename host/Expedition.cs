@@ -15,6 +15,9 @@ namespace Ire.Host
 		{
 			foreach (ExpeditionSection section in UnityEngine.Object.FindObjectsOfType<ExpeditionSection>())
 			{
+				Hold(section.expedition, section.expedition.panel);
+				Hold(section.plunder, section.plunder.panel);
+				Hold(section.shieldConfirm, section.shieldConfirm.panel);
 				ExpeditionConfirm confirm = section.expedition;
 				Wire(confirm.gold_binding, confirm.gold, confirm, "UpgradeExpeditionByGold");
 				Wire(confirm.gem_binding, confirm.gem, confirm, "UpgradeExpeditionByGem");
@@ -54,6 +57,17 @@ namespace Ire.Host
 				taunt.GroupContainer = section.msg_list;
 			}
 			Bind(Child<dfButton>(section.message.gameObject, "SetMessage"), section, "SetMessage");
+		}
+
+		// A confirm's controls stand in its panel.
+		static void Hold(MonoBehaviour confirm, dfPanel panel)
+		{
+			foreach (System.Reflection.FieldInfo field in confirm.GetType().GetFields())
+			{
+				dfControl control = typeof(dfControl).IsAssignableFrom(field.FieldType) ? (dfControl)field.GetValue(confirm) : null;
+				if (control != null && control != panel)
+					control.transform.SetParent(panel.transform, false);
+			}
 		}
 
 		// Controls the scene holds in a panel.
