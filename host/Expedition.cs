@@ -29,6 +29,7 @@ namespace Ire.Host
 					Bind(Child<dfButton>(shields.panel.gameObject, "Shield" + i), shields, "Shield" + i);
 			}
 			Bind(camp.templeTask.templeAd, camp.templeTask, "ViewAds");
+			Mail.RewardConfirm(camp.refineryTask.reward_confirm);
 			Plunder(camp.plunder);
 		}
 
@@ -57,6 +58,7 @@ namespace Ire.Host
 				taunt.GroupContainer = section.msg_list;
 			}
 			Bind(Child<dfButton>(section.message.gameObject, "SetMessage"), section, "SetMessage");
+			Mail.RewardConfirm(section.reward_confirm);
 		}
 
 		// A confirm's controls stand in its panel.

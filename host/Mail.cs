@@ -113,7 +113,7 @@ namespace Ire.Host
 		}
 
 		// A reward confirm: hidden until it shows rewards, its list and message on its panel, and a tap on the panel closes it.
-		static void RewardConfirm(RewardConfirm confirm)
+		internal static void RewardConfirm(RewardConfirm confirm)
 		{
 			confirm.list.transform.SetParent(confirm.panel.transform, false);
 			confirm.message.transform.SetParent(confirm.panel.transform, false);
