@@ -9,7 +9,7 @@ public class dfCheckbox : dfControl
 	public dfLabel Label;
 
 	// The control whose checkboxes form a radio group with this one (null: a plain checkbox).
-	public dfControl GroupContainer;
+	public dfControl GroupContainer { get; set; }
 
 	public event PropertyChangedEventHandler<bool> CheckChanged;
 
