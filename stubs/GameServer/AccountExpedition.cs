@@ -14,11 +14,12 @@ namespace GameServer
 		// The eco buffs bought since the gate of eco last ended.
 		public int EcoBuys;
 
-		// Plunder, the attacker's side: the character (its number) whose building of each kind it plunders, and the loot
-		// it takes there (what the building had made when the plunder began); the building fought for now (0: none)
-		// and whether that fight retakes the character's own building.
+		// Plunder, the attacker's side: the character (its number) whose building of each kind it plunders, the loot
+		// it takes there (what the building had made when the plunder began) and, once the fight is won, when the held
+		// run ends; the building fought for now (0: none) and whether that fight retakes the character's own building.
 		public Dictionary<int, long> PlunderTargets = new Dictionary<int, long>();
 		public Dictionary<int, int> PlunderLoots = new Dictionary<int, int>();
+		public Dictionary<int, DateTime> PlunderEnds = new Dictionary<int, DateTime>();
 		public int Fighting;
 		public bool Retaking;
 		// Plunder, the defender's side: who plunders each of the character's buildings, and what they take.
@@ -60,6 +61,7 @@ namespace GameServer
 		{
 			PlunderTargets.Remove(index);
 			PlunderLoots.Remove(index);
+			PlunderEnds.Remove(index);
 		}
 
 		// The character's buffs with the time they have left, as of now.

@@ -85,6 +85,7 @@ namespace GameServer
 			Add<Req_GetPlunderTarget>(GetPlunderTarget);
 			Add<Req_PlunderCreate>(PlunderCreate);
 			Add<Req_PlunderSuccess>(PlunderSuccess);
+			Add<Req_PlunderFail>(PlunderFail);
 			Add<Req_PlunderAttackerEnd>(PlunderAttackerEnd);
 			Add<Req_PlunderDefenderEnd>(PlunderDefenderEnd);
 			Add<Req_PlunderTaskInfo>(PlunderTaskInfo);

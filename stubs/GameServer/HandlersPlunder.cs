@@ -121,6 +121,7 @@ namespace GameServer
 				Account target = Target(account, index);
 				ExpeditionInfo building = Building(target, index, now);
 				building.expedition_status = Plundered;
+				account.PlunderEnds[index] = now.AddSeconds(building.remain_sec);
 				res.expedition_level = building.expedition_level;
 				res.defender_character_name = target.CharacterName;
 				res.isplunder = true;
@@ -134,19 +135,43 @@ namespace GameServer
 		ResponseBase PlunderAttackerEnd(Session session, Req_PlunderAttackerEnd req)
 		{
 			Account account = Character(session);
-			DateTime now = Account.Clock();
-			Account target = account == null ? null : Target(account, req.expedition_index);
-			ExpeditionInfo building = target == null ? null : Building(target, req.expedition_index, now);
-			if (building == null || building.expedition_status != Plundered || building.remain_sec > 0 || target.Invaders[req.expedition_index] != account.CharacterSn)
+			DateTime end;
+			if (account == null || !account.PlunderEnds.TryGetValue(req.expedition_index, out end) || end > Account.Clock())
 				return Refuse();
 
-			JsonNode row = data.Expedition(building.expedition_index, building.expedition_level);
+			Account target = Target(account, req.expedition_index);
+			int level = target == null ? 1 : target.Building(req.expedition_index).expedition_level;
 			Res_PlunderAttackerEnd res = new Res_PlunderAttackerEnd();
 			res.expedition_index = req.expedition_index;
-			res.expedition_level = building.expedition_level;
-			res.get_item = Output(account, row, account.PlunderLoots[req.expedition_index]);
+			res.expedition_level = level;
+			res.get_item = Output(account, data.Expedition(req.expedition_index, level), account.PlunderLoots[req.expedition_index]);
 			res.remain_count = RemainCount(account, req.expedition_index);
 			account.EndPlunder(req.expedition_index);
+			return res;
+		}
+
+		// A lost fight: a plunder ends empty-handed and the building runs for its owner again; a lost retake leaves the
+		// building with its invader.
+		ResponseBase PlunderFail(Session session, Req_PlunderFail req)
+		{
+			Account account = Character(session);
+			int index = account == null ? 0 : account.Fighting;
+			if (index == 0)
+				return Refuse();
+
+			Account target = account.Retaking ? null : Target(account, index);
+			if (target != null)
+			{
+				ExpeditionInfo building = target.Building(index);
+				building.expedition_status = Owned;
+				building.plunder_name = string.Empty;
+				target.Invaders.Remove(index);
+				target.Taken.Remove(index);
+				account.EndPlunder(index);
+			}
+			account.Fighting = 0;
+			Res_PlunderFail res = new Res_PlunderFail();
+			res.achieve_update_datas = new List<MyAchievementData>();
 			return res;
 		}
 
@@ -203,7 +228,8 @@ namespace GameServer
 			return new Res_PlunderMessage();
 		}
 
-		// The buildings the character plunders, with the time their runs have left.
+		// The buildings the character plunders, with the time their runs have left (a won one's held run, which its owner
+		// may have collected already).
 		List<ExpeditionInfo> Plunders(Account account, DateTime now)
 		{
 			List<ExpeditionInfo> list = new List<ExpeditionInfo>();
@@ -213,9 +239,11 @@ namespace GameServer
 				ExpeditionInfo building = target == null ? null : Building(target, pair.Key, now);
 				if (building == null)
 					continue;
+				DateTime end;
+				bool won = account.PlunderEnds.TryGetValue(pair.Key, out end);
 				list.Add(new ExpeditionInfo { expedition_index = pair.Key, expedition_level = building.expedition_level,
-					expedition_status = building.expedition_status, plunder_name = target.CharacterName,
-					remain_sec = building.remain_sec, total_sec = building.total_sec });
+					expedition_status = won ? Plundered : Fought, plunder_name = target.CharacterName,
+					remain_sec = won ? Math.Max(0, (int)(end - now).TotalSeconds) : building.remain_sec, total_sec = building.total_sec });
 			}
 			return list;
 		}

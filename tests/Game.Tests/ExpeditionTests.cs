@@ -180,18 +180,18 @@ namespace Game.Tests
 			Assert.Equal(1, Hero.Building(2).expedition_status);
 			WinTheFight(Raider);
 
-			GameServer.Account.Clock = () => DateTime.Now.AddHours(1);	// the run's end
-			StartDevice(raiderFolder);
-			Do("call CampMgr.ViewPlunder");
-			Assert.Contains("Name: Hero", Commands.VisibleTexts());
-			Do("click Get");
-			Assert.Equal(GameServer.Account.StartBone, Raider.Bone);	// the search's 50, then the loot's 50
-
+			GameServer.Account.Clock = () => DateTime.Now.AddHours(1);	// the run's end: the owner may collect first
 			StartDevice(folder);
 			Do("call CatacombTaskViewer.GetReward");
 			Assert.Contains("toast: The invader has left: what remained is yours again.", Commands.VisibleTexts());
 			Assert.Equal(GameServer.Account.StartBone + 50, Hero.Bone);
 			Assert.Equal(0, Hero.Building(2).expedition_status);
+
+			StartDevice(raiderFolder);
+			Do("call CampMgr.ViewPlunder");
+			Assert.Contains("Name: Hero", Commands.VisibleTexts());
+			Do("click Get");
+			Assert.Equal(GameServer.Account.StartBone, Raider.Bone);	// the search's 50, then the loot's 50
 		}
 
 		[Fact]
