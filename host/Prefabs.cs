@@ -22,6 +22,7 @@ namespace Ire.Host
 			ShopScreens.Prefab(path, template);
 			Sections.Prefab(path, template);
 			Social.Prefab(path, template);
+			ExpeditionScene.Prefab(path, template);
 		}
 
 		// The folders of the game's pictures (textures); everything else a path names is a prefab.

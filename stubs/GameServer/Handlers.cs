@@ -129,6 +129,19 @@ namespace GameServer
 			Add<Req_GuildRaidMemberContribution>(GuildRaidMemberContribution);
 			Add<Req_GuildRaidReward>(GuildRaidReward);
 			Add<Req_GuildRaidBossEnd>(GuildRaidBossEnd);
+			Add<Req_ExpeditionEnd>(ExpeditionEnd);
+			Add<Req_ExpeditionUpgrade>(ExpeditionUpgrade);
+			Add<Req_PlunderShield>(PlunderShield);
+			Add<Req_TempleBuffAD>(TempleBuffAD);
+			Add<Req_EcoBuffBuy>(EcoBuffBuy);
+			Add<Req_GetPlunderTarget>(GetPlunderTarget);
+			Add<Req_PlunderCreate>(PlunderCreate);
+			Add<Req_PlunderSuccess>(PlunderSuccess);
+			Add<Req_PlunderFail>(PlunderFail);
+			Add<Req_PlunderAttackerEnd>(PlunderAttackerEnd);
+			Add<Req_PlunderDefenderEnd>(PlunderDefenderEnd);
+			Add<Req_PlunderTaskInfo>(PlunderTaskInfo);
+			Add<Req_PlunderMessage>(PlunderMessage);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)
@@ -250,7 +263,7 @@ namespace GameServer
 				return Refuse();
 
 			Res_Campzone res = new Res_Campzone();
-			res.character_buff = account.Buffs;
+			res.character_buff = account.CurrentBuffs(Account.Clock());
 			res.freebuy_remind_sec = 0;
 			return res;
 		}
@@ -263,12 +276,12 @@ namespace GameServer
 
 			Res_Worldzone res = new Res_Worldzone();
 			res.issalvationsseasonend = false;
-			res.eco_expedition = 0;
+			res.eco_expedition = account.EcoBuys;
 			// The character's buildings (their first runs start with the first look at the world), with the time their
 			// runs have left; every world boss is up until the day ends; no blood memory season is open, no bloody day runs.
 			if (account.Expeditions.Count == 0)
 				account.Expeditions = data.FirstExpeditions();
-			res.expedition_list = account.RunExpeditions(DateTime.Now);
+			res.expedition_list = account.RunExpeditions(Account.Clock());
 			res.worldboss_list = new List<WorldBossDataRow>();
 			foreach (int boss in data.WorldBosses().Keys)
 				res.worldboss_list.Add(new WorldBossDataRow { index = boss, remain_sec = (int)(DateTime.Now.Date.AddDays(1) - DateTime.Now).TotalSeconds });
