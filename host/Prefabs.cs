@@ -17,6 +17,7 @@ namespace Ire.Host
 				Popup(template, name);
 			Mail.Prefab(path, template);
 			BarracksScene.Prefab(path, template);
+			Level.Prefab(path, template);
 		}
 
 		// A popup (PopupMgr loads "UI/<PopupType>Popup"): a panel carrying the popup's script, with its
@@ -34,7 +35,7 @@ namespace Ire.Host
 		}
 
 		// A binding of the prefab: the source's event calls the target's method.
-		static void Bind(Component source, string sourceEvent, Component target, string method)
+		internal static void Bind(Component source, string sourceEvent, Component target, string method)
 		{
 			var binding = source.gameObject.AddComponent<dfEventBinding>();
 			binding.DataSource = new dfComponentMemberInfo { Component = source, MemberName = sourceEvent };

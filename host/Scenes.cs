@@ -28,7 +28,7 @@ namespace Ire.Host
 			Engine.SceneNames = Enum.GetValues(typeof(SCENE_ID)).Cast<SCENE_ID>()
 				.Where(id => id >= 0).OrderBy(id => (int)id)
 				.Select(id => id.ToString().Substring("Scene_".Length))
-				.Concat(AdditiveScenes).ToArray();
+				.Concat(AdditiveScenes).Concat(Level.Names(Engine.DataFolder)).ToArray();
 			Engine.SceneBuilder = Build;
 			Engine.PrefabBuilder = Prefabs.Build;
 			Engine.PlaceholderBuilder = Control;
@@ -80,6 +80,9 @@ namespace Ire.Host
 			case "CollectBooksUI":
 				Root<CollectBooksMgr>("CollectBooksMgr");
 				return;
+			default:
+				Level.Build(scene);
+				break;
 			}
 			Root<dfPanel>("PopupPanel");
 		}

@@ -419,7 +419,7 @@ namespace Ire
 						else
 						{
 							System.Type compType = binding.component.GetType();
-							compType.InvokeMember(binding.method, BindingFlags.InvokeMethod | BindingFlags.Public, null, binding.component, null);
+							compType.InvokeMember(binding.method, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, null, binding.component, null);
 						}
 					}
 				}
@@ -691,7 +691,7 @@ namespace Ire
 				if (binding.component != null)
 				{
 					System.Type compType = binding.component.GetType();
-					compType.InvokeMember(binding.method, BindingFlags.InvokeMethod | BindingFlags.Public, null, binding.component, null);
+					compType.InvokeMember(binding.method, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, null, binding.component, null);
 				}
 			}
 		}

@@ -74,7 +74,7 @@ namespace Ire
                     ComponentBinding componentBinding = bindings[i];
                     if (componentBinding.component != null)
                     {
-                        componentBinding.component.GetType().InvokeMember(componentBinding.method, BindingFlags.InvokeMethod | BindingFlags.Public, null, componentBinding.component, null);
+                        componentBinding.component.GetType().InvokeMember(componentBinding.method, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, null, componentBinding.component, null);
                     }
                     i++;
                 }

@@ -66,6 +66,9 @@ namespace GameServer
 			Add<Req_DisAssembleItem>(DisAssembleItem);
 			Add<Req_ItemUpgradeExp>(ItemUpgradeExp);
 			Add<Req_SetInventorySlot>(SetInventorySlot);
+			Add<Req_CreateQuest>(CreateQuest);
+			Add<Req_SuccessQuest>(SuccessQuest);
+			Add<Req_FailQuest>(FailQuest);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -1,0 +1,107 @@
+// Stand-in for the game's server: quests created, won and lost (Req_CreateQuest, Req_SuccessQuest, Req_FailQuest).
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using BMNet;
+
+namespace GameServer
+{
+	public partial class Handlers
+	{
+		// A quest is open when it has no previous quest or the account cleared that one. Its level (engine data) holds one
+		// monster spawner per monster of the quest's row, "M1", "M2", ...; the n-th monster carries the n-th drop item.
+		ResponseBase CreateQuest(Session session, Req_CreateQuest req)
+		{
+			Account account = Character(session);
+			JsonNode quest = data.Quest(req.quest_index, req.quest_level);
+			if (account == null || quest == null)
+				return Refuse();
+			int prev = GameData.Int(quest, "PrevIndex");
+			if (prev != 0 && !account.ClearedQuest(prev, GameData.Int(quest, "PrevLevel")))
+				return Refuse();
+
+			account.PlayingQuest = req.quest_index;
+			account.PlayingQuestLevel = req.quest_level;
+			account.PlayingDrops = new List<ItemData>();
+
+			Res_CreateQuest res = new Res_CreateQuest();
+			res.character_buff = account.Buffs;
+			res.item_data = new List<SpawnItemBoxData>();
+			res.object_data = new List<SpawnObjectData>();
+			res.comrade_data = new List<SpawnComradeData>();
+			res.monster_data = new List<SpawnMonsterData>();
+			List<int> monsters = GameData.Ints(quest, "Monsters");
+			List<int> drops = GameData.Ints(quest, "DropItems");
+			for (int i = 0; i < monsters.Count; i++)
+			{
+				SpawnMonsterData monster = new SpawnMonsterData();
+				monster.uid = "M" + (i + 1);
+				monster.spawner_type = SpawnerType.Monster;
+				monster.index = monsters[i];
+				monster.drop_items = new List<ItemData>();
+				if (i < drops.Count)
+				{
+					ItemData drop = new ItemData { item_index = drops[i], item_count = 1 };
+					monster.drop_items.Add(drop);
+					account.PlayingDrops.Add(drop);
+				}
+				res.monster_data.Add(monster);
+			}
+			return res;
+		}
+
+		// The quest's gold and exp, and the drops picked up that its monsters carried; the quest is cleared (rank S
+		// without damage taken, else A), which opens the quests that follow it.
+		ResponseBase SuccessQuest(Session session, Req_SuccessQuest req)
+		{
+			Account account = Character(session);
+			JsonNode quest = account == null ? null : data.Quest(account.PlayingQuest, account.PlayingQuestLevel);
+			if (quest == null)
+				return Refuse();
+
+			Res_SuccessQuest res = new Res_SuccessQuest();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			res.total_remain_items = new List<InventoryData>();
+			res.get_items_drop = new List<ItemData>();
+			res.get_quest_Items = new List<ItemData>();
+			res.get_first_clear_item = new List<ItemData>();
+			foreach (ItemData picked in req.items_drop ?? new List<ItemData>())
+			{
+				ItemData drop = account.PlayingDrops.Find(d => d.item_index == picked.item_index);
+				if (drop == null)
+					continue;
+				account.PlayingDrops.Remove(drop);
+				InventoryData item = Grant(account, RewardType.ITEM, drop.item_index, drop.item_count);
+				if (item == null)
+					continue;
+				res.total_remain_items.Add(item);
+				res.get_items_drop.Add(new ItemData { inven_sn = item.inven_sn, item_index = item.item_index, item_count = drop.item_count });
+			}
+
+			res.get_gold = GameData.Int(quest, "Gold");
+			res.get_exp = GameData.Int(quest, "EXP");
+			account.Gold += res.get_gold;
+			account.Exp += res.get_exp;
+			res.clear_rank = req.isdamage ? (int)ClearRankType.A : (int)ClearRankType.S;
+			account.ClearQuest(account.PlayingQuest, account.PlayingQuestLevel, (byte)res.clear_rank);
+			account.PlayingQuest = 0;
+
+			res.remain_gold = account.Gold;
+			res.remain_exp = account.Exp;
+			res.remain_bone = account.Bone;
+			return res;
+		}
+
+		ResponseBase FailQuest(Session session, Req_FailQuest req)
+		{
+			Account account = Character(session);
+			if (account == null || account.PlayingQuest == 0)
+				return Refuse();
+			account.PlayingQuest = 0;
+			account.PlayingDrops.Clear();
+
+			Res_FailQuest res = new Res_FailQuest();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			return res;
+		}
+	}
+}
