@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using BehaviorDesigner.Runtime.Tasks;
 using BMNet;
 using UnityEngine;
 
@@ -17,8 +18,8 @@ namespace Ire.Host
 	/// </summary>
 	public static class Level
 	{
-		// How far apart the groups stand along the path, and how far a group notices the player.
-		const float GroupSpacing = 6f;
+		// How far apart the groups stand side by side ahead of the player, and how far a group notices the player.
+		const float GroupSpacing = 1f;
 		const float DetectRadius = 5f;
 
 		/// <summary>The levels' scene names: the quests of data/ (SystemData_Quest of the default bundle).</summary>
@@ -56,6 +57,7 @@ namespace Ire.Host
 					Group(++group, monster.uid, monster.spawner_type);
 			}
 
+			new GameObject("Probe").AddComponent<Probe>();
 			var manager = new GameObject("GameMgr");
 			GameMgr gm = (GameMgr)manager.AddComponent(Manager(quest.QuestType));
 			gm.playerSpawner = spawner;
@@ -95,14 +97,15 @@ namespace Ire.Host
 		static void Group(int number, string uid, SpawnerType type)
 		{
 			var go = new GameObject("Group" + number);
-			go.transform.position = new Vector3(0f, 0f, GroupSpacing * (number - 1));
+			go.transform.position = new Vector3(GroupSpacing * (number % 2 == 0 ? number / 2 : -(number / 2)), 0f, 0f);
 			var area = go.AddComponent<SphereCollider>();
 			area.isTrigger = true;
 			area.radius = DetectRadius;
 
 			var child = new GameObject("Spawner" + number);
 			child.transform.SetParent(go.transform, false);
-			child.transform.localPosition = new Vector3(0f, 0f, 2f);
+			child.transform.localPosition = new Vector3(0f, 0f, 1.8f);
+			child.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 			Spawner spawner = child.AddComponent<MonsterSpawner>();
 			spawner.UID = uid;
 
@@ -172,7 +175,7 @@ namespace Ire.Host
 			else if (path.StartsWith("Player/") && path.EndsWith("/Player"))
 				PlayerBody(template, path.Split('/')[1]);
 			else if (path.StartsWith("Monster/") && path.IndexOf('/', "Monster/".Length) < 0)
-				MonsterBody(template);
+				MonsterBody(template, path.Substring("Monster/".Length));
 		}
 
 		// The player's body for a weapon type: its controller and parts, the animation of that weapon, and the weapon's
@@ -181,10 +184,10 @@ namespace Ire.Host
 		{
 			template.tag = "Player";
 			template.layer = LayerMask.NameToLayer("player");
-			Body(template, PlayerAnimation(weaponType));
+			GameObject model = Body(template, PlayerAnimation(weaponType));
 			template.AddComponent<Stamina>();
-			template.AddComponent<PlayerController>();
-			Reach(template, "Weapon_R", 1.2f);
+			Animate(model, template.AddComponent<PlayerController>(), "Player", weaponType);
+			Reach(model, "Weapon_R", 1.2f);
 		}
 
 		static Type PlayerAnimation(string weaponType)
@@ -207,17 +210,70 @@ namespace Ire.Host
 		}
 
 		// A monster: its controller on a navigation agent, its animation, and its hand's reach.
-		static void MonsterBody(GameObject template)
+		static void MonsterBody(GameObject template, string resource)
 		{
 			template.tag = "Monster";
-			Body(template, typeof(GuardMonsterAnimation));
+			GameObject model = Body(template, typeof(GuardMonsterAnimation));
 			template.AddComponent<NavMeshAgent>();
-			template.AddComponent<MonsterController>();
-			Reach(template, "Hand_R", 1f);
+			Animate(model, template.AddComponent<MonsterController>(), "Monster", resource);
+			template.AddComponent<BM_BehaviorTree>().RootTask = Fight();
+			Reach(model, "Hand_R", 1f);
+		}
+
+		// A monster's behaviour: it waits until it finds its target, and attacks it while it is within reach.
+		static BehaviorDesigner.Runtime.Tasks.Task Fight()
+		{
+			var fight = new BM_Sequence();
+			fight.AddChild(new BM_PlayState { ani_state = "Idle", ExitWhenEnemyFound = true }, 0);
+			var inReach = new BM_If { Needs = NeedsNumeric.TARGET_DISTANCE, Compare = NeedsCompare.LESS_OR_EQUAL, value = 3f };
+			inReach.AddChild(new BM_PlayState { ani_state = "Skill1" }, 0);
+			fight.AddChild(inReach, 1);
+			fight.AddChild(new BM_Wait { waitTimeMS = 800f }, 2);
+			return fight;
+		}
+
+		// The animator controller of a body (data/animators.json: per player weapon type or monster resource, the states
+		// each command plays and the action events they raise), its event emitter, and the event data its character loads.
+		static void Animate(GameObject model, MoveController character, string kind, string name)
+		{
+			JsonObject animators = JsonNode.Parse(File.ReadAllText(Path.Combine(UnityEngine.StandIn.Engine.DataFolder, "animators.json")))[kind].AsObject();
+			JsonNode data = animators[name];
+			ItemType type;
+			if (data == null && Enum.TryParse(name, out type))
+				data = animators.FirstOrDefault(pair => Enum.TryParse(pair.Key, out ItemType other) && other == type).Value;
+			if (data == null)
+				return;
+
+			var controller = new RuntimeAnimatorController { name = kind + "/" + name, defaultState = (string)data["default"] };
+			foreach (JsonNode state in data["oneShots"].AsArray())
+				controller.oneShots.Add((string)state);
+			foreach (JsonNode transition in data["transitions"].AsArray())
+			{
+				controller.transitions.Add(new RuntimeAnimatorController.Transition
+				{
+					from = transition["from"].AsArray().Select(state => (string)state).ToArray(),
+					parameter = (string)transition["parameter"],
+					value = (int)Enum.Parse(typeof(Command), (string)transition["value"]),
+					to = (string)transition["to"],
+					after = (float?)transition["after"] ?? 0f,
+				});
+			}
+			model.GetComponent<Animator>().runtimeAnimatorController = controller;
+			model.AddComponent<MecanimEventEmitter>().animatorController = controller;
+
+			var events = model.AddComponent<MecanimEventData>();
+			events.data = data["events"].AsArray().GroupBy(e => (string)e["state"]).Select(state => new MecanimEventDataEntry
+			{
+				animatorController = controller,
+				layer = 0,
+				stateNameHash = Animator.StringToHash(state.Key),
+				events = state.Select(e => new MecanimEvent { functionName = (string)e["function"], normalizedTime = (float)e["time"], stringParam = (string)e["parameter"] }).ToArray(),
+			}).ToArray();
+			character.mecanimEventData = events;
 		}
 
 		// A character's collider and numbers (HP, Status with its abnormal states), and its animated model.
-		static void Body(GameObject template, Type animation)
+		static GameObject Body(GameObject template, Type animation)
 		{
 			var capsule = template.AddComponent<CharacterController>();
 			capsule.height = 2f;
@@ -231,6 +287,7 @@ namespace Ire.Host
 			model.transform.SetParent(template.transform, false);
 			model.AddComponent<Animator>();
 			model.AddComponent(animation);
+			return model;
 		}
 
 		static void Reach(GameObject template, string name, float radius)

@@ -1,4 +1,4 @@
-// Stand-in for MecanimEventManager (Mecanim Event System plug-in): holds the loaded event data and answers which animator states have events.
+// Stand-in for MecanimEventManager (Mecanim Event System plug-in): holds the loaded event data and answers which animator states have events, and which.
 using System.Collections.Generic;
 
 public static class MecanimEventManager
@@ -45,5 +45,24 @@ public static class MecanimEventManager
 			}
 		}
 		return states;
+	}
+
+	// The events the loaded data gives for that state of that animator controller's layer.
+	public static List<MecanimEvent> GetEvents(int animatorControllerId, int layer, int stateNameHash)
+	{
+		var events = new List<MecanimEvent>();
+		foreach (MecanimEventData dataSource in dataSources)
+		{
+			if (dataSource == null || dataSource.data == null)
+				continue;
+
+			foreach (MecanimEventDataEntry entry in dataSource.data)
+			{
+				if (entry.animatorController != null && entry.animatorController.GetInstanceID() == animatorControllerId
+					&& entry.layer == layer && entry.stateNameHash == stateNameHash && entry.events != null)
+					events.AddRange(entry.events);
+			}
+		}
+		return events;
 	}
 }

@@ -38,6 +38,9 @@ namespace UnityEngine
 
 		PlayState State { get { return s_PlayStates.GetValue(this, a => new PlayState()); } }
 
+		// The controller whose transitions the animator follows (none: it plays only what it is told).
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
 		public bool applyRootMotion { get; set; }
 		public AnimatorCullingMode cullingMode { get; set; }
 		public AnimatorUpdateMode updateMode { get; set; }
@@ -123,6 +126,8 @@ namespace UnityEngine
 		{
 			LayerState state = GetLayer(layerIndex);
 			Advance(state);
+			if (layerIndex == 0)
+				FollowController(state);
 			AnimatorStateInfo info = new AnimatorStateInfo();
 			info.m_FullPath = state.fullPathHash;
 			info.m_ShortName = state.shortNameHash;
@@ -138,6 +143,35 @@ namespace UnityEngine
 			State.ints.Clear();
 			State.bools.Clear();
 			State.layers.Clear();
+		}
+
+		// The controller's transition from the state the layer plays, if its parameter has the value; a one-shot
+		// state played through goes back to the default state (a layer that played nothing yet is in the default state).
+		void FollowController(LayerState state)
+		{
+			RuntimeAnimatorController controller = runtimeAnimatorController;
+			if (controller == null)
+				return;
+			string current;
+			lock (s_HashNames)
+			{
+				if (!s_HashNames.TryGetValue(state.fullPathHash, out current)) current = null;
+			}
+			if (state.fullPathHash == 0)
+			{
+				Play(controller.defaultState, 0, 0f);
+				current = controller.defaultState;
+			}
+			foreach (RuntimeAnimatorController.Transition transition in controller.transitions)
+			{
+				int value;
+				if (System.Array.IndexOf(transition.from, current) < 0 || state.normalizedTime < transition.after || !State.ints.TryGetValue(StringToHash(transition.parameter), out value) || value != transition.value)
+					continue;
+				Play(transition.to, 0, 0f);
+				return;
+			}
+			if (current != null && state.normalizedTime >= 1f && controller.oneShots.Contains(current))
+				Play(controller.defaultState, 0, 0f);
 		}
 
 		LayerState GetLayer(int layerIndex)
