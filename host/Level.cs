@@ -146,6 +146,16 @@ namespace Ire.Host
 			hud.tween = hud.damage.gameObject.AddComponent<dfTweenGroup>();
 			hud.tween.Tweens.Add(hud.damage.gameObject.AddComponent<dfTweenVector3>());
 
+			// the panels that show an achievement done, with its text
+			hud.achievementPanel = Panel(root, "achievementPanel");
+			hud.dailyAchievementPanel = Panel(root, "dailyAchievementPanel");
+			hud.subAchievementPanel = Panel(root, "subAchievementPanel");
+			foreach (dfPanel panel in new[] { hud.achievementPanel, hud.dailyAchievementPanel, hud.subAchievementPanel })
+			{
+				panel.IsVisible = false;
+				Child<dfLabel>(panel.gameObject, "Label");
+			}
+
 			hud.menu = Panel(root, "menu");
 			hud.menu.IsVisible = false;
 			Child<dfLabel>(hud.menu.gameObject, "Title");
@@ -174,6 +184,10 @@ namespace Ire.Host
 				QuestEntry(template);
 			else if (path.StartsWith("Player/") && path.EndsWith("/Player"))
 				PlayerBody(template, path.Split('/')[1]);
+			else if (path == "UI/HUD/MonsterHP")
+				Gauge(template);
+			else if (path == "Entity/DropItem")
+				template.AddComponent<DropItem>();
 			else if (path.StartsWith("Monster/") && path.IndexOf('/', "Monster/".Length) < 0)
 				MonsterBody(template, path.Substring("Monster/".Length));
 		}
@@ -209,12 +223,14 @@ namespace Ire.Host
 			}
 		}
 
-		// A monster: its controller on a navigation agent, its animation, and its hand's reach.
+		// A monster: its controller on a navigation agent, its body's decay after death, its animation and behaviour,
+		// and its hand's reach.
 		static void MonsterBody(GameObject template, string resource)
 		{
 			template.tag = "Monster";
 			GameObject model = Body(template, typeof(GuardMonsterAnimation));
 			template.AddComponent<NavMeshAgent>();
+			template.AddComponent<Decay>();
 			Animate(model, template.AddComponent<MonsterController>(), "Monster", resource);
 			template.AddComponent<BM_BehaviorTree>().RootTask = Fight();
 			Reach(model, "Hand_R", 1f);
@@ -297,6 +313,16 @@ namespace Ire.Host
 			dummy.transform.localPosition = new Vector3(0f, 1f, radius);
 			dummy.AddComponent<SphereCollider>().radius = radius;
 			dummy.AddComponent<Dummy>();
+		}
+
+		// A monster's HP gauge over its head: its bar, name and the damage it took.
+		static void Gauge(GameObject template)
+		{
+			template.AddComponent<dfPanel>();
+			var gauge = template.AddComponent<MonsterGauge>();
+			gauge.hp = Child<dfProgressBar>(template, "hp");
+			gauge.title = Child<dfLabel>(template, "title");
+			gauge.damage = Child<dfLabel>(template, "damage");
 		}
 
 		// The altar's quest entry: its title, picture, rank, first-clear reward and terms, and the buttons that start

@@ -18,6 +18,7 @@ namespace Ire.Host
 			var gm = Util.GetGameManager();
 			var ds = (System.Collections.IList)typeof(MecanimEventManager).GetField("dataSources", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 			System.Console.Error.WriteLine("SOURCES " + ds.Count);
+			foreach (var m in FindObjectsOfType<Mother>()) System.Console.Error.WriteLine(" mother " + m.name + " " + m.CurState);
 			foreach (MecanimEventData src in ds) foreach (var en in src.data) System.Console.Error.WriteLine("  entry ctl=" + en.animatorController.GetInstanceID() + " hash=" + en.stateNameHash + " n=" + en.events.Length);
 			foreach (var mc in FindObjectsOfType<MoveController>()) System.Console.Error.WriteLine(" med=" + (mc.mecanimEventData != null ? mc.mecanimEventData.gameObject.name + "/" + mc.mecanimEventData.transform.root.name : "null"));
 			System.Console.Error.WriteLine("PROBE t=" + Time.time + " proc=" + (gm != null ? gm.CurProcess.ToString() : "-") + " keys=" + (gm != null ? gm.Key_Mothers.Count : -1) + " enemies=" + (gm != null ? gm.Enemies.Count : -1));

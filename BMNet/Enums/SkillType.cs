@@ -77,7 +77,8 @@ namespace BMNet
 		LeechingHp = 51,
 		PHOBIA1 = 52,
 		SUB_EQUIP_WEAPON_ELEM_FIRE_ATTACK = 53,
-		PickupDistance = 54,
+		// read from Ability's 40 slots by every drop; no item gives it, so it shares the empty slot 0
+		PickupDistance = None,
 		SiegeWeaponPowerupProp = 55,
 
 		// buffs (CharacterBuff.type): 101 the battle potion, 104 a revival, 224 a friend online, 225-235 the temple
