@@ -46,6 +46,7 @@ namespace Ire.Host
 
 			Ground();
 			PlayerHUD hud = Hud(quest.QuestType);
+			new GameObject("ChatUI").AddComponent<ChatUI>();
 			var spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
 			spawner.start_animation = new string[0];
 
@@ -186,6 +187,12 @@ namespace Ire.Host
 				PlayerBody(template, path.Split('/')[1]);
 			else if (path == "UI/HUD/MonsterHP")
 				Gauge(template);
+			else if (path == "UI/QUESTSUCCESSPopup")
+				SuccessParts(template.GetComponent<QuestSuccess>());
+			else if (path == "UI/QUESTFAILPopup")
+				FailParts(template.GetComponent<QuestFail>());
+			else if (path == "UI/HUD/RewardItem")
+				RewardItem(template);
 			else if (path == "Entity/DropItem")
 				template.AddComponent<DropItem>();
 			else if (path.StartsWith("Monster/") && path.IndexOf('/', "Monster/".Length) < 0)
@@ -323,6 +330,38 @@ namespace Ire.Host
 			gauge.hp = Child<dfProgressBar>(template, "hp");
 			gauge.title = Child<dfLabel>(template, "title");
 			gauge.damage = Child<dfLabel>(template, "damage");
+		}
+
+		// The quest success popup's parts: the three sub quests, the list of reward items, its retry (the popup's OK)
+		// and next buttons, and its tweens' ends: the clear title's starts the popup, the rewards' shows the items.
+		static void SuccessParts(QuestSuccess popup)
+		{
+			popup.sub = Panel(popup.gameObject, "sub");
+			for (int i = 1; i <= 3; i++)
+				Child<dfLabel>(popup.sub.gameObject, "SubQuest" + i);
+			popup.items = Panel(popup.gameObject, "items");
+			popup.itemList = Panel(popup.gameObject, "itemList");
+			Prefabs.Bind(popup.retry, "Click", popup, "OnOK");
+			Prefabs.Bind(popup.next, "Click", popup, "NextQuest");
+			Prefabs.Bind(popup.clearTween, "TweenCompleted", popup, "StartFade");
+			Prefabs.Bind(popup.rewardTween, "TweenCompleted", popup, "StartReward");
+		}
+
+		// The quest fail popup's retry button (the popup's OK), and its title tween's end that starts the popup.
+		static void FailParts(QuestFail popup)
+		{
+			Prefabs.Bind(popup.retry, "Click", popup, "OnOK");
+			Prefabs.Bind(popup.failTween, "TweenCompleted", popup, "StartFade");
+		}
+
+		// A reward item of the success popup: its name, count, icon and frame.
+		static void RewardItem(GameObject template)
+		{
+			template.AddComponent<dfPanel>();
+			Child<dfLabel>(template, "Name");
+			Child<dfLabel>(template, "Count");
+			Child<dfSprite>(template, "Icon");
+			Child<dfSprite>(template, "IconBack");
 		}
 
 		// The altar's quest entry: its title, picture, rank, first-clear reward and terms, and the buttons that start

@@ -18,6 +18,7 @@ namespace Ire.Host
 			var gm = Util.GetGameManager();
 			var ds = (System.Collections.IList)typeof(MecanimEventManager).GetField("dataSources", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 			System.Console.Error.WriteLine("SOURCES " + ds.Count);
+			foreach (var qs in FindObjectsOfType<QuestSuccess>()) System.Console.Error.WriteLine(" QS gold=" + qs.gold.Text + " vis=" + qs.gold.IsVisible + " par=" + qs.gold.transform.parent.name + " rank=" + qs.rank.SpriteName);
 			foreach (var m in FindObjectsOfType<Mother>()) System.Console.Error.WriteLine(" mother " + m.name + " " + m.CurState);
 			foreach (MecanimEventData src in ds) foreach (var en in src.data) System.Console.Error.WriteLine("  entry ctl=" + en.animatorController.GetInstanceID() + " hash=" + en.stateNameHash + " n=" + en.events.Length);
 			foreach (var mc in FindObjectsOfType<MoveController>()) System.Console.Error.WriteLine(" med=" + (mc.mecanimEventData != null ? mc.mecanimEventData.gameObject.name + "/" + mc.mecanimEventData.transform.root.name : "null"));

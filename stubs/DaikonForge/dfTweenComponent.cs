@@ -1,4 +1,4 @@
-// Stand-in for Daikon Forge's dfTweenComponent<T> (GUI plug-in): moves a value from StartValue to EndValue over Length seconds, one step a frame, setting the Target member of a component to it.
+// Stand-in for Daikon Forge's dfTweenComponent<T> (GUI plug-in): moves a value from StartValue to EndValue over Length seconds, one step a frame, setting the Target member of a component to it; then it is completed.
 using UnityEngine;
 
 public abstract class dfTweenComponent<T> : dfTweenPlayableBase
@@ -39,6 +39,11 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
 		playing = false;
 	}
 
+	public bool IsPlaying
+	{
+		get { return playing; }
+	}
+
 	public override void Reset()
 	{
 		playing = false;
@@ -55,6 +60,7 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
 		{
 			playing = false;
 			Apply(endValue);
+			OnCompleted();
 			return;
 		}
 		Apply(Evaluate(startValue, endValue, elapsed / length));
