@@ -193,6 +193,8 @@ namespace Ire.Host
 				FailParts(template.GetComponent<QuestFail>());
 			else if (path == "UI/HUD/RewardItem")
 				RewardItem(template);
+			else if (path == "UI/HUD/ComboList")
+				template.AddComponent<dfLabel>();
 			else if (path == "Entity/DropItem")
 				template.AddComponent<DropItem>();
 			else if (path.StartsWith("Monster/") && path.IndexOf('/', "Monster/".Length) < 0)
