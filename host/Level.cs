@@ -58,7 +58,6 @@ namespace Ire.Host
 					Group(++group, monster.uid, monster.spawner_type);
 			}
 
-			new GameObject("Probe").AddComponent<Probe>();
 			var manager = new GameObject("GameMgr");
 			GameMgr gm = (GameMgr)manager.AddComponent(Manager(quest.QuestType));
 			gm.playerSpawner = spawner;

@@ -16,7 +16,6 @@ public class MecanimEventEmitter : MonoBehaviour
 
 	void LateUpdate()
 	{
-		if (Time.frameCount % 60 == 0) System.Console.Error.WriteLine("EMIT " + name + " anim=" + (animator != null) + " ctl=" + (animatorController != null ? animatorController.GetInstanceID() : -1));
 		if (animator == null || animatorController == null)
 			return;
 		AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
@@ -25,11 +24,10 @@ public class MecanimEventEmitter : MonoBehaviour
 			lastState = info.fullPathHash;
 			lastTime = -1f;
 		}
-		if (Time.frameCount % 10 == 0) System.Console.Error.WriteLine("EMIT2 " + transform.root.name + " " + info.fullPathHash + " t=" + info.normalizedTime + " n=" + MecanimEventManager.GetEvents(animatorController.GetInstanceID(), 0, info.fullPathHash).Count);
 		foreach (MecanimEvent e in MecanimEventManager.GetEvents(animatorController.GetInstanceID(), 0, info.fullPathHash))
 		{
 			if (e.normalizedTime > lastTime && e.normalizedTime <= info.normalizedTime)
-			{ System.Console.Error.WriteLine("EVENT " + name + " " + e.functionName + " " + e.stringParam); SendMessage(e.functionName, e.stringParam, SendMessageOptions.DontRequireReceiver); }
+				SendMessage(e.functionName, e.stringParam, SendMessageOptions.DontRequireReceiver);
 		}
 		lastTime = info.normalizedTime;
 	}

@@ -1,0 +1,59 @@
+using System.Linq;
+using Ire;
+using Ire.Host;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The game scene: a quest started from the altar and played by the HUD's pad to its result.
+	[Collection("Engine")]
+	public class GameSceneTests : CampJob
+	{
+		GameServer.Account Account
+		{
+			get { return server.Handlers.Accounts.Single(); }
+		}
+
+		// Starts the altar's first quest and waits for its start.
+		void StartQuest()
+		{
+			Do("call CampMgr.ViewAltar");
+			Do("click Start");
+			person.Wait(4f);
+		}
+
+		[Fact]
+		public void AttackingTheGoblinsWinsTheQuest()
+		{
+			StartQuest();
+			Assert.Contains("scene_name: Goblin Camp", Commands.VisibleTexts());
+			for (int i = 0; i < 7; i++)
+			{
+				Do("click Attack1");
+				person.Wait(0.5f);
+			}
+			person.Wait(10f);
+
+			Assert.Contains("popup QUESTSUCCESS", screen.ToString());
+			Assert.Contains("gold: +200 (+0)", Commands.VisibleTexts());
+			Assert.Equal(1200, Account.Gold);
+			Assert.True(Account.ClearedQuest(21001, 1));
+			Do("click Cancel");
+			person.Wait(3f);
+			Assert.Contains("gold: 1,200", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void LeavingFromThePauseMenuFailsTheQuest()
+		{
+			StartQuest();
+			Do("click Pause");
+			Do("click Exit");
+			person.Wait(3f);
+
+			Assert.Contains("popup QUESTFAIL", screen.ToString());
+			Assert.Equal(0, Account.PlayingQuest);
+			Assert.False(Account.ClearedQuest(21001, 1));
+		}
+	}
+}
