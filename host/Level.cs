@@ -244,11 +244,11 @@ namespace Ire.Host
 			Reach(model, "Hand_R", 1f);
 		}
 
-		// A monster's behaviour: it waits until it finds its target, and attacks it while it is within reach.
+		// A monster's behaviour: it looks for its target (its patrol's start), and attacks it while it is within reach.
 		static BehaviorDesigner.Runtime.Tasks.Task Fight()
 		{
 			var fight = new BM_Sequence();
-			fight.AddChild(new BM_PlayState { ani_state = "Idle", ExitWhenEnemyFound = true }, 0);
+			fight.AddChild(new BM_Patrol(), 0);
 			var inReach = new BM_If { Needs = NeedsNumeric.TARGET_DISTANCE, Compare = NeedsCompare.LESS_OR_EQUAL, value = 3f };
 			inReach.AddChild(new BM_PlayState { ani_state = "Skill1" }, 0);
 			fight.AddChild(inReach, 1);

@@ -1,4 +1,4 @@
-// Stand-in for BehaviorDesigner.Runtime.Behavior (Behavior Designer): runs a tree of tasks set from code (RootTask), ticked once a frame by the BehaviorManager.
+// Stand-in for BehaviorDesigner.Runtime.Behavior (Behavior Designer): runs a tree of tasks set from code (RootTask), ticked once a frame by the BehaviorManager; a copy of the component gets its own copy of the tree.
 using System.Collections.Generic;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
@@ -16,7 +16,28 @@ namespace BehaviorDesigner.Runtime
 	/// </summary>
 	public abstract class Behavior : MonoBehaviour
 	{
-		Task rootTask;
+		// The tree as the component stores it: a copy of the component (Instantiate) loads its own tasks from it.
+		[System.Serializable]
+		class BehaviorSource
+		{
+			public Task root;
+			public int owner;
+		}
+
+		[SerializeField] BehaviorSource source = new BehaviorSource();
+		Task rootTask
+		{
+			get
+			{
+				if (source.owner != GetInstanceID())
+					source = new BehaviorSource { root = source.root == null ? null : source.root.Copy(), owner = GetInstanceID() };
+				return source.root;
+			}
+			set
+			{
+				source = new BehaviorSource { root = value, owner = GetInstanceID() };
+			}
+		}
 		bool awoken;
 		bool started;
 		bool enabledBehavior;

@@ -10,7 +10,16 @@ namespace BehaviorDesigner.Runtime.Tasks
 		/// <summary>The child that is running (a parent that runs one child at a time), -1 if none.</summary>
 		internal int runningChild = -1;
 		/// <summary>The children that are running (a parent that runs them in parallel).</summary>
-		internal readonly List<int> runningChildren = new List<int>();
+		internal List<int> runningChildren = new List<int>();
+
+		internal override Task Copy()
+		{
+			ParentTask copy = (ParentTask)base.Copy();
+			copy.children = children.ConvertAll(child => child.Copy());
+			copy.runningChild = -1;
+			copy.runningChildren = new List<int>();
+			return copy;
+		}
 
 		/// <summary>Builds the tree from code, as the editor would have.</summary>
 		public void AddChild(Task child, int index)

@@ -11,6 +11,14 @@ namespace BehaviorDesigner.Runtime.Tasks
 		/// <summary>Between OnStart and OnEnd.</summary>
 		internal bool running;
 
+		/// <summary>A fresh copy of the task for another behaviour (a copied character loads its own tree).</summary>
+		internal virtual Task Copy()
+		{
+			Task copy = (Task)MemberwiseClone();
+			copy.running = false;
+			return copy;
+		}
+
 		internal void Bind(Behavior owner)
 		{
 			gameObject = owner.gameObject;
