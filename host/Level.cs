@@ -139,7 +139,7 @@ namespace Ire.Host
 			Pad<VirtualAttack>(hud.mobile, "Attack2", binding).command = Command.Attack2;
 			Pad<VirtualAttack>(hud.mobile, "Evade", binding).command = Command.Evade;
 			Pad<VirtualGuard>(hud.mobile, "Guard", binding);
-			Pad<VirtualItem>(hud.mobile, "Portion", binding);
+			Child<dfLabel>(Pad<VirtualItem>(hud.mobile, "Portion", binding).gameObject, "count");
 
 			// the damage number's slide
 			hud.damage = Child<dfLabel>(hud.hud, "damage");
@@ -168,6 +168,15 @@ namespace Ire.Host
 			return hud;
 		}
 
+		/// <summary>Once the level is loaded: the potion button's count label shows the potions left.</summary>
+		public static void Wire()
+		{
+			QuestHUD hud = UnityEngine.Object.FindObjectOfType<QuestHUD>();
+			VirtualItem potion = UnityEngine.Object.FindObjectOfType<VirtualItem>();
+			if (hud != null && potion != null && Util.GetGameManager() != null)
+				hud.SetPortionLabel(potion.transform.Find("count").GetComponent<dfLabel>());
+		}
+
 		static T Pad<T>(GameObject parent, string name, VirtualPadBinding binding) where T : VirtualInput
 		{
 			var control = Child<dfButton>(parent, name);
@@ -190,6 +199,8 @@ namespace Ire.Host
 				SuccessParts(template.GetComponent<QuestSuccess>());
 			else if (path == "UI/QUESTFAILPopup")
 				FailParts(template.GetComponent<QuestFail>());
+			else if (path == "UI/REVIVEPopup")
+				ReviveParts(template.GetComponent<RevivePopup>());
 			else if (path == "UI/HUD/RewardItem")
 				RewardItem(template);
 			else if (path == "UI/HUD/ComboList")
@@ -353,6 +364,13 @@ namespace Ire.Host
 		{
 			Prefabs.Bind(popup.retry, "Click", popup, "OnOK");
 			Prefabs.Bind(popup.failTween, "TweenCompleted", popup, "StartFade");
+		}
+
+		// The revive popup's buttons: revive for gold (free with a revival potion) or for gem.
+		static void ReviveParts(RevivePopup popup)
+		{
+			Prefabs.Bind(popup.gold_button, "Click", popup, "GoldRevive");
+			Prefabs.Bind(Child<dfButton>(popup.gameObject, "gem_button"), "Click", popup, "GemRevive");
 		}
 
 		// A reward item of the success popup: its name, count, icon and frame.

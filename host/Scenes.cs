@@ -106,6 +106,7 @@ namespace Ire.Host
 			foreach (Option option in UnityEngine.Object.FindObjectsOfType<Option>())
 				DeviceLinkPanels.Build(option.link);
 			Mail.Build(scene);
+			Level.Wire();
 		}
 
 		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button),

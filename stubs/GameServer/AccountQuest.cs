@@ -10,6 +10,9 @@ namespace GameServer
 		public int PlayingQuest;
 		public int PlayingQuestLevel;
 		public List<ItemData> PlayingDrops = new List<ItemData>();
+		// The quest's revival potions left, and the revivals done in it.
+		public int PlayingRevivePotions;
+		public int PlayingRevivals;
 
 		// The best rank the account cleared a quest's difficulty with (the lower the better, 0: not cleared).
 		public void ClearQuest(int index, int level, byte rank)

@@ -69,6 +69,7 @@ namespace GameServer
 			Add<Req_CreateQuest>(CreateQuest);
 			Add<Req_SuccessQuest>(SuccessQuest);
 			Add<Req_FailQuest>(FailQuest);
+			Add<Req_UseConsumable>(UseConsumable);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -1,4 +1,5 @@
-// Stand-in for the game's server: quests created, won and lost (Req_CreateQuest, Req_SuccessQuest, Req_FailQuest).
+// Stand-in for the game's server: quests created, won and lost (Req_CreateQuest, Req_SuccessQuest, Req_FailQuest), and revivals in them (Req_UseConsumable).
+using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using BMNet;
@@ -7,6 +8,10 @@ namespace GameServer
 {
 	public partial class Handlers
 	{
+		// The currency items whose prices the revivals read.
+		const int GoldItem = 95000;
+		const int GemItem = 95001;
+
 		// A quest is open when it has no previous quest or the account cleared that one. Its level (engine data) holds one
 		// monster spawner per monster of the quest's row, "M1", "M2", ...; the n-th monster carries the n-th drop item.
 		ResponseBase CreateQuest(Session session, Req_CreateQuest req)
@@ -22,6 +27,8 @@ namespace GameServer
 			account.PlayingQuest = req.quest_index;
 			account.PlayingQuestLevel = req.quest_level;
 			account.PlayingDrops = new List<ItemData>();
+			account.PlayingRevivePotions = GameData.Int(quest, "RevivePotion");
+			account.PlayingRevivals = 0;
 
 			Res_CreateQuest res = new Res_CreateQuest();
 			res.character_buff = account.Buffs;
@@ -88,6 +95,45 @@ namespace GameServer
 			res.remain_gold = account.Gold;
 			res.remain_exp = account.Exp;
 			res.remain_bone = account.Bone;
+			return res;
+		}
+
+		// A revival in the quest being played: with one of its revival potions (no trade), or paid in gem (the gem item's
+		// price for each death so far) or, on the first death without potions, in gold (the gold item's price for each
+		// started ten levels). Other consumables are not served.
+		ResponseBase UseConsumable(Session session, Req_UseConsumable req)
+		{
+			Account account = Character(session);
+			if (account == null || account.PlayingQuest == 0 || req.use_type != (int)ItemType.REVIVAL)
+				return Refuse();
+
+			switch ((TradeType)req.trade_type)
+			{
+			case TradeType.GEM:
+				int gem = GameData.Int(data.Item(GemItem), "BuyPrice") * (account.PlayingRevivals + 1);
+				if (account.Gem < gem)
+					return Refuse();
+				account.Gem -= gem;
+				break;
+			case TradeType.GOLD:
+				int gold = GameData.Int(data.Item(GoldItem), "BuyPrice") * (int)Math.Ceiling(data.PlayerLevel(account.Exp) / 10f);
+				if (account.PlayingRevivals != 0 || account.PlayingRevivePotions > 0 || account.Gold < gold)
+					return Refuse();
+				account.Gold -= gold;
+				break;
+			default:
+				if (account.PlayingRevivePotions <= 0)
+					return Refuse();
+				account.PlayingRevivePotions--;
+				break;
+			}
+			account.PlayingRevivals++;
+
+			Res_UseConsumable res = new Res_UseConsumable();
+			res.return_type = req.use_type;
+			res.remain_count = account.PlayingRevivePotions;
+			res.remain_gold = account.Gold;
+			res.remain_gem = account.Gem;
 			return res;
 		}
 
