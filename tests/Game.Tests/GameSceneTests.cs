@@ -55,5 +55,21 @@ namespace Game.Tests
 			Assert.Equal(0, Account.PlayingQuest);
 			Assert.False(Account.ClearedQuest(21001, 1));
 		}
+
+		[Fact]
+		public void TheGoblinsKillThePlayerWhoRevivesWithAPotion()
+		{
+			StartQuest();
+			for (int i = 0; i < 90 && !screen.ToString().Contains("popup REVIVE"); i++)
+				person.Wait(1f);
+			person.Wait(1f);
+			Assert.Contains("gold_price: [sprite \"Icon_Gold\"]Free", Commands.VisibleTexts());
+
+			Do("click gold_button");
+			person.Wait(2f);
+			Assert.Equal(0, Account.PlayingRevivePotions);
+			Assert.Equal(1, Account.PlayingRevivals);
+			Assert.Contains("Attack1 (dfButton) [tap]", Commands.VisibleTexts());
+		}
 	}
 }
