@@ -302,7 +302,7 @@ namespace Ire.Host
 				animatorController = controller,
 				layer = 0,
 				stateNameHash = Animator.StringToHash(state.Key),
-				events = state.Select(e => new MecanimEvent { functionName = (string)e["function"], normalizedTime = (float)e["time"], stringParam = (string)e["parameter"] }).ToArray(),
+				events = state.Select(e => new MecanimEvent { functionName = (string)e["function"], normalizedTime = (float)e["time"], stringParam = (string)e["parameter"] ?? string.Empty }).ToArray(),
 			}).ToArray();
 			character.mecanimEventData = events;
 		}
