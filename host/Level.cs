@@ -10,11 +10,11 @@ using UnityEngine;
 namespace Ire.Host
 {
 	/// <summary>
-	/// What a quest's level holds (levels are engine data, named for the quest's index): the mode's manager and its
-	/// HUD with the virtual pad, the camera with its CameraMan, the player's spawner, and one key group (a mother and
-	/// its spawner) per monster of the quest's create answer, ahead of the player along its path, with the UID and
-	/// spawner type of the answer's data. Also the prefabs the level loads: the player's body per weapon type, the
-	/// monsters, and the altar's quest entry.
+	/// What a quest's level holds (levels are engine data, named for the quest's index): the normal quest's manager
+	/// and its HUD with the virtual pad, the camera with its CameraMan, the player's spawner, and one key group (a
+	/// mother and its monster spawner) per monster of the quest's create answer, side by side just ahead of the
+	/// player, with the UID of the answer's data. Also the prefabs the level loads: the player's body per weapon
+	/// type, the monsters, their gauges and drops, the result popups' parts, and the altar's quest entry.
 	/// </summary>
 	public static class Level
 	{
@@ -35,8 +35,7 @@ namespace Ire.Host
 		/// <summary>Builds the level of the quest being played (GameMgr.game_data, GameMgr.response).</summary>
 		public static void Build(string scene)
 		{
-			InGameData quest = GameMgr.game_data;
-			if (quest == null)
+			if (GameMgr.game_data == null)
 				return;
 
 			var camera = new GameObject("Main Camera");
@@ -45,7 +44,7 @@ namespace Ire.Host
 			camera.AddComponent<CameraMan>();
 
 			Ground();
-			PlayerHUD hud = Hud(quest.QuestType);
+			Hud();
 			new GameObject("ChatUI").AddComponent<ChatUI>();
 			var spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
 			spawner.start_animation = new string[0];
@@ -55,31 +54,15 @@ namespace Ire.Host
 			{
 				int group = 0;
 				foreach (SpawnMonsterData monster in answer.monster_data)
-					Group(++group, monster.uid, monster.spawner_type);
+					Group(++group, monster.uid);
 			}
 
 			var manager = new GameObject("GameMgr");
-			GameMgr gm = (GameMgr)manager.AddComponent(Manager(quest.QuestType));
+			GameMgr gm = manager.AddComponent<NormalQuestMgr>();
 			gm.playerSpawner = spawner;
 			gm.cutScenes = new WellFired.USSequencer[0];
 			gm.playerMaterial = new GameMgr.SkinMaterial();
 			gm.monsterMaterial = new GameMgr.SkinMaterial();
-		}
-
-		// The mode's manager for the quest's type.
-		static Type Manager(QuestType type)
-		{
-			switch (type)
-			{
-			case QuestType.Tutorial_Beginning:
-				return typeof(PrologueMgr);
-			case QuestType.Tutorial_Action:
-				return typeof(EndingMgr);
-			case QuestType.Quest:
-				return typeof(StoryQuestMgr);
-			default:
-				return typeof(NormalQuestMgr);
-			}
 		}
 
 		// The level's floor, on the "ground" layer the game's ground contact looks for.
@@ -94,7 +77,7 @@ namespace Ire.Host
 		}
 
 		// A key group: a mother whose trigger the player walks into, and its monster spawner, which it tells to attack.
-		static void Group(int number, string uid, SpawnerType type)
+		static void Group(int number, string uid)
 		{
 			var go = new GameObject("Group" + number);
 			go.transform.position = new Vector3(GroupSpacing * (number % 2 == 0 ? number / 2 : -(number / 2)), 0f, 0f);
@@ -125,13 +108,13 @@ namespace Ire.Host
 			mother.OnHelpNearFriend = new MonoBehaviour[0];
 		}
 
-		// The HUD: its panels, and the virtual pad a person plays with (move, attack, guard, evade, potion), each
-		// control's script bound to the pad's binding.
-		static PlayerHUD Hud(QuestType type)
+		// The HUD: its panels, and the virtual pad a person plays with (attacks, evade, guard, potion), each control's
+		// script bound to the pad's binding.
+		static void Hud()
 		{
 			var root = new GameObject("HUD");
 			root.SetActive(false);
-			PlayerHUD hud = type == QuestType.Tutorial_Beginning ? root.AddComponent<PrologueHUD>() : root.AddComponent<QuestHUD>();
+			QuestHUD hud = root.AddComponent<QuestHUD>();
 			hud.hud = Panel(root, "hud").gameObject;
 			hud.mobile = Panel(root, "mobile").gameObject;
 			var binding = hud.mobile.AddComponent<VirtualPadBinding>();
@@ -165,7 +148,6 @@ namespace Ire.Host
 			Prefabs.Bind(Child<dfButton>(hud.menu.gameObject, "Exit"), "Click", hud, "ExitGame");
 			Prefabs.Bind(Child<dfButton>(hud.hud, "Pause"), "Click", hud, "OpenMenu");
 			root.SetActive(true);
-			return hud;
 		}
 
 		/// <summary>Once the level is loaded: the potion button's count label shows the potions left.</summary>
