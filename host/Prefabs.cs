@@ -23,6 +23,7 @@ namespace Ire.Host
 			Sections.Prefab(path, template);
 			Social.Prefab(path, template);
 			ExpeditionScene.Prefab(path, template);
+			Level.Prefab(path, template);
 		}
 
 		// The folders of the game's pictures (textures); everything else a path names is a prefab.

@@ -28,7 +28,7 @@ namespace Ire.Host
 			Engine.SceneNames = Enum.GetValues(typeof(SCENE_ID)).Cast<SCENE_ID>()
 				.Where(id => id >= 0).OrderBy(id => (int)id)
 				.Select(id => id.ToString().Substring("Scene_".Length))
-				.Concat(AdditiveScenes).ToArray();
+				.Concat(AdditiveScenes).Concat(Level.Names(Engine.DataFolder)).ToArray();
 			Engine.SceneBuilder = Build;
 			Engine.PrefabBuilder = Prefabs.Build;
 			Engine.AssetTypeOf = Prefabs.AssetType;
@@ -86,6 +86,9 @@ namespace Ire.Host
 			case "CollectBooksUI":
 				Root<CollectBooksMgr>("CollectBooksMgr");
 				return;
+			default:
+				Level.Build(scene);
+				break;
 			}
 			Root<dfPanel>("PopupPanel");
 		}
@@ -111,6 +114,7 @@ namespace Ire.Host
 			Mail.Build(scene);
 			Sections.Build(scene);
 			Arena.Build(scene);
+			Level.Wire();
 		}
 
 		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button, a tab's list

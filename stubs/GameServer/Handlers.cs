@@ -142,6 +142,10 @@ namespace GameServer
 			Add<Req_PlunderDefenderEnd>(PlunderDefenderEnd);
 			Add<Req_PlunderTaskInfo>(PlunderTaskInfo);
 			Add<Req_PlunderMessage>(PlunderMessage);
+			Add<Req_CreateQuest>(CreateQuest);
+			Add<Req_SuccessQuest>(SuccessQuest);
+			Add<Req_FailQuest>(FailQuest);
+			Add<Req_UseConsumable>(UseConsumable);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

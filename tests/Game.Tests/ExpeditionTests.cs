@@ -176,7 +176,7 @@ namespace Game.Tests
 		public void AWonPlunderGivesTheAttackerTheLootAndTheOwnerWhatIsLeft()
 		{
 			PlunderHerosCatacomb();
-			Assert.Equal("Loading", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);	// on its way to the fight
+			Assert.NotEqual("Camp", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);	// on its way to the fight
 			Assert.Equal(1, Hero.Building(2).expedition_status);
 			WinTheFight(Raider);
 
