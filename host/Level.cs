@@ -49,16 +49,12 @@ namespace Ire.Host
 			var spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
 			spawner.start_animation = new string[0];
 
-			var answer = GameMgr.response as Res_CreateQuest;
-			if (answer != null)
-			{
-				int group = 0;
-				foreach (SpawnMonsterData monster in answer.monster_data)
-					Group(++group, monster.uid);
-			}
+			int group = 0;
+			foreach (SpawnMonsterData monster in Modes.Monsters(GameMgr.response))
+				Group(++group, monster.uid);
 
 			var manager = new GameObject("GameMgr");
-			GameMgr gm = manager.AddComponent<NormalQuestMgr>();
+			GameMgr gm = (GameMgr)manager.AddComponent(Modes.Manager(GameMgr.response));
 			gm.playerSpawner = spawner;
 			gm.cutScenes = new WellFired.USSequencer[0];
 			gm.playerMaterial = new GameMgr.SkinMaterial();
@@ -114,7 +110,7 @@ namespace Ire.Host
 		{
 			var root = new GameObject("HUD");
 			root.SetActive(false);
-			QuestHUD hud = root.AddComponent<QuestHUD>();
+			PlayerHUD hud = (PlayerHUD)root.AddComponent(Modes.Hud(GameMgr.response));
 			hud.hud = Panel(root, "hud").gameObject;
 			hud.mobile = Panel(root, "mobile").gameObject;
 			var binding = hud.mobile.AddComponent<VirtualPadBinding>();
@@ -153,7 +149,7 @@ namespace Ire.Host
 		/// <summary>Once the level is loaded: the potion button's count label shows the potions left.</summary>
 		public static void Wire()
 		{
-			QuestHUD hud = UnityEngine.Object.FindObjectOfType<QuestHUD>();
+			PlayerHUD hud = UnityEngine.Object.FindObjectOfType<PlayerHUD>();
 			VirtualItem potion = UnityEngine.Object.FindObjectOfType<VirtualItem>();
 			if (hud != null && potion != null && Util.GetGameManager() != null)
 				hud.SetPortionLabel(potion.transform.Find("count").GetComponent<dfLabel>());

@@ -70,6 +70,9 @@ namespace GameServer
 			Add<Req_SuccessQuest>(SuccessQuest);
 			Add<Req_FailQuest>(FailQuest);
 			Add<Req_UseConsumable>(UseConsumable);
+			Add<Req_CreateDungeon>(CreateDungeon);
+			Add<Req_SuccessDungeon>(SuccessDungeon);
+			Add<Req_FailDungeon>(FailDungeon);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

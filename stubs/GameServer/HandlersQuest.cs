@@ -12,8 +12,7 @@ namespace GameServer
 		const int GoldItem = 95000;
 		const int GemItem = 95001;
 
-		// A quest is open when it has no previous quest or the account cleared that one. Its level (engine data) holds one
-		// monster spawner per monster of the quest's row, "M1", "M2", ...; the n-th monster carries the n-th drop item.
+		// A quest is open when it has no previous quest or the account cleared that one; its monsters as its level holds them.
 		ResponseBase CreateQuest(Session session, Req_CreateQuest req)
 		{
 			Account account = Character(session);
@@ -35,24 +34,7 @@ namespace GameServer
 			res.item_data = new List<SpawnItemBoxData>();
 			res.object_data = new List<SpawnObjectData>();
 			res.comrade_data = new List<SpawnComradeData>();
-			res.monster_data = new List<SpawnMonsterData>();
-			List<int> monsters = GameData.Ints(quest, "Monsters");
-			List<int> drops = GameData.Ints(quest, "DropItems");
-			for (int i = 0; i < monsters.Count; i++)
-			{
-				SpawnMonsterData monster = new SpawnMonsterData();
-				monster.uid = "M" + (i + 1);
-				monster.spawner_type = SpawnerType.Monster;
-				monster.index = monsters[i];
-				monster.drop_items = new List<ItemData>();
-				if (i < drops.Count)
-				{
-					ItemData drop = new ItemData { item_index = drops[i], item_count = 1 };
-					monster.drop_items.Add(drop);
-					account.PlayingDrops.Add(drop);
-				}
-				res.monster_data.Add(monster);
-			}
+			res.monster_data = Monsters(account, quest);
 			return res;
 		}
 

@@ -1,0 +1,25 @@
+// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, ...).
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class GameData
+	{
+		// The dungeon row of that index (dungeon.telrenix's SystemData_Dungeon), or null.
+		public JsonNode Dungeon(int index)
+		{
+			return Row("dungeon.telrenix", "SystemData_Dungeon", index);
+		}
+
+		// The row of that Index of a bundle's table, or null.
+		JsonNode Row(string bundle, string asset, int index)
+		{
+			foreach (JsonNode row in Rows(bundle, asset))
+			{
+				if ((int?)row["Index"] == index)
+					return row;
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,151 @@
+// Stand-in for the game's server: the other game modes created, won and lost (dungeon, ...).
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using BMNet;
+
+namespace GameServer
+{
+	public partial class Handlers
+	{
+		// The dungeon's key item, spent to open a dungeon instead of gem.
+		const int DungeonKey = 97400;
+
+		// The monsters of a quest row as its level holds them: one monster spawner per monster, "M1", "M2", ...; the n-th
+		// monster carries the n-th drop item, which the account keeps as the drops to be picked up.
+		List<SpawnMonsterData> Monsters(Account account, JsonNode quest)
+		{
+			List<SpawnMonsterData> list = new List<SpawnMonsterData>();
+			List<int> monsters = GameData.Ints(quest, "Monsters");
+			List<int> drops = GameData.Ints(quest, "DropItems");
+			for (int i = 0; i < monsters.Count; i++)
+			{
+				SpawnMonsterData monster = new SpawnMonsterData();
+				monster.uid = "M" + (i + 1);
+				monster.spawner_type = SpawnerType.Monster;
+				monster.index = monsters[i];
+				monster.drop_items = new List<ItemData>();
+				if (i < drops.Count)
+				{
+					ItemData drop = new ItemData { item_index = drops[i], item_count = 1 };
+					monster.drop_items.Add(drop);
+					account.PlayingDrops.Add(drop);
+				}
+				list.Add(monster);
+			}
+			return list;
+		}
+
+		// The drops picked up that the mode's monsters carried go to the inventory; what was got comes back.
+		List<InventoryData> PickedDrops(Account account, List<ItemData> picked)
+		{
+			List<InventoryData> got = new List<InventoryData>();
+			foreach (ItemData one in picked ?? new List<ItemData>())
+			{
+				ItemData drop = account.PlayingDrops.Find(d => d.item_index == one.item_index);
+				if (drop == null)
+					continue;
+				account.PlayingDrops.Remove(drop);
+				InventoryData item = Grant(account, RewardType.ITEM, drop.item_index, drop.item_count);
+				if (item != null)
+					got.Add(item);
+			}
+			return got;
+		}
+
+		// Spends one of an item the account holds; false when it holds none.
+		static bool SpendItem(Account account, int index)
+		{
+			InventoryData item = account.Inventory.FirstOrDefault(i => i.item_index == index && i.item_count > 0);
+			if (item == null)
+				return false;
+			if (--item.item_count == 0)
+				account.Inventory.Remove(item);
+			return true;
+		}
+
+		// A dungeon opened for its gem (DUNGEON_CHARGE) or a dungeon key: its stages (quests of the dungeon's grade), each
+		// with its monsters.
+		ResponseBase CreateDungeon(Session session, Req_CreateDungeon req)
+		{
+			Account account = Character(session);
+			JsonNode dungeon = data.Dungeon(req.dungeon_index);
+			if (account == null || dungeon == null)
+				return Refuse();
+			List<JsonNode> stages = GameData.Ints(dungeon, "QuestIndex").Select(q => data.Quest(q, req.dungeon_lev)).ToList();
+			if (stages.Count == 0 || stages.Contains(null))
+				return Refuse();
+
+			int gem = GameData.Int(dungeon, "OpenGem");
+			if (req.buy_type == TradeType.DUNGEON_CHARGE)
+			{
+				if (account.Gem < gem)
+					return Refuse();
+				account.Gem -= gem;
+			}
+			else if (!SpendItem(account, DungeonKey))
+				return Refuse();
+
+			account.PlayingDungeon = req.dungeon_index;
+			account.PlayingDungeonLevel = req.dungeon_lev;
+			account.PlayingStages = GameData.Ints(dungeon, "QuestIndex");
+			account.PlayingDrops = new List<ItemData>();
+
+			Res_CreateDungeon res = new Res_CreateDungeon();
+			res.character_buff = account.Buffs;
+			res.dungeonData = new List<DungeonInfoData>();
+			foreach (JsonNode stage in stages)
+			{
+				DungeonInfoData info = new DungeonInfoData();
+				info.item_data = new List<SpawnItemBoxData>();
+				info.object_data = new List<SpawnObjectData>();
+				info.boss_data = new List<SpawnBossData>();
+				info.monster_data = Monsters(account, stage);
+				res.dungeonData.Add(info);
+			}
+			res.remain_gem = account.Gem;
+			res.item_data = new ItemData { item_index = DungeonKey, item_count = account.Inventory.Where(i => i.item_index == DungeonKey).Sum(i => i.item_count) };
+			return res;
+		}
+
+		// The dungeon cleared: its stages' gold and exp, and the drops picked up.
+		ResponseBase SuccessDungeon(Session session, Req_SuccessDungeon req)
+		{
+			Account account = Character(session);
+			if (account == null || account.PlayingDungeon == 0 || account.PlayingDungeon != req.dungeon_index)
+				return Refuse();
+
+			Res_SuccessDungeon res = new Res_SuccessDungeon();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			res.get_items_drop = PickedDrops(account, req.items_drop);
+			foreach (int stage in account.PlayingStages)
+			{
+				JsonNode quest = data.Quest(stage, account.PlayingDungeonLevel);
+				res.get_gold += GameData.Int(quest, "Gold");
+				res.get_exp += GameData.Int(quest, "EXP");
+			}
+			account.Gold += res.get_gold;
+			account.Exp += res.get_exp;
+			res.clear_rank = req.isdamage ? (int)ClearRankType.A : (int)ClearRankType.S;
+			account.PlayingDungeon = 0;
+
+			res.remain_gold = account.Gold;
+			res.remain_exp = account.Exp;
+			res.remain_bone = account.Bone;
+			return res;
+		}
+
+		ResponseBase FailDungeon(Session session, Req_FailDungeon req)
+		{
+			Account account = Character(session);
+			if (account == null || account.PlayingDungeon == 0)
+				return Refuse();
+			account.PlayingDungeon = 0;
+			account.PlayingDrops.Clear();
+
+			Res_FailDungeon res = new Res_FailDungeon();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			return res;
+		}
+	}
+}
