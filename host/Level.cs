@@ -50,8 +50,8 @@ namespace Ire.Host
 			spawner.start_animation = new string[0];
 
 			int group = 0;
-			foreach (SpawnMonsterData monster in Modes.Monsters(GameMgr.response))
-				Group(++group, monster.uid);
+			foreach (KeyValuePair<string, Type> monster in Modes.Monsters(GameMgr.response))
+				Group(++group, monster.Key, monster.Value);
 
 			var manager = new GameObject("GameMgr");
 			GameMgr gm = (GameMgr)manager.AddComponent(Modes.Manager(GameMgr.response));
@@ -73,7 +73,7 @@ namespace Ire.Host
 		}
 
 		// A key group: a mother whose trigger the player walks into, and its monster spawner, which it tells to attack.
-		static void Group(int number, string uid)
+		static void Group(int number, string uid, Type spawnerType)
 		{
 			var go = new GameObject("Group" + number);
 			go.transform.position = new Vector3(GroupSpacing * (number % 2 == 0 ? number / 2 : -(number / 2)), 0f, 0f);
@@ -85,7 +85,7 @@ namespace Ire.Host
 			child.transform.SetParent(go.transform, false);
 			child.transform.localPosition = new Vector3(0f, 0f, 1.8f);
 			child.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
-			Spawner spawner = child.AddComponent<MonsterSpawner>();
+			Spawner spawner = (Spawner)child.AddComponent(spawnerType);
 			spawner.UID = uid;
 
 			var mother = go.AddComponent<Mother>();

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BMNet;
 
 namespace Ire.Host
 {
 	/// <summary>
 	/// What the level of each game mode holds beyond the normal quest's: the mode's manager and HUD, chosen by the
-	/// create answer the camp received (GameMgr.response), and the monsters of that answer the level's key groups stand for.
+	/// create answer the camp received (GameMgr.response), and the monsters and bosses of that answer the level's key
+	/// groups stand for (their UID and the spawner that spawns them).
 	/// </summary>
 	public static class Modes
 	{
@@ -15,6 +17,8 @@ namespace Ire.Host
 		{
 			if (answer is Res_CreateDungeon)
 				return typeof(DungeonMgr);
+			if (answer is Res_CreateCrack)
+				return typeof(TimeCrackMgr);
 			return typeof(NormalQuestMgr);
 		}
 
@@ -23,19 +27,29 @@ namespace Ire.Host
 		{
 			if (answer is Res_CreateDungeon)
 				return typeof(DungeonHUD);
+			if (answer is Res_CreateCrack)
+				return typeof(CrackHUD);
 			return typeof(QuestHUD);
 		}
 
-		/// <summary>The monsters of the create answer in the stage being played.</summary>
-		public static List<SpawnMonsterData> Monsters(object answer)
+		/// <summary>The monsters and bosses of the create answer in the stage being played: UID and spawner.</summary>
+		public static List<KeyValuePair<string, Type>> Monsters(object answer)
 		{
-			var quest = answer as Res_CreateQuest;
-			if (quest != null)
-				return quest.monster_data;
-			var dungeon = answer as Res_CreateDungeon;
-			if (dungeon != null)
-				return dungeon.dungeonData[dungeon.dungeonData.Count - DungeonMgr.dungeon_queue.Count - 1].monster_data;
-			return new List<SpawnMonsterData>();
+			var monsters = new List<SpawnMonsterData>();
+			var bosses = new List<SpawnBossData>();
+			if (answer is Res_CreateQuest)
+				monsters = ((Res_CreateQuest)answer).monster_data;
+			else if (answer is Res_CreateDungeon)
+			{
+				var dungeon = (Res_CreateDungeon)answer;
+				DungeonInfoData stage = dungeon.dungeonData[dungeon.dungeonData.Count - DungeonMgr.dungeon_queue.Count - 1];
+				monsters = stage.monster_data;
+				bosses = stage.boss_data;
+			}
+			else if (answer is Res_CreateCrack)
+				bosses = ((Res_CreateCrack)answer).boss_data;
+			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
+				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
 		}
 	}
 }

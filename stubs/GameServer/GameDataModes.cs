@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, ...).
+// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, ...).
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -8,11 +8,17 @@ namespace GameServer
 		// The dungeon row of that index (dungeon.telrenix's SystemData_Dungeon), or null.
 		public JsonNode Dungeon(int index)
 		{
-			return Row("dungeon.telrenix", "SystemData_Dungeon", index);
+			return BundleRow("dungeon.telrenix", "SystemData_Dungeon", index);
+		}
+
+		// The time crack row of that index (crack.10birds's SystemData_Crack), or null.
+		public JsonNode Crack(int index)
+		{
+			return BundleRow("crack.10birds", "SystemData_Crack", index);
 		}
 
 		// The row of that Index of a bundle's table, or null.
-		JsonNode Row(string bundle, string asset, int index)
+		JsonNode BundleRow(string bundle, string asset, int index)
 		{
 			foreach (JsonNode row in Rows(bundle, asset))
 			{

@@ -73,6 +73,9 @@ namespace GameServer
 			Add<Req_CreateDungeon>(CreateDungeon);
 			Add<Req_SuccessDungeon>(SuccessDungeon);
 			Add<Req_FailDungeon>(FailDungeon);
+			Add<Req_CreateCrack>(CreateCrack);
+			Add<Req_SuccessCrack>(SuccessCrack);
+			Add<Req_FailCrack>(FailCrack);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the other game modes created, won and lost (dungeon, ...).
+// Stand-in for the game's server: the other game modes created, won and lost (dungeon, time crack, ...).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -144,6 +144,95 @@ namespace GameServer
 			account.PlayingDrops.Clear();
 
 			Res_FailDungeon res = new Res_FailDungeon();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			return res;
+		}
+
+		// The boss of a quest row (its Boss monster, "B1"), of the spawner type the mode's level matches; it carries the drop
+		// items its monsters don't.
+		List<SpawnBossData> Bosses(Account account, JsonNode quest, SpawnerType type)
+		{
+			List<SpawnBossData> list = new List<SpawnBossData>();
+			int boss = GameData.Int(quest, "Boss");
+			if (boss == 0)
+				return list;
+			SpawnBossData data = new SpawnBossData { uid = "B1", spawner_type = type, index = boss, drop_items = new List<ItemData>() };
+			foreach (int index in GameData.Ints(quest, "DropItems").Skip(GameData.Ints(quest, "Monsters").Count))
+			{
+				ItemData drop = new ItemData { item_index = index, item_count = 1 };
+				data.drop_items.Add(drop);
+				account.PlayingDrops.Add(drop);
+			}
+			list.Add(data);
+			return list;
+		}
+
+		// Starts playing a mode's quest: the quest the account plays, its drops to be picked up, its revival potions.
+		void Play(Account account, JsonNode quest)
+		{
+			account.PlayingQuest = GameData.Int(quest, "Index");
+			account.PlayingQuestLevel = GameData.Int(quest, "QuestLevel");
+			account.PlayingDrops = new List<ItemData>();
+			account.PlayingRevivePotions = GameData.Int(quest, "RevivePotion");
+			account.PlayingRevivals = 0;
+		}
+
+		// The mode's quest being played, or null.
+		JsonNode Playing(Account account)
+		{
+			return account == null || account.PlayingQuest == 0 ? null : data.Quest(account.PlayingQuest, account.PlayingQuestLevel);
+		}
+
+		// A time crack's boss fight (the crack's quest, of the crack's index); summoned friends don't come along.
+		ResponseBase CreateCrack(Session session, Req_CreateCrack req)
+		{
+			Account account = Character(session);
+			JsonNode quest = data.Quest(req.crack_index, req.crack_level);
+			if (account == null || data.Crack(req.crack_index) == null || quest == null)
+				return Refuse();
+
+			Play(account, quest);
+			Res_CreateCrack res = new Res_CreateCrack();
+			res.crack_index = req.crack_index;
+			res.character_buff = account.Buffs;
+			res.comrade_data = new List<SpawnComradeData>();
+			res.boss_data = Bosses(account, quest, SpawnerType.TYPE_BOSS);
+			return res;
+		}
+
+		// The crack's boss beaten: the quest's gold and exp, and the drops picked up.
+		ResponseBase SuccessCrack(Session session, Req_SuccessCrack req)
+		{
+			Account account = Character(session);
+			JsonNode quest = Playing(account);
+			if (quest == null)
+				return Refuse();
+
+			Res_SuccessCrack res = new Res_SuccessCrack();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			res.total_remain_items = PickedDrops(account, req.items_drop);
+			res.get_items_drop = res.total_remain_items.Select(i => new ItemData { inven_sn = i.inven_sn, item_index = i.item_index, item_count = i.get_item_count }).ToList();
+			res.get_quest_Items = new List<ItemData>();
+			res.get_gold = GameData.Int(quest, "Gold");
+			res.get_exp = GameData.Int(quest, "EXP");
+			account.Gold += res.get_gold;
+			account.Exp += res.get_exp;
+			res.clear_rank = (int)ClearRankType.S;
+			account.PlayingQuest = 0;
+			res.remain_gold = account.Gold;
+			res.remain_exp = account.Exp;
+			return res;
+		}
+
+		ResponseBase FailCrack(Session session, Req_FailCrack req)
+		{
+			Account account = Character(session);
+			if (Playing(account) == null)
+				return Refuse();
+			account.PlayingQuest = 0;
+			account.PlayingDrops.Clear();
+
+			Res_FailCrack res = new Res_FailCrack();
 			res.achieve_update_datas = new List<MyAchievementData>();
 			return res;
 		}

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Ire;
 using Ire.Host;
 using Xunit;
@@ -25,20 +26,30 @@ namespace Game.Tests
 			}
 		}
 
-		// The dungeon map's guide of a dungeon (the dungeon bundle loaded as the map loads it).
-		IEnumerator OpenDungeonGuide(int index)
+		// Loads a mode's bundle as its camp screen does, then hands its rows over.
+		void Load<T>(string bundle, System.Action<T> then) where T : UnityEngine.Object
 		{
-			yield return ResourcesMgr.LoadAssetBundle("dungeon.telrenix");
-			var rows = ResourcesMgr.GetAssetBundle("dungeon.telrenix", "SystemData_Dungeon") as SystemData_Dungeon;
-			SystemDataMgr.Instance.DungeonMgr.Initialize(rows.data);
-			CampMgr.Instance.dungeon.dungeonGuide.Init(SystemDataMgr.Instance.DungeonMgr.Find(index), null);
+			CampMgr.Instance.StartCoroutine(LoadBundle(bundle, typeof(T).Name, then));
+			person.Wait(1f);
+		}
+
+		// The row a tap on the mode's list chooses (the lists' slots are the camp screens' own).
+		static void Choose(object screen, string field, object row)
+		{
+			screen.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, row);
+		}
+
+		static IEnumerator LoadBundle<T>(string bundle, string asset, System.Action<T> then) where T : UnityEngine.Object
+		{
+			yield return ResourcesMgr.LoadAssetBundle(bundle);
+			then(ResourcesMgr.GetAssetBundle(bundle, asset) as T);
 		}
 
 		[Fact]
 		public void ADungeonOpenedForGemIsPlayedStageByStageToItsSuccess()
 		{
-			CampMgr.Instance.StartCoroutine(OpenDungeonGuide(300001));
-			person.Wait(1f);
+			Load<SystemData_Dungeon>("dungeon.telrenix", rows => SystemDataMgr.Instance.DungeonMgr.Initialize(rows.data));
+			Choose(CampMgr.Instance.dungeon.dungeonGuide, "dungeon", SystemDataMgr.Instance.DungeonMgr.Find(300001));
 			Do("call DungeonGuide.CreateDungeonByGem");
 			Do("click OK");
 			person.Wait(4f);
@@ -46,6 +57,18 @@ namespace Game.Tests
 			Fight(40);
 			Assert.Contains("popup DUNGEONSUCCESS", screen.ToString());
 			Assert.Equal(1250, Account.Gold);
+		}
+
+		[Fact]
+		public void ATimeCrackBossBeatenWinsItsRewards()
+		{
+			Load<SystemData_Crack>("crack.10birds", rows => SystemDataMgr.Instance.CrackMgr.Initialize(rows.data));
+			Choose(CampMgr.Instance.crack, "selected_data", SystemDataMgr.Instance.CrackMgr.Find(41001));
+			Do("call CrackSection.CreateCrack");
+			person.Wait(4f);
+			Fight(40);
+			Assert.Contains("popup CRACKSUCCESS", screen.ToString());
+			Assert.Equal(1300, Account.Gold);
 		}
 	}
 }
