@@ -378,12 +378,12 @@ namespace Ire.Host
 			Prefabs.Bind(Child<dfButton>(template, "Guide"), "Click", information, "OnQuestGuide");
 		}
 
-		static dfPanel Panel(GameObject parent, string name)
+		internal static dfPanel Panel(GameObject parent, string name)
 		{
 			return Child<dfPanel>(parent, name);
 		}
 
-		static T Child<T>(GameObject parent, string name) where T : Component
+		internal static T Child<T>(GameObject parent, string name) where T : Component
 		{
 			var child = new GameObject(name);
 			child.transform.SetParent(parent.transform, false);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using UnityEngine;
 using BMNet;
 
 namespace Ire.Host
@@ -50,6 +52,54 @@ namespace Ire.Host
 				bosses = ((Res_CreateCrack)answer).boss_data;
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
+		}
+
+		/// <summary>
+		/// The modes' result popups ("UI/DUNGEONSUCCESSPopup", "UI/CRACKFAILPopup", ...), whose parts share their names: the
+		/// sub quests' labels, the reward lists, the retry button (the popup's OK), and the ends of the title tween, which
+		/// starts the popup, and of the rewards' tween, which shows the items.
+		/// </summary>
+		public static void Prefab(string path, GameObject template)
+		{
+			if (!path.StartsWith("UI/") || !(path.EndsWith("SUCCESSPopup") || path.EndsWith("FAILPopup")) || path.StartsWith("UI/QUEST"))
+				return;
+			Popup popup = template.GetComponent<Popup>();
+			if (Has(popup, "sub"))
+			{
+				dfPanel sub = Level.Panel(template, "sub");
+				Set(popup, "sub", sub);
+				for (int i = 1; i <= 3; i++)
+					Level.Child<dfLabel>(sub.gameObject, "SubQuest" + i);
+			}
+			foreach (string list in new[] { "items", "itemList" })
+			{
+				if (Has(popup, list))
+					Set(popup, list, Level.Panel(template, list));
+			}
+			if (Has(popup, "retry"))
+				Prefabs.Bind((Component)Get(popup, "retry"), "Click", popup, "OnOK");
+			foreach (string tween in new[] { "clearTween", "failTween" })
+			{
+				if (Has(popup, tween))
+					Prefabs.Bind((Component)Get(popup, tween), "TweenCompleted", popup, "StartFade");
+			}
+			if (Has(popup, "rewardTween") && popup.GetType().GetMethod("StartReward") != null)
+				Prefabs.Bind((Component)Get(popup, "rewardTween"), "TweenCompleted", popup, "StartReward");
+		}
+
+		static bool Has(Popup popup, string field)
+		{
+			return popup.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance) != null;
+		}
+
+		static object Get(Popup popup, string field)
+		{
+			return popup.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance).GetValue(popup);
+		}
+
+		static void Set(Popup popup, string field, object value)
+		{
+			popup.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance).SetValue(popup, value);
 		}
 	}
 }

@@ -18,6 +18,7 @@ namespace Ire.Host
 			Mail.Prefab(path, template);
 			BarracksScene.Prefab(path, template);
 			Level.Prefab(path, template);
+			Modes.Prefab(path, template);
 		}
 
 		// A popup (PopupMgr loads "UI/<PopupType>Popup"): a panel carrying the popup's script, with its
