@@ -21,6 +21,8 @@ namespace Ire.Host
 				return typeof(DungeonMgr);
 			if (answer is Res_CreateCrack)
 				return typeof(TimeCrackMgr);
+			if (answer is Res_CreateWorldboss)
+				return typeof(WorldBossMgr);
 			return typeof(NormalQuestMgr);
 		}
 
@@ -31,6 +33,8 @@ namespace Ire.Host
 				return typeof(DungeonHUD);
 			if (answer is Res_CreateCrack)
 				return typeof(CrackHUD);
+			if (answer is Res_CreateWorldboss)
+				return typeof(WorldBossHUD);
 			return typeof(QuestHUD);
 		}
 
@@ -50,6 +54,8 @@ namespace Ire.Host
 			}
 			else if (answer is Res_CreateCrack)
 				bosses = ((Res_CreateCrack)answer).boss_data;
+			else if (answer is Res_CreateWorldboss)
+				bosses = ((Res_CreateWorldboss)answer).boss_data;
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
 		}

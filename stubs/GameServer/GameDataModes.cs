@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, ...).
+// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, world bosses, ...).
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -15,6 +15,17 @@ namespace GameServer
 		public JsonNode Crack(int index)
 		{
 			return BundleRow("crack.10birds", "SystemData_Crack", index);
+		}
+
+		// The world boss row of that index and grade (worldboss.10birds's SystemData_WorldBoss, which the boss's level loads), or null.
+		public JsonNode WorldBoss(int index, int grade)
+		{
+			foreach (JsonNode row in Rows("worldboss.10birds", "SystemData_WorldBoss"))
+			{
+				if ((int?)row["Index"] == index && (int?)row["BossGrade"] == grade)
+					return row;
+			}
+			return null;
 		}
 
 		// The row of that Index of a bundle's table, or null.

@@ -76,6 +76,9 @@ namespace GameServer
 			Add<Req_CreateCrack>(CreateCrack);
 			Add<Req_SuccessCrack>(SuccessCrack);
 			Add<Req_FailCrack>(FailCrack);
+			Add<Req_CreateWorldboss>(CreateWorldboss);
+			Add<Req_SuccessWorldboss>(SuccessWorldboss);
+			Add<Req_FailWorldboss>(FailWorldboss);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the other game modes created, won and lost (dungeon, time crack, ...).
+// Stand-in for the game's server: the other game modes created, won and lost (dungeon, time crack, world boss, ...).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -233,6 +233,65 @@ namespace GameServer
 			account.PlayingDrops.Clear();
 
 			Res_FailCrack res = new Res_FailCrack();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			return res;
+		}
+
+		// A world boss fight at a grade, for the grade's start price in bone: the grade's quest and its boss.
+		ResponseBase CreateWorldboss(Session session, Req_CreateWorldboss req)
+		{
+			Account account = Character(session);
+			JsonNode boss = data.WorldBoss(req.boss_index, req.boss_grade);
+			JsonNode quest = data.Quest(req.boss_index, req.boss_grade);
+			if (account == null || boss == null || quest == null || account.Bone < GameData.Int(boss, "StartPrice"))
+				return Refuse();
+			account.Bone -= GameData.Int(boss, "StartPrice");
+
+			Play(account, quest);
+			Res_CreateWorldboss res = new Res_CreateWorldboss();
+			res.character_buff = account.Buffs;
+			res.comrade_data = new List<SpawnComradeData>();
+			res.boss_data = Bosses(account, quest, SpawnerType.Boss);
+			res.boss_index = req.boss_index;
+			res.remain_bone = account.Bone;
+			return res;
+		}
+
+		// The world boss beaten: the grade's quest gold and exp, and the drops picked up.
+		ResponseBase SuccessWorldboss(Session session, Req_SuccessWorldboss req)
+		{
+			Account account = Character(session);
+			JsonNode quest = Playing(account);
+			if (quest == null)
+				return Refuse();
+
+			Res_SuccessWorldboss res = new Res_SuccessWorldboss();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			res.total_remain_items = PickedDrops(account, req.items_drop);
+			res.get_items_drop = res.total_remain_items.Select(i => new ItemData { inven_sn = i.inven_sn, item_index = i.item_index, item_count = i.get_item_count }).ToList();
+			res.get_quest_Items = new List<ItemData>();
+			res.get_gold = GameData.Int(quest, "Gold");
+			res.get_exp = GameData.Int(quest, "EXP");
+			account.Gold += res.get_gold;
+			account.Exp += res.get_exp;
+			res.clear_rank = req.isdamage ? (int)ClearRankType.A : (int)ClearRankType.S;
+			res.boss_index = account.PlayingQuest;
+			res.boss_level = account.PlayingQuestLevel;
+			account.PlayingQuest = 0;
+			res.remain_gold = account.Gold;
+			res.remain_exp = account.Exp;
+			return res;
+		}
+
+		ResponseBase FailWorldboss(Session session, Req_FailWorldboss req)
+		{
+			Account account = Character(session);
+			if (Playing(account) == null)
+				return Refuse();
+			account.PlayingQuest = 0;
+			account.PlayingDrops.Clear();
+
+			Res_FailWorldboss res = new Res_FailWorldboss();
 			res.achieve_update_datas = new List<MyAchievementData>();
 			return res;
 		}

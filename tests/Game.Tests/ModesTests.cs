@@ -70,5 +70,21 @@ namespace Game.Tests
 			Assert.Contains("popup CRACKSUCCESS", screen.ToString());
 			Assert.Equal(1300, Account.Gold);
 		}
+
+		[Fact]
+		public void AWorldBossBeatenForBoneWinsItsRewards()
+		{
+			Load<SystemData_WorldBoss>("worldboss.10birds", rows => SystemDataMgr.Instance.WorldBossMgr.Initialize(rows.data));
+			WorldBossSection section = CampMgr.Instance.worldBoss;
+			Choose(section, "boss", SystemDataMgr.Instance.WorldBossMgr.Find(600001, 1));
+			Choose(section, "quest", SystemDataMgr.Instance.QuestMgr.Find(600001, 1));
+			Choose(section, "boss_grade", (byte)1);
+			Do("call WorldBossSection.CreateWorldboss");
+			person.Wait(4f);
+			Assert.Equal(90, Account.Bone);
+			Fight(40);
+			Assert.Contains("popup WORLDBOSSSUCCESS", screen.ToString());
+			Assert.Equal(1400, Account.Gold);
+		}
 	}
 }
