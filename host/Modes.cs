@@ -23,6 +23,8 @@ namespace Ire.Host
 				return typeof(TimeCrackMgr);
 			if (answer is Res_CreateWorldboss)
 				return typeof(WorldBossMgr);
+			if (answer is Res_CreateDespair)
+				return typeof(DespairMgr);
 			return typeof(NormalQuestMgr);
 		}
 
@@ -35,6 +37,8 @@ namespace Ire.Host
 				return typeof(CrackHUD);
 			if (answer is Res_CreateWorldboss)
 				return typeof(WorldBossHUD);
+			if (answer is Res_CreateDespair)
+				return typeof(DespairHUD);
 			return typeof(QuestHUD);
 		}
 
@@ -56,6 +60,8 @@ namespace Ire.Host
 				bosses = ((Res_CreateCrack)answer).boss_data;
 			else if (answer is Res_CreateWorldboss)
 				bosses = ((Res_CreateWorldboss)answer).boss_data;
+			else if (answer is Res_CreateDespair)
+				monsters = ((Res_CreateDespair)answer).monster_data;
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
 		}

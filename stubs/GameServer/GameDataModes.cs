@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, world bosses, ...).
+// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, world bosses, despair floors, ...).
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -23,6 +23,17 @@ namespace GameServer
 			foreach (JsonNode row in Rows("worldboss.10birds", "SystemData_WorldBoss"))
 			{
 				if ((int?)row["Index"] == index && (int?)row["BossGrade"] == grade)
+					return row;
+			}
+			return null;
+		}
+
+		// The despair floor of that quest and level (despair.telrenix's SystemData_Despair), or null.
+		public JsonNode Despair(int quest, int level)
+		{
+			foreach (JsonNode row in Rows("despair.telrenix", "SystemData_Despair"))
+			{
+				if ((int?)row["QuestIndex"] == quest && (int?)row["QuestLevel"] == level)
 					return row;
 			}
 			return null;

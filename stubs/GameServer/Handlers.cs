@@ -79,6 +79,9 @@ namespace GameServer
 			Add<Req_CreateWorldboss>(CreateWorldboss);
 			Add<Req_SuccessWorldboss>(SuccessWorldboss);
 			Add<Req_FailWorldboss>(FailWorldboss);
+			Add<Req_CreateDespair>(CreateDespair);
+			Add<Req_SuccessDespair>(SuccessDespair);
+			Add<Req_FailDespair>(FailDespair);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

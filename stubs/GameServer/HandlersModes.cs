@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the other game modes created, won and lost (dungeon, time crack, world boss, ...).
+// Stand-in for the game's server: the other game modes created, won and lost (dungeon, time crack, world boss, despair, ...).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -292,6 +292,57 @@ namespace GameServer
 			account.PlayingDrops.Clear();
 
 			Res_FailWorldboss res = new Res_FailWorldboss();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			return res;
+		}
+
+		// A despair floor: its quest's monsters (the floor's quest row holds them).
+		ResponseBase CreateDespair(Session session, Req_CreateDespair req)
+		{
+			Account account = Character(session);
+			JsonNode quest = data.Quest(req.despair_index, req.despair_lev);
+			if (account == null || data.Despair(req.despair_index, req.despair_lev) == null || quest == null)
+				return Refuse();
+
+			Play(account, quest);
+			Res_CreateDespair res = new Res_CreateDespair();
+			res.character_buff = account.Buffs;
+			res.object_data = new List<SpawnObjectData>();
+			res.comrade_data = new List<SpawnComradeData>();
+			res.monster_data = Monsters(account, quest);
+			return res;
+		}
+
+		// The despair floor cleared: the floor's gold and exp.
+		ResponseBase SuccessDespair(Session session, Req_SuccessDespair req)
+		{
+			Account account = Character(session);
+			JsonNode floor = Playing(account) == null ? null : data.Despair(account.PlayingQuest, account.PlayingQuestLevel);
+			if (floor == null)
+				return Refuse();
+
+			Res_SuccessDespair res = new Res_SuccessDespair();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			res.total_remain_items = new List<InventoryData>();
+			res.get_gold = GameData.Int(floor, "RewardGold");
+			res.get_exp = GameData.Int(floor, "RewardEXP");
+			account.Gold += res.get_gold;
+			account.Exp += res.get_exp;
+			account.PlayingQuest = 0;
+			res.remain_gold = account.Gold;
+			res.remain_exp = account.Exp;
+			return res;
+		}
+
+		ResponseBase FailDespair(Session session, Req_FailDespair req)
+		{
+			Account account = Character(session);
+			if (Playing(account) == null)
+				return Refuse();
+			account.PlayingQuest = 0;
+			account.PlayingDrops.Clear();
+
+			Res_FailDespair res = new Res_FailDespair();
 			res.achieve_update_datas = new List<MyAchievementData>();
 			return res;
 		}

@@ -86,5 +86,22 @@ namespace Game.Tests
 			Assert.Contains("popup WORLDBOSSSUCCESS", screen.ToString());
 			Assert.Equal(1400, Account.Gold);
 		}
+
+		[Fact]
+		public void ADespairFloorLeftFromThePauseMenuFails()
+		{
+			Load<SystemData_Despair>("despair.telrenix", rows => SystemDataMgr.Instance.DespairMgr.Initialize(rows.data));
+			DespairUIMgr floors = Singleton<DespairUIMgr>.Instance;
+			floors.curTicketCount = 1;
+			floors.infoGuide.Init(1, true, SystemDataMgr.Instance.DespairMgr.dataList[500001][0]);
+			Do("call DespairGuide.CreateQuest");
+			person.Wait(4f);
+			Assert.Equal(500001, Account.PlayingQuest);
+			Do("click Pause");
+			Do("click Exit");
+			person.Wait(3f);
+			Assert.Contains("popup DESPAIRFAIL", screen.ToString());
+			Assert.Equal(0, Account.PlayingQuest);
+		}
 	}
 }
