@@ -72,7 +72,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AWorldBossBeatenForBoneWinsItsRewards()
+		public void AWorldBossFoughtForBoneAndLeftFails()
 		{
 			Load<SystemData_WorldBoss>("worldboss.10birds", rows => SystemDataMgr.Instance.WorldBossMgr.Initialize(rows.data));
 			WorldBossSection section = CampMgr.Instance.worldBoss;
@@ -82,9 +82,11 @@ namespace Game.Tests
 			Do("call WorldBossSection.CreateWorldboss");
 			person.Wait(4f);
 			Assert.Equal(90, Account.Bone);
-			Fight(40);
-			Assert.Contains("popup WORLDBOSSSUCCESS", screen.ToString());
-			Assert.Equal(1400, Account.Gold);
+			Do("click Pause");
+			Do("click Exit");
+			person.Wait(3f);
+			Assert.Contains("popup WORLDBOSSFAIL", screen.ToString());
+			Assert.Equal(0, Account.PlayingQuest);
 		}
 
 		[Fact]
