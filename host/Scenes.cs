@@ -107,6 +107,7 @@ namespace Ire.Host
 				DeviceLinkPanels.Build(option.link);
 			Mail.Build(scene);
 			Level.Wire();
+			Modes.Build(scene);
 		}
 
 		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button),
