@@ -15,18 +15,20 @@ namespace Ire.Host
 	public static class Modes
 	{
 		/// <summary>The camp's mode screens: the dungeon guide's buttons that open the dungeon for gem or a key, each with
-		/// its price label, and its rewards' labels.</summary>
+		/// its price label, and its rewards' labels; the world boss screen's start button.</summary>
 		public static void Build(string scene)
 		{
 			if (scene != "Camp")
 				return;
-			DungeonGuide guide = UnityEngine.Object.FindObjectOfType<CampMgr>().dungeon.dungeonGuide;
+			CampMgr camp = UnityEngine.Object.FindObjectOfType<CampMgr>();
+			DungeonGuide guide = camp.dungeon.dungeonGuide;
 			Level.Child<dfLabel>(guide.gemButton.gameObject, "price");
 			Level.Child<dfLabel>(guide.itemButton.gameObject, "price");
 			Prefabs.Bind(guide.gemButton, "Click", guide, "CreateDungeonByGem");
 			Prefabs.Bind(guide.itemButton, "Click", guide, "CreateDungeonByItem");
 			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Exp");
 			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
+			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
 		}
 
 		/// <summary>The manager of the mode whose create answer that is.</summary>

@@ -73,6 +73,7 @@ namespace GameServer
 			Add<Req_CreateDungeon>(CreateDungeon);
 			Add<Req_SuccessDungeon>(SuccessDungeon);
 			Add<Req_FailDungeon>(FailDungeon);
+			Add<Req_DungeonUseConsumable>(DungeonUseConsumable);
 			Add<Req_CreateCrack>(CreateCrack);
 			Add<Req_SuccessCrack>(SuccessCrack);
 			Add<Req_FailCrack>(FailCrack);

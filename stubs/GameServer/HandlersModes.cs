@@ -90,6 +90,7 @@ namespace GameServer
 			account.PlayingDungeonLevel = req.dungeon_lev;
 			account.PlayingStages = GameData.Ints(dungeon, "QuestIndex");
 			account.PlayingDrops = new List<ItemData>();
+			account.PlayingRevivals = 0;
 
 			Res_CreateDungeon res = new Res_CreateDungeon();
 			res.character_buff = account.Buffs;
@@ -132,6 +133,24 @@ namespace GameServer
 			res.remain_gold = account.Gold;
 			res.remain_exp = account.Exp;
 			res.remain_bone = account.Bone;
+			return res;
+		}
+
+		// A revival in the dungeon being played, paid in gem: three times the gem item's price for each death so far.
+		ResponseBase DungeonUseConsumable(Session session, Req_DungeonUseConsumable req)
+		{
+			Account account = Character(session);
+			if (account == null || account.PlayingDungeon == 0 || req.trade_type != (int)TradeType.GEM)
+				return Refuse();
+			int gem = GameData.Int(data.Item(GemItem), "BuyPrice") * (account.PlayingRevivals + 1) * 3;
+			if (account.Gem < gem)
+				return Refuse();
+			account.Gem -= gem;
+			account.PlayingRevivals++;
+
+			Res_DungeonUseConsumable res = new Res_DungeonUseConsumable();
+			res.remain_gem = account.Gem;
+			res.remain_count = 0;
 			return res;
 		}
 
