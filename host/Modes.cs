@@ -86,10 +86,13 @@ namespace Ire.Host
 		/// <summary>
 		/// The modes' result popups ("UI/DUNGEONSUCCESSPopup", "UI/CRACKFAILPopup", ...), whose parts share their names: the
 		/// sub quests' labels, the reward lists, the retry button (the popup's OK), and the ends of the title tween, which
-		/// starts the popup, and of the rewards' tween, which shows the items.
+		/// starts the popup, and of the rewards' tween, which shows the items; and the dungeon's revive popup.
 		/// </summary>
 		public static void Prefab(string path, GameObject template)
 		{
+			// The dungeon's revive popup: its button that revives for gem.
+			if (path == "UI/DUNGEONREVIVEPopup")
+				Prefabs.Bind(Level.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<DungeonRevivePopup>(), "GemRevive");
 			if (!path.StartsWith("UI/") || !(path.EndsWith("SUCCESSPopup") || path.EndsWith("FAILPopup")) || path.StartsWith("UI/QUEST"))
 				return;
 			Popup popup = template.GetComponent<Popup>();
