@@ -31,32 +31,32 @@ namespace Ire.Host
 			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
 		}
 
+		// Each mode's create answer, and the manager and HUD of its level.
+		static readonly Dictionary<Type, Type[]> kinds = new Dictionary<Type, Type[]>
+		{
+			{ typeof(Res_CreateQuest), new[] { typeof(NormalQuestMgr), typeof(QuestHUD) } },
+			{ typeof(Res_CreateDungeon), new[] { typeof(DungeonMgr), typeof(DungeonHUD) } },
+			{ typeof(Res_CreateCrack), new[] { typeof(TimeCrackMgr), typeof(CrackHUD) } },
+			{ typeof(Res_CreateWorldboss), new[] { typeof(WorldBossMgr), typeof(WorldBossHUD) } },
+			{ typeof(Res_CreateDespair), new[] { typeof(DespairMgr), typeof(DespairHUD) } },
+		};
+
 		/// <summary>The manager of the mode whose create answer that is.</summary>
 		public static Type Manager(object answer)
 		{
-			if (answer is Res_CreateDungeon)
-				return typeof(DungeonMgr);
-			if (answer is Res_CreateCrack)
-				return typeof(TimeCrackMgr);
-			if (answer is Res_CreateWorldboss)
-				return typeof(WorldBossMgr);
-			if (answer is Res_CreateDespair)
-				return typeof(DespairMgr);
-			return typeof(NormalQuestMgr);
+			return Kind(answer)[0];
 		}
 
 		/// <summary>The HUD of the mode whose create answer that is.</summary>
 		public static Type Hud(object answer)
 		{
-			if (answer is Res_CreateDungeon)
-				return typeof(DungeonHUD);
-			if (answer is Res_CreateCrack)
-				return typeof(CrackHUD);
-			if (answer is Res_CreateWorldboss)
-				return typeof(WorldBossHUD);
-			if (answer is Res_CreateDespair)
-				return typeof(DespairHUD);
-			return typeof(QuestHUD);
+			return Kind(answer)[1];
+		}
+
+		static Type[] Kind(object answer)
+		{
+			Type[] kind;
+			return answer != null && kinds.TryGetValue(answer.GetType(), out kind) ? kind : kinds[typeof(Res_CreateQuest)];
 		}
 
 		/// <summary>The monsters and bosses of the create answer in the stage being played: UID and spawner.</summary>

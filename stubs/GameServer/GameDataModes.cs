@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, world bosses, despair floors, ...).
+// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, world bosses, despair floors).
 using System.Text.Json.Nodes;
 
 namespace GameServer

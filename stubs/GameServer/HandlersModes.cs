@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the other game modes created, won and lost (dungeon, time crack, world boss, despair, ...).
+// Stand-in for the game's server: the other game modes created, won and lost (dungeon, time crack, world boss, despair).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -202,6 +202,35 @@ namespace GameServer
 			return account == null || account.PlayingQuest == 0 ? null : data.Quest(account.PlayingQuest, account.PlayingQuestLevel);
 		}
 
+		// The mode's quest won: its gold and exp go to the account and the drops picked up to the inventory (those got come
+		// back); the quest ends.
+		List<InventoryData> Win(Account account, JsonNode quest, List<ItemData> picked, out int gold, out long exp)
+		{
+			List<InventoryData> got = PickedDrops(account, picked);
+			gold = GameData.Int(quest, "Gold");
+			exp = GameData.Int(quest, "EXP");
+			account.Gold += gold;
+			account.Exp += exp;
+			account.PlayingQuest = 0;
+			return got;
+		}
+
+		// The items got, as the success answers list them.
+		static List<ItemData> Got(List<InventoryData> items)
+		{
+			return items.Select(i => new ItemData { inven_sn = i.inven_sn, item_index = i.item_index, item_count = i.get_item_count }).ToList();
+		}
+
+		// The mode's quest lost: it ends, its drops are gone; false when none is being played.
+		bool Lose(Account account)
+		{
+			if (Playing(account) == null)
+				return false;
+			account.PlayingQuest = 0;
+			account.PlayingDrops.Clear();
+			return true;
+		}
+
 		// A time crack's boss fight (the crack's quest, of the crack's index); summoned friends don't come along.
 		ResponseBase CreateCrack(Session session, Req_CreateCrack req)
 		{
@@ -229,15 +258,10 @@ namespace GameServer
 
 			Res_SuccessCrack res = new Res_SuccessCrack();
 			res.achieve_update_datas = new List<MyAchievementData>();
-			res.total_remain_items = PickedDrops(account, req.items_drop);
-			res.get_items_drop = res.total_remain_items.Select(i => new ItemData { inven_sn = i.inven_sn, item_index = i.item_index, item_count = i.get_item_count }).ToList();
+			res.total_remain_items = Win(account, quest, req.items_drop, out res.get_gold, out res.get_exp);
+			res.get_items_drop = Got(res.total_remain_items);
 			res.get_quest_Items = new List<ItemData>();
-			res.get_gold = GameData.Int(quest, "Gold");
-			res.get_exp = GameData.Int(quest, "EXP");
-			account.Gold += res.get_gold;
-			account.Exp += res.get_exp;
 			res.clear_rank = (int)ClearRankType.S;
-			account.PlayingQuest = 0;
 			res.remain_gold = account.Gold;
 			res.remain_exp = account.Exp;
 			return res;
@@ -246,10 +270,8 @@ namespace GameServer
 		ResponseBase FailCrack(Session session, Req_FailCrack req)
 		{
 			Account account = Character(session);
-			if (Playing(account) == null)
+			if (!Lose(account))
 				return Refuse();
-			account.PlayingQuest = 0;
-			account.PlayingDrops.Clear();
 
 			Res_FailCrack res = new Res_FailCrack();
 			res.achieve_update_datas = new List<MyAchievementData>();
@@ -286,17 +308,12 @@ namespace GameServer
 
 			Res_SuccessWorldboss res = new Res_SuccessWorldboss();
 			res.achieve_update_datas = new List<MyAchievementData>();
-			res.total_remain_items = PickedDrops(account, req.items_drop);
-			res.get_items_drop = res.total_remain_items.Select(i => new ItemData { inven_sn = i.inven_sn, item_index = i.item_index, item_count = i.get_item_count }).ToList();
+			res.total_remain_items = Win(account, quest, req.items_drop, out res.get_gold, out res.get_exp);
+			res.get_items_drop = Got(res.total_remain_items);
 			res.get_quest_Items = new List<ItemData>();
-			res.get_gold = GameData.Int(quest, "Gold");
-			res.get_exp = GameData.Int(quest, "EXP");
-			account.Gold += res.get_gold;
-			account.Exp += res.get_exp;
 			res.clear_rank = req.isdamage ? (int)ClearRankType.A : (int)ClearRankType.S;
-			res.boss_index = account.PlayingQuest;
-			res.boss_level = account.PlayingQuestLevel;
-			account.PlayingQuest = 0;
+			res.boss_index = GameData.Int(quest, "Index");
+			res.boss_level = GameData.Int(quest, "QuestLevel");
 			res.remain_gold = account.Gold;
 			res.remain_exp = account.Exp;
 			return res;
@@ -305,10 +322,8 @@ namespace GameServer
 		ResponseBase FailWorldboss(Session session, Req_FailWorldboss req)
 		{
 			Account account = Character(session);
-			if (Playing(account) == null)
+			if (!Lose(account))
 				return Refuse();
-			account.PlayingQuest = 0;
-			account.PlayingDrops.Clear();
 
 			Res_FailWorldboss res = new Res_FailWorldboss();
 			res.achieve_update_datas = new List<MyAchievementData>();
@@ -356,10 +371,8 @@ namespace GameServer
 		ResponseBase FailDespair(Session session, Req_FailDespair req)
 		{
 			Account account = Character(session);
-			if (Playing(account) == null)
+			if (!Lose(account))
 				return Refuse();
-			account.PlayingQuest = 0;
-			account.PlayingDrops.Clear();
 
 			Res_FailDespair res = new Res_FailDespair();
 			res.achieve_update_datas = new List<MyAchievementData>();
