@@ -15,9 +15,11 @@ namespace Ire.Host
 	public static class Modes
 	{
 		/// <summary>The camp's mode screens: the dungeon guide's buttons that open the dungeon for gem or a key, each with
-		/// its price label, and its rewards' labels; the world boss screen's start button.</summary>
+		/// its price label, and its rewards' labels; the world boss screen's start button; the despair screen's floor slot.</summary>
 		public static void Build(string scene)
 		{
+			if (scene == "DespairUI")
+				DespairFloor(UnityEngine.Object.FindObjectOfType<DespairUIMgr>());
 			if (scene != "Camp")
 				return;
 			CampMgr camp = UnityEngine.Object.FindObjectOfType<CampMgr>();
@@ -40,6 +42,24 @@ namespace Ire.Host
 			{ typeof(Res_CreateWorldboss), new[] { typeof(WorldBossMgr), typeof(WorldBossHUD) } },
 			{ typeof(Res_CreateDespair), new[] { typeof(DespairMgr), typeof(DespairHUD) } },
 		};
+
+		// A floor of the despair list: its step and name, its cleared and locked marks, and its guide and start buttons.
+		static void DespairFloor(DespairUIMgr despair)
+		{
+			// the slot the list copies, kept under a hidden holder as a prefab is kept out of the scene
+			var prefabs = new GameObject("DespairPrefabs");
+			prefabs.SetActive(false);
+			var floor = new GameObject("DespairFloor");
+			floor.transform.SetParent(prefabs.transform, false);
+			floor.AddComponent<dfPanel>();
+			Level.Child<dfLabel>(floor, "Step");
+			Level.Child<dfLabel>(floor, "Name");
+			Level.Child<dfSprite>(floor, "Clear");
+			Level.Child<dfSprite>(floor, "Lock");
+			Level.Child<dfButton>(floor, "Guide").gameObject.AddComponent<ButtonDataBinding>();
+			Level.Child<dfButton>(floor, "Start").gameObject.AddComponent<ButtonDataBinding>();
+			despair.resDespairList = floor;
+		}
 
 		/// <summary>The manager of the mode whose create answer that is.</summary>
 		public static Type Manager(object answer)

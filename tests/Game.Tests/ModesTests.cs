@@ -95,8 +95,7 @@ namespace Game.Tests
 			Load<SystemData_Despair>("despair.telrenix", rows => SystemDataMgr.Instance.DespairMgr.Initialize(rows.data));
 			DespairUIMgr floors = Singleton<DespairUIMgr>.Instance;
 			floors.curTicketCount = 1;
-			floors.infoGuide.Init(1, true, SystemDataMgr.Instance.DespairMgr.dataList[500001][0]);
-			Do("call DespairGuide.CreateQuest");
+			floors.CreateStage(0, SystemDataMgr.Instance.DespairMgr.dataList[500001][0]);
 			person.Wait(4f);
 			Assert.Equal(500001, Account.PlayingQuest);
 			Do("click Pause");
