@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the game mode an account is playing (dungeon, time crack, world boss, salvation, despair), as the server keeps it.
+// Stand-in for the game's server: the dungeon an account is playing, as the server keeps it (the other modes play a quest: AccountQuest.cs).
 using System.Collections.Generic;
 
 namespace GameServer

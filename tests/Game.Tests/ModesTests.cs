@@ -90,19 +90,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ADespairFloorLeftFromThePauseMenuFails()
+		public void ADespairFloorClearedWinsItsRewards()
 		{
 			Load<SystemData_Despair>("despair.telrenix", rows => SystemDataMgr.Instance.DespairMgr.Initialize(rows.data));
 			DespairUIMgr floors = Singleton<DespairUIMgr>.Instance;
 			floors.curTicketCount = 1;
 			floors.CreateStage(0, SystemDataMgr.Instance.DespairMgr.dataList[500001][0]);
 			person.Wait(4f);
-			Assert.Equal(500001, Account.PlayingQuest);
-			Do("click Pause");
-			Do("click Exit");
-			person.Wait(3f);
-			Assert.Contains("popup DESPAIRFAIL", screen.ToString());
-			Assert.Equal(0, Account.PlayingQuest);
+			Fight(40);
+			Assert.Contains("popup DESPAIRSUCCESS", screen.ToString());
+			Assert.Equal(1100, Account.Gold);
 		}
 	}
 }
