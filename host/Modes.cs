@@ -106,13 +106,13 @@ namespace Ire.Host
 		/// <summary>
 		/// The modes' result popups ("UI/DUNGEONSUCCESSPopup", "UI/CRACKFAILPopup", ...), whose parts share their names: the
 		/// sub quests' labels, the reward lists, the retry button (the popup's OK), and the ends of the title tween, which
-		/// starts the popup, and of the rewards' tween, which shows the items; and the dungeon's revive popup.
+		/// starts the popup, and of the rewards' tween, which shows the items; and the dungeon's and despair's revive popups.
 		/// </summary>
 		public static void Prefab(string path, GameObject template)
 		{
-			// The dungeon's revive popup: its button that revives for gem.
-			if (path == "UI/DUNGEONREVIVEPopup")
-				Prefabs.Bind(Level.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<DungeonRevivePopup>(), "GemRevive");
+			// The dungeon's and despair's revive popups: their button that revives for gem.
+			if (path == "UI/DUNGEONREVIVEPopup" || path == "UI/DESPAIRREVIVEPopup")
+				Prefabs.Bind(Level.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<Popup>(), "GemRevive");
 			if (!path.StartsWith("UI/") || !(path.EndsWith("SUCCESSPopup") || path.EndsWith("FAILPopup")) || path.StartsWith("UI/QUEST"))
 				return;
 			Popup popup = template.GetComponent<Popup>();

@@ -83,6 +83,7 @@ namespace GameServer
 			Add<Req_CreateDespair>(CreateDespair);
 			Add<Req_SuccessDespair>(SuccessDespair);
 			Add<Req_FailDespair>(FailDespair);
+			Add<Req_DespairUseConsumable>(DespairUseConsumable);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

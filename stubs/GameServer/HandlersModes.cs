@@ -140,18 +140,24 @@ namespace GameServer
 		ResponseBase DungeonUseConsumable(Session session, Req_DungeonUseConsumable req)
 		{
 			Account account = Character(session);
-			if (account == null || account.PlayingDungeon == 0 || req.trade_type != (int)TradeType.GEM)
+			if (account == null || account.PlayingDungeon == 0 || req.trade_type != (int)TradeType.GEM || !PayRevival(account, 3))
 				return Refuse();
-			int gem = GameData.Int(data.Item(GemItem), "BuyPrice") * (account.PlayingRevivals + 1) * 3;
-			if (account.Gem < gem)
-				return Refuse();
-			account.Gem -= gem;
-			account.PlayingRevivals++;
 
 			Res_DungeonUseConsumable res = new Res_DungeonUseConsumable();
 			res.remain_gem = account.Gem;
 			res.remain_count = 0;
 			return res;
+		}
+
+		// Pays a revival in gem: that many times the gem item's price for each death so far; false when short.
+		bool PayRevival(Account account, int times)
+		{
+			int gem = GameData.Int(data.Item(GemItem), "BuyPrice") * (account.PlayingRevivals + 1) * times;
+			if (account.Gem < gem)
+				return false;
+			account.Gem -= gem;
+			account.PlayingRevivals++;
+			return true;
 		}
 
 		ResponseBase FailDungeon(Session session, Req_FailDungeon req)
@@ -365,6 +371,22 @@ namespace GameServer
 			account.PlayingQuest = 0;
 			res.remain_gold = account.Gold;
 			res.remain_exp = account.Exp;
+			return res;
+		}
+
+		// A retry in the despair floor being played after a death, paid in gem: six times the gem item's price for each death
+		// so far.
+		ResponseBase DespairUseConsumable(Session session, Req_DespairUseConsumable req)
+		{
+			Account account = Character(session);
+			if (Playing(account) == null || data.Despair(account.PlayingQuest, account.PlayingQuestLevel) == null
+				|| req.use_type != (int)ItemType.RetryTicket || !PayRevival(account, 6))
+				return Refuse();
+
+			Res_DespairUseConsumable res = new Res_DespairUseConsumable();
+			res.return_type = req.use_type;
+			res.remain_count = 0;
+			res.remain_gem = account.Gem;
 			return res;
 		}
 
