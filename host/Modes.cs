@@ -8,9 +8,9 @@ using BMNet;
 namespace Ire.Host
 {
 	/// <summary>
-	/// What the level of each game mode holds beyond the normal quest's: the mode's manager and HUD, chosen by the
-	/// create answer the camp received (GameMgr.response), and the monsters and bosses of that answer the level's key
-	/// groups stand for (their UID and the spawner that spawns them).
+	/// What the game modes' screens and levels hold beyond the normal quest's: the camp's mode screens' buttons and slots;
+	/// a level's manager and HUD, chosen by the create answer the camp received (GameMgr.response), and the monsters and
+	/// bosses of that answer its key groups stand for (their UID and the spawner that spawns them); the result popups' parts.
 	/// </summary>
 	public static class Modes
 	{
