@@ -49,16 +49,12 @@ namespace Ire.Host
 			var spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
 			spawner.start_animation = new string[0];
 
-			var answer = GameMgr.response as Res_CreateQuest;
-			if (answer != null)
-			{
-				int group = 0;
-				foreach (SpawnMonsterData monster in answer.monster_data)
-					Group(++group, monster.uid);
-			}
+			int group = 0;
+			foreach (KeyValuePair<string, Type> monster in Modes.Monsters(GameMgr.response))
+				Group(++group, monster.Key, monster.Value);
 
 			var manager = new GameObject("GameMgr");
-			GameMgr gm = manager.AddComponent<NormalQuestMgr>();
+			GameMgr gm = (GameMgr)manager.AddComponent(Modes.Manager(GameMgr.response));
 			gm.playerSpawner = spawner;
 			gm.cutScenes = new WellFired.USSequencer[0];
 			gm.playerMaterial = new GameMgr.SkinMaterial();
@@ -77,7 +73,7 @@ namespace Ire.Host
 		}
 
 		// A key group: a mother whose trigger the player walks into, and its monster spawner, which it tells to attack.
-		static void Group(int number, string uid)
+		static void Group(int number, string uid, Type spawnerType)
 		{
 			var go = new GameObject("Group" + number);
 			go.transform.position = new Vector3(GroupSpacing * (number % 2 == 0 ? number / 2 : -(number / 2)), 0f, 0f);
@@ -89,7 +85,7 @@ namespace Ire.Host
 			child.transform.SetParent(go.transform, false);
 			child.transform.localPosition = new Vector3(0f, 0f, 1.8f);
 			child.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
-			Spawner spawner = child.AddComponent<MonsterSpawner>();
+			Spawner spawner = (Spawner)child.AddComponent(spawnerType);
 			spawner.UID = uid;
 
 			var mother = go.AddComponent<Mother>();
@@ -114,7 +110,7 @@ namespace Ire.Host
 		{
 			var root = new GameObject("HUD");
 			root.SetActive(false);
-			QuestHUD hud = root.AddComponent<QuestHUD>();
+			PlayerHUD hud = (PlayerHUD)root.AddComponent(Modes.Hud(GameMgr.response));
 			hud.hud = Panel(root, "hud").gameObject;
 			hud.mobile = Panel(root, "mobile").gameObject;
 			var binding = hud.mobile.AddComponent<VirtualPadBinding>();
@@ -153,7 +149,7 @@ namespace Ire.Host
 		/// <summary>Once the level is loaded: the potion button's count label shows the potions left.</summary>
 		public static void Wire()
 		{
-			QuestHUD hud = UnityEngine.Object.FindObjectOfType<QuestHUD>();
+			PlayerHUD hud = UnityEngine.Object.FindObjectOfType<PlayerHUD>();
 			VirtualItem potion = UnityEngine.Object.FindObjectOfType<VirtualItem>();
 			if (hud != null && potion != null && Util.GetGameManager() != null)
 				hud.SetPortionLabel(potion.transform.Find("count").GetComponent<dfLabel>());
@@ -382,12 +378,12 @@ namespace Ire.Host
 			Prefabs.Bind(Child<dfButton>(template, "Guide"), "Click", information, "OnQuestGuide");
 		}
 
-		static dfPanel Panel(GameObject parent, string name)
+		internal static dfPanel Panel(GameObject parent, string name)
 		{
 			return Child<dfPanel>(parent, name);
 		}
 
-		static T Child<T>(GameObject parent, string name) where T : Component
+		internal static T Child<T>(GameObject parent, string name) where T : Component
 		{
 			var child = new GameObject(name);
 			child.transform.SetParent(parent.transform, false);

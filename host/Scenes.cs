@@ -115,6 +115,7 @@ namespace Ire.Host
 			Sections.Build(scene);
 			Arena.Build(scene);
 			Level.Wire();
+			Modes.Build(scene);
 		}
 
 		// The game's GUI scripts stand on a control of the scene (a slot's ButtonDataBinding on its button, a tab's list

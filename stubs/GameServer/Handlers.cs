@@ -146,6 +146,20 @@ namespace GameServer
 			Add<Req_SuccessQuest>(SuccessQuest);
 			Add<Req_FailQuest>(FailQuest);
 			Add<Req_UseConsumable>(UseConsumable);
+			Add<Req_CreateDungeon>(CreateDungeon);
+			Add<Req_SuccessDungeon>(SuccessDungeon);
+			Add<Req_FailDungeon>(FailDungeon);
+			Add<Req_DungeonUseConsumable>(DungeonUseConsumable);
+			Add<Req_CreateCrack>(CreateCrack);
+			Add<Req_SuccessCrack>(SuccessCrack);
+			Add<Req_FailCrack>(FailCrack);
+			Add<Req_CreateWorldboss>(CreateWorldboss);
+			Add<Req_SuccessWorldboss>(SuccessWorldboss);
+			Add<Req_FailWorldboss>(FailWorldboss);
+			Add<Req_CreateDespair>(CreateDespair);
+			Add<Req_SuccessDespair>(SuccessDespair);
+			Add<Req_FailDespair>(FailDespair);
+			Add<Req_DespairUseConsumable>(DespairUseConsumable);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

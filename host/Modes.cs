@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using BMNet;
+
+namespace Ire.Host
+{
+	/// <summary>
+	/// What the game modes' screens and levels hold beyond the normal quest's: the camp's mode screens' buttons and slots;
+	/// a level's manager and HUD, chosen by the create answer the camp received (GameMgr.response), and the monsters and
+	/// bosses of that answer its key groups stand for (their UID and the spawner that spawns them); the result popups' parts.
+	/// </summary>
+	public static class Modes
+	{
+		/// <summary>The camp's mode screens: the dungeon guide's buttons that open the dungeon for gem or a key, each with
+		/// its price label, and its rewards' labels; the world boss screen's start button; the despair screen's floor slot.</summary>
+		public static void Build(string scene)
+		{
+			if (scene == "DespairUI")
+				DespairFloor(UnityEngine.Object.FindObjectOfType<DespairUIMgr>());
+			if (scene != "Camp")
+				return;
+			CampMgr camp = UnityEngine.Object.FindObjectOfType<CampMgr>();
+			DungeonGuide guide = camp.dungeon.dungeonGuide;
+			Level.Child<dfLabel>(guide.gemButton.gameObject, "price");
+			Level.Child<dfLabel>(guide.itemButton.gameObject, "price");
+			Prefabs.Bind(guide.gemButton, "Click", guide, "CreateDungeonByGem");
+			Prefabs.Bind(guide.itemButton, "Click", guide, "CreateDungeonByItem");
+			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Exp");
+			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
+			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
+		}
+
+		// Each mode's create answer, and the manager and HUD of its level.
+		static readonly Dictionary<Type, Type[]> kinds = new Dictionary<Type, Type[]>
+		{
+			{ typeof(Res_CreateQuest), new[] { typeof(NormalQuestMgr), typeof(QuestHUD) } },
+			{ typeof(Res_CreateDungeon), new[] { typeof(DungeonMgr), typeof(DungeonHUD) } },
+			{ typeof(Res_CreateCrack), new[] { typeof(TimeCrackMgr), typeof(CrackHUD) } },
+			{ typeof(Res_CreateWorldboss), new[] { typeof(WorldBossMgr), typeof(WorldBossHUD) } },
+			{ typeof(Res_CreateDespair), new[] { typeof(DespairMgr), typeof(DespairHUD) } },
+		};
+
+		// A floor of the despair list: its step and name, its cleared and locked marks, and its guide and start buttons.
+		static void DespairFloor(DespairUIMgr despair)
+		{
+			// the slot the list copies, kept under a hidden holder as a prefab is kept out of the scene
+			var prefabs = new GameObject("DespairPrefabs");
+			prefabs.SetActive(false);
+			var floor = new GameObject("DespairFloor");
+			floor.transform.SetParent(prefabs.transform, false);
+			floor.AddComponent<dfPanel>();
+			Level.Child<dfLabel>(floor, "Step");
+			Level.Child<dfLabel>(floor, "Name");
+			Level.Child<dfSprite>(floor, "Clear");
+			Level.Child<dfSprite>(floor, "Lock");
+			Level.Child<dfButton>(floor, "Guide").gameObject.AddComponent<ButtonDataBinding>();
+			Level.Child<dfButton>(floor, "Start").gameObject.AddComponent<ButtonDataBinding>();
+			despair.resDespairList = floor;
+		}
+
+		/// <summary>The manager of the mode whose create answer that is.</summary>
+		public static Type Manager(object answer)
+		{
+			return Kind(answer)[0];
+		}
+
+		/// <summary>The HUD of the mode whose create answer that is.</summary>
+		public static Type Hud(object answer)
+		{
+			return Kind(answer)[1];
+		}
+
+		static Type[] Kind(object answer)
+		{
+			Type[] kind;
+			return answer != null && kinds.TryGetValue(answer.GetType(), out kind) ? kind : kinds[typeof(Res_CreateQuest)];
+		}
+
+		/// <summary>The monsters and bosses of the create answer in the stage being played: UID and spawner.</summary>
+		public static List<KeyValuePair<string, Type>> Monsters(object answer)
+		{
+			var monsters = new List<SpawnMonsterData>();
+			var bosses = new List<SpawnBossData>();
+			if (answer is Res_CreateQuest)
+				monsters = ((Res_CreateQuest)answer).monster_data;
+			else if (answer is Res_CreateDungeon)
+			{
+				var dungeon = (Res_CreateDungeon)answer;
+				DungeonInfoData stage = dungeon.dungeonData[dungeon.dungeonData.Count - DungeonMgr.dungeon_queue.Count - 1];
+				monsters = stage.monster_data;
+				bosses = stage.boss_data;
+			}
+			else if (answer is Res_CreateCrack)
+				bosses = ((Res_CreateCrack)answer).boss_data;
+			else if (answer is Res_CreateWorldboss)
+				bosses = ((Res_CreateWorldboss)answer).boss_data;
+			else if (answer is Res_CreateDespair)
+				monsters = ((Res_CreateDespair)answer).monster_data;
+			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
+				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
+		}
+
+		/// <summary>
+		/// The modes' result popups ("UI/DUNGEONSUCCESSPopup", "UI/CRACKFAILPopup", ...), whose parts share their names: the
+		/// sub quests' labels, the reward lists, the retry button (the popup's OK), and the ends of the title tween, which
+		/// starts the popup, and of the rewards' tween, which shows the items; and the dungeon's and despair's revive popups.
+		/// </summary>
+		public static void Prefab(string path, GameObject template)
+		{
+			// The dungeon's and despair's revive popups: their button that revives for gem.
+			if (path == "UI/DUNGEONREVIVEPopup" || path == "UI/DESPAIRREVIVEPopup")
+				Prefabs.Bind(Level.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<Popup>(), "GemRevive");
+			if (!path.StartsWith("UI/") || !(path.EndsWith("SUCCESSPopup") || path.EndsWith("FAILPopup")) || path.StartsWith("UI/QUEST"))
+				return;
+			Popup popup = template.GetComponent<Popup>();
+			if (Has(popup, "sub"))
+			{
+				dfPanel sub = Level.Panel(template, "sub");
+				Set(popup, "sub", sub);
+				for (int i = 1; i <= 3; i++)
+					Level.Child<dfLabel>(sub.gameObject, "SubQuest" + i);
+			}
+			foreach (string list in new[] { "items", "itemList" })
+			{
+				if (Has(popup, list))
+					Set(popup, list, Level.Panel(template, list));
+			}
+			if (Has(popup, "retry"))
+				Prefabs.Bind((Component)Get(popup, "retry"), "Click", popup, "OnOK");
+			foreach (string tween in new[] { "clearTween", "failTween" })
+			{
+				if (Has(popup, tween))
+					Prefabs.Bind((Component)Get(popup, tween), "TweenCompleted", popup, "StartFade");
+			}
+			if (Has(popup, "rewardTween") && popup.GetType().GetMethod("StartReward") != null)
+				Prefabs.Bind((Component)Get(popup, "rewardTween"), "TweenCompleted", popup, "StartReward");
+		}
+
+		static bool Has(Popup popup, string field)
+		{
+			return popup.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance) != null;
+		}
+
+		static object Get(Popup popup, string field)
+		{
+			return popup.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance).GetValue(popup);
+		}
+
+		static void Set(Popup popup, string field, object value)
+		{
+			popup.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance).SetValue(popup, value);
+		}
+	}
+}

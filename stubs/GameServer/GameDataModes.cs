@@ -1,0 +1,53 @@
+// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, world bosses, despair floors).
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class GameData
+	{
+		// The dungeon row of that index (dungeon.telrenix's SystemData_Dungeon), or null.
+		public JsonNode Dungeon(int index)
+		{
+			return BundleRow("dungeon.telrenix", "SystemData_Dungeon", index);
+		}
+
+		// The time crack row of that index (crack.10birds's SystemData_Crack), or null.
+		public JsonNode Crack(int index)
+		{
+			return BundleRow("crack.10birds", "SystemData_Crack", index);
+		}
+
+		// The world boss row of that index and grade (worldboss.10birds's SystemData_WorldBoss, which the boss's level loads), or null.
+		public JsonNode WorldBoss(int index, int grade)
+		{
+			foreach (JsonNode row in Rows("worldboss.10birds", "SystemData_WorldBoss"))
+			{
+				if ((int?)row["Index"] == index && (int?)row["BossGrade"] == grade)
+					return row;
+			}
+			return null;
+		}
+
+		// The despair floor of that quest and level (despair.telrenix's SystemData_Despair), or null.
+		public JsonNode Despair(int quest, int level)
+		{
+			foreach (JsonNode row in Rows("despair.telrenix", "SystemData_Despair"))
+			{
+				if ((int?)row["QuestIndex"] == quest && (int?)row["QuestLevel"] == level)
+					return row;
+			}
+			return null;
+		}
+
+		// The row of that Index of a bundle's table, or null.
+		JsonNode BundleRow(string bundle, string asset, int index)
+		{
+			foreach (JsonNode row in Rows(bundle, asset))
+			{
+				if ((int?)row["Index"] == index)
+					return row;
+			}
+			return null;
+		}
+	}
+}

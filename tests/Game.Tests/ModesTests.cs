@@ -1,0 +1,105 @@
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using Ire;
+using Ire.Host;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The other game modes: each created from its camp screen, played in the game scene to its result.
+	[Collection("Engine")]
+	public class ModesTests : CampJob
+	{
+		GameServer.Account Account
+		{
+			get { return server.Handlers.Accounts.Single(); }
+		}
+
+		// Attacks until the mode's success or fail popup shows (or the time runs out).
+		void Fight(int seconds)
+		{
+			for (int i = 0; i < seconds * 2 && !screen.ToString().Contains("SUCCESS"); i++)
+			{
+				person.Run("click Attack1");
+				person.Wait(0.5f);
+			}
+		}
+
+		// Loads a mode's bundle as its camp screen does, then hands its rows over.
+		void Load<T>(string bundle, System.Action<T> then) where T : UnityEngine.Object
+		{
+			CampMgr.Instance.StartCoroutine(LoadBundle(bundle, typeof(T).Name, then));
+			person.Wait(1f);
+		}
+
+		// The row a tap on the mode's list chooses (the lists' slots are the camp screens' own).
+		static void Choose(object screen, string field, object row)
+		{
+			screen.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, row);
+		}
+
+		static IEnumerator LoadBundle<T>(string bundle, string asset, System.Action<T> then) where T : UnityEngine.Object
+		{
+			yield return ResourcesMgr.LoadAssetBundle(bundle);
+			then(ResourcesMgr.GetAssetBundle(bundle, asset) as T);
+		}
+
+		[Fact]
+		public void ADungeonOpenedForGemIsPlayedStageByStageToItsSuccess()
+		{
+			Load<SystemData_Dungeon>("dungeon.telrenix", rows => SystemDataMgr.Instance.DungeonMgr.Initialize(rows.data));
+			Choose(CampMgr.Instance.dungeon.dungeonGuide, "dungeon", SystemDataMgr.Instance.DungeonMgr.Find(300001));
+			Do("call DungeonGuide.CreateDungeonByGem");
+			Do("click OK");
+			person.Wait(4f);
+			Assert.Equal(90, Account.Gem);
+			Fight(40);
+			Assert.Contains("popup DUNGEONSUCCESS", screen.ToString());
+			Assert.Equal(1250, Account.Gold);
+		}
+
+		[Fact]
+		public void ATimeCrackBossBeatenWinsItsRewards()
+		{
+			Load<SystemData_Crack>("crack.10birds", rows => SystemDataMgr.Instance.CrackMgr.Initialize(rows.data));
+			Choose(CampMgr.Instance.crack, "selected_data", SystemDataMgr.Instance.CrackMgr.Find(41001));
+			Do("call CrackSection.CreateCrack");
+			person.Wait(4f);
+			Fight(40);
+			Assert.Contains("popup CRACKSUCCESS", screen.ToString());
+			Assert.Equal(1300, Account.Gold);
+		}
+
+		[Fact]
+		public void AWorldBossFoughtForBoneAndLeftFails()
+		{
+			Load<SystemData_WorldBoss>("worldboss.10birds", rows => SystemDataMgr.Instance.WorldBossMgr.Initialize(rows.data));
+			WorldBossSection section = CampMgr.Instance.worldBoss;
+			Choose(section, "boss", SystemDataMgr.Instance.WorldBossMgr.Find(600001, 1));
+			Choose(section, "quest", SystemDataMgr.Instance.QuestMgr.Find(600001, 1));
+			Choose(section, "boss_grade", (byte)1);
+			Do("call WorldBossSection.CreateWorldboss");
+			person.Wait(4f);
+			Assert.Equal(90, Account.Bone);
+			Do("click Pause");
+			Do("click Exit");
+			person.Wait(3f);
+			Assert.Contains("popup WORLDBOSSFAIL", screen.ToString());
+			Assert.Equal(0, Account.PlayingQuest);
+		}
+
+		[Fact]
+		public void ADespairFloorClearedWinsItsRewards()
+		{
+			Load<SystemData_Despair>("despair.telrenix", rows => SystemDataMgr.Instance.DespairMgr.Initialize(rows.data));
+			DespairUIMgr floors = Singleton<DespairUIMgr>.Instance;
+			floors.curTicketCount = 1;
+			floors.CreateStage(0, SystemDataMgr.Instance.DespairMgr.dataList[500001][0]);
+			person.Wait(4f);
+			Fight(40);
+			Assert.Contains("popup DESPAIRSUCCESS", screen.ToString());
+			Assert.Equal(1100, Account.Gold);
+		}
+	}
+}
