@@ -351,10 +351,11 @@ namespace Ire.Host
 			Prefabs.Bind(Child<dfButton>(popup.gameObject, "gem_button"), "Click", popup, "GemRevive");
 		}
 
-		// A reward item of the success popup: its name, count, icon and frame.
+		// A reward item of the success popup: its name, count, icon and frame, and the tween it plays as it shows.
 		static void RewardItem(GameObject template)
 		{
 			template.AddComponent<dfPanel>();
+			template.AddComponent<dfTweenGroup>();
 			Child<dfLabel>(template, "Name");
 			Child<dfLabel>(template, "Count");
 			Child<dfSprite>(template, "Icon");
