@@ -58,7 +58,7 @@ namespace Ire.Host
 			}
 
 			var manager = new GameObject("GameMgr");
-			GameMgr gm = manager.AddComponent<NormalQuestMgr>();
+			GameMgr gm = Story.Manager(manager) ?? manager.AddComponent<NormalQuestMgr>();
 			gm.playerSpawner = spawner;
 			gm.cutScenes = new WellFired.USSequencer[0];
 			gm.playerMaterial = new GameMgr.SkinMaterial();
@@ -118,6 +118,7 @@ namespace Ire.Host
 			hud.hud = Panel(root, "hud").gameObject;
 			hud.mobile = Panel(root, "mobile").gameObject;
 			var binding = hud.mobile.AddComponent<VirtualPadBinding>();
+			Pad<JoystickController>(hud.mobile, "Move", binding);
 			Pad<VirtualAttack>(hud.mobile, "Attack1", binding).command = Command.Attack1;
 			Pad<VirtualAttack>(hud.mobile, "Attack2", binding).command = Command.Attack2;
 			Pad<VirtualAttack>(hud.mobile, "Evade", binding).command = Command.Evade;
@@ -232,7 +233,7 @@ namespace Ire.Host
 			GameObject model = Body(template, typeof(GuardMonsterAnimation));
 			template.AddComponent<NavMeshAgent>();
 			template.AddComponent<Decay>();
-			Animate(model, template.AddComponent<MonsterController>(), "Monster", resource);
+			Animate(model, (MonsterController)template.AddComponent(Story.Controller(resource)), "Monster", resource);
 			template.AddComponent<BM_BehaviorTree>().RootTask = Fight();
 			Reach(model, "Hand_R", 1f);
 		}

@@ -24,6 +24,7 @@ namespace Ire.Host
 			Social.Prefab(path, template);
 			ExpeditionScene.Prefab(path, template);
 			Level.Prefab(path, template);
+			Story.Prefab(path, template);
 		}
 
 		// The folders of the game's pictures (textures); everything else a path names is a prefab.

@@ -91,6 +91,9 @@ namespace Ire.Host
 			case "drag":
 				Drag(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
 				break;
+			case "stick":
+				Stick(words[1], float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+				break;
 			case "type":
 				TypeText(words[1], words.Length > 2 ? words[2] : "");
 				break;
@@ -169,6 +172,25 @@ namespace Ire.Host
 			if (slider == null)
 				throw new Exception("no visible slider " + name);
 			slider.Value = value;
+		}
+
+		/// <summary>Pushes the visible stick of that name as a thumb does: pressed, then moved by (x right, y up) of its
+		/// reach; "0 0" lets it go.</summary>
+		public void Stick(string name, float x, float y)
+		{
+			dfControl control = VisibleControls().FirstOrDefault(c => c.name == name);
+			JoystickController stick = control == null ? null : control.GetComponent<JoystickController>();
+			if (stick == null)
+				throw new Exception("no visible stick " + name);
+			if (x == 0f && y == 0f)
+			{
+				control.OnMouseUp(new dfMouseEventArgs(control));
+				return;
+			}
+			control.OnMouseDown(new dfMouseEventArgs(control));
+			var moved = new dfMouseEventArgs(control);
+			moved.Position += new Vector2(x, -y) * stick.radius;
+			control.OnMouseMove(moved);
 		}
 
 		/// <summary>Types the text into the visible text box of that name, as a person does: a tap, then the text in place of what it held;

@@ -41,25 +41,43 @@ namespace Ire
 			Util.AllRemoveChildControl(quests);
 			difficultyLabel.Text = Util.LocalizedNameString(Util.AppendString("QUESTLEVEL", difficulty));
 
-			GameObject prefab = ResourcesMgr.LoadResource("UI/Camp/QuestInformation") as GameObject;
-			List<SDataQuest> list = SystemDataMgr.Instance.QuestMgr.GetQuestsList(QuestType.eQuest_Altar, difficulty);
+			// 제단 퀘스트는 QuestInformation, 프롤로그는 PrologueInformation, 스토리(보스) 퀘스트는 StoryInformation 으로 보여준다.
+			List<SDataQuest> list = SystemDataMgr.Instance.QuestMgr.GetAllQuest().FindAll(x => x.QuestLevel == difficulty);
 			for (int i = 0, count = list.Count; i < count; ++i)
 			{
 				SDataQuest quest = list[i];
-
-				dfControl control = quests.AddPrefab(prefab);
-				control.ZOrder = i;
-
-				QuestInformation information = control.GetComponent<QuestInformation>();
-				if (information == null)
-					continue;
-
 				bool open = quest.PrevIndex == 0 || Util.IsClearedQuest(quest.PrevIndex, quest.PrevLevel);
-				information.SetInformation(quest, Player.Instance.GetQuestRank(quest.Index), open, (byte)i);
+
+				switch (quest.QuestType)
+				{
+				case QuestType.eQuest_Altar:
+					QuestInformation information = AddInformation<QuestInformation>("UI/Camp/QuestInformation", i);
+					if (information != null)
+						information.SetInformation(quest, Player.Instance.GetQuestRank(quest.Index), open, (byte)i);
+					break;
+				case QuestType.Tutorial_Beginning:
+					PrologueInformation prologue = AddInformation<PrologueInformation>("UI/Camp/PrologueInformation", i);
+					if (prologue != null)
+						prologue.SetInformation(quest);
+					break;
+				case QuestType.BOSS_KILL:
+				case QuestType.MANA_END:
+					StoryInformation story = AddInformation<StoryInformation>("UI/Camp/StoryInformation", i);
+					if (story != null)
+						story.SetInformation(quest, Player.Instance.GetQuestRank(quest.Index), open);
+					break;
+				}
 			}
-			prefab = null;
 
 			quests.ScrollToTop();
+		}
+
+		private T AddInformation<T>(string path, int order) where T : Component
+		{
+			GameObject prefab = ResourcesMgr.LoadResource(path) as GameObject;
+			dfControl control = quests.AddPrefab(prefab);
+			control.ZOrder = order;
+			return control.GetComponent<T>();
 		}
 
 		public void NextDifficulty()

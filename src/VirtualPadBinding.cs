@@ -4,13 +4,20 @@ using BMNet;
 namespace Ire
 {
 	/// <summary>
-	/// 가상 패드(공격/방어/아이템 버튼)의 입력을 로컬 플레이어의 명령(SetCommand)으로 전한다.
+	/// 가상 패드(이동 스틱, 공격/방어/아이템 버튼)의 입력을 로컬 플레이어의 명령(SetCommand)으로 전한다.
 	/// 한 번 누르는 명령은 다음 프레임에 한 번 보내고, 방어는 버튼을 뗄 때까지 계속 보낸다.
 	/// </summary>
 	public class VirtualPadBinding : MonoBehaviour
 	{
 		Command reserved = Command.None;
 		bool guarding = false;
+		Vector3 move_input = Vector3.zero;
+
+		// 이동 스틱 - 민 방향 (x: 오른쪽, y: 앞)
+		public void Move(Vector2 dir)
+		{
+			move_input = new Vector3(dir.x, dir.y, 0f);
+		}
 
 		public void Attack(Command cmd)
 		{
@@ -58,8 +65,12 @@ namespace Ire
 			{
 				cmd = Command.Guard;
 			}
+			else if (cmd == Command.None && move_input != Vector3.zero)
+			{
+				cmd = Command.Run;
+			}
 
-			player.SetCommand(Vector3.zero, cmd, true);
+			player.SetCommand(move_input, cmd, true);
 		}
 	}
 }

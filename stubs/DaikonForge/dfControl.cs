@@ -328,6 +328,15 @@ public class dfControl : MonoBehaviour
 			parent.OnMouseDown(args);
 	}
 
+	public virtual void OnMouseMove(dfMouseEventArgs args)
+	{
+		if (MouseMove != null)
+			MouseMove(this, args);
+		dfControl parent = Parent;
+		if (parent != null)
+			parent.OnMouseMove(args);
+	}
+
 	public virtual void OnMouseUp(dfMouseEventArgs args)
 	{
 		if (MouseUp != null)
