@@ -65,7 +65,7 @@ namespace Ire.Host
 			Child<dfLabel>(template, "Contents");
 			var ok = Child<dfButton>(template, "OK");
 			var cancel = Child<dfButton>(template, "Cancel");
-			var popup = template.AddComponent(PopupScript(name));
+			var popup = template.AddComponent(name == "PROLOGUEENDPopup" ? typeof(ProloguePopup) : PopupScript(name));
 			Bind(ok, "Click", popup, "OnOK");
 			Bind(cancel, "Click", popup, "OnCancel");
 		}
