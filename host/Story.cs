@@ -7,7 +7,7 @@ namespace Ire.Host
 	/// <summary>
 	/// The story's levels, beside what host/Level.cs builds for every quest: the prologue's manager (quest type
 	/// Tutorial_Beginning) or the ending's (scene "Ending"), the tutorial's trigger a walk ahead of the player, the key
-	/// groups moved further ahead, and the HUD's conversation panel. Bosses are the monsters a quest names as its Boss.
+	/// groups moved further ahead (the ending's Kerr past a warp point), and the HUD's conversation panel. Bosses are the monsters a quest names as its Boss.
 	/// Also the altar's prologue and story entries, and the boss gauge.
 	/// </summary>
 	public static class Story
@@ -15,6 +15,7 @@ namespace Ire.Host
 		// How far ahead of the player the tutorial's trigger stands, and the groups.
 		const float TriggerAhead = 5f;
 		const float GroupsAhead = 14f;
+		const float KerrAhead = 26f;
 
 		/// <summary>Adds the story manager the quest being played needs (null for the other quests).</summary>
 		public static GameMgr Manager(GameObject go)
@@ -37,6 +38,16 @@ namespace Ire.Host
 			var warp = new GameObject("WarpPoint");
 			warp.transform.position = new Vector3(0f, 0f, GroupsAhead - 3f);
 			gm.warpPoint = warp.transform;
+
+			// The ending: Drako's group first, Kerr's (the last) far past him, where Drako's blow warps the player.
+			var ending = gm as EndingMgr;
+			GameObject drako = GameObject.Find("Group1"), kerr = GameObject.Find("Group2");
+			if (ending != null && drako != null && kerr != null)
+			{
+				ending.drakoKeyMother = drako.GetComponent<Mother>();
+				kerr.transform.position += new Vector3(0f, 0f, KerrAhead);
+				warp.transform.position += new Vector3(0f, 0f, KerrAhead);
+			}
 
 			PlayerHUD hud = Object.FindObjectOfType<PlayerHUD>();
 			hud.conversation = Prefabs.Child<ConversationControl>(hud.hud, "conversation");

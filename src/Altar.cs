@@ -41,8 +41,9 @@ namespace Ire
 			Util.AllRemoveChildControl(quests);
 			difficultyLabel.Text = Util.LocalizedNameString(Util.AppendString("QUESTLEVEL", difficulty));
 
-			// 제단 퀘스트는 QuestInformation, 프롤로그는 PrologueInformation, 스토리(보스) 퀘스트는 StoryInformation 으로 보여준다.
-			List<SDataQuest> list = SystemDataMgr.Instance.QuestMgr.GetAllQuest().FindAll(x => x.QuestLevel == difficulty);
+			// 제단 퀘스트는 QuestInformation 으로 먼저, 그 뒤에 프롤로그는 PrologueInformation, 스토리(보스) 퀘스트는 StoryInformation 으로 보여준다.
+			List<SDataQuest> list = SystemDataMgr.Instance.QuestMgr.GetQuestsList(QuestType.eQuest_Altar, difficulty);
+			list.AddRange(SystemDataMgr.Instance.QuestMgr.GetAllQuest().FindAll(x => x.QuestLevel == difficulty && x.QuestType != QuestType.eQuest_Altar));
 			for (int i = 0, count = list.Count; i < count; ++i)
 			{
 				SDataQuest quest = list[i];

@@ -12,7 +12,7 @@ namespace Game.Tests
 		public void ThePrologueTeachesWalkingAndAttackingAndEndsWithKerr()
 		{
 			Do("call CampMgr.ViewAltar");
-			Do("click Start");
+			Do("click Start 2");
 			person.Wait(10f);
 			Assert.Contains("Move (dfButton) [tap]", Commands.VisibleTexts());
 			Assert.DoesNotContain("Attack1 (dfButton) [tap]", Commands.VisibleTexts());
@@ -35,7 +35,7 @@ namespace Game.Tests
 			person.Wait(8f);
 			Assert.True(server.Handlers.Accounts.Single().ClearedQuest(20100, 1));
 			Do("call CampMgr.ViewAltar");
-			Assert.Contains("Start #2 (dfButton) [tap]", Commands.VisibleTexts());
+			Assert.Contains("Start #3 (dfButton) [tap]", Commands.VisibleTexts());
 		}
 	}
 }
