@@ -39,14 +39,14 @@ namespace Ire.Host
 			warp.transform.position = new Vector3(0f, 0f, GroupsAhead - 3f);
 			gm.warpPoint = warp.transform;
 
-			// The ending: Drako's group first, Kerr's (the last) far past him, where Drako's blow warps the player.
+			// The ending: Drako's group first, Kerr's (the last) far past him, where Drako's blow warps the player, just before him.
 			var ending = gm as EndingMgr;
 			GameObject drako = GameObject.Find("Group1"), kerr = GameObject.Find("Group2");
 			if (ending != null && drako != null && kerr != null)
 			{
 				ending.drakoKeyMother = drako.GetComponent<Mother>();
 				kerr.transform.position += new Vector3(0f, 0f, KerrAhead);
-				warp.transform.position += new Vector3(0f, 0f, KerrAhead);
+				warp.transform.position = kerr.GetComponentInChildren<Spawner>().transform.position - new Vector3(0f, 0f, 1.5f);
 			}
 
 			PlayerHUD hud = Object.FindObjectOfType<PlayerHUD>();

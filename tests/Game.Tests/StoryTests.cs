@@ -8,8 +8,8 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class StoryTests : CampJob
 	{
-		[Fact]
-		public void ThePrologueTeachesWalkingAndAttackingAndEndsWithKerr()
+		// Plays the prologue as it asks: walk to the light, attack, then beat Kerr.
+		void PlayPrologue()
 		{
 			Do("call CampMgr.ViewAltar");
 			Do("click Start 2");
@@ -25,17 +25,60 @@ namespace Game.Tests
 			Do("stick Move 0 1");
 			person.Wait(2f);
 			Do("stick Move 0 0");
-			for (int i = 0; i < 12 && !screen.ToString().Contains("popup PROLOGUEEND"); i++)
+			AttackUntil("popup PROLOGUEEND", 12);
+			person.Wait(8f);
+		}
+
+		int Occurrences(string text)
+		{
+			return screen.ToString().Split(text).Length - 1;
+		}
+
+		void AttackUntil(string popup, int times)
+		{
+			for (int i = 0; i < times && !screen.ToString().Contains(popup); i++)
+			{
+				Do("click Attack1");
+				person.Wait(1f);
+			}
+		}
+
+		[Fact]
+		public void ThePrologueTeachesWalkingAndAttackingAndEndsWithKerr()
+		{
+			PlayPrologue();
+
+			Assert.Contains("popup PROLOGUEEND: The prologue is over.", screen.ToString());
+			Assert.True(server.Handlers.Accounts.Single().ClearedQuest(20100, 1));
+			Do("call CampMgr.ViewAltar");
+			Assert.Contains("Start #3 (dfButton) [tap]", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void TheEndingWarpsToKerrAfterDrakosBlow()
+		{
+			PlayPrologue();
+			Do("call CampMgr.ViewAltar");
+			Do("click Start 3");
+			person.Wait(8f);
+			Do("stick Move 0 1");
+			person.Wait(3f);
+			Do("stick Move 0 0");
+			person.Wait(6f);
+			Do("stick Move 0 1");
+			person.Wait(3f);
+			Do("stick Move 0 0");
+			person.Wait(10f);
+			int ends = Occurrences("popup PROLOGUEEND");
+			for (int i = 0; i < 14 && Occurrences("popup PROLOGUEEND") == ends; i++)
 			{
 				Do("click Attack1");
 				person.Wait(1f);
 			}
 
-			Assert.Contains("popup PROLOGUEEND: The prologue is over.", screen.ToString());
+			Assert.Equal(2, Occurrences("popup PROLOGUEEND"));
 			person.Wait(8f);
-			Assert.True(server.Handlers.Accounts.Single().ClearedQuest(20100, 1));
-			Do("call CampMgr.ViewAltar");
-			Assert.Contains("Start #3 (dfButton) [tap]", Commands.VisibleTexts());
+			Assert.True(server.Handlers.Accounts.Single().ClearedQuest(20101, 1));
 		}
 	}
 }
