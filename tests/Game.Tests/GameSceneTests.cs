@@ -57,6 +57,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RunningOutOfTimeFailsTheQuest()
+		{
+			StartQuest();
+			Do("stick Move 0 -1");
+			person.Wait(4f);
+			Do("stick Move 0 0");
+			person.Wait(300f);
+			Assert.Contains("timer: 00:00", Commands.VisibleTexts());
+			Assert.Contains("popup REVIVE", screen.ToString());
+
+			person.Wait(11f);
+			Assert.Contains("popup QUESTFAIL", screen.ToString());
+			Assert.False(Account.ClearedQuest(21001, 1));
+		}
+
+		[Fact]
 		public void TheGoblinsKillThePlayerWhoRevivesWithAPotion()
 		{
 			StartQuest();
