@@ -122,7 +122,7 @@ namespace Ire.Host
 			Pad<VirtualAttack>(hud.mobile, "Attack1", binding).command = Command.Attack1;
 			Pad<VirtualAttack>(hud.mobile, "Attack2", binding).command = Command.Attack2;
 			Pad<VirtualAttack>(hud.mobile, "Evade", binding).command = Command.Evade;
-			Pad<VirtualGuard>(hud.mobile, "Guard", binding);
+			Pad<VirtualGuard>(hud.mobile, "Guard", binding).command = Command.Guard;
 			Child<dfLabel>(Pad<VirtualItem>(hud.mobile, "Portion", binding).gameObject, "count");
 
 			// the damage number's slide

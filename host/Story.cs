@@ -1,4 +1,5 @@
 using System.Linq;
+using BehaviorDesigner.Runtime.Tasks;
 using BMNet;
 using UnityEngine;
 
@@ -6,15 +7,18 @@ namespace Ire.Host
 {
 	/// <summary>
 	/// The story's levels, beside what host/Level.cs builds for every quest: the prologue's manager (quest type
-	/// Tutorial_Beginning) or the ending's (scene "Ending"), the tutorial's trigger a walk ahead of the player, the key
-	/// groups moved further ahead (the ending's Kerr past a warp point), and the HUD's conversation panel. Bosses are the monsters a quest names as its Boss.
+	/// Tutorial_Beginning) or the ending's (scene "Ending"), the tutorial's triggers a walk apart ahead of the player,
+	/// Drako's group past them and Kerr's far past a warp point, the HUD's conversation panel and the pad's lock-on and
+	/// skill buttons. Bosses are the monsters a quest names as its Boss.
 	/// Also the altar's prologue and story entries, and the boss gauge.
 	/// </summary>
 	public static class Story
 	{
 		// How far ahead of the player the tutorial's trigger stands, and the groups.
 		const float TriggerAhead = 5f;
-		const float GroupsAhead = 14f;
+		const float TriggerSpacing = 4f;
+		const float DrakoPastTrigger = 2.2f;	// Drako (his spawner 1.8 ahead of his group) stands 4 past the last trigger
+		const float DrakoReach = 6f;			// and throws his blows from that far
 		const float KerrAhead = 26f;
 
 		/// <summary>Adds the story manager the quest being played needs (null for the other quests).</summary>
@@ -29,22 +33,29 @@ namespace Ire.Host
 			else
 				return null;
 
-			foreach (Mother mother in Object.FindObjectsOfType<Mother>())
-				mother.transform.position += new Vector3(0f, 0f, GroupsAhead);
-			var trigger = new GameObject("TutorialTrigger");
-			trigger.transform.position = new Vector3(0f, 0f, TriggerAhead);
-			trigger.AddComponent<BoxCollider>().size = new Vector3(20f, 4f, 1f);
-			trigger.AddComponent<ManualTrigger>().InTrigger = new ComponentBinding[0];
-			var warp = new GameObject("WarpPoint");
-			warp.transform.position = new Vector3(0f, 0f, GroupsAhead - 3f);
-			gm.warpPoint = warp.transform;
-
-			// The ending: Drako's group first, Kerr's (the last) far past him, where Drako's blow warps the player, just before him.
-			var ending = gm as EndingMgr;
-			GameObject drako = GameObject.Find("Group1"), kerr = GameObject.Find("Group2");
-			if (ending != null && drako != null && kerr != null)
+			// The tutorial's triggers a walk apart (the prologue's five steps that end by walking on, the ending's one),
+			// Drako's group just past the last, Kerr's (the last group) far past him, where Drako's blow warps the player.
+			int triggers = gm is PrologueMgr ? 5 : 1;
+			for (int i = 0; i < triggers; i++)
 			{
-				ending.drakoKeyMother = drako.GetComponent<Mother>();
+				var trigger = new GameObject("TutorialTrigger" + (i + 1));
+				trigger.transform.position = new Vector3(0f, 0f, TriggerAhead + i * TriggerSpacing);
+				trigger.AddComponent<BoxCollider>().size = new Vector3(20f, 4f, 1f);
+				trigger.AddComponent<ManualTrigger>().InTrigger = new ComponentBinding[0];
+			}
+			float drakoAhead = TriggerAhead + (triggers - 1) * TriggerSpacing + DrakoPastTrigger;
+			foreach (Mother mother in Object.FindObjectsOfType<Mother>())
+				mother.transform.position += new Vector3(0f, 0f, drakoAhead);
+			GameObject drako = GameObject.Find("Group1"), kerr = GameObject.Find("Group2");
+			var warp = new GameObject("WarpPoint");
+			gm.warpPoint = warp.transform;
+			if (drako != null && kerr != null)
+			{
+				var prologue = gm as PrologueMgr;
+				if (prologue != null)
+					prologue.drakoKeyMother = drako.GetComponent<Mother>();
+				else
+					((EndingMgr)gm).drakoKeyMother = drako.GetComponent<Mother>();
 				kerr.transform.position += new Vector3(0f, 0f, KerrAhead);
 				warp.transform.position = kerr.GetComponentInChildren<Spawner>().transform.position - new Vector3(0f, 0f, 1.5f);
 			}
@@ -54,6 +65,13 @@ namespace Ire.Host
 			hud.conversation.panel = Prefabs.Child<dfPanel>(hud.conversation.gameObject, "panel");
 			hud.conversation.panel.IsVisible = false;
 			hud.conversation.speech = Prefabs.Child<dfLabel>(hud.conversation.panel.gameObject, "speech");
+
+			// the pad's lock-on and skill buttons, which the prologue teaches
+			var binding = hud.mobile.GetComponent<VirtualPadBinding>();
+			Prefabs.Child<dfButton>(hud.mobile, "Targeting").gameObject.AddComponent<VirtualTargeting>().binding = binding;
+			var skill = Prefabs.Child<dfButton>(hud.mobile, "Skill1");
+			Prefabs.Child<dfSprite>(skill.gameObject, "Joystick");
+			skill.gameObject.AddComponent<VirtualSkill>().binding = binding;
 			return gm;
 		}
 
@@ -73,6 +91,20 @@ namespace Ire.Host
 				StoryEntry(template);
 			else if (path == "UI/HUD/BossHP")
 				BossGauge(template);
+			else if (path == "Monster/Drako_EliteBoss_001")
+				template.GetComponent<BM_BehaviorTree>().RootTask = Throw();
+		}
+
+		// Drako's behaviour: he looks for his target, and throws his blows at it from afar.
+		static Task Throw()
+		{
+			var fight = new BM_Sequence();
+			fight.AddChild(new BM_Patrol(), 0);
+			var inReach = new BM_If { Needs = NeedsNumeric.TARGET_DISTANCE, Compare = NeedsCompare.LESS_OR_EQUAL, value = DrakoReach };
+			inReach.AddChild(new BM_PlayState { ani_state = "Skill1" }, 0);
+			fight.AddChild(inReach, 1);
+			fight.AddChild(new BM_Wait { waitTimeMS = 1500f }, 2);
+			return fight;
 		}
 
 		// The altar's prologue entry: its title and the button that starts it.

@@ -4,7 +4,7 @@ using BMNet;
 namespace Ire
 {
 	/// <summary>
-	/// 가상 패드(이동 스틱, 공격/방어/아이템 버튼)의 입력을 로컬 플레이어의 명령(SetCommand)으로 전한다.
+	/// 가상 패드(이동 스틱, 공격/방어/아이템/타겟팅 버튼)의 입력을 로컬 플레이어의 명령(SetCommand)으로 전한다.
 	/// 한 번 누르는 명령은 다음 프레임에 한 번 보내고, 방어는 버튼을 뗄 때까지 계속 보낸다.
 	/// </summary>
 	public class VirtualPadBinding : MonoBehaviour
@@ -27,6 +27,16 @@ namespace Ire
 			}
 
 			reserved = cmd;
+		}
+
+		// 타겟팅 버튼 - 락온(다음 타겟) / 해제
+		public void Targeting(bool on)
+		{
+			GameMgr gm = Util.GetGameManager();
+			if (gm == null || gm.LocalPlayer == null)
+				return;
+
+			gm.LocalPlayer.OnTargeting(on);
 		}
 
 		public void StopGuard()

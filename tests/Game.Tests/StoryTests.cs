@@ -4,43 +4,70 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The story from the altar: the prologue's tutorial steps, and the ending it opens.
+	// The story from the altar: the prologue's tutorial steps, and the ending it opens. The steps are timed as a
+	// person plays them (person.Run: no settling second after each tap).
 	[Collection("Engine")]
 	public class StoryTests : CampJob
 	{
-		// Plays the prologue as it asks: walk to the light, attack, then beat Kerr.
+		// Plays the prologue as each step asks: walk, attack, lock on (and change, and let go), walk on, use the skill,
+		// guard Drako's blow, drink a potion, evade, then beat Kerr. Each step pauses the game (and lets go of the stick)
+		// while its words show.
 		void PlayPrologue()
 		{
 			Do("call CampMgr.ViewAltar");
-			Do("click Start 2");
-			person.Wait(10f);
+			person.Run("click Start 2");
+			person.Wait(11f);
 			Assert.Contains("Move (dfButton) [tap]", Commands.VisibleTexts());
 			Assert.DoesNotContain("Attack1 (dfButton) [tap]", Commands.VisibleTexts());
 
-			Do("stick Move 0 1");
-			person.Wait(1f);
-			Assert.Contains("speech: Tap Attack to strike.", Commands.VisibleTexts());
-			person.Wait(6f);
-			Do("click Attack1");
-			Do("stick Move 0 1");
+			person.Run("stick Move 0 1");
 			person.Wait(2f);
-			Do("stick Move 0 0");
-			AttackUntil("popup PROLOGUEEND", 12);
+			Assert.Contains("speech: Tap Attack to strike.", Commands.VisibleTexts());
+			person.Wait(4f);
+			person.Run("click Attack1");
+			Walk(4f);
+			person.Wait(5f);
+			person.Run("click Targeting");
+			person.Wait(5f);
+			person.Run("click Targeting");
+			person.Wait(1f);
+			person.Run("click Targeting");
+			person.Wait(5f);
+			person.Run("click Targeting");
+			Walk(8f);
+			person.Wait(5f);
+			person.Run("click Skill1");
+			person.Wait(1f);
+			person.Run("click Skill1");
+			Walk(8f);
+			person.Wait(6f);
+			person.Run("click Guard");
+			person.Wait(16f);
+			person.Run("click Portion");
+			person.Wait(8f);
+			person.Run("click Evade");
+			person.Wait(2f);
+			Assert.Contains("popup PROLOGUEEND: The prologue is over.", AttackUntil("popup PROLOGUEEND", 40));
 			person.Wait(8f);
 		}
 
-		int Occurrences(string text)
+		void Walk(float seconds)
 		{
-			return screen.ToString().Split(text).Length - 1;
+			person.Run("stick Move 0 1");
+			person.Wait(seconds);
+			person.Run("stick Move 0 0");
 		}
 
-		void AttackUntil(string popup, int times)
+		// Attacks until the popup opens anew; the screen printed since.
+		string AttackUntil(string popup, int times)
 		{
-			for (int i = 0; i < times && !screen.ToString().Contains(popup); i++)
+			int from = screen.ToString().Length;
+			for (int i = 0; i < times && !screen.ToString().Substring(from).Contains(popup); i++)
 			{
-				Do("click Attack1");
+				person.Run("click Attack1");
 				person.Wait(1f);
 			}
+			return screen.ToString().Substring(from);
 		}
 
 		[Fact]
@@ -48,7 +75,6 @@ namespace Game.Tests
 		{
 			PlayPrologue();
 
-			Assert.Contains("popup PROLOGUEEND: The prologue is over.", screen.ToString());
 			Assert.True(server.Handlers.Accounts.Single().ClearedQuest(20100, 1));
 			Do("call CampMgr.ViewAltar");
 			Assert.Contains("Start #3 (dfButton) [tap]", Commands.VisibleTexts());
@@ -59,24 +85,11 @@ namespace Game.Tests
 		{
 			PlayPrologue();
 			Do("call CampMgr.ViewAltar");
-			Do("click Start 3");
+			person.Run("click Start 3");
 			person.Wait(8f);
-			Do("stick Move 0 1");
-			person.Wait(3f);
-			Do("stick Move 0 0");
-			person.Wait(6f);
-			Do("stick Move 0 1");
-			person.Wait(3f);
-			Do("stick Move 0 0");
-			person.Wait(10f);
-			int ends = Occurrences("popup PROLOGUEEND");
-			for (int i = 0; i < 14 && Occurrences("popup PROLOGUEEND") == ends; i++)
-			{
-				Do("click Attack1");
-				person.Wait(1f);
-			}
-
-			Assert.Equal(2, Occurrences("popup PROLOGUEEND"));
+			Walk(3f);
+			person.Wait(16f);
+			Assert.Contains("popup PROLOGUEEND", AttackUntil("popup PROLOGUEEND", 30));
 			person.Wait(8f);
 			Assert.True(server.Handlers.Accounts.Single().ClearedQuest(20101, 1));
 		}
