@@ -148,6 +148,8 @@ namespace Ire.Host
 			Prefabs.Bind(Child<dfButton>(hud.menu.gameObject, "Retry"), "Click", hud, "RetryGame");
 			Prefabs.Bind(Child<dfButton>(hud.menu.gameObject, "Exit"), "Click", hud, "ExitGame");
 			Prefabs.Bind(Child<dfButton>(hud.hud, "Pause"), "Click", hud, "OpenMenu");
+			hud.auto_play = Child<dfButton>(hud.hud, "auto_play");
+			Prefabs.Bind(hud.auto_play, "Click", hud, "OnAutoPlay");
 			root.SetActive(true);
 		}
 

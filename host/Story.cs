@@ -9,7 +9,7 @@ namespace Ire.Host
 	/// The story's levels, beside what host/Level.cs builds for every quest: the prologue's manager (quest type
 	/// Tutorial_Beginning) or the ending's (scene "Ending"), the tutorial's triggers a walk apart ahead of the player,
 	/// Drako's group past them and Kerr's far past a warp point, the HUD's conversation panel and the pad's lock-on and
-	/// skill buttons. Bosses are the monsters a quest names as its Boss.
+	/// skill buttons. Bosses are the monsters a quest names as its Boss. Also the player's own behaviour for auto-play.
 	/// Also the altar's prologue and story entries, and the boss gauge.
 	/// </summary>
 	public static class Story
@@ -19,6 +19,7 @@ namespace Ire.Host
 		const float TriggerSpacing = 4f;
 		const float DrakoPastTrigger = 2.2f;	// Drako (his spawner 1.8 ahead of his group) stands 4 past the last trigger
 		const float DrakoReach = 6f;			// and throws his blows from that far
+		const float AttackReach = 3f;			// how near a foe the player's own behaviour attacks
 		const float KerrAhead = 26f;
 
 		/// <summary>Adds the story manager the quest being played needs (null for the other quests).</summary>
@@ -93,6 +94,24 @@ namespace Ire.Host
 				BossGauge(template);
 			else if (path == "Monster/Drako_EliteBoss_001")
 				template.GetComponent<BM_BehaviorTree>().RootTask = Throw();
+			else if (path.StartsWith("Player/") && path.EndsWith("/Player"))
+				AutoPlay(template);
+			else if (path == "UI/HUD/SkillIcon")
+				Prefabs.Child<dfLabel>(template.AddComponent<dfSprite>().gameObject, "grade");
+		}
+
+		// The player's own behaviour for auto-play (its navigation agent and tree, off until auto-play turns them on): it
+		// looks for the nearest foe, and attacks it while it is within reach.
+		static void AutoPlay(GameObject template)
+		{
+			template.AddComponent<NavMeshAgent>();
+			var fight = new BM_Sequence();
+			fight.AddChild(new BM_Patrol(), 0);
+			var inReach = new BM_If { Needs = NeedsNumeric.TARGET_DISTANCE, Compare = NeedsCompare.LESS_OR_EQUAL, value = AttackReach };
+			inReach.AddChild(new BM_SetCommand { command = Command.Attack1 }, 0);
+			fight.AddChild(inReach, 1);
+			fight.AddChild(new BM_Wait { waitTimeMS = 300f }, 2);
+			template.AddComponent<BM_BehaviorTree>().RootTask = fight;
 		}
 
 		// Drako's behaviour: he looks for his target, and throws his blows at it from afar.

@@ -29,10 +29,12 @@ namespace Ire
 			}
 		}
 
+		// 스킬 (없으면 같은 타입의 버프 - HUD 의 스킬 아이콘은 버프도 보여준다)
 		public SDataSkill FindSkill(SkillType type)
 		{
 			SDataSkill data = null;
-			skills.TryGetValue(type, out data);
+			if (!skills.TryGetValue(type, out data))
+				buffs.TryGetValue(type, out data);
 			return data;
 		}
 

@@ -73,6 +73,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AutoPlayWithTheEcoBlessingWinsTheQuest()
+		{
+			Do("call GateOfEcoTaskViewer.GetReward");
+			Do("click OK");
+			StartQuest();
+			person.Wait(20f);
+
+			Assert.Contains("popup QUESTSUCCESS", screen.ToString());
+			Assert.True(Account.ClearedQuest(21001, 1));
+		}
+
+		[Fact]
 		public void TheGoblinsKillThePlayerWhoRevivesWithAPotion()
 		{
 			StartQuest();
