@@ -29,14 +29,14 @@ namespace Ire
 			reserved = cmd;
 		}
 
-		// 타겟팅 버튼 - 락온(다음 타겟) / 해제
-		public void Targeting(bool on)
+		// 타겟팅 버튼 - 락온 (락온 중이면 다음 타겟)
+		public void Targeting()
 		{
 			GameMgr gm = Util.GetGameManager();
 			if (gm == null || gm.LocalPlayer == null)
 				return;
 
-			gm.LocalPlayer.OnTargeting(on);
+			gm.LocalPlayer.OnTargeting(true);
 		}
 
 		public void StopGuard()

@@ -9,7 +9,7 @@ namespace Ire
 	{
 		protected override void OnDown(Vector2 pos)
 		{
-			binding.Targeting(true);
+			binding.Targeting();
 		}
 	}
 }
