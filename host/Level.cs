@@ -55,6 +55,7 @@ namespace Ire.Host
 				int group = 0;
 				foreach (SpawnMonsterData monster in answer.monster_data)
 					Group(++group, monster.uid);
+				Story.Boxes(answer);
 			}
 
 			var manager = new GameObject("GameMgr");

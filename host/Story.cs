@@ -9,7 +9,8 @@ namespace Ire.Host
 	/// The story's levels, beside what host/Level.cs builds for every quest: the prologue's manager (quest type
 	/// Tutorial_Beginning) or the ending's (scene "Ending"), the tutorial's triggers a walk apart ahead of the player,
 	/// Drako's group past them and Kerr's far past a warp point, the HUD's conversation panel and the pad's lock-on and
-	/// skill buttons. Bosses are the monsters a quest names as its Boss. Also the player's own behaviour for auto-play.
+	/// skill buttons. Bosses are the monsters a quest names as its Boss. Also the player's own behaviour for auto-play,
+	/// and every quest's treasure boxes with the HUD's picker button.
 	/// Also the altar's prologue and story entries, and the boss gauge.
 	/// </summary>
 	public static class Story
@@ -20,6 +21,8 @@ namespace Ire.Host
 		const float DrakoPastTrigger = 2.2f;	// Drako (his spawner 1.8 ahead of his group) stands 4 past the last trigger
 		const float DrakoReach = 6f;			// and throws his blows from that far
 		const float AttackReach = 3f;			// how near a foe the player's own behaviour attacks
+		const float BoxBehind = 3.5f;			// the treasure boxes stand behind the player,
+		const float BoxAside = 4f;				// one after another to the left
 		const float KerrAhead = 26f;
 
 		/// <summary>Adds the story manager the quest being played needs (null for the other quests).</summary>
@@ -74,6 +77,45 @@ namespace Ire.Host
 			Prefabs.Child<dfSprite>(skill.gameObject, "Joystick");
 			skill.gameObject.AddComponent<VirtualSkill>().binding = binding;
 			return gm;
+		}
+
+		/// <summary>The answer's treasure boxes, a few steps behind the player one after another to the left, each under the picker
+		/// whose button (the HUD's "picker", shown while the player stands by it) opens it; that button, with its bone price
+		/// and the bone count it shows for what costs bone.</summary>
+		public static void Boxes(Res_CreateQuest answer)
+		{
+			PlayerHUD hud = Object.FindObjectOfType<PlayerHUD>();
+			var quest = hud as QuestHUD;
+			if (quest != null)
+			{
+				quest.bone = Prefabs.Child<dfPanel>(hud.hud, "bone");
+				quest.bone_count = Prefabs.Child<dfLabel>(quest.bone.gameObject, "bone_count");
+			}
+			var button = Prefabs.Child<dfButton>(hud.hud, "picker");
+			Prefabs.Child<dfLabel>(button.gameObject, "bone");
+			Prefabs.Bind(button, "Click", hud, "OnTriggerHit");
+			hud.SetPickerButton(button);
+
+			int number = 0;
+			foreach (SpawnItemBoxData data in answer.item_data)
+			{
+				var go = new GameObject("Box" + ++number);
+				go.transform.position = new Vector3(-BoxAside * (number - 1), 0f, -BoxBehind);
+				go.AddComponent<SphereCollider>().radius = 1.5f;
+				Picker picker = go.AddComponent<Picker>();
+				picker.InTrigger = new ComponentBinding[0];
+				picker.StayTrigger = new ComponentBinding[0];
+				picker.OutTrigger = new ComponentBinding[0];
+
+				var box = new GameObject("Chest");
+				box.AddComponent<Animation>();
+				box.SetActive(false);
+				box.transform.SetParent(go.transform, false);
+				var spawner = Prefabs.Child<ItemSpawner>(go, "ItemSpawner");
+				spawner.UID = data.uid;
+				spawner.box = box;
+				picker.HitTrigger = new[] { new ComponentBinding { component = spawner, method = "OnPicked" } };
+			}
 		}
 
 		/// <summary>The controller of a monster's body: a boss's for the monsters quests name as their Boss.</summary>

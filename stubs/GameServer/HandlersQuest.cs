@@ -10,7 +10,8 @@ namespace GameServer
 	{
 
 		// A quest is open when it has no previous quest or the account cleared that one. Its level (engine data) holds one
-		// monster spawner per monster of the quest's row, "M1", "M2", ...; the n-th monster carries the n-th drop item.
+		// monster spawner per monster of the quest's row, "M1", "M2", ...; the n-th monster carries the n-th drop item (0:
+		// none), and the drop items past the monsters' lie in treasure boxes, "B1", ..., one each.
 		ResponseBase CreateQuest(Session session, Req_CreateQuest req)
 		{
 			Account account = Character(session);
@@ -42,13 +43,21 @@ namespace GameServer
 				monster.spawner_type = SpawnerType.Monster;
 				monster.index = monsters[i];
 				monster.drop_items = new List<ItemData>();
-				if (i < drops.Count)
+				if (i < drops.Count && drops[i] != 0)
 				{
 					ItemData drop = new ItemData { item_index = drops[i], item_count = 1 };
 					monster.drop_items.Add(drop);
 					account.PlayingDrops.Add(drop);
 				}
 				res.monster_data.Add(monster);
+			}
+			for (int i = monsters.Count; i < drops.Count; i++)
+			{
+				ItemData drop = new ItemData { item_index = drops[i], item_count = 1 };
+				SpawnItemBoxData box = new SpawnItemBoxData { uid = "B" + (i - monsters.Count + 1), spawner_type = SpawnerType.ItemBox };
+				box.drop_items = new List<ItemData> { drop };
+				account.PlayingDrops.Add(drop);
+				res.item_data.Add(box);
 			}
 			return res;
 		}
@@ -68,17 +77,22 @@ namespace GameServer
 			res.get_items_drop = new List<ItemData>();
 			res.get_quest_Items = new List<ItemData>();
 			res.get_first_clear_item = new List<ItemData>();
+			// the game counts the drops picked up per item: as many of the quest's drops of that item as it counts
 			foreach (ItemData picked in req.items_drop ?? new List<ItemData>())
 			{
-				ItemData drop = account.PlayingDrops.Find(d => d.item_index == picked.item_index);
-				if (drop == null)
-					continue;
-				account.PlayingDrops.Remove(drop);
-				InventoryData item = Grant(account, RewardType.ITEM, drop.item_index, drop.item_count);
-				if (item == null)
-					continue;
-				res.total_remain_items.Add(item);
-				res.get_items_drop.Add(new ItemData { inven_sn = item.inven_sn, item_index = item.item_index, item_count = drop.item_count });
+				for (int left = picked.item_count; left > 0; )
+				{
+					ItemData drop = account.PlayingDrops.Find(d => d.item_index == picked.item_index);
+					if (drop == null)
+						break;
+					account.PlayingDrops.Remove(drop);
+					left -= drop.item_count;
+					InventoryData item = Grant(account, RewardType.ITEM, drop.item_index, drop.item_count);
+					if (item == null)
+						continue;
+					res.total_remain_items.Add(item);
+					res.get_items_drop.Add(new ItemData { inven_sn = item.inven_sn, item_index = item.item_index, item_count = drop.item_count });
+				}
 			}
 
 			res.get_gold = GameData.Int(quest, "Gold");

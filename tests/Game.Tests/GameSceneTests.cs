@@ -85,6 +85,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTreasureBoxBehindThePlayerOpensByThePickerButton()
+		{
+			StartQuest();
+			Do("stick Move 0 -1");
+			Do("stick Move 0 0");
+			Do("click picker");
+			person.Wait(2f);
+			Do("stick Move 0 1");
+			Do("stick Move 0 0");
+			for (int i = 0; i < 20 && !screen.ToString().Contains("popup QUESTSUCCESS"); i++)
+				Do("click Attack1");
+			person.Wait(2f);
+
+			Assert.Contains("popup QUESTSUCCESS", screen.ToString());
+			Assert.Contains("Scrap metal | x1 | Scrap metal | x1", screen.ToString());
+			Assert.Empty(Account.PlayingDrops);
+		}
+
+		[Fact]
 		public void TheGoblinsKillThePlayerWhoRevivesWithAPotion()
 		{
 			StartQuest();
