@@ -52,9 +52,12 @@ namespace Ire.Host
 			int group = 0;
 			foreach (KeyValuePair<string, Type> monster in Modes.Monsters(GameMgr.response))
 				Group(++group, monster.Key, monster.Value);
+			var answer = GameMgr.response as Res_CreateQuest;
+			if (answer != null)
+				Story.Boxes(answer);
 
 			var manager = new GameObject("GameMgr");
-			GameMgr gm = (GameMgr)manager.AddComponent(Modes.Manager(GameMgr.response));
+			GameMgr gm = Story.Manager(manager) ?? (GameMgr)manager.AddComponent(Modes.Manager(GameMgr.response));
 			gm.playerSpawner = spawner;
 			gm.cutScenes = new WellFired.USSequencer[0];
 			gm.playerMaterial = new GameMgr.SkinMaterial();
@@ -114,10 +117,11 @@ namespace Ire.Host
 			hud.hud = Panel(root, "hud").gameObject;
 			hud.mobile = Panel(root, "mobile").gameObject;
 			var binding = hud.mobile.AddComponent<VirtualPadBinding>();
+			Pad<JoystickController>(hud.mobile, "Move", binding);
 			Pad<VirtualAttack>(hud.mobile, "Attack1", binding).command = Command.Attack1;
 			Pad<VirtualAttack>(hud.mobile, "Attack2", binding).command = Command.Attack2;
 			Pad<VirtualAttack>(hud.mobile, "Evade", binding).command = Command.Evade;
-			Pad<VirtualGuard>(hud.mobile, "Guard", binding);
+			Pad<VirtualGuard>(hud.mobile, "Guard", binding).command = Command.Guard;
 			Child<dfLabel>(Pad<VirtualItem>(hud.mobile, "Portion", binding).gameObject, "count");
 
 			// the damage number's slide
@@ -143,6 +147,8 @@ namespace Ire.Host
 			Prefabs.Bind(Child<dfButton>(hud.menu.gameObject, "Retry"), "Click", hud, "RetryGame");
 			Prefabs.Bind(Child<dfButton>(hud.menu.gameObject, "Exit"), "Click", hud, "ExitGame");
 			Prefabs.Bind(Child<dfButton>(hud.hud, "Pause"), "Click", hud, "OpenMenu");
+			hud.auto_play = Child<dfButton>(hud.hud, "auto_play");
+			Prefabs.Bind(hud.auto_play, "Click", hud, "OnAutoPlay");
 			root.SetActive(true);
 		}
 
@@ -228,7 +234,7 @@ namespace Ire.Host
 			GameObject model = Body(template, typeof(GuardMonsterAnimation));
 			template.AddComponent<NavMeshAgent>();
 			template.AddComponent<Decay>();
-			Animate(model, template.AddComponent<MonsterController>(), "Monster", resource);
+			Animate(model, (MonsterController)template.AddComponent(Story.Controller(resource)), "Monster", resource);
 			template.AddComponent<BM_BehaviorTree>().RootTask = Fight();
 			Reach(model, "Hand_R", 1f);
 		}

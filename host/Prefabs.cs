@@ -25,6 +25,7 @@ namespace Ire.Host
 			ExpeditionScene.Prefab(path, template);
 			Level.Prefab(path, template);
 			Modes.Prefab(path, template);
+			Story.Prefab(path, template);
 		}
 
 		// The folders of the game's pictures (textures); everything else a path names is a prefab.
@@ -65,7 +66,7 @@ namespace Ire.Host
 			Child<dfLabel>(template, "Contents");
 			var ok = Child<dfButton>(template, "OK");
 			var cancel = Child<dfButton>(template, "Cancel");
-			var popup = template.AddComponent(PopupScript(name));
+			var popup = template.AddComponent(name == "PROLOGUEENDPopup" ? typeof(ProloguePopup) : PopupScript(name));
 			Bind(ok, "Click", popup, "OnOK");
 			Bind(cancel, "Click", popup, "OnCancel");
 		}

@@ -25,7 +25,7 @@ namespace GameServer
 				monster.spawner_type = SpawnerType.Monster;
 				monster.index = monsters[i];
 				monster.drop_items = new List<ItemData>();
-				if (i < drops.Count)
+				if (i < drops.Count && drops[i] != 0)
 				{
 					ItemData drop = new ItemData { item_index = drops[i], item_count = 1 };
 					monster.drop_items.Add(drop);

@@ -57,6 +57,53 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RunningOutOfTimeFailsTheQuest()
+		{
+			StartQuest();
+			Do("stick Move 0 -1");
+			person.Wait(4f);
+			Do("stick Move 0 0");
+			person.Wait(300f);
+			Assert.Contains("timer: 00:00", Commands.VisibleTexts());
+			Assert.Contains("popup REVIVE", screen.ToString());
+
+			person.Wait(11f);
+			Assert.Contains("popup QUESTFAIL", screen.ToString());
+			Assert.False(Account.ClearedQuest(21001, 1));
+		}
+
+		[Fact]
+		public void AutoPlayWithTheEcoBlessingWinsTheQuest()
+		{
+			Do("call GateOfEcoTaskViewer.GetReward");
+			Do("click OK");
+			StartQuest();
+			person.Wait(20f);
+
+			Assert.Contains("popup QUESTSUCCESS", screen.ToString());
+			Assert.True(Account.ClearedQuest(21001, 1));
+		}
+
+		[Fact]
+		public void TheTreasureBoxBehindThePlayerOpensByThePickerButton()
+		{
+			StartQuest();
+			Do("stick Move 0 -1");
+			Do("stick Move 0 0");
+			Do("click picker");
+			person.Wait(2f);
+			Do("stick Move 0 1");
+			Do("stick Move 0 0");
+			for (int i = 0; i < 20 && !screen.ToString().Contains("popup QUESTSUCCESS"); i++)
+				Do("click Attack1");
+			person.Wait(2f);
+
+			Assert.Contains("popup QUESTSUCCESS", screen.ToString());
+			Assert.Contains("Scrap metal | x1 | Scrap metal | x1", screen.ToString());
+			Assert.Empty(Account.PlayingDrops);
+		}
+
+		[Fact]
 		public void TheGoblinsKillThePlayerWhoRevivesWithAPotion()
 		{
 			StartQuest();
