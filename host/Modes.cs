@@ -31,6 +31,45 @@ namespace Ire.Host
 			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Exp");
 			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
 			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
+			Crack(camp.crack);
+		}
+
+		// The time crack screen: a tab per difficulty listing its cracks, and the friends to summon with the start button.
+		static void Crack(CrackSection crack)
+		{
+			UnityEngine.Object.DestroyImmediate(crack.controller.strip.gameObject);
+			UnityEngine.Object.DestroyImmediate(crack.controller.gameObject);
+			crack.controller = BarracksScene.Tabs(crack.panel, "difficulty", 2, (page, i) =>
+			{
+				page.gameObject.AddComponent<CrackTabControl>().difficulty = i + 1;
+				return i == 0 ? "Normal" : "Hard";
+			});
+			foreach (dfControl control in new dfControl[] { crack.friends_list, crack.summon_count })
+				control.transform.SetParent(crack.friends.transform, false);
+			Prefabs.Bind(Level.Child<dfButton>(crack.friends.gameObject, "Start"), "Click", crack, "CreateCrack");
+		}
+
+		// A crack slot's parts (its list's prefab): boss name and picture; its buttons, each with its binding and the
+		// label of its price.
+		static void CrackSlot(GameObject template, params string[] parts)
+		{
+			template.AddComponent<dfPanel>();
+			Level.Child<dfLabel>(template, "Boss");
+			Level.Child<dfTextureSprite>(template, "Profile");
+			Level.Child<dfLabel>(template, "Terms");
+			Level.Child<dfButton>(template, "Guide").gameObject.AddComponent<ButtonDataBinding>();
+			foreach (string part in parts)
+			{
+				if (!part.EndsWith("Button") && part != "Summon" && part != "Start")
+				{
+					Level.Child<dfLabel>(template, part);
+					continue;
+				}
+				dfButton button = Level.Child<dfButton>(template, part);
+				button.gameObject.AddComponent<ButtonDataBinding>();
+				if (part != "RemoveButton" && part != "Start")
+					Level.Child<dfLabel>(button.gameObject, "price");
+			}
 		}
 
 		// Each mode's create answer, and the manager and HUD of its level.
@@ -110,6 +149,13 @@ namespace Ire.Host
 		/// </summary>
 		public static void Prefab(string path, GameObject template)
 		{
+			// The crack list's slots: a crack to open, a friend's shared crack, one's own open crack.
+			if (path == "UI/Camp/StandbyCrackList")
+				CrackSlot(template, "Summon");
+			else if (path == "UI/Camp/ShareCrackList")
+				CrackSlot(template, "Summoner", "OpenTime", "RemainPosition", "JoinButton", "RemoveButton");
+			else if (path == "UI/Camp/InTheRiftCrackList")
+				CrackSlot(template, "OpenTime", "Start");
 			// The dungeon's and despair's revive popups: their button that revives for gem.
 			if (path == "UI/DUNGEONREVIVEPopup" || path == "UI/DESPAIRREVIVEPopup")
 				Prefabs.Bind(Level.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<Popup>(), "GemRevive");

@@ -1,4 +1,5 @@
-// Stand-in for the game's server: the dungeon an account is playing, as the server keeps it (the other modes play a quest: AccountQuest.cs).
+// Stand-in for the game's server: the dungeon an account is playing, and when its time cracks close, as the server keeps them (the other modes play a quest: AccountQuest.cs).
+using System;
 using System.Collections.Generic;
 
 namespace GameServer
@@ -9,5 +10,8 @@ namespace GameServer
 		public int PlayingDungeon;
 		public int PlayingDungeonLevel;
 		public List<int> PlayingStages = new List<int>();
+
+		// When each crack of the list (Cracks) closes, by its index and its opener's name.
+		public Dictionary<string, DateTime> CrackEnds = new Dictionary<string, DateTime>();
 	}
 }

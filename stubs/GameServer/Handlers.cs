@@ -160,6 +160,9 @@ namespace GameServer
 			Add<Req_SuccessDespair>(SuccessDespair);
 			Add<Req_FailDespair>(FailDespair);
 			Add<Req_DespairUseConsumable>(DespairUseConsumable);
+			Add<Req_CrackOpen>(CrackOpen);
+			Add<Req_CrackJoin>(CrackJoin);
+			Add<Req_CrackShareDel>(CrackShareDel);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -237,13 +237,21 @@ namespace GameServer
 			return true;
 		}
 
-		// A time crack's boss fight (the crack's quest, of the crack's index); summoned friends don't come along.
+		// A time crack's boss fight in the account's open crack of that index (the crack's quest), which the fight uses up;
+		// the friends summoned (at most the crack's members) can't be summoned again for a day. They don't come along.
 		ResponseBase CreateCrack(Session session, Req_CreateCrack req)
 		{
 			Account account = Character(session);
 			JsonNode quest = data.Quest(req.crack_index, req.crack_level);
-			if (account == null || data.Crack(req.crack_index) == null || quest == null)
+			CrackData open = account == null ? null : OwnCrack(account, req.crack_index);
+			List<Friend> summoned = account == null || req.friends == null ? new List<Friend>() : req.friends.Select(account.FindFriend).ToList();
+			if (open == null || data.Crack(req.crack_index) == null || quest == null || summoned.Count > CrackMembers
+				|| summoned.Any(f => f == null || f.SummonDate > Account.Clock()))
 				return Refuse();
+			account.Cracks.Remove(open);
+			account.CrackEnds.Remove(CrackKey(open));
+			foreach (Friend friend in summoned)
+				friend.SummonDate = Account.Clock().AddDays(1);
 
 			Play(account, quest);
 			Res_CreateCrack res = new Res_CreateCrack();

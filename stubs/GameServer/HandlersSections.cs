@@ -25,7 +25,7 @@ namespace GameServer
 				return Refuse();
 
 			Res_CrackList res = new Res_CrackList();
-			res.cracks_data = account.Cracks;
+			res.cracks_data = Cracks(account);
 			return res;
 		}
 

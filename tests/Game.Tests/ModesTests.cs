@@ -60,15 +60,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ATimeCrackBossBeatenWinsItsRewards()
+		public void ATimeCrackOpenedForGemFromItsListIsWonForItsRewards()
 		{
-			Load<SystemData_Crack>("crack.10birds", rows => SystemDataMgr.Instance.CrackMgr.Initialize(rows.data));
-			Choose(CampMgr.Instance.crack, "selected_data", SystemDataMgr.Instance.CrackMgr.Find(41001));
-			Do("call CrackSection.CreateCrack");
+			Do("call CampMgr.ViewCrack");
+			person.Wait(1f);
+			Do("click Summon");
+			Do("click OK");
+			person.Wait(1f);
+			Assert.Equal(90, Account.Gem);
+			Assert.Contains(Commands.VisibleTexts(), t => t.StartsWith("OpenTime: Closes in 00:59"));
+			Do("click Start");
+			Do("click Start");
 			person.Wait(4f);
 			Fight(40);
 			Assert.Contains("popup CRACKSUCCESS", screen.ToString());
 			Assert.Equal(1300, Account.Gold);
+			Assert.Empty(Account.Cracks);
 		}
 
 		[Fact]
