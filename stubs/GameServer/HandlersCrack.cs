@@ -49,12 +49,13 @@ namespace GameServer
 			return Cracks(account).Find(c => c.crack_index == index && c.status_type == CrackStatusType.MY);
 		}
 
-		// Opens a crack for its offering items (or its gem): the account's own crack, shared with each of its friends.
+		// Opens a crack for its offering items (or its gem): the account's own crack, shared with each of its friends. A list
+		// holds one crack of an index: a friend's shared one is removed before opening one's own, and isn't shared again.
 		ResponseBase CrackOpen(Session session, Req_CrackOpen req)
 		{
 			Account account = Character(session);
 			JsonNode row = data.Crack(req.crack_index);
-			if (account == null || row == null || OwnCrack(account, req.crack_index) != null)
+			if (account == null || row == null || Cracks(account).Any(c => c.crack_index == req.crack_index))
 				return Refuse();
 			int offering = GameData.Int(row, "OfferingIndex");
 			int amount = GameData.Int(row, "OfferingAmount");
@@ -77,7 +78,7 @@ namespace GameServer
 			foreach (Friend friend in account.Friends)
 			{
 				Account other = CharacterBySn(friend.CharacterSn);
-				if (other != null)
+				if (other != null && !Cracks(other).Any(c => c.crack_index == req.crack_index))
 					AddCrack(other, new CrackData { crack_index = req.crack_index, status_type = CrackStatusType.FRIEND,
 						master_character_name = account.CharacterName, add_member_count = CrackMembers }, end);
 			}
