@@ -80,6 +80,7 @@ namespace Ire.Host
 			{ typeof(Res_CreateCrack), new[] { typeof(TimeCrackMgr), typeof(CrackHUD) } },
 			{ typeof(Res_CreateWorldboss), new[] { typeof(WorldBossMgr), typeof(WorldBossHUD) } },
 			{ typeof(Res_CreateDespair), new[] { typeof(DespairMgr), typeof(DespairHUD) } },
+			{ typeof(Res_PlunderCreate), new[] { typeof(PlunderMgr), typeof(PlunderHUD) } },
 		};
 
 		// A floor of the despair list: its step and name, its cleared and locked marks, and its guide and start buttons.

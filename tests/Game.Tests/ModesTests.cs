@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Ire;
@@ -14,6 +16,28 @@ namespace Game.Tests
 		GameServer.Account Account
 		{
 			get { return server.Handlers.Accounts.Single(); }
+		}
+
+		public override void Dispose()
+		{
+			GameServer.Account.Clock = () => DateTime.Now;
+			base.Dispose();
+		}
+
+		// A second device's player, Raider, on the camp (Hero's buildings made something meanwhile: its plunder targets).
+		GameServer.Account Raider()
+		{
+			Do("call CampMgr.GoToWorld");	// Hero's buildings' first runs start
+			GameServer.Account.Clock = () => DateTime.Now + TimeSpan.FromMinutes(30);
+			Scenes.Start(url, Path.Combine(folder, "raider"));
+			person.Wait(3f);
+			Do("call CreateCharacterGUI.SetName Raider");
+			Do("call CreateCharacterGUI.SelectWeapon 1");
+			Do("call CreateCharacterGUI.Create");
+			Do("wait 3");
+			Do("click close");	// the day's attendance board
+			Do("click close");	// the day's Lete gift board
+			return server.Handlers.Accounts.Single(a => a.CharacterName == "Raider");
 		}
 
 		// Attacks until the mode's success or fail popup shows (or the time runs out).
@@ -107,6 +131,23 @@ namespace Game.Tests
 			Fight(40);
 			Assert.Contains("popup DESPAIRSUCCESS", screen.ToString());
 			Assert.Equal(1100, Account.Gold);
+		}
+
+		[Fact]
+		public void APlunderFightLeftFails()
+		{
+			GameServer.Account raider = Raider();
+			Do("call CampMgr.GoToWorld");
+			Do("call CampMgr.ViewPlunder");
+			Do("click Search 2");
+			Do("click Start");
+			Do("click Plunder");
+			person.Wait(4f);
+			Do("click Pause");
+			Do("click Exit");
+			person.Wait(3f);
+			Assert.Contains("popup PLUNDERFAIL", screen.ToString());
+			Assert.Equal(0, raider.Fighting);
 		}
 	}
 }
