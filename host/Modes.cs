@@ -81,6 +81,7 @@ namespace Ire.Host
 			{ typeof(Res_CreateWorldboss), new[] { typeof(WorldBossMgr), typeof(WorldBossHUD) } },
 			{ typeof(Res_CreateDespair), new[] { typeof(DespairMgr), typeof(DespairHUD) } },
 			{ typeof(Res_PlunderCreate), new[] { typeof(PlunderMgr), typeof(PlunderHUD) } },
+			{ typeof(Res_GuildRaidBossCreate), new[] { typeof(GuildRaidMgr), typeof(GuildRaidHUD) } },
 		};
 
 		// A floor of the despair list: its step and name, its cleared and locked marks, and its guide and start buttons.
@@ -99,6 +100,17 @@ namespace Ire.Host
 			Level.Child<dfButton>(floor, "Guide").gameObject.AddComponent<ButtonDataBinding>();
 			Level.Child<dfButton>(floor, "Start").gameObject.AddComponent<ButtonDataBinding>();
 			despair.resDespairList = floor;
+		}
+
+		/// <summary>The levels of the modes not played as a quest: the guild raids' (SystemData_GuildRaid of the default
+		/// bundle), by raid index.</summary>
+		public static IEnumerable<string> Names(string dataFolder)
+		{
+			string path = System.IO.Path.Combine(dataFolder ?? "data", "defaultdata.telrenix.json");
+			if (!System.IO.File.Exists(path))
+				return new string[0];
+			var rows = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(path))["SystemData_GuildRaid"]?["data"] as System.Text.Json.Nodes.JsonArray;
+			return rows == null ? new string[0] : rows.Select(row => ((int)row["RaidIndex"]).ToString()).Distinct().ToArray();
 		}
 
 		/// <summary>The manager of the mode whose create answer that is.</summary>
@@ -139,6 +151,8 @@ namespace Ire.Host
 				bosses = ((Res_CreateWorldboss)answer).boss_data;
 			else if (answer is Res_CreateDespair)
 				monsters = ((Res_CreateDespair)answer).monster_data;
+			else if (answer is Res_GuildRaidBossCreate)
+				bosses = ((Res_GuildRaidBossCreate)answer).boss_data;
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
 		}

@@ -80,14 +80,15 @@ namespace Ire.Host
 		}
 
 		// The popup's own script: the class named as the prefab (e.g. PREMIUMSHOPPopup is PremiumShopPopup,
-		// QUESTSUCCESSPopup is QuestSuccess), else the plain Popup.
+		// QUESTSUCCESSPopup is QuestSuccess; the guild raid's success and fail popups are both GuildRaidEnd), else the
+		// plain Popup.
 		static Type PopupScript(string name)
 		{
 			string bare = name.Substring(0, name.Length - "Popup".Length);
 			var popups = typeof(Popup).Assembly.GetTypes().Where(t => typeof(Popup).IsAssignableFrom(t) && !t.IsAbstract);
 			return popups.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase))
 				?? popups.FirstOrDefault(t => string.Equals(t.Name, bare, StringComparison.OrdinalIgnoreCase))
-				?? typeof(Popup);
+				?? (bare.StartsWith("GUILDRAID") ? typeof(GuildRaidEnd) : typeof(Popup));
 		}
 
 		internal static T Child<T>(GameObject parent, string name) where T : Component

@@ -28,7 +28,7 @@ namespace Ire.Host
 			Engine.SceneNames = Enum.GetValues(typeof(SCENE_ID)).Cast<SCENE_ID>()
 				.Where(id => id >= 0).OrderBy(id => (int)id)
 				.Select(id => id.ToString().Substring("Scene_".Length))
-				.Concat(AdditiveScenes).Concat(Level.Names(Engine.DataFolder)).ToArray();
+				.Concat(AdditiveScenes).Concat(Level.Names(Engine.DataFolder)).Concat(Modes.Names(Engine.DataFolder)).ToArray();
 			Engine.SceneBuilder = Build;
 			Engine.PrefabBuilder = Prefabs.Build;
 			Engine.AssetTypeOf = Prefabs.AssetType;

@@ -11,6 +11,9 @@ namespace GameServer
 		public int PlayingDungeonLevel;
 		public List<int> PlayingStages = new List<int>();
 
+		// The guild raid boss (its index) whose raid game the account plays (0: none).
+		public int PlayingRaid;
+
 		// When each crack of the list (Cracks) closes, by its index and its opener's name.
 		public Dictionary<string, DateTime> CrackEnds = new Dictionary<string, DateTime>();
 	}

@@ -163,6 +163,8 @@ namespace GameServer
 			Add<Req_CrackOpen>(CrackOpen);
 			Add<Req_CrackJoin>(CrackJoin);
 			Add<Req_CrackShareDel>(CrackShareDel);
+			Add<Req_GuildRaidBossCreate>(GuildRaidBossCreate);
+			Add<Req_GuildRaidBossFinish>(GuildRaidBossFinish);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

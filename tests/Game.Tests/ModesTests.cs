@@ -149,5 +149,27 @@ namespace Game.Tests
 			Assert.Contains("popup PLUNDERFAIL", screen.ToString());
 			Assert.Equal(0, raider.Fighting);
 		}
+
+		[Fact]
+		public void AGuildRaidBossBeatenAddsItsDamageToTheRaid()
+		{
+			Do("call CampMgr.ViewGuild");
+			Do("click tabCreate");
+			Do("type guildName Brave");
+			Do("click create");
+			Account.Guild.Coin = 200;	// the members' gifts
+			Do("click close");
+			Do("call CampMgr.ViewGuild");
+			Do("click tabRaid");
+			Do("click summonButton");
+			Do("click progressButton");
+			Do("click memberButton");
+			person.Wait(4f);
+			Fight(40);
+			Assert.Contains("popup GUILDRAIDSUCCESS", screen.ToString());
+			Assert.True(Account.Guild.Raid.Damage >= 400);	// the boss's health, and the last blow's overkill
+			Assert.Contains("total: " + Account.Guild.Raid.Damage.ToString("N0"), Commands.VisibleTexts());
+			Assert.Equal(Account.Guild.Raid.Damage, Account.Guild.Members[0].RaidAttack);
+		}
 	}
 }
