@@ -86,6 +86,7 @@ namespace Game.Tests
 		[Fact]
 		public void ATimeCrackOpenedForGemFromItsListIsWonForItsRewards()
 		{
+			Player.Instance.ClearFriends();	// those an earlier test's player left in this process
 			Do("call CampMgr.ViewCrack");
 			person.Wait(1f);
 			Do("click Summon");
@@ -93,7 +94,8 @@ namespace Game.Tests
 			person.Wait(1f);
 			Assert.Equal(90, Account.Gem);
 			Assert.Contains(Commands.VisibleTexts(), t => t.StartsWith("OpenTime: Closes in 00:59"));
-			Do("click Start");
+			Do("click Start");	// the friends to summon
+			person.Wait(1f);
 			Do("click Start");
 			person.Wait(4f);
 			Fight(40);
