@@ -44,8 +44,16 @@ namespace Ire.Host
 				page.gameObject.AddComponent<CrackTabControl>().difficulty = i + 1;
 				return i == 0 ? "Normal" : "Hard";
 			});
+			// the placeholders the new strip and its controller got for the fields set just after them would be tabs too
+			foreach (Transform stray in crack.controller.strip.transform.Cast<Transform>().Where(t => t.name == "TabPages" || t.name == "strip").ToArray())
+				UnityEngine.Object.DestroyImmediate(stray.gameObject);
 			foreach (dfControl control in new dfControl[] { crack.friends_list, crack.summon_count })
 				control.transform.SetParent(crack.friends.transform, false);
+			// the crack's guide: its boss, quest, drops and preset, and its button that opens, joins or summons friends
+			foreach (dfControl control in new dfControl[] { crack.crackJoin, crack.profile, crack.quest_name, crack.quest_description,
+				crack.questInfo, crack.battleInfo, crack.items, crack.subQuests, crack.presetName })
+				control.transform.SetParent(crack.crackInfo.transform, false);
+			Prefabs.Bind(crack.crackJoin, "Click", crack, "EnterCrack");
 			Prefabs.Bind(Level.Child<dfButton>(crack.friends.gameObject, "Start"), "Click", crack, "CreateCrack");
 		}
 
