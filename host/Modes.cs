@@ -31,6 +31,53 @@ namespace Ire.Host
 			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Exp");
 			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
 			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
+			Crack(camp.crack);
+		}
+
+		// The time crack screen: a tab per difficulty listing its cracks, and the friends to summon with the start button.
+		static void Crack(CrackSection crack)
+		{
+			UnityEngine.Object.DestroyImmediate(crack.controller.strip.gameObject);
+			UnityEngine.Object.DestroyImmediate(crack.controller.gameObject);
+			crack.controller = BarracksScene.Tabs(crack.panel, "difficulty", 2, (page, i) =>
+			{
+				page.gameObject.AddComponent<CrackTabControl>().difficulty = i + 1;
+				return i == 0 ? "Normal" : "Hard";
+			});
+			// the placeholders the new strip and its controller got for the fields set just after them would be tabs too
+			foreach (Transform stray in crack.controller.strip.transform.Cast<Transform>().Where(t => t.name == "TabPages" || t.name == "strip").ToArray())
+				UnityEngine.Object.DestroyImmediate(stray.gameObject);
+			foreach (dfControl control in new dfControl[] { crack.friends_list, crack.summon_count })
+				control.transform.SetParent(crack.friends.transform, false);
+			// the crack's guide: its boss, quest, drops and preset, and its button that opens, joins or summons friends
+			foreach (dfControl control in new dfControl[] { crack.crackJoin, crack.profile, crack.quest_name, crack.quest_description,
+				crack.questInfo, crack.battleInfo, crack.items, crack.subQuests, crack.presetName })
+				control.transform.SetParent(crack.crackInfo.transform, false);
+			Prefabs.Bind(crack.crackJoin, "Click", crack, "EnterCrack");
+			Prefabs.Bind(Level.Child<dfButton>(crack.friends.gameObject, "Start"), "Click", crack, "CreateCrack");
+		}
+
+		// A crack slot's parts (its list's prefab): boss name and picture; its buttons, each with its binding and the
+		// label of its price.
+		static void CrackSlot(GameObject template, params string[] parts)
+		{
+			template.AddComponent<dfPanel>();
+			Level.Child<dfLabel>(template, "Boss");
+			Level.Child<dfTextureSprite>(template, "Profile");
+			Level.Child<dfLabel>(template, "Terms");
+			Level.Child<dfButton>(template, "Guide").gameObject.AddComponent<ButtonDataBinding>();
+			foreach (string part in parts)
+			{
+				if (!part.EndsWith("Button") && part != "Summon" && part != "Start")
+				{
+					Level.Child<dfLabel>(template, part);
+					continue;
+				}
+				dfButton button = Level.Child<dfButton>(template, part);
+				button.gameObject.AddComponent<ButtonDataBinding>();
+				if (part != "RemoveButton" && part != "Start")
+					Level.Child<dfLabel>(button.gameObject, "price");
+			}
 		}
 
 		// Each mode's create answer, and the manager and HUD of its level.
@@ -41,6 +88,8 @@ namespace Ire.Host
 			{ typeof(Res_CreateCrack), new[] { typeof(TimeCrackMgr), typeof(CrackHUD) } },
 			{ typeof(Res_CreateWorldboss), new[] { typeof(WorldBossMgr), typeof(WorldBossHUD) } },
 			{ typeof(Res_CreateDespair), new[] { typeof(DespairMgr), typeof(DespairHUD) } },
+			{ typeof(Res_PlunderCreate), new[] { typeof(PlunderMgr), typeof(PlunderHUD) } },
+			{ typeof(Res_GuildRaidBossCreate), new[] { typeof(GuildRaidMgr), typeof(GuildRaidHUD) } },
 		};
 
 		// A floor of the despair list: its step and name, its cleared and locked marks, and its guide and start buttons.
@@ -59,6 +108,17 @@ namespace Ire.Host
 			Level.Child<dfButton>(floor, "Guide").gameObject.AddComponent<ButtonDataBinding>();
 			Level.Child<dfButton>(floor, "Start").gameObject.AddComponent<ButtonDataBinding>();
 			despair.resDespairList = floor;
+		}
+
+		/// <summary>The levels of the modes not played as a quest: the guild raids' (SystemData_GuildRaid of the default
+		/// bundle), by raid index.</summary>
+		public static IEnumerable<string> Names(string dataFolder)
+		{
+			string path = System.IO.Path.Combine(dataFolder ?? "data", "defaultdata.telrenix.json");
+			if (!System.IO.File.Exists(path))
+				return new string[0];
+			var rows = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(path))["SystemData_GuildRaid"]?["data"] as System.Text.Json.Nodes.JsonArray;
+			return rows == null ? new string[0] : rows.Select(row => ((int)row["RaidIndex"]).ToString()).Distinct().ToArray();
 		}
 
 		/// <summary>The manager of the mode whose create answer that is.</summary>
@@ -99,6 +159,8 @@ namespace Ire.Host
 				bosses = ((Res_CreateWorldboss)answer).boss_data;
 			else if (answer is Res_CreateDespair)
 				monsters = ((Res_CreateDespair)answer).monster_data;
+			else if (answer is Res_GuildRaidBossCreate)
+				bosses = ((Res_GuildRaidBossCreate)answer).boss_data;
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
 		}
@@ -110,6 +172,13 @@ namespace Ire.Host
 		/// </summary>
 		public static void Prefab(string path, GameObject template)
 		{
+			// The crack list's slots: a crack to open, a friend's shared crack, one's own open crack.
+			if (path == "UI/Camp/StandbyCrackList")
+				CrackSlot(template, "Summon");
+			else if (path == "UI/Camp/ShareCrackList")
+				CrackSlot(template, "Summoner", "OpenTime", "RemainPosition", "JoinButton", "RemoveButton");
+			else if (path == "UI/Camp/InTheRiftCrackList")
+				CrackSlot(template, "OpenTime", "Start");
 			// The dungeon's and despair's revive popups: their button that revives for gem.
 			if (path == "UI/DUNGEONREVIVEPopup" || path == "UI/DESPAIRREVIVEPopup")
 				Prefabs.Bind(Level.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<Popup>(), "GemRevive");

@@ -160,6 +160,11 @@ namespace GameServer
 			Add<Req_SuccessDespair>(SuccessDespair);
 			Add<Req_FailDespair>(FailDespair);
 			Add<Req_DespairUseConsumable>(DespairUseConsumable);
+			Add<Req_CrackOpen>(CrackOpen);
+			Add<Req_CrackJoin>(CrackJoin);
+			Add<Req_CrackShareDel>(CrackShareDel);
+			Add<Req_GuildRaidBossCreate>(GuildRaidBossCreate);
+			Add<Req_GuildRaidBossFinish>(GuildRaidBossFinish);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Ire;
@@ -14,6 +16,28 @@ namespace Game.Tests
 		GameServer.Account Account
 		{
 			get { return server.Handlers.Accounts.Single(); }
+		}
+
+		public override void Dispose()
+		{
+			GameServer.Account.Clock = () => DateTime.Now;
+			base.Dispose();
+		}
+
+		// A second device's player, Raider, on the camp (Hero's buildings made something meanwhile: its plunder targets).
+		GameServer.Account Raider()
+		{
+			Do("call CampMgr.GoToWorld");	// Hero's buildings' first runs start
+			GameServer.Account.Clock = () => DateTime.Now + TimeSpan.FromMinutes(30);
+			Scenes.Start(url, Path.Combine(folder, "raider"));
+			person.Wait(3f);
+			Do("call CreateCharacterGUI.SetName Raider");
+			Do("call CreateCharacterGUI.SelectWeapon 1");
+			Do("call CreateCharacterGUI.Create");
+			Do("wait 3");
+			Do("click close");	// the day's attendance board
+			Do("click close");	// the day's Lete gift board
+			return server.Handlers.Accounts.Single(a => a.CharacterName == "Raider");
 		}
 
 		// Attacks until the mode's success or fail popup shows (or the time runs out).
@@ -60,15 +84,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ATimeCrackBossBeatenWinsItsRewards()
+		public void ATimeCrackOpenedForGemFromItsListIsWonForItsRewards()
 		{
-			Load<SystemData_Crack>("crack.10birds", rows => SystemDataMgr.Instance.CrackMgr.Initialize(rows.data));
-			Choose(CampMgr.Instance.crack, "selected_data", SystemDataMgr.Instance.CrackMgr.Find(41001));
-			Do("call CrackSection.CreateCrack");
+			Player.Instance.ClearFriends();	// those an earlier test's player left in this process
+			Do("call CampMgr.ViewCrack");
+			person.Wait(1f);
+			Do("click Summon");
+			Do("click OK");
+			person.Wait(1f);
+			Assert.Equal(90, Account.Gem);
+			Assert.Contains(Commands.VisibleTexts(), t => t.StartsWith("OpenTime: Closes in 00:59"));
+			Do("click Start");	// the friends to summon
+			person.Wait(1f);
+			Do("click Start");
 			person.Wait(4f);
 			Fight(40);
 			Assert.Contains("popup CRACKSUCCESS", screen.ToString());
 			Assert.Equal(1300, Account.Gold);
+			Assert.Empty(Account.Cracks);
 		}
 
 		[Fact]
@@ -100,6 +133,45 @@ namespace Game.Tests
 			Fight(40);
 			Assert.Contains("popup DESPAIRSUCCESS", screen.ToString());
 			Assert.Equal(1100, Account.Gold);
+		}
+
+		[Fact]
+		public void APlunderFightLeftFails()
+		{
+			GameServer.Account raider = Raider();
+			Do("call CampMgr.GoToWorld");
+			Do("call CampMgr.ViewPlunder");
+			Do("click Search 2");
+			Do("click Start");
+			Do("click Plunder");
+			person.Wait(4f);
+			Do("click Pause");
+			Do("click Exit");
+			person.Wait(3f);
+			Assert.Contains("popup PLUNDERFAIL", screen.ToString());
+			Assert.Equal(0, raider.Fighting);
+		}
+
+		[Fact]
+		public void AGuildRaidBossBeatenAddsItsDamageToTheRaid()
+		{
+			Do("call CampMgr.ViewGuild");
+			Do("click tabCreate");
+			Do("type guildName Brave");
+			Do("click create");
+			Account.Guild.Coin = 200;	// the members' gifts
+			Do("click close");
+			Do("call CampMgr.ViewGuild");
+			Do("click tabRaid");
+			Do("click summonButton");
+			Do("click progressButton");
+			Do("click memberButton");
+			person.Wait(4f);
+			Fight(40);
+			Assert.Contains("popup GUILDRAIDSUCCESS", screen.ToString());
+			Assert.True(Account.Guild.Raid.Damage >= 400);	// the boss's health, and the last blow's overkill
+			Assert.Contains("total: " + Account.Guild.Raid.Damage.ToString("N0"), Commands.VisibleTexts());
+			Assert.Equal(Account.Guild.Raid.Damage, Account.Guild.Members[0].RaidAttack);
 		}
 	}
 }
