@@ -50,8 +50,10 @@ namespace Ire.Host
 			spawner.start_animation = new string[0];
 
 			int group = 0;
+			var mothers = new List<Mother>();
 			foreach (KeyValuePair<string, Type> monster in Modes.Monsters(GameMgr.response))
-				Group(++group, monster.Key, monster.Value);
+				mothers.Add(Group(++group, monster.Key, monster.Value));
+			Modes.Defenders(mothers);
 			var answer = GameMgr.response as Res_CreateQuest;
 			if (answer != null)
 				Story.Boxes(answer);
@@ -76,7 +78,7 @@ namespace Ire.Host
 		}
 
 		// A key group: a mother whose trigger the player walks into, and its monster spawner, which it tells to attack.
-		static void Group(int number, string uid, Type spawnerType)
+		static Mother Group(int number, string uid, Type spawnerType)
 		{
 			var go = new GameObject("Group" + number);
 			go.transform.position = new Vector3(GroupSpacing * (number % 2 == 0 ? number / 2 : -(number / 2)), 0f, 0f);
@@ -105,6 +107,7 @@ namespace Ire.Host
 			mother.DestroySpawner = new ComponentBinding[0];
 			mother.DestroyMother = new ComponentBinding[0];
 			mother.OnHelpNearFriend = new MonoBehaviour[0];
+			return mother;
 		}
 
 		// The HUD: its panels, and the virtual pad a person plays with (attacks, evade, guard, potion), each control's
@@ -149,6 +152,7 @@ namespace Ire.Host
 			Prefabs.Bind(Child<dfButton>(hud.hud, "Pause"), "Click", hud, "OpenMenu");
 			hud.auto_play = Child<dfButton>(hud.hud, "auto_play");
 			Prefabs.Bind(hud.auto_play, "Click", hud, "OnAutoPlay");
+			Modes.Hud(hud);
 			root.SetActive(true);
 		}
 
@@ -177,6 +181,10 @@ namespace Ire.Host
 				QuestEntry(template);
 			else if (path.StartsWith("Player/") && path.EndsWith("/Player"))
 				PlayerBody(template, path.Split('/')[1]);
+			else if (path.StartsWith("Player/") && path.EndsWith("/Comrade"))
+				Modes.ComradeBody(template, path.Split('/')[1]);
+			else if (path == "Monster/" + Modes.SealStone)
+				Modes.SealStoneBody(template);
 			else if (path == "UI/HUD/MonsterHP")
 				Gauge(template);
 			else if (path == "UI/QUESTSUCCESSPopup")
@@ -207,7 +215,7 @@ namespace Ire.Host
 			Reach(model, "Weapon_R", 1.2f);
 		}
 
-		static Type PlayerAnimation(string weaponType)
+		internal static Type PlayerAnimation(string weaponType)
 		{
 			ItemType type;
 			Enum.TryParse(weaponType, out type);
@@ -253,7 +261,7 @@ namespace Ire.Host
 
 		// The animator controller of a body (data/animators.json: per player weapon type or monster resource, the states
 		// each command plays and the action events they raise), its event emitter, and the event data its character loads.
-		static void Animate(GameObject model, MoveController character, string kind, string name)
+		internal static void Animate(GameObject model, MoveController character, string kind, string name)
 		{
 			JsonObject animators = JsonNode.Parse(File.ReadAllText(Path.Combine(UnityEngine.StandIn.Engine.DataFolder, "animators.json")))[kind].AsObject();
 			JsonNode data = animators[name];
@@ -292,7 +300,7 @@ namespace Ire.Host
 		}
 
 		// A character's collider and numbers (HP, Status with its abnormal states), and its animated model.
-		static GameObject Body(GameObject template, Type animation)
+		internal static GameObject Body(GameObject template, Type animation)
 		{
 			var capsule = template.AddComponent<CharacterController>();
 			capsule.height = 2f;
@@ -309,7 +317,7 @@ namespace Ire.Host
 			return model;
 		}
 
-		static void Reach(GameObject template, string name, float radius)
+		internal static void Reach(GameObject template, string name, float radius)
 		{
 			var dummy = new GameObject(name);
 			dummy.transform.SetParent(template.transform, false);

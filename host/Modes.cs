@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using BMNet;
+using BehaviorDesigner.Runtime.Tasks;
 
 namespace Ire.Host
 {
@@ -161,8 +162,90 @@ namespace Ire.Host
 				monsters = ((Res_CreateDespair)answer).monster_data;
 			else if (answer is Res_GuildRaidBossCreate)
 				bosses = ((Res_GuildRaidBossCreate)answer).boss_data;
+			else if (answer is Res_PlunderCreate)
+			{
+				// the building's seal stone, then its defenders (copies of the other player) and the summoned friends
+				var plunder = (Res_PlunderCreate)answer;
+				return plunder.object_data.Select(o => new KeyValuePair<string, Type>(o.uid, typeof(PlunderSpawner)))
+					.Concat(plunder.comrade_data.Select(c => new KeyValuePair<string, Type>(c.uid,
+						c.spawner_type == SpawnerType.Corrupt ? typeof(CorruptSpawner) : typeof(PlunderCompanionSpawner)))).ToList();
+			}
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
+		}
+
+		/// <summary>The plunder HUD's seal stone shields, one mark each.</summary>
+		public static void Hud(PlayerHUD hud)
+		{
+			var plunder = hud as PlunderHUD;
+			if (plunder == null)
+				return;
+			plunder.shield = Level.Panel(hud.hud, "shield");
+			for (int i = 1; i <= 3; i++)
+				Level.Child<dfSprite>(plunder.shield.gameObject, "shield" + i);
+		}
+
+		/// <summary>The seal stone's resource (its monster row's): the plunder's stone its defenders shield.</summary>
+		public const string SealStone = "SealStone";
+
+		/// <summary>
+		/// A plunder's groups: the seal stone's is the key one, shown as the player comes near; each defender's group is not
+		/// (the defenders fight on their own), and each defender that falls breaks one of the stone's shields.
+		/// </summary>
+		public static void Defenders(List<Mother> groups)
+		{
+			PlunderSpawner stone = groups.Select(g => g.GetComponentInChildren<PlunderSpawner>()).FirstOrDefault(s => s != null);
+			if (stone == null)
+				return;
+			foreach (Mother group in groups)
+			{
+				if (group.GetComponentInChildren<PlunderSpawner>() != null)
+				{
+					group.InAttackDistance[0].method = "OnSpawn";
+					continue;
+				}
+				group.is_key = false;
+				group.DestroySpawner = new[] { new ComponentBinding { component = stone, method = "OnDieDefender" } };
+			}
+		}
+
+		/// <summary>The body of a copy of another player (a defender or a summoned friend) for a weapon type: the player's
+		/// body with a comrade's controller, and its own behaviour: it looks for the nearest foe and attacks it in reach.</summary>
+		public static void ComradeBody(GameObject template, string weaponType)
+		{
+			template.tag = "Monster";
+			GameObject model = Level.Body(template, Level.PlayerAnimation(weaponType));
+			template.AddComponent<Stamina>();
+			template.AddComponent<NavMeshAgent>();
+			template.AddComponent<Decay>();
+			Level.Animate(model, template.AddComponent<ComradeController>(), "Player", weaponType);
+			Level.Reach(model, "Weapon_R", 1.2f);
+			var fight = new BM_Sequence();
+			fight.AddChild(new BM_Patrol(), 0);
+			var inReach = new BM_If { Needs = NeedsNumeric.TARGET_DISTANCE, Compare = NeedsCompare.LESS_OR_EQUAL, value = 3f };
+			inReach.AddChild(new BM_SetCommand { command = Command.Attack1 }, 0);
+			fight.AddChild(inReach, 1);
+			fight.AddChild(new BM_Wait { waitTimeMS = 800f }, 2);
+			template.AddComponent<BM_BehaviorTree>().RootTask = fight;
+		}
+
+		/// <summary>The seal stone: its shielded controller, its numbers, and the mesh it shatters into.</summary>
+		public static void SealStoneBody(GameObject template)
+		{
+			template.tag = "Monster";
+			var capsule = template.AddComponent<CharacterController>();
+			capsule.height = 2f;
+			capsule.radius = 0.5f;
+			template.AddComponent<HP>();
+			Status status = template.AddComponent<Status>();
+			AbnormalType[] types = { AbnormalType.Stun, AbnormalType.Weak, AbnormalType.Poison, AbnormalType.Explosion };
+			for (int i = 0; i < types.Length && i < status.abnormalStatus.Length; i++)
+				status.abnormalStatus[i] = new Status.AbnormalStatus() { Type = types[i], maxValue = 1000f };
+			template.AddComponent<Decay>();
+			var model = new GameObject("Model");
+			model.transform.SetParent(template.transform, false);
+			model.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+			template.AddComponent<PlunderController>();
 		}
 
 		/// <summary>
@@ -179,6 +262,17 @@ namespace Ire.Host
 				CrackSlot(template, "Summoner", "OpenTime", "RemainPosition", "JoinButton", "RemoveButton");
 			else if (path == "UI/Camp/InTheRiftCrackList")
 				CrackSlot(template, "OpenTime", "Start");
+			// The plunder HUD's gauges: the seal stone's (in the boss list) and a copy's.
+			if (path == "UI/HUD/PlunderHP" || path == "UI/HUD/ComradeHP")
+			{
+				template.AddComponent<dfPanel>();
+				MonsterGauge gauge = path == "UI/HUD/PlunderHP" ? (MonsterGauge)template.AddComponent<PlunderGauge>() : template.AddComponent<ComradeGauge>();
+				gauge.hp = Level.Child<dfProgressBar>(template, "hp");
+				gauge.title = Level.Child<dfLabel>(template, "title");
+				gauge.damage = Level.Child<dfLabel>(template, "damage");
+				if (gauge is ComradeGauge)
+					((ComradeGauge)gauge).guild = Level.Child<dfLabel>(template, "guild");
+			}
 			// The dungeon's and despair's revive popups: their button that revives for gem.
 			if (path == "UI/DUNGEONREVIVEPopup" || path == "UI/DESPAIRREVIVEPopup")
 				Prefabs.Bind(Level.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<Popup>(), "GemRevive");

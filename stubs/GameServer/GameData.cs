@@ -60,6 +60,19 @@ namespace GameServer
 			return best;
 		}
 
+		// The first item row (lowest index) of an armour slot's type (head, top, bottom, gloves, boots), or 0.
+		public int FirstArmour(ItemType slot)
+		{
+			int first = 0;
+			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Item"))
+			{
+				int index = (int?)row["Index"] ?? 0;
+				if (Enum<ItemCategory>(row["Category"]) == ItemCategory.Armor && Enum<ItemType>(row["Type"]) == slot && (first == 0 || index < first))
+					first = index;
+			}
+			return first;
+		}
+
 		// The first step (lowest Num) of a slot table of inventorydata (SystemData_InventorySlot, SystemData_PresetSlot); fallback when data/ has none.
 		public int FirstSlot(string asset, int fallback)
 		{

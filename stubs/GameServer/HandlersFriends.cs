@@ -150,6 +150,12 @@ namespace GameServer
 			if (Character(session) == null || other == null)
 				return Refuse();
 
+			return new Res_GetOtherCharacterData { character_data = OtherCharacter(other) };
+		}
+
+		// A character as others see it: level (its exp), guild, whether it is on, and the items it wears.
+		OtherCharacterData OtherCharacter(Account other)
+		{
 			OtherCharacterData character = new OtherCharacterData();
 			character.character_sn = other.CharacterSn;
 			character.character_name = other.CharacterName;
@@ -158,7 +164,7 @@ namespace GameServer
 			character.guild_emblem = GuildEmblem(other);
 			character.is_login = online.Contains(other.DeviceKey);
 			character.wear_item = other.Inventory.Where(i => i.item_state == 1).ToList();
-			return new Res_GetOtherCharacterData { character_data = character };
+			return character;
 		}
 
 		// Pays the reset item's gem price and makes every friend summonable now.

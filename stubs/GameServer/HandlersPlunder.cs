@@ -82,9 +82,30 @@ namespace GameServer
 			Res_PlunderCreate res = new Res_PlunderCreate();
 			res.expedition_index = req.expedition_index;
 			res.eco_buff_remain_sec = account.CurrentBuffs(now).Where(b => b.type == EcoBuffType).Select(b => b.remain_sec).FirstOrDefault();
+			// the building's seal stone, and its defenders: copies of the other player, one per shield of the stone
+			res.object_data = new List<SpawnObjectData> { new SpawnObjectData { uid = "S1", spawner_type = SpawnerType.Object, index = SealStone } };
 			res.comrade_data = new List<SpawnComradeData>();
-			res.object_data = new List<SpawnObjectData>();
+			for (int i = 1; i <= Defenders; i++)
+				res.comrade_data.Add(new SpawnComradeData { uid = "D" + i, spawner_type = SpawnerType.Corrupt, comrade_data = Copy(target) });
 			return res;
+		}
+
+		// The seal stone's monster row, and the defenders that shield it.
+		const int SealStone = 900001, Defenders = 3;
+
+		// A copy of a player that fights in a plunder: what it wears, each armour slot it leaves bare filled with the data's
+		// first item of that slot (a copy wears all of them).
+		OtherCharacterData Copy(Account other)
+		{
+			OtherCharacterData copy = OtherCharacter(other);
+			foreach (ItemType slot in new[] { ItemType.HEAD, ItemType.TOP, ItemType.BOTTOM, ItemType.GLOVES, ItemType.BOOTS })
+			{
+				int first = data.FirstArmour(slot);
+				if (first != 0 && !copy.wear_item.Any(i => GameData.Type(data.Item(i.item_index)) == slot))
+					copy.wear_item.Add(new InventoryData { item_index = first, item_count = 1, item_state = 1,
+						items_skill = new List<SkillData>(), items_socket = new List<SocketData>() });
+			}
+			return copy;
 		}
 
 		// The eco buff (CharacterBuff.type) a plunder's answer tells the time of.

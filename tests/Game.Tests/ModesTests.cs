@@ -153,6 +153,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APlunderWonOnceItsDefendersFallAndItsSealStoneBreaks()
+		{
+			GameServer.Account raider = Raider();
+			Do("call CampMgr.GoToWorld");
+			Do("call CampMgr.ViewPlunder");
+			Do("click Search 2");
+			Do("click Start");
+			Do("click Plunder");
+			person.Wait(4f);
+			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<ComradeController>().Count(c => c.Comrade_Name == "Hero"));
+			Fight(60);
+			System.IO.File.WriteAllText("/tmp/modes3-screen.txt", screen.ToString());
+			Assert.Contains("popup PLUNDERSUCCESS", screen.ToString());
+			Assert.True(raider.PlunderEnds.ContainsKey(raider.PlunderTargets.Keys.Single()));
+		}
+
+		[Fact]
 		public void AGuildRaidBossBeatenAddsItsDamageToTheRaid()
 		{
 			Do("call CampMgr.ViewGuild");
