@@ -189,24 +189,28 @@ namespace Ire.Host
 		public const string SealStone = "SealStone";
 
 		/// <summary>
-		/// A plunder's groups: the seal stone's is the key one, shown as the player comes near; each defender's group is not
+		/// A plunder's groups: the seal stone's is the key one, standing beyond the defenders; each defender's group is not
 		/// (the defenders fight on their own), and each defender that falls breaks one of the stone's shields.
 		/// </summary>
+		// How far beyond the defenders the stone stands (its group still sees the player from the start).
+		const float StoneDistance = 4f;
+
 		public static void Defenders(List<Mother> groups)
 		{
 			PlunderSpawner stone = groups.Select(g => g.GetComponentInChildren<PlunderSpawner>()).FirstOrDefault(s => s != null);
 			if (stone == null)
 				return;
-			foreach (Mother group in groups)
+			Mother stoneGroup = stone.GetComponentInParent<Mother>();
+			stoneGroup.transform.position = new Vector3(0f, 0f, StoneDistance);
+			var attack = new List<ComponentBinding> { new ComponentBinding { component = stone, method = "OnSpawn" } };
+			foreach (Mother group in groups.Where(g => g != stoneGroup))
 			{
-				if (group.GetComponentInChildren<PlunderSpawner>() != null)
-				{
-					group.InAttackDistance[0].method = "OnSpawn";
-					continue;
-				}
 				group.is_key = false;
 				group.DestroySpawner = new[] { new ComponentBinding { component = stone, method = "OnDieDefender" } };
+				attack.Add(new ComponentBinding { component = group, method = "InAttack" });
 			}
+			// the stone's group, on seeing the player, shows the stone and sends the defenders' groups at the player
+			stoneGroup.InAttackDistance = attack.ToArray();
 		}
 
 		/// <summary>The body of a copy of another player (a defender or a summoned friend) for a weapon type: the player's

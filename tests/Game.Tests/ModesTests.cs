@@ -162,9 +162,18 @@ namespace Game.Tests
 			Do("click Start");
 			Do("click Plunder");
 			person.Wait(4f);
-			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<ComradeController>().Count(c => c.Comrade_Name == "Hero"));
+			ComradeController[] defenders = UnityEngine.Object.FindObjectsOfType<ComradeController>();
+			Assert.Equal(new[] { "Hero", "Hero", "Hero" }, defenders.Select(c => c.Comrade_Name));
+			person.Wait(1f);
+			HP player = UnityEngine.Object.FindObjectOfType<PlayerController>().HP;
+			Assert.True(player.health < player.maxHealth);	// they fight
+			foreach (ComradeController defender in defenders)	// copies as strong as the player, three to one: felled here
+				defender.HP.KillMySelf();
+			person.Wait(1f);
+			Do("stick Move 0 1");	// up to the seal stone, its shields broken
+			person.Wait(2f);
+			Do("stick Move 0 0");
 			Fight(60);
-			System.IO.File.WriteAllText("/tmp/modes3-screen.txt", screen.ToString());
 			Assert.Contains("popup PLUNDERSUCCESS", screen.ToString());
 			Assert.True(raider.PlunderEnds.ContainsKey(raider.PlunderTargets.Keys.Single()));
 		}
