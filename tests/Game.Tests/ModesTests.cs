@@ -164,6 +164,7 @@ namespace Game.Tests
 			person.Wait(4f);
 			ComradeController[] defenders = UnityEngine.Object.FindObjectsOfType<ComradeController>();
 			Assert.Equal(new[] { "Hero", "Hero", "Hero" }, defenders.Select(c => c.Comrade_Name));
+			Assert.Contains("label: Hero defends the building.", Commands.VisibleTexts());
 			person.Wait(1f);
 			HP player = UnityEngine.Object.FindObjectOfType<PlayerController>().HP;
 			Assert.True(player.health < player.maxHealth);	// they fight
