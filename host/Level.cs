@@ -302,6 +302,17 @@ namespace Ire.Host
 		// A character's collider and numbers (HP, Status with its abnormal states), and its animated model.
 		internal static GameObject Body(GameObject template, Type animation)
 		{
+			Numbers(template);
+			var model = new GameObject("Model");
+			model.transform.SetParent(template.transform, false);
+			model.AddComponent<Animator>();
+			model.AddComponent(animation);
+			return model;
+		}
+
+		// A character's collider and numbers: HP, and Status with its abnormal states.
+		internal static void Numbers(GameObject template)
+		{
 			var capsule = template.AddComponent<CharacterController>();
 			capsule.height = 2f;
 			capsule.radius = 0.5f;
@@ -310,11 +321,6 @@ namespace Ire.Host
 			AbnormalType[] types = { AbnormalType.Stun, AbnormalType.Weak, AbnormalType.Poison, AbnormalType.Explosion };
 			for (int i = 0; i < types.Length && i < status.abnormalStatus.Length; i++)
 				status.abnormalStatus[i] = new Status.AbnormalStatus() { Type = types[i], maxValue = 1000f };
-			var model = new GameObject("Model");
-			model.transform.SetParent(template.transform, false);
-			model.AddComponent<Animator>();
-			model.AddComponent(animation);
-			return model;
 		}
 
 		internal static void Reach(GameObject template, string name, float radius)

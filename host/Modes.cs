@@ -237,14 +237,7 @@ namespace Ire.Host
 		public static void SealStoneBody(GameObject template)
 		{
 			template.tag = "Monster";
-			var capsule = template.AddComponent<CharacterController>();
-			capsule.height = 2f;
-			capsule.radius = 0.5f;
-			template.AddComponent<HP>();
-			Status status = template.AddComponent<Status>();
-			AbnormalType[] types = { AbnormalType.Stun, AbnormalType.Weak, AbnormalType.Poison, AbnormalType.Explosion };
-			for (int i = 0; i < types.Length && i < status.abnormalStatus.Length; i++)
-				status.abnormalStatus[i] = new Status.AbnormalStatus() { Type = types[i], maxValue = 1000f };
+			Level.Numbers(template);
 			template.AddComponent<Decay>();
 			var model = new GameObject("Model");
 			model.transform.SetParent(template.transform, false);

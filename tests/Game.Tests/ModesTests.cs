@@ -40,6 +40,19 @@ namespace Game.Tests
 			return server.Handlers.Accounts.Single(a => a.CharacterName == "Raider");
 		}
 
+		// Raider plunders Hero's catacomb: the fight's level is loaded.
+		GameServer.Account Plunder()
+		{
+			GameServer.Account raider = Raider();
+			Do("call CampMgr.GoToWorld");
+			Do("call CampMgr.ViewPlunder");
+			Do("click Search 2");
+			Do("click Start");
+			Do("click Plunder");
+			person.Wait(4f);
+			return raider;
+		}
+
 		// Attacks until the mode's success or fail popup shows (or the time runs out).
 		void Fight(int seconds)
 		{
@@ -138,13 +151,7 @@ namespace Game.Tests
 		[Fact]
 		public void APlunderFightLeftFails()
 		{
-			GameServer.Account raider = Raider();
-			Do("call CampMgr.GoToWorld");
-			Do("call CampMgr.ViewPlunder");
-			Do("click Search 2");
-			Do("click Start");
-			Do("click Plunder");
-			person.Wait(4f);
+			GameServer.Account raider = Plunder();
 			Do("click Pause");
 			Do("click Exit");
 			person.Wait(3f);
@@ -155,13 +162,7 @@ namespace Game.Tests
 		[Fact]
 		public void APlunderWonOnceItsDefendersFallAndItsSealStoneBreaks()
 		{
-			GameServer.Account raider = Raider();
-			Do("call CampMgr.GoToWorld");
-			Do("call CampMgr.ViewPlunder");
-			Do("click Search 2");
-			Do("click Start");
-			Do("click Plunder");
-			person.Wait(4f);
+			GameServer.Account raider = Plunder();
 			ComradeController[] defenders = UnityEngine.Object.FindObjectsOfType<ComradeController>();
 			Assert.Equal(new[] { "Hero", "Hero", "Hero" }, defenders.Select(c => c.Comrade_Name));
 			Assert.Contains("label: Hero defends the building.", Commands.VisibleTexts());
