@@ -33,6 +33,23 @@ namespace Ire.Host
 			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
 			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
 			Crack(camp.crack);
+			foreach (dfPanel corrupt in new[] { camp.salvation.corrupt1, camp.salvation.corrupt2, camp.salvation.corrupt3 })
+				Corrupt(corrupt.gameObject);
+		}
+
+		// A salvation target's slot: name, head item, win points, message, its start button with its bone price, and its
+		// won and lost marks.
+		static void Corrupt(GameObject slot)
+		{
+			Level.Child<dfLabel>(slot, "Name");
+			Level.Child<dfSprite>(slot, "Profile");
+			Level.Child<dfLabel>(slot, "Reward");
+			Level.Child<dfLabel>(slot, "Message");
+			dfButton start = Level.Child<dfButton>(slot, "Start");
+			start.gameObject.AddComponent<ButtonDataBinding>();
+			Level.Child<dfLabel>(start.gameObject, "price");
+			Level.Child<dfSprite>(slot, "Success");
+			Level.Child<dfSprite>(slot, "Fail");
 		}
 
 		// The time crack screen: a tab per difficulty listing its cracks, and the friends to summon with the start button.
@@ -91,6 +108,7 @@ namespace Ire.Host
 			{ typeof(Res_CreateDespair), new[] { typeof(DespairMgr), typeof(DespairHUD) } },
 			{ typeof(Res_PlunderCreate), new[] { typeof(PlunderMgr), typeof(PlunderHUD) } },
 			{ typeof(Res_GuildRaidBossCreate), new[] { typeof(GuildRaidMgr), typeof(GuildRaidHUD) } },
+			{ typeof(Res_CreateSalvation), new[] { typeof(SalvationMgr), typeof(SalvationHUD) } },
 		};
 
 		// A floor of the despair list: its step and name, its cleared and locked marks, and its guide and start buttons.
@@ -170,6 +188,8 @@ namespace Ire.Host
 					.Concat(plunder.comrade_data.Select(c => new KeyValuePair<string, Type>(c.uid,
 						c.spawner_type == SpawnerType.Corrupt ? typeof(CorruptSpawner) : typeof(PlunderCompanionSpawner)))).ToList();
 			}
+			else if (answer is Res_CreateSalvation)	// the corrupt: a copy of the player hunted
+				return new List<KeyValuePair<string, Type>> { new KeyValuePair<string, Type>(((Res_CreateSalvation)answer).corrupt_data.uid, typeof(CorruptSpawner)) };
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
 		}
@@ -276,6 +296,26 @@ namespace Ire.Host
 			if (!path.StartsWith("UI/") || !(path.EndsWith("SUCCESSPopup") || path.EndsWith("FAILPopup")) || path.StartsWith("UI/QUEST"))
 				return;
 			Popup popup = template.GetComponent<Popup>();
+			// the salvation's: the targets' slots as the camp's list shows them, each with its (still) tweens
+			if (path.StartsWith("UI/SALVATION"))
+				foreach (string slot in new[] { "corrupt1", "corrupt2", "corrupt3" })
+				{
+					GameObject corrupt = ((Component)Get(popup, slot)).gameObject;
+					Corrupt(corrupt);
+					TweenBinding tweens = corrupt.AddComponent<TweenBinding>();
+					tweens.inits = tweens.starts = new dfTweenPlayableBase[0];
+				}
+			// the rewards shown (then a win's level up, shown and hidden) go on to the targets, whose end lets the buttons be
+			// tapped
+			if (path.StartsWith("UI/SALVATION"))
+			{
+				Component rewards = (Component)Get(popup, "rewardTween");
+				Prefabs.Bind(rewards, "TweenCompleted", popup, path.EndsWith("SUCCESSPopup") ? "LevelUp" : "EndTween");
+				Prefabs.Bind(rewards, "TweenCompleted", popup, "EndReward");
+				if (Has(popup, "levelTween"))
+					Prefabs.Bind((Component)Get(popup, "levelTween"), "TweenCompleted", popup, "EndReward");
+				Prefabs.Bind((Component)Get(popup, "listTween"), "TweenCompleted", popup, "EndViewList");
+			}
 			if (Has(popup, "sub"))
 			{
 				dfPanel sub = Level.Panel(template, "sub");

@@ -46,6 +46,10 @@ namespace GameServer
 		public List<CrackData> Cracks = new List<CrackData>();
 		// The salvation (corrupt hunt) league the character plays in (SalvationLeagueType: 1 bronze, the first).
 		public byte SalvationLeague = 1;
+		// The salvation's points won, the character hunted now (0: none) and those hunted this season (true: won).
+		public int SalvationPoint;
+		public long Hunting;
+		public Dictionary<long, bool> Hunted = new Dictionary<long, bool>();
 		// Plunder: the taunt the character leaves its victims (the rest is kept with the buildings).
 		public byte PlunderMessage;
 		// Despair: the floor reached (0: none yet) and the souls earned there.

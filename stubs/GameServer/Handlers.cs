@@ -165,6 +165,9 @@ namespace GameServer
 			Add<Req_CrackShareDel>(CrackShareDel);
 			Add<Req_GuildRaidBossCreate>(GuildRaidBossCreate);
 			Add<Req_GuildRaidBossFinish>(GuildRaidBossFinish);
+			Add<Req_CreateSalvation>(CreateSalvation);
+			Add<Req_SuccessSalvation>(SuccessSalvation);
+			Add<Req_FailSalvation>(FailSalvation);
 		}
 
 		void Add<TReq>(Func<Session, TReq, ResponseBase> handler)

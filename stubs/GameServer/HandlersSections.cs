@@ -41,8 +41,7 @@ namespace GameServer
 			return res;
 		}
 
-		// The character's league; the season runs to the end of the week; no hunt played yet, so no rank and no
-		// corrupt players drawn to hunt.
+		// The character's league; the season runs to the end of the week; no rank yet; the corrupt players to hunt.
 		ResponseBase GetSalvationList(Session session, Req_GetSalvationList req)
 		{
 			Account account = Character(session);
@@ -53,7 +52,7 @@ namespace GameServer
 			res.league_type = account.SalvationLeague;
 			res.remain_season_end_sec = SecondsToWeekEnd(DateTime.Now);
 			res.my_rank = null;
-			res.salvation_data = new List<SalvationData>();
+			res.salvation_data = SalvationTargets(account);
 			return res;
 		}
 

@@ -181,6 +181,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASalvationHuntWonOnceTheCopyOfTheOtherPlayerFalls()
+		{
+			GameServer.Account raider = Raider();
+			Do("call CampMgr.ViewSalvation");
+			person.Wait(2f);
+			Assert.Contains("Name: Hero", Commands.VisibleTexts());
+			Do("click Start");
+			person.Wait(4f);
+			ComradeController corrupt = UnityEngine.Object.FindObjectOfType<ComradeController>();
+			Assert.Equal("Hero", corrupt.Comrade_Name);
+			corrupt.HP.KillMySelf();	// a copy as strong as the player: felled here
+			person.Wait(4f);
+			Assert.Contains("popup SALVATIONSUCCESS", screen.ToString());
+			Assert.True(raider.Hunted[server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn]);
+		}
+
+		[Fact]
 		public void AGuildRaidBossBeatenAddsItsDamageToTheRaid()
 		{
 			Do("call CampMgr.ViewGuild");
