@@ -193,7 +193,7 @@ namespace Game.Tests
 			Assert.Equal("Hero", corrupt.Comrade_Name);
 			corrupt.HP.KillMySelf();	// a copy as strong as the player: felled here
 			person.Wait(4f);
-			Assert.Contains("popup SALVATIONSUCCESS", screen.ToString());
+			Assert.Contains("popup SALVATIONSUCCESS: Hero | +100", screen.ToString());
 			Assert.True(raider.Hunted[server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn]);
 		}
 
