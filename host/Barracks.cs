@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static Ire.Host.Prefabs;
 
 namespace Ire.Host
 {
@@ -130,14 +131,6 @@ namespace Ire.Host
 			}
 		}
 
-		// A tap on the control calls the method, as the scene's event binding does.
-		internal static void Bind(dfControl control, Component target, string method)
-		{
-			var binding = control.gameObject.AddComponent<dfEventBinding>();
-			binding.DataSource = new dfComponentMemberInfo { Component = control, MemberName = "Click" };
-			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
-		}
-
 		// A tab strip (carrying its TabController) with its tabs, and the tab pages beside it: scroll lists
 		// whose tab script the page function adds, returning the tab's name.
 		internal static TabController Tabs(dfPanel parent, string name, int count, Func<dfScrollPanel, int, string> page)
@@ -226,18 +219,6 @@ namespace Ire.Host
 						new GameObject(words[0] + i).AddComponent<dfSprite>().transform.SetParent(child.transform, false);
 				}
 			}
-		}
-
-		internal static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			return (T)Child(parent, name, typeof(T));
-		}
-
-		internal static Component Child(GameObject parent, string name, Type type)
-		{
-			var child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent(type);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Ire.Host.Prefabs;
 
 namespace Ire.Host
 {
@@ -61,13 +62,6 @@ namespace Ire.Host
 			binding.DataSource = new dfComponentMemberInfo { Component = button, MemberName = "Click" };
 			binding.DataTarget = new dfComponentMemberInfo { Component = link, MemberName = method };
 			binding.Bind();
-		}
-
-		static T Child<T>(dfControl parent, string name) where T : Component
-		{
-			var child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent<T>();
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static Ire.Host.Prefabs;
 
 namespace Ire.Host
 {
@@ -117,18 +118,6 @@ namespace Ire.Host
 			binding.DataSource = new dfComponentMemberInfo { Component = source, MemberName = "Click" };
 			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
 			binding.Bind();
-		}
-
-		static void Bind(dfControl source, Component target, string method)
-		{
-			Wire(source.gameObject.AddComponent<dfEventBinding>(), source, target, method);
-		}
-
-		static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			var child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent<T>();
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using static Ire.Host.BarracksScene;
+using static Ire.Host.Prefabs;
 
 namespace Ire.Host
 {

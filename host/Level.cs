@@ -6,6 +6,7 @@ using System.Text.Json.Nodes;
 using BehaviorDesigner.Runtime.Tasks;
 using BMNet;
 using UnityEngine;
+using static Ire.Host.Prefabs;
 
 namespace Ire.Host
 {
@@ -402,13 +403,6 @@ namespace Ire.Host
 		internal static dfPanel Panel(GameObject parent, string name)
 		{
 			return Child<dfPanel>(parent, name);
-		}
-
-		internal static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			var child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent<T>();
 		}
 	}
 }

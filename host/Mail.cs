@@ -1,6 +1,7 @@
 using System.Linq;
 using BMNet;
 using UnityEngine;
+using static Ire.Host.Prefabs;
 
 namespace Ire.Host
 {
@@ -231,13 +232,6 @@ namespace Ire.Host
 			T control = Child<T>(parent, name);
 			control.gameObject.AddComponent<ButtonDataBinding>();
 			return control;
-		}
-
-		static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent<T>();
 		}
 	}
 }

@@ -25,12 +25,12 @@ namespace Ire.Host
 				return;
 			CampMgr camp = UnityEngine.Object.FindObjectOfType<CampMgr>();
 			DungeonGuide guide = camp.dungeon.dungeonGuide;
-			Level.Child<dfLabel>(guide.gemButton.gameObject, "price");
-			Level.Child<dfLabel>(guide.itemButton.gameObject, "price");
+			Prefabs.Child<dfLabel>(guide.gemButton.gameObject, "price");
+			Prefabs.Child<dfLabel>(guide.itemButton.gameObject, "price");
 			Prefabs.Bind(guide.gemButton, "Click", guide, "CreateDungeonByGem");
 			Prefabs.Bind(guide.itemButton, "Click", guide, "CreateDungeonByItem");
-			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Exp");
-			Level.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
+			Prefabs.Child<dfLabel>(guide.dungeonInfo.gameObject, "Exp");
+			Prefabs.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
 			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
 			Crack(camp.crack);
 			foreach (dfPanel corrupt in new[] { camp.salvation.corrupt1, camp.salvation.corrupt2, camp.salvation.corrupt3 })
@@ -41,15 +41,15 @@ namespace Ire.Host
 		// won and lost marks.
 		static void Corrupt(GameObject slot)
 		{
-			Level.Child<dfLabel>(slot, "Name");
-			Level.Child<dfSprite>(slot, "Profile");
-			Level.Child<dfLabel>(slot, "Reward");
-			Level.Child<dfLabel>(slot, "Message");
-			dfButton start = Level.Child<dfButton>(slot, "Start");
+			Prefabs.Child<dfLabel>(slot, "Name");
+			Prefabs.Child<dfSprite>(slot, "Profile");
+			Prefabs.Child<dfLabel>(slot, "Reward");
+			Prefabs.Child<dfLabel>(slot, "Message");
+			dfButton start = Prefabs.Child<dfButton>(slot, "Start");
 			start.gameObject.AddComponent<ButtonDataBinding>();
-			Level.Child<dfLabel>(start.gameObject, "price");
-			Level.Child<dfSprite>(slot, "Success");
-			Level.Child<dfSprite>(slot, "Fail");
+			Prefabs.Child<dfLabel>(start.gameObject, "price");
+			Prefabs.Child<dfSprite>(slot, "Success");
+			Prefabs.Child<dfSprite>(slot, "Fail");
 		}
 
 		// The time crack screen: a tab per difficulty listing its cracks, and the friends to summon with the start button.
@@ -72,7 +72,7 @@ namespace Ire.Host
 				crack.questInfo, crack.battleInfo, crack.items, crack.subQuests, crack.presetName })
 				control.transform.SetParent(crack.crackInfo.transform, false);
 			Prefabs.Bind(crack.crackJoin, "Click", crack, "EnterCrack");
-			Prefabs.Bind(Level.Child<dfButton>(crack.friends.gameObject, "Start"), "Click", crack, "CreateCrack");
+			Prefabs.Bind(Prefabs.Child<dfButton>(crack.friends.gameObject, "Start"), "Click", crack, "CreateCrack");
 		}
 
 		// A crack slot's parts (its list's prefab): boss name and picture; its buttons, each with its binding and the
@@ -80,21 +80,21 @@ namespace Ire.Host
 		static void CrackSlot(GameObject template, params string[] parts)
 		{
 			template.AddComponent<dfPanel>();
-			Level.Child<dfLabel>(template, "Boss");
-			Level.Child<dfTextureSprite>(template, "Profile");
-			Level.Child<dfLabel>(template, "Terms");
-			Level.Child<dfButton>(template, "Guide").gameObject.AddComponent<ButtonDataBinding>();
+			Prefabs.Child<dfLabel>(template, "Boss");
+			Prefabs.Child<dfTextureSprite>(template, "Profile");
+			Prefabs.Child<dfLabel>(template, "Terms");
+			Prefabs.Child<dfButton>(template, "Guide").gameObject.AddComponent<ButtonDataBinding>();
 			foreach (string part in parts)
 			{
 				if (!part.EndsWith("Button") && part != "Summon" && part != "Start")
 				{
-					Level.Child<dfLabel>(template, part);
+					Prefabs.Child<dfLabel>(template, part);
 					continue;
 				}
-				dfButton button = Level.Child<dfButton>(template, part);
+				dfButton button = Prefabs.Child<dfButton>(template, part);
 				button.gameObject.AddComponent<ButtonDataBinding>();
 				if (part != "RemoveButton" && part != "Start")
-					Level.Child<dfLabel>(button.gameObject, "price");
+					Prefabs.Child<dfLabel>(button.gameObject, "price");
 			}
 		}
 
@@ -120,12 +120,12 @@ namespace Ire.Host
 			var floor = new GameObject("DespairFloor");
 			floor.transform.SetParent(prefabs.transform, false);
 			floor.AddComponent<dfPanel>();
-			Level.Child<dfLabel>(floor, "Step");
-			Level.Child<dfLabel>(floor, "Name");
-			Level.Child<dfSprite>(floor, "Clear");
-			Level.Child<dfSprite>(floor, "Lock");
-			Level.Child<dfButton>(floor, "Guide").gameObject.AddComponent<ButtonDataBinding>();
-			Level.Child<dfButton>(floor, "Start").gameObject.AddComponent<ButtonDataBinding>();
+			Prefabs.Child<dfLabel>(floor, "Step");
+			Prefabs.Child<dfLabel>(floor, "Name");
+			Prefabs.Child<dfSprite>(floor, "Clear");
+			Prefabs.Child<dfSprite>(floor, "Lock");
+			Prefabs.Child<dfButton>(floor, "Guide").gameObject.AddComponent<ButtonDataBinding>();
+			Prefabs.Child<dfButton>(floor, "Start").gameObject.AddComponent<ButtonDataBinding>();
 			despair.resDespairList = floor;
 		}
 
@@ -202,7 +202,7 @@ namespace Ire.Host
 				return;
 			plunder.shield = Level.Panel(hud.hud, "shield");
 			for (int i = 1; i <= 3; i++)
-				Level.Child<dfSprite>(plunder.shield.gameObject, "shield" + i);
+				Prefabs.Child<dfSprite>(plunder.shield.gameObject, "shield" + i);
 		}
 
 		/// <summary>The seal stone's resource (its monster row's): the plunder's stone its defenders shield.</summary>
@@ -284,15 +284,15 @@ namespace Ire.Host
 			{
 				template.AddComponent<dfPanel>();
 				MonsterGauge gauge = path == "UI/HUD/PlunderHP" ? (MonsterGauge)template.AddComponent<PlunderGauge>() : template.AddComponent<ComradeGauge>();
-				gauge.hp = Level.Child<dfProgressBar>(template, "hp");
-				gauge.title = Level.Child<dfLabel>(template, "title");
-				gauge.damage = Level.Child<dfLabel>(template, "damage");
+				gauge.hp = Prefabs.Child<dfProgressBar>(template, "hp");
+				gauge.title = Prefabs.Child<dfLabel>(template, "title");
+				gauge.damage = Prefabs.Child<dfLabel>(template, "damage");
 				if (gauge is ComradeGauge)
-					((ComradeGauge)gauge).guild = Level.Child<dfLabel>(template, "guild");
+					((ComradeGauge)gauge).guild = Prefabs.Child<dfLabel>(template, "guild");
 			}
 			// The dungeon's and despair's revive popups: their button that revives for gem.
 			if (path == "UI/DUNGEONREVIVEPopup" || path == "UI/DESPAIRREVIVEPopup")
-				Prefabs.Bind(Level.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<Popup>(), "GemRevive");
+				Prefabs.Bind(Prefabs.Child<dfButton>(template, "gem_button"), "Click", template.GetComponent<Popup>(), "GemRevive");
 			if (!path.StartsWith("UI/") || !(path.EndsWith("SUCCESSPopup") || path.EndsWith("FAILPopup")) || path.StartsWith("UI/QUEST"))
 				return;
 			Popup popup = template.GetComponent<Popup>();
@@ -321,7 +321,7 @@ namespace Ire.Host
 				dfPanel sub = Level.Panel(template, "sub");
 				Set(popup, "sub", sub);
 				for (int i = 1; i <= 3; i++)
-					Level.Child<dfLabel>(sub.gameObject, "SubQuest" + i);
+					Prefabs.Child<dfLabel>(sub.gameObject, "SubQuest" + i);
 			}
 			foreach (string list in new[] { "items", "itemList" })
 			{

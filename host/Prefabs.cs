@@ -80,6 +80,12 @@ namespace Ire.Host
 			binding.Bind();
 		}
 
+		// A tap on the control calls the method.
+		internal static void Bind(dfControl control, Component target, string method)
+		{
+			Bind(control, "Click", target, method);
+		}
+
 		// The popup's own script: the class named as the prefab (e.g. PREMIUMSHOPPopup is PremiumShopPopup,
 		// QUESTSUCCESSPopup is QuestSuccess; the guild raid's success and fail popups are both GuildRaidEnd), else the
 		// plain Popup.
@@ -92,11 +98,22 @@ namespace Ire.Host
 				?? (bare.StartsWith("GUILDRAID") ? typeof(GuildRaidEnd) : typeof(Popup));
 		}
 
+		// A new child object of that name carrying a component of that type, as the prefab or scene holds it.
 		internal static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			return (T)Child(parent, name, typeof(T));
+		}
+
+		internal static T Child<T>(Component parent, string name) where T : Component
+		{
+			return Child<T>(parent.gameObject, name);
+		}
+
+		internal static Component Child(GameObject parent, string name, Type type)
 		{
 			var child = new GameObject(name);
 			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent<T>();
+			return child.AddComponent(type);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Ire.Host.Prefabs;
 
 namespace Ire.Host
 {
@@ -156,26 +157,6 @@ namespace Ire.Host
 			Child<dfLabel>(go, "Count");
 			Child<dfLabel>(go, "Grade");
 			Child<dfLabel>(go, "Step");
-		}
-
-		// A control's click calls the target's method, as the scene's event binding does.
-		static void Bind(dfControl control, Component target, string method)
-		{
-			dfEventBinding binding = control.gameObject.AddComponent<dfEventBinding>();
-			binding.DataSource = new dfComponentMemberInfo { Component = control, MemberName = "Click" };
-			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
-		}
-
-		static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child.AddComponent<T>();
-		}
-
-		static T Child<T>(Component parent, string name) where T : Component
-		{
-			return Child<T>(parent.gameObject, name);
 		}
 	}
 }
