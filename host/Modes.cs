@@ -35,6 +35,27 @@ namespace Ire.Host
 			Crack(camp.crack);
 			foreach (dfPanel corrupt in new[] { camp.salvation.corrupt1, camp.salvation.corrupt2, camp.salvation.corrupt3 })
 				Corrupt(corrupt.gameObject);
+			Prefabs.Bind(Prefabs.Child<dfButton>(camp.salvation.panel, "rank"), "Click", camp.salvation, "ViewRank");
+			BloodMemory(camp.bloodMemory);
+		}
+
+		// The blood memory screen: the season's boss, its start button, the buttons to the season's ranking and rewards; the
+		// ranking's and the rewards' panels (hidden), each reward with its icon and name.
+		static void BloodMemory(BloodMemory memory)
+		{
+			Parent(memory.panel, memory.title, memory.bossStory, memory.boss, memory.time, memory.price, memory.bossProfile, memory.player,
+				memory.playerProfile, memory.start, memory.ranks);
+			Parent(memory.rankPanel, memory.rankList, memory.rankTitle, memory.nextSeason, memory.rankRefresh);
+			Parent(memory.reward, memory.rewardTitle, memory.winnerReward, memory.clearReward, memory.rank1Reward, memory.rank2Reward, memory.rank3Reward);
+			memory.rankPanel.IsVisible = memory.reward.IsVisible = false;
+			Prefabs.Bind(memory.start, "Click", memory, "CreateBloodMemory");
+			Prefabs.Bind(Prefabs.Child<dfButton>(memory.panel, "rank"), "Click", memory, "ViewRankList");
+			Prefabs.Bind(Prefabs.Child<dfButton>(memory.panel, "rewards"), "Click", memory, "OpenReward");
+			foreach (dfPanel reward in new[] { memory.winnerReward, memory.clearReward, memory.rank1Reward, memory.rank2Reward, memory.rank3Reward })
+			{
+				Prefabs.Child<dfSprite>(reward, "Icon");
+				Prefabs.Child<dfLabel>(reward, "ItemName");
+			}
 		}
 
 		// A salvation target's slot: name, head item, win points, message, its start button with its bone price, and its
@@ -50,6 +71,13 @@ namespace Ire.Host
 			Prefabs.Child<dfLabel>(start.gameObject, "price");
 			Prefabs.Child<dfSprite>(slot, "Success");
 			Prefabs.Child<dfSprite>(slot, "Fail");
+		}
+
+		// Puts the controls in that panel (they show with it).
+		static void Parent(dfControl panel, params dfControl[] controls)
+		{
+			foreach (dfControl control in controls)
+				control.transform.SetParent(panel.transform, false);
 		}
 
 		// The time crack screen: a tab per difficulty listing its cracks, and the friends to summon with the start button.
@@ -109,6 +137,7 @@ namespace Ire.Host
 			{ typeof(Res_PlunderCreate), new[] { typeof(PlunderMgr), typeof(PlunderHUD) } },
 			{ typeof(Res_GuildRaidBossCreate), new[] { typeof(GuildRaidMgr), typeof(GuildRaidHUD) } },
 			{ typeof(Res_CreateSalvation), new[] { typeof(SalvationMgr), typeof(SalvationHUD) } },
+			{ typeof(Res_CreateBloodmemory), new[] { typeof(BloodMemoryMgr), typeof(BloodMemoryHUD) } },
 		};
 
 		// A floor of the despair list: its step and name, its cleared and locked marks, and its guide and start buttons.
@@ -180,6 +209,8 @@ namespace Ire.Host
 				monsters = ((Res_CreateDespair)answer).monster_data;
 			else if (answer is Res_GuildRaidBossCreate)
 				bosses = ((Res_GuildRaidBossCreate)answer).boss_data;
+			else if (answer is Res_CreateBloodmemory)
+				bosses = ((Res_CreateBloodmemory)answer).boss_data;
 			else if (answer is Res_PlunderCreate)
 			{
 				// the building's seal stone, then its defenders (copies of the other player) and the summoned friends
@@ -279,6 +310,14 @@ namespace Ire.Host
 				CrackSlot(template, "Summoner", "OpenTime", "RemainPosition", "JoinButton", "RemoveButton");
 			else if (path == "UI/Camp/InTheRiftCrackList")
 				CrackSlot(template, "OpenTime", "Start");
+			// The rank lists' rows: the blood memory's (its season's top and the whole ranking), the salvation league's, and the
+			// blood memory HUD's rankers.
+			if (path == "UI/Camp/BloodMemoryRankList" || path == "UI/Camp/BloodMemoryRankList2")
+				BarracksScene.Row<dfPanel>(template, false, "Rank:L", "RankIcon:S", "Icon:S", "Name:L", "Time:L", "TryCount:L", "AchieveTime:L", "Info:BB");
+			else if (path == "UI/Camp/SalvationRankList")
+				BarracksScene.Row<dfPanel>(template, false, "Rank:L", "RankIcon:S", "Name:L", "Record:L", "Point:L", "Info:BB");
+			else if (path == "UI/HUD/RankerList")
+				BarracksScene.Row<dfPanel>(template, false, "Rank:L", "ClearTime:L", "Name:L");
 			// The plunder HUD's gauges: the seal stone's (in the boss list) and a copy's.
 			if (path == "UI/HUD/PlunderHP" || path == "UI/HUD/ComradeHP")
 			{
@@ -330,9 +369,17 @@ namespace Ire.Host
 			}
 			if (Has(popup, "retry"))
 				Prefabs.Bind((Component)Get(popup, "retry"), "Click", popup, "OnOK");
+			// the blood memory's: its title's tween ends the fail popup's start, its rewards' tween shows the button that ends
+			// the success popup
+			if (path.StartsWith("UI/BLOODMEMORY"))
+			{
+				Prefabs.Bind((Component)Get(popup, Has(popup, "rewardTween") ? "rewardTween" : "clearTween"), "TweenCompleted", popup, "EndTween");
+				if (Has(popup, "button"))
+					Prefabs.Bind((Component)Get(popup, "button"), "Click", popup, "OnOK");
+			}
 			foreach (string tween in new[] { "clearTween", "failTween" })
 			{
-				if (Has(popup, tween))
+				if (Has(popup, tween) && popup.GetType().GetMethod("StartFade") != null)
 					Prefabs.Bind((Component)Get(popup, tween), "TweenCompleted", popup, "StartFade");
 			}
 			if (Has(popup, "rewardTween") && popup.GetType().GetMethod("StartReward") != null)

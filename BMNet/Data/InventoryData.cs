@@ -17,8 +17,8 @@ namespace BMNet
 		public float bonusattack;
 		public float bonusabnormal;
 		public float bonuselement;
-		public List<SkillData> items_skill;
-		public List<SocketData> items_socket;
+		public List<SkillData> items_skill = new List<SkillData>();
+		public List<SocketData> items_socket = new List<SocketData>();
 
 		// The light form of this item that requests carry (serial number, index and count).
 		public ItemData ToItemData()

@@ -57,7 +57,7 @@ namespace BMNet
 		SECRET_MISSION = 37,
 		ADVANTURE = 38,
 		eQuest_Altar = 39,
-		Labyrinth = 40,
+		Labyrinth = BloodMemory,
 		Challenge = 41,
 		Observer = 42,
 		OneWay = 43,

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the dungeon an account is playing, and when its time cracks close, as the server keeps them (the other modes play a quest: AccountQuest.cs).
+// Stand-in for the game's server: the dungeon an account is playing, when its time cracks close, and its blood memory records, as the server keeps them (the other modes play a quest: AccountQuest.cs).
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +13,9 @@ namespace GameServer
 
 		// The guild raid boss (its index) whose raid game the account plays (0: none).
 		public int PlayingRaid;
+
+		// The blood memory records, by season: the tries made, and the best time with the try and the day that set it.
+		public Dictionary<int, BMNet.BloodMemoryRankData> BloodMemory = new Dictionary<int, BMNet.BloodMemoryRankData>();
 
 		// When each crack of the list (Cracks) closes, by its index and its opener's name.
 		public Dictionary<string, DateTime> CrackEnds = new Dictionary<string, DateTime>();

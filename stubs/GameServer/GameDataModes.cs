@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, world bosses, despair floors).
+// Stand-in for the game's server: the game modes' rows it reads from data/ (dungeons, time cracks, world bosses, blood memory seasons, despair floors).
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -26,6 +26,15 @@ namespace GameServer
 					return row;
 			}
 			return null;
+		}
+
+		// The blood memory seasons (bloodmemory.10birds's SystemData_BloodMemory), in their order.
+		public System.Collections.Generic.List<int> BloodMemorySeasons()
+		{
+			var seasons = new System.Collections.Generic.List<int>();
+			foreach (JsonNode row in Rows("bloodmemory.10birds", "SystemData_BloodMemory"))
+				seasons.Add((int?)row["Index"] ?? 0);
+			return seasons;
 		}
 
 		// The despair floor of that quest and level (despair.telrenix's SystemData_Despair), or null.

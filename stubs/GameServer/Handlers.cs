@@ -166,6 +166,12 @@ namespace GameServer
 			Add<Req_GuildRaidBossCreate>(GuildRaidBossCreate);
 			Add<Req_GuildRaidBossFinish>(GuildRaidBossFinish);
 			Add<Req_CreateSalvation>(CreateSalvation);
+			Add<Req_SalvationRankList>(SalvationRankList);
+			Add<Req_Bloodmemory>(Bloodmemory);
+			Add<Req_BloodmemoryRankList>(BloodmemoryRankList);
+			Add<Req_CreateBloodmemory>(CreateBloodmemory);
+			Add<Req_SuccessBloodmemory>(SuccessBloodmemory);
+			Add<Req_FailBloodmemory>(FailBloodmemory);
 			Add<Req_SuccessSalvation>(SuccessSalvation);
 			Add<Req_FailSalvation>(FailSalvation);
 		}
@@ -304,16 +310,17 @@ namespace GameServer
 			res.issalvationsseasonend = false;
 			res.eco_expedition = account.EcoBuys;
 			// The character's buildings (their first runs start with the first look at the world), with the time their
-			// runs have left; every world boss is up until the day ends; no blood memory season is open, no bloody day runs.
+			// runs have left; every world boss is up until the day ends; the week's blood memory season runs to the week's end;
+			// no bloody day runs.
 			if (account.Expeditions.Count == 0)
 				account.Expeditions = data.FirstExpeditions();
 			res.expedition_list = account.RunExpeditions(Account.Clock());
 			res.worldboss_list = new List<WorldBossDataRow>();
 			foreach (int boss in data.WorldBosses().Keys)
 				res.worldboss_list.Add(new WorldBossDataRow { index = boss, remain_sec = (int)(DateTime.Now.Date.AddDays(1) - DateTime.Now).TotalSeconds });
-			res.bm_index = 0;
-			res.bm_status = NoBloodMemorySeason;
-			res.bm_remain_sec = 0;
+			res.bm_index = BloodMemorySeason();
+			res.bm_status = res.bm_index == 0 ? NoBloodMemorySeason : BloodMemorySeasonRunning;
+			res.bm_remain_sec = res.bm_index == 0 ? 0 : SecondsToWeekEnd(DateTime.Now);
 			res.bloodyday_remain_sec = 0;
 			return res;
 		}

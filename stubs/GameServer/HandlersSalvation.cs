@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the salvation (corrupt hunt): a fight against a copy of another player, paid in bone.
+// Stand-in for the game's server: the salvation (corrupt hunt): a fight against a copy of another player, paid in bone, and the leagues' rankings.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -95,6 +95,28 @@ namespace GameServer
 			res.character_name = target.CharacterName;
 			res.item_index = HeadItem(target);
 			res.salvation_data = SalvationTargets(account);
+			return res;
+		}
+
+		// The league's ranking: its characters by the salvation points won, each with its hunts won and lost.
+		ResponseBase SalvationRankList(Session session, Req_SalvationRankList req)
+		{
+			if (Character(session) == null)
+				return Refuse();
+
+			Res_SalvationRankList res = new Res_SalvationRankList();
+			res.rank_list = accounts.Values.Where(a => a.CharacterSn != 0 && a.SalvationLeague == req.league_type).OrderByDescending(a => a.SalvationPoint)
+				.Select((a, i) => new SalvationRankData
+				{
+					rank = i + 1,
+					character_sn = a.CharacterSn,
+					character_name = a.CharacterName,
+					guild_name = GuildName(a),
+					guild_emblem = GuildEmblem(a),
+					total_point = a.SalvationPoint,
+					win_count = a.Hunted.Values.Count(won => won),
+					lose_count = a.Hunted.Values.Count(won => !won),
+				}).ToList();
 			return res;
 		}
 	}

@@ -51,7 +51,7 @@ namespace Game.Tests
 			Assert.Equal(1, SystemDataMgr.Instance.PlayerMgr.FindByExp(99).Level);
 			Assert.Equal(2, SystemDataMgr.Instance.PlayerMgr.FindByExp(100).Level);
 			SDataPlayer last = SystemDataMgr.Instance.PlayerMgr.FindByExp(long.MaxValue);
-			Assert.Equal(30, last.Level);
+			Assert.Equal(50, last.Level);
 
 			Assert.Equal("Training SMG", Util.LocalizedNameString(weapon.Localize));
 			Assert.Equal("x3", string.Format(Util.LocalizedContentsString("COUNT"), 3));

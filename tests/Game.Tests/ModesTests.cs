@@ -195,6 +195,67 @@ namespace Game.Tests
 			person.Wait(4f);
 			Assert.Contains("popup SALVATIONSUCCESS: Hero | +100", screen.ToString());
 			Assert.True(raider.Hunted[server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn]);
+
+			// the league's ranking puts the hunter first, with its hunt won
+			person.Wait(6f);
+			Do("click Cancel");
+			person.Wait(4f);
+			Do("call CampMgr.ViewSalvation");
+			Do("click rank");
+			Assert.Equal(new[] { "Rank: 1", "Name #2: [color #E5BD80]Raider[/color]", "Record: 1 won, 0 lost", "Point: Faith 1" },
+				Commands.VisibleTexts().SkipWhile(t => t != "Rank: 1").Take(4));
+		}
+
+		// Hero at level 50, where the blood memory opens (the camp read again, as after a restart).
+		void LevelFifty()
+		{
+			Account.Exp = 113200;
+			Do("call CampMgr.Restart");
+			Do("call UpdateGUI.TabToContinue");
+			person.Wait(3f);
+			Do("call CampMgr.ViewBloodMemory");
+			person.Wait(2f);
+		}
+
+		[Fact]
+		public void ABloodMemoryBossFelledSetsTheSeasonsRecordAndRank()
+		{
+			LevelFifty();
+			Do("click start");
+			person.Wait(5f);
+			Fight(40);
+			person.Wait(2f);
+			Assert.Contains("popup BLOODMEMORYSUCCESS: Rank 1", screen.ToString());
+			Assert.Equal(1, Account.BloodMemory.Values.Single().try_count_new_record);
+			Do("click button");
+			person.Wait(4f);
+			Do("call CampMgr.ViewBloodMemory");
+			Do("click rank");
+			Assert.Contains("Name: [color #E5BD80]Hero[/color]", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void ABloodMemoryOpensAtLevelFiftyAndEachTryPastTheFirstCostsMoreBone()
+		{
+			Do("call CampMgr.ViewBloodMemory");
+			Do("click start");
+			Assert.Contains("toast: The blood memory opens at level 50.", Commands.VisibleTexts());
+			Do("click close");
+			LevelFifty();
+			Assert.Contains("price: [sprite \"Icon_Bone\"] 0", Commands.VisibleTexts());
+			Do("click start");
+			person.Wait(5f);
+			Do("click Pause");
+			Do("click Exit");
+			person.Wait(4f);
+			Assert.Contains("== popup BLOODMEMORYFAIL", screen.ToString());
+			Do("click OK");
+			person.Wait(4f);
+			Do("call CampMgr.ViewBloodMemory");
+			Assert.Contains("price: [sprite \"Icon_Bone\"] 5", Commands.VisibleTexts());
+			Do("click start");
+			person.Wait(2f);
+			Assert.Equal(95, Account.Bone);
 		}
 
 		[Fact]

@@ -55,7 +55,8 @@ namespace Game.Tests
 				("ViewTemple", () => Shows(camp.temple)), ("ViewGateOfEco", () => Shows(camp.gateOfEco)),
 				("ViewCrack", () => Shows(camp.crack)), ("ViewWorldBoss worldBossTask", () => Shows(camp.worldBoss)),
 				("ViewDespair", () => Shows(camp.despair)), ("ViewBlackmarket", () => Shows(camp.blackMarket)),
-				("ViewSalvation", () => Shows(camp.salvation)), ("ViewCollectBooks", () => Shows(camp.collectBooks)),
+				("ViewSalvation", () => Shows(camp.salvation)), ("ViewBloodMemory", () => Shows(camp.bloodMemory)),
+				("ViewCollectBooks", () => Shows(camp.collectBooks)),
 				("ViewArenaServerList", () => camp.arenaServerList.IsVisible),
 			};
 			foreach (var (view, shows) in sections)
@@ -67,10 +68,6 @@ namespace Game.Tests
 				Assert.Null(camp.CurSection);
 			}
 
-			// No blood memory season is open: the code's own toast, and the section closes itself.
-			Do("call CampMgr.ViewBloodMemory");
-			Assert.Contains("toast: No season is open now.", Commands.VisibleTexts());
-			Assert.Null(camp.CurSection);
 			Assert.DoesNotContain("Exception", errors.ToString());
 		}
 	}
