@@ -17,18 +17,6 @@ namespace GameServer
 			return null;
 		}
 
-		// The character level of that exp (defaultdata's SystemData_Player: the row whose exp range holds it).
-		public int PlayerLevel(long exp)
-		{
-			int level = 1;
-			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Player"))
-			{
-				if (((long?)row["Start_Exp"] ?? 0) <= exp)
-					level = System.Math.Max(level, (int?)row["Level"] ?? 1);
-			}
-			return level;
-		}
-
 		// An int list field of a row (e.g. a quest's Monsters, DropItems).
 		public static List<int> Ints(JsonNode row, string field)
 		{

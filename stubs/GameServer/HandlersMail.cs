@@ -112,12 +112,7 @@ namespace GameServer
 				JsonNode row = data.Item(index);
 				if (row == null || amount <= 0)
 					return null;
-				if (GameData.Category(row) == ItemCategory.CURRENCY)
-				{
-					AddCurrency(account, (string)row["Localize"], amount);
-					return new InventoryData { item_index = index, item_count = amount, get_item_count = amount, items_skill = new List<SkillData>(), items_socket = new List<SocketData>() };
-				}
-				return Give(account, index, amount);
+				return GameData.Category(row) == ItemCategory.CURRENCY ? GiveItem(account, index, amount)[0] : Give(account, index, amount);
 			case RewardType.money:
 			case RewardType.MINING:
 				account.Gold += amount;

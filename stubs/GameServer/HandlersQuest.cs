@@ -110,7 +110,7 @@ namespace GameServer
 				account.Gem -= gem;
 				break;
 			case TradeType.GOLD:
-				int gold = GameData.Int(data.Item(GoldItem), "BuyPrice") * (int)Math.Ceiling(data.PlayerLevel(account.Exp) / 10f);
+				int gold = GameData.Int(data.Item(GoldItem), "BuyPrice") * (int)Math.Ceiling(data.Level(account.Exp) / 10f);
 				if (account.PlayingRevivals != 0 || account.PlayingRevivePotions > 0 || account.Gold < gold)
 					return Refuse();
 				account.Gold -= gold;

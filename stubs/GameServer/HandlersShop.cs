@@ -8,10 +8,9 @@ namespace GameServer
 {
 	public partial class Handlers
 	{
-		// The items that stand for the currencies (the client's item table).
+		// The items that stand for gold and gem (the client's item table), whose prices the revivals ask.
 		const int GoldItem = 95000;
 		const int GemItem = 95001;
-		const int BoneItem = 95002;
 		// A store product id is this prefix and the shop index (the client's InAppPurchaseMgr).
 		const string StoreProductPrefix = "com.mivafen.ire.";
 		// The black market offers this many wares at a time, draws a new list after this period, or at once for this many gem.
@@ -188,14 +187,9 @@ namespace GameServer
 			if (item == null || count <= 0)
 				return came;
 
-			if (itemIndex == GoldItem || itemIndex == GemItem || itemIndex == BoneItem)
+			if (GameData.Category(item) == ItemCategory.CURRENCY)
 			{
-				if (itemIndex == GoldItem)
-					account.Gold += count;
-				else if (itemIndex == GemItem)
-					account.Gem += count;
-				else
-					account.Bone += count;
+				AddCurrency(account, (string)item["Localize"], count);
 				came.Add(Came(new InventoryData { item_index = itemIndex, item_count = count }, count));
 				return came;
 			}
