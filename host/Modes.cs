@@ -20,7 +20,11 @@ namespace Ire.Host
 		public static void Build(string scene)
 		{
 			if (scene == "DespairUI")
-				DespairFloor(UnityEngine.Object.FindObjectOfType<DespairUIMgr>());
+			{
+				DespairUIMgr despair = UnityEngine.Object.FindObjectOfType<DespairUIMgr>();
+				DespairFloor(despair);
+				DespairRanking(despair);
+			}
 			if (scene != "Camp")
 				return;
 			CampMgr camp = UnityEngine.Object.FindObjectOfType<CampMgr>();
@@ -32,6 +36,7 @@ namespace Ire.Host
 			Prefabs.Child<dfLabel>(guide.dungeonInfo.gameObject, "Exp");
 			Prefabs.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
 			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
+			Prefabs.Bind(Prefabs.Child<dfButton>(camp.worldBoss.panel, "levelDown"), "Click", camp.worldBoss, "LevelDown");
 			Crack(camp.crack);
 			foreach (dfPanel corrupt in new[] { camp.salvation.corrupt1, camp.salvation.corrupt2, camp.salvation.corrupt3 })
 				Corrupt(corrupt.gameObject);
@@ -156,6 +161,31 @@ namespace Ire.Host
 			Prefabs.Child<dfButton>(floor, "Guide").gameObject.AddComponent<ButtonDataBinding>();
 			Prefabs.Child<dfButton>(floor, "Start").gameObject.AddComponent<ButtonDataBinding>();
 			despair.resDespairList = floor;
+		}
+
+		// The despair screen's ranking (its rows, a tab per league, the buttons to it and back) and its reset of the tries: the
+		// button that asks, the asking panel (hidden) and its button that pays.
+		static void DespairRanking(DespairUIMgr despair)
+		{
+			dfTabstrip leagues = Prefabs.Child<dfTabstrip>(despair.panelDespairRank, "leagues");
+			despair.arBindLeagueTab = Enum.GetNames(typeof(SalvationLeagueType)).Skip(1).Select(league =>
+			{
+				dfButton tab = Prefabs.Child<dfButton>(leagues, league);
+				tab.Text = league;
+				return tab.gameObject.AddComponent<ButtonDataBinding>();
+			}).ToArray();
+			var rank = new GameObject("DespairRank");
+			rank.transform.SetParent(despair.resDespairList.transform.parent, false);
+			BarracksScene.Row<dfPanel>(rank, false, "Rank:L", "RankIcon:S", "Name:L", "Record:L", "Point:L", "Info:BB");
+			despair.resRankList = rank;
+			Parent(despair.panelDespairRank, despair.scrollRankList);
+			Prefabs.Bind(Prefabs.Child<dfButton>(despair.panelDespairLists, "rank"), "Click", despair, "ShowRank");
+			Prefabs.Bind(Prefabs.Child<dfButton>(despair.panelDespairRank, "back"), "Click", despair, "OnClickRankBack");
+			Parent(despair.panelDespairLists, despair.btInitialize);
+			Prefabs.Bind(despair.btInitialize, "Click", despair, "OnClickOpenPopupInit");
+			Parent(despair.panelInitialize, despair.btPopupInit);
+			Prefabs.Bind(despair.btPopupInit, "Click", despair, "OnClickInitialize");
+			despair.panelInitialize.IsVisible = false;
 		}
 
 		/// <summary>The levels of the modes not played as a quest: the guild raids' (SystemData_GuildRaid of the default

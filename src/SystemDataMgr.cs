@@ -155,7 +155,7 @@ namespace Ire
 			if (expedition != null) ExpeditionMgr.Initialize(expedition.data);
 
 			var worldboss = Load<SystemData_WorldBoss>("SystemData_WorldBoss");
-			if (worldboss != null) WorldBossMgr.Initialize(worldboss.data);
+			if (worldboss != null) WorldBossMgr.InitializeDefault(worldboss.data);
 		}
 
 		private T Load<T>(string asset_name) where T : SystemData_Base

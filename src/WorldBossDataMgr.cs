@@ -8,12 +8,20 @@ namespace Ire
 	public class WorldBossDataMgr
 	{
 		private List<SDataWorldBoss> dataList = new List<SDataWorldBoss>();
+		// 기본 데이터의 테이블: 월드보스 레벨이 읽은 테이블을 지우면(Clear) 캠프는 이것으로 돌아간다
+		private SDataWorldBoss[] defaults;
 
 		public void Initialize(SDataWorldBoss[] data)
 		{
 			dataList.Clear();
 			if (data != null)
 				dataList.AddRange(data);
+		}
+
+		public void InitializeDefault(SDataWorldBoss[] data)
+		{
+			defaults = data;
+			Initialize(data);
 		}
 
 		/// <summary>
@@ -40,7 +48,7 @@ namespace Ire
 
 		public void Clear()
 		{
-			dataList.Clear();
+			Initialize(defaults);
 		}
 	}
 }

@@ -55,8 +55,14 @@ namespace GameServer
 		// Despair: the floor reached (0: none yet) and the souls earned there.
 		public int DespairFloor;
 		public int DespairSoul;
+		// The despair tries made since the last reset.
+		public int DespairTries;
 		// World bosses: the grade the character fights each at (index -> grade; a boss not fought yet is at its lowest).
 		public Dictionary<int, int> WorldBossGrades = new Dictionary<int, int>();
+		// ... the clears at that grade, the highest grade reached, and when the next free level-down comes.
+		public Dictionary<int, int> WorldBossClears = new Dictionary<int, int>();
+		public Dictionary<int, int> WorldBossTopGrades = new Dictionary<int, int>();
+		public Dictionary<int, DateTime> WorldBossFreeDowns = new Dictionary<int, DateTime>();
 
 		// The buildings with the time left of their runs, as of now.
 		public List<ExpeditionInfo> RunExpeditions(DateTime now)

@@ -82,6 +82,17 @@ namespace GameServer
 			return first == int.MaxValue ? fallback : first;
 		}
 
+		// The monster row of that index (defaultdata's SystemData_Monster), or null.
+		public JsonNode Monster(int index)
+		{
+			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Monster"))
+			{
+				if ((int?)row["Index"] == index)
+					return row;
+			}
+			return null;
+		}
+
 		// The item row of that index (defaultdata's SystemData_Item), or null.
 		public JsonNode Item(int index)
 		{

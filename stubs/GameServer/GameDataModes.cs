@@ -28,6 +28,20 @@ namespace GameServer
 			return null;
 		}
 
+		// The despair floors of a league (despair.telrenix's SystemData_Despair rows of that QuestLevel), in their quests'
+		// order: the client's list of floors.
+		public System.Collections.Generic.List<JsonNode> DespairFloors(int league)
+		{
+			var floors = new System.Collections.Generic.List<JsonNode>();
+			foreach (JsonNode row in Rows("despair.telrenix", "SystemData_Despair"))
+			{
+				if ((int?)row["QuestLevel"] == league)
+					floors.Add(row);
+			}
+			floors.Sort((a, b) => ((int?)a["QuestIndex"] ?? 0).CompareTo((int?)b["QuestIndex"] ?? 0));
+			return floors;
+		}
+
 		// The blood memory seasons (bloodmemory.10birds's SystemData_BloodMemory), in their order.
 		public System.Collections.Generic.List<int> BloodMemorySeasons()
 		{

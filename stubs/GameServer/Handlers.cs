@@ -154,9 +154,12 @@ namespace GameServer
 			Add<Req_SuccessCrack>(SuccessCrack);
 			Add<Req_FailCrack>(FailCrack);
 			Add<Req_CreateWorldboss>(CreateWorldboss);
+			Add<Req_WorldbossLevelDown>(WorldbossLevelDown);
 			Add<Req_SuccessWorldboss>(SuccessWorldboss);
 			Add<Req_FailWorldboss>(FailWorldboss);
 			Add<Req_CreateDespair>(CreateDespair);
+			Add<Req_DespairRankList>(DespairRankList);
+			Add<Req_ResetDespair>(ResetDespair);
 			Add<Req_SuccessDespair>(SuccessDespair);
 			Add<Req_FailDespair>(FailDespair);
 			Add<Req_DespairUseConsumable>(DespairUseConsumable);

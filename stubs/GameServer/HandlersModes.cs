@@ -1,4 +1,5 @@
 // Stand-in for the game's server: the other game modes created, won and lost (dungeon, time crack, world boss, despair).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -312,13 +313,41 @@ namespace GameServer
 			return res;
 		}
 
-		// The world boss beaten: the grade's quest gold and exp, and the drops picked up.
+		// A value kept by world boss, 0 when none is.
+		static int Lookup(Dictionary<int, int> values, int boss)
+		{
+			int value;
+			return values.TryGetValue(boss, out value) ? value : 0;
+		}
+
+		// The seconds until the character's next free level-down of that boss (0: it is free now).
+		static int FreeLevelDownSec(Account account, int boss)
+		{
+			DateTime free;
+			return account.WorldBossFreeDowns.TryGetValue(boss, out free) ? Math.Max(0, (int)(free - Account.Clock()).TotalSeconds) : 0;
+		}
+
+		// The world boss beaten: the grade's quest gold and exp, and the drops picked up; a clear counts toward the next
+		// grade, which the grade's clears reach (its level-up gem the first time that grade is reached).
 		ResponseBase SuccessWorldboss(Session session, Req_SuccessWorldboss req)
 		{
 			Account account = Character(session);
 			JsonNode quest = Playing(account);
 			if (quest == null)
 				return Refuse();
+			int boss = GameData.Int(quest, "Index"), grade = GameData.Int(quest, "QuestLevel");
+			JsonNode row = data.WorldBoss(boss, grade);
+			account.WorldBossClears[boss] = Lookup(account.WorldBossClears, boss) + 1;
+			if (row != null && data.WorldBoss(boss, grade + 1) != null && account.WorldBossClears[boss] >= GameData.Int(row, "LevelUpClearCount"))
+			{
+				account.WorldBossGrades[boss] = grade + 1;
+				account.WorldBossClears[boss] = 0;
+				if (grade + 1 > Lookup(account.WorldBossTopGrades, boss))
+				{
+					account.WorldBossTopGrades[boss] = grade + 1;
+					account.Gem += GameData.Int(row, "LevelUpRewardGem");
+				}
+			}
 
 			Res_SuccessWorldboss res = new Res_SuccessWorldboss();
 			res.achieve_update_datas = new List<MyAchievementData>();
@@ -333,6 +362,43 @@ namespace GameServer
 			return res;
 		}
 
+		// The boss fought a grade lower, its clears gone: free once a day, else for the grade's level-down price in gem and
+		// five more for each level the character stands above the boss.
+		ResponseBase WorldbossLevelDown(Session session, Req_WorldbossLevelDown req)
+		{
+			Account account = Character(session);
+			int lowest;
+			if (account == null || !data.WorldBosses().TryGetValue(req.boss_index, out lowest))
+				return Refuse();
+			int grade;
+			if (!account.WorldBossGrades.TryGetValue(req.boss_index, out grade))
+				grade = lowest;
+			JsonNode row = data.WorldBoss(req.boss_index, grade);
+			JsonNode quest = data.Quest(req.boss_index, grade);
+			if (grade <= lowest || row == null || quest == null)
+				return Refuse();
+
+			if (FreeLevelDownSec(account, req.boss_index) == 0)
+				account.WorldBossFreeDowns[req.boss_index] = Account.Clock().AddDays(1);
+			else
+			{
+				JsonNode monster = data.Monster(GameData.Int(quest, "Boss"));
+				int price = GameData.Int(row, "LevelDownPrice") + Math.Max(0, data.Level(account.Exp) - GameData.Int(monster, "Level")) * 5;
+				if (account.Gem < price)
+					return Refuse();
+				account.Gem -= price;
+			}
+			account.WorldBossGrades[req.boss_index] = grade - 1;
+			account.WorldBossClears[req.boss_index] = 0;
+
+			Res_WorldbossLevelDown res = new Res_WorldbossLevelDown();
+			res.boss_grade = (byte)(grade - 1);
+			res.clear_count = 0;
+			res.remain_free_grade_down_sec = FreeLevelDownSec(account, req.boss_index);
+			res.remain_gem = account.Gem;
+			return res;
+		}
+
 		ResponseBase FailWorldboss(Session session, Req_FailWorldboss req)
 		{
 			Account account = Character(session);
@@ -344,7 +410,8 @@ namespace GameServer
 			return res;
 		}
 
-		// A despair floor: its quest's monsters (the floor's quest row holds them).
+		// A despair floor: its quest's monsters (the floor's quest row holds them); it counts as a try (the camp lets no more
+		// than the row allows start; a retry from the game is not held back).
 		ResponseBase CreateDespair(Session session, Req_CreateDespair req)
 		{
 			Account account = Character(session);
@@ -352,6 +419,7 @@ namespace GameServer
 			if (account == null || data.Despair(req.despair_index, req.despair_lev) == null || quest == null)
 				return Refuse();
 
+			account.DespairTries++;
 			Play(account, quest);
 			Res_CreateDespair res = new Res_CreateDespair();
 			res.character_buff = account.Buffs;
@@ -361,7 +429,7 @@ namespace GameServer
 			return res;
 		}
 
-		// The despair floor cleared: the floor's gold and exp.
+		// The despair floor cleared: the floor's gold, exp and souls; the floors reached go up to it.
 		ResponseBase SuccessDespair(Session session, Req_SuccessDespair req)
 		{
 			Account account = Character(session);
@@ -376,6 +444,9 @@ namespace GameServer
 			res.get_exp = GameData.Int(floor, "RewardEXP");
 			account.Gold += res.get_gold;
 			account.Exp += res.get_exp;
+			account.DespairSoul += GameData.Int(floor, "RewardSoul");
+			int reached = data.DespairFloors(account.PlayingQuestLevel).FindIndex(f => GameData.Int(f, "QuestIndex") == account.PlayingQuest) + 1;
+			account.DespairFloor = Math.Max(account.DespairFloor, reached);
 			account.PlayingQuest = 0;
 			res.remain_gold = account.Gold;
 			res.remain_exp = account.Exp;

@@ -1,6 +1,8 @@
-// Stand-in for the game's server: the camp sections' list requests (dungeons, cracks, salvation, despair, plunder, guilds), answered from the account.
+// Stand-in for the game's server: the camp sections' list requests (dungeons, cracks, salvation, despair and its ranking and reset, plunder, guilds), answered from the account.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
 using BMNet;
 
 namespace GameServer
@@ -67,15 +69,64 @@ namespace GameServer
 			Res_GetDespairList res = new Res_GetDespairList();
 			res.floor_status = account.DespairFloor;
 			res.soul_point = account.DespairSoul;
-			res.try_count = 0;
+			res.try_count = account.DespairTries;
 			res.league_type = account.SalvationLeague;
 			res.remaind_sec = SecondsToWeekEnd(DateTime.Now);
-			res.my_rank = 0;
+			res.my_rank = DespairRanks(account.SalvationLeague).FindIndex(r => r.character_sn == account.CharacterSn) + 1;
 			return res;
 		}
 
-		// The grade the character fights the boss at (its lowest until a clear raises it); no clear at that grade yet, no
-		// free level-down waiting.
+		// The despair row whose tries and reset price hold for the character: the floor reached's (the first before any).
+		JsonNode DespairRow(Account account)
+		{
+			List<JsonNode> floors = data.DespairFloors(account.SalvationLeague);
+			return floors.Count == 0 ? null : floors[Math.Min(Math.Max(account.DespairFloor, 1), floors.Count) - 1];
+		}
+
+		// A league's despair ranking: the characters who cleared a floor, the highest floor first, then the most souls.
+		List<DespairRankData> DespairRanks(int league)
+		{
+			return accounts.Values.Where(a => a.CharacterSn != 0 && a.SalvationLeague == league && a.DespairFloor > 0)
+				.OrderByDescending(a => a.DespairFloor).ThenByDescending(a => a.DespairSoul)
+				.Select((a, i) => new DespairRankData
+				{
+					rank_no = i + 1,
+					character_sn = a.CharacterSn,
+					character_name = a.CharacterName,
+					guild_name = GuildName(a),
+					guild_emblem = GuildEmblem(a),
+					last_floor = a.DespairFloor,
+					soul_point = a.DespairSoul,
+				}).ToList();
+		}
+
+		ResponseBase DespairRankList(Session session, Req_DespairRankList req)
+		{
+			if (Character(session) == null)
+				return Refuse();
+
+			Res_DespairRankList res = new Res_DespairRankList();
+			res.rank_list = DespairRanks(req.league_type);
+			return res;
+		}
+
+		// The tries made given back, for the row's reset price in gem.
+		ResponseBase ResetDespair(Session session, Req_ResetDespair req)
+		{
+			Account account = Character(session);
+			JsonNode row = account == null ? null : DespairRow(account);
+			if (row == null || account.DespairTries == 0 || account.Gem < GameData.Int(row, "ResetGem"))
+				return Refuse();
+
+			account.Gem -= GameData.Int(row, "ResetGem");
+			account.DespairTries = 0;
+			Res_ResetDespair res = new Res_ResetDespair();
+			res.remain_gem = account.Gem;
+			return res;
+		}
+
+		// The grade the character fights the boss at (its lowest until clears raise it), the highest reached, the clears at
+		// that grade, and the wait for the next free level-down.
 		ResponseBase GetWorldboss(Session session, Req_GetWorldboss req)
 		{
 			Account account = Character(session);
@@ -88,9 +139,9 @@ namespace GameServer
 				grade = lowest;
 			Res_GetWorldboss res = new Res_GetWorldboss();
 			res.boss_grade = (byte)grade;
-			res.boss_top_grade = (byte)grade;
-			res.clear_count = 0;
-			res.remain_free_level_down_sec = 0;
+			res.boss_top_grade = (byte)Math.Max(grade, Lookup(account.WorldBossTopGrades, req.boss_index));
+			res.clear_count = Lookup(account.WorldBossClears, req.boss_index);
+			res.remain_free_level_down_sec = FreeLevelDownSec(account, req.boss_index);
 			return res;
 		}
 

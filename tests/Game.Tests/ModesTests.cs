@@ -146,6 +146,52 @@ namespace Game.Tests
 			Fight(40);
 			Assert.Contains("popup DESPAIRSUCCESS", screen.ToString());
 			Assert.Equal(1100, Account.Gold);
+
+			// back in the camp: the try used, the league's ranking, the tries bought back for gem
+			person.Wait(12f);
+			Do("click Cancel");
+			person.Wait(5f);
+			Do("call CampMgr.ViewDespair");
+			person.Wait(2f);
+			Assert.Contains("labelTicket: [sprite \"Icon_DespairTryCount\"] 2 / 3", Commands.VisibleTexts());
+			Do("click rank");
+			Assert.Contains("Record: Floor 1", Commands.VisibleTexts());
+			Do("click back");
+			Do("click btInitialize");
+			Do("click btPopupInit");
+			Assert.Equal(90, Account.Gem);
+			Assert.Contains("labelTicket: [sprite \"Icon_DespairTryCount\"] 3 / 3", Commands.VisibleTexts());
+		}
+
+		[Fact]
+		public void AWorldBossGradeRisesWithItsClearsAndGoesDownFreeOnceADayThenForGem()
+		{
+			Account.WorldBossClears[600001] = 2;	// a clear short of the next grade
+			Do("call CampMgr.GoToWorld");
+			Do("call WorldBossTaskViewer.ViewSection");
+			Do("click start");
+			person.Wait(4f);
+			Fight(80);
+			Assert.Contains("popup WORLDBOSSSUCCESS", screen.ToString());
+			Assert.Equal(2, Account.WorldBossGrades[600001]);
+			Assert.Equal(111, Account.Gem);	// the grade's level-up gem and the boss's gem drop
+			person.Wait(12f);
+			Do("click Cancel");
+			person.Wait(5f);
+			Do("call CampMgr.GoToWorld");
+			Do("call WorldBossTaskViewer.ViewSection");
+			Assert.Contains("quest_name: World boss: Hard", Commands.VisibleTexts());
+			Do("click levelDown");
+			Assert.Equal(1, Account.WorldBossGrades[600001]);
+			Assert.Equal(111, Account.Gem);
+
+			Account.WorldBossGrades[600001] = 2;
+			Do("click close");
+			Do("call WorldBossTaskViewer.ViewSection");
+			Do("click levelDown");
+			Do("click OK");
+			Assert.Equal(1, Account.WorldBossGrades[600001]);
+			Assert.Equal(101, Account.Gem);
 		}
 
 		[Fact]
