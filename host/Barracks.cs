@@ -89,6 +89,17 @@ namespace Ire.Host
 			Bind(info.use_button, barracks, "ItemUse");
 			Bind(info.reforge_button, barracks, "ReforgingItem");
 			barracks.item_info = info;
+			// the box opened: what came, in its item cell, and the button that closes it
+			AppraiseRewardConfirm appraise = barracks.appraise_confirm = Child<AppraiseRewardConfirm>(barracks.gameObject, "appraise_confirm");
+			appraise.panel = Child<dfPanel>(appraise.gameObject, "panel");
+			appraise.title = Child<dfLabel>(appraise.panel, "title");
+			appraise.item = Child<dfPanel>(appraise.panel, "item");
+			foreach (string label in new[] { "Name", "Count", "Grade" })
+				Child<dfLabel>(appraise.item, label);
+			Child<dfSprite>(appraise.item, "Icon");
+			Child<dfSprite>(appraise.item, "IconBack");
+			Bind(Child<dfButton>(appraise.panel, "ok"), appraise, "Close");
+			appraise.panel.IsVisible = false;
 
 			barracks.sell_panel = Hidden(barracks.root, "sell_panel");
 			barracks.sell = Screen<SellConfirm>(barracks.sell_panel, "sell", "SellItem");

@@ -154,6 +154,7 @@ namespace GameServer
 			Add<Req_SuccessCrack>(SuccessCrack);
 			Add<Req_FailCrack>(FailCrack);
 			Add<Req_CreateWorldboss>(CreateWorldboss);
+			Add<Req_GetIteminBox>(GetIteminBox);
 			Add<Req_WorldbossLevelDown>(WorldbossLevelDown);
 			Add<Req_SuccessWorldboss>(SuccessWorldboss);
 			Add<Req_FailWorldboss>(FailWorldboss);

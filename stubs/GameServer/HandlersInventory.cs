@@ -1,5 +1,6 @@
-// Stand-in for the game's server: the barracks (inventory) requests: equip, lock, sell, disassemble, use an EXP item, expand the inventory.
+// Stand-in for the game's server: the barracks (inventory) requests: equip, lock, sell, disassemble, use an EXP item, open a box, expand the inventory.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 using BMNet;
 
@@ -41,6 +42,26 @@ namespace GameServer
 				account.Inventory.Remove(item);
 			}
 			return new ItemData { inven_sn = item.inven_sn, item_index = item.item_index, item_count = item.item_count };
+		}
+
+		// A box opened (appraised): one of the items of the group its SubGroup names, the one the account holds fewest of (the
+		// lowest index first); one box goes.
+		ResponseBase GetIteminBox(Session session, Req_GetIteminBox req)
+		{
+			Account account = Character(session);
+			InventoryData box = account == null ? null : Held(account, req.inven_sn, req.item_index);
+			JsonNode row = box == null ? null : data.Item(box.item_index);
+			List<int> contents = GameData.Type(row) == ItemType.UPGRADEVARIABLE
+				? data.ItemsOfGroup((string)row["SubGroup"]).Select(i => GameData.Int(i, "Index")).OrderBy(i => i).ToList() : new List<int>();
+			if (contents.Count == 0)
+				return Refuse();
+
+			int got = contents.OrderBy(i => account.Inventory.Where(x => x.item_index == i).Sum(x => x.item_count)).First();
+			Res_GetIteminBox res = new Res_GetIteminBox();
+			res.remain_item = Take(account, box, 1);
+			res.get_item = Give(account, got, 1);
+			res.remain_gold = account.Gold;
+			return res;
 		}
 
 		// Gives count of an item: onto the entry of that index when it stacks, else a new entry; the entry with get_item_count set.

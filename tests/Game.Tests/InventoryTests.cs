@@ -60,6 +60,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OpeningABoxGivesTheGearOfItsGroupHeldFewest()
+		{
+			Barracks(96400, 2, 20001, 1);
+			Do("click Supplies");
+			Do("click InventoryItem(Clone)");
+			Do("click appraise_button");
+			Assert.Contains("Name: Field trousers", Commands.VisibleTexts());	// the field jacket is held already
+			Assert.Equal(1, Account.Inventory.Single(x => x.item_index == 96400).item_count);
+			Assert.Single(Account.Inventory, x => x.item_index == 20002);
+		}
+
+		[Fact]
 		public void ALockedItemCannotBeSold()
 		{
 			Barracks(20001, 1);
