@@ -50,12 +50,19 @@ namespace Ire.Host
 			var spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
 			spawner.start_animation = new string[0];
 
-			int group = 0;
+			int group = 0, tombs = 0;
 			var mothers = new List<Mother>();
 			foreach (KeyValuePair<string, Type> monster in Modes.Monsters(GameMgr.response))
-				mothers.Add(Group(++group, monster.Key, monster.Value));
+			{
+				if (monster.Value == typeof(DespairCompanionSpawner))
+					Modes.Tomb(++tombs, monster.Key, monster.Value);
+				else
+					mothers.Add(Group(++group, monster.Key, monster.Value));
+			}
 			Modes.Defenders(mothers);
 			var answer = GameMgr.response as Res_CreateQuest;
+			if (answer != null || GameMgr.response is Res_CreateDespair)
+				Story.PickerButton();
 			if (answer != null)
 				Story.Boxes(answer);
 

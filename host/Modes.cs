@@ -235,8 +235,9 @@ namespace Ire.Host
 				bosses = ((Res_CreateCrack)answer).boss_data;
 			else if (answer is Res_CreateWorldboss)
 				bosses = ((Res_CreateWorldboss)answer).boss_data;
-			else if (answer is Res_CreateDespair)
-				monsters = ((Res_CreateDespair)answer).monster_data;
+			else if (answer is Res_CreateDespair)	// its monsters, and the friends to call from their tombstones
+				return Monsters(new Res_CreateQuest { monster_data = ((Res_CreateDespair)answer).monster_data })
+					.Concat(((Res_CreateDespair)answer).comrade_data.Select(c => new KeyValuePair<string, Type>(c.uid, typeof(DespairCompanionSpawner)))).ToList();
 			else if (answer is Res_GuildRaidBossCreate)
 				bosses = ((Res_GuildRaidBossCreate)answer).boss_data;
 			else if (answer is Res_CreateBloodmemory)
@@ -253,6 +254,29 @@ namespace Ire.Host
 				return new List<KeyValuePair<string, Type>> { new KeyValuePair<string, Type>(((Res_CreateSalvation)answer).corrupt_data.uid, typeof(CorruptSpawner)) };
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
+		}
+
+		// How far apart the tombstones stand, one after another behind the player.
+		const float TombBehind = 3.5f;
+
+		/// <summary>A friend's tombstone: a picker the player stands by (the HUD shows the call's bone price) and whose tap
+		/// calls the friend, whose copy then fights beside the player; the stone breaks.</summary>
+		public static void Tomb(int number, string uid, Type spawnerType)
+		{
+			var go = new GameObject("Tomb" + number);
+			go.transform.position = new Vector3(0f, 0f, -TombBehind * number);
+			go.AddComponent<SphereCollider>().radius = 1.5f;
+			Picker picker = go.AddComponent<Picker>();
+			var spawner = (Spawner)Prefabs.Child(go, "Spawner", spawnerType);
+			spawner.UID = uid;
+			picker.InTrigger = new[] { new ComponentBinding { component = spawner, method = "VisiblePickerBone" } };
+			picker.StayTrigger = new ComponentBinding[0];
+			picker.OutTrigger = new ComponentBinding[0];
+			picker.HitTrigger = new[] { new ComponentBinding { component = spawner, method = "OnPicked" } };
+			var stone = new GameObject("TombStone");
+			stone.transform.SetParent(spawner.transform, false);
+			Level.Numbers(stone);
+			stone.AddComponent<PickerSpawnedController>();
 		}
 
 		/// <summary>The plunder HUD's seal stone shields, one mark each.</summary>

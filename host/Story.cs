@@ -79,23 +79,33 @@ namespace Ire.Host
 			return gm;
 		}
 
-		/// <summary>The answer's treasure boxes, a few steps behind the player one after another to the left, each under the picker
-		/// whose button (the HUD's "picker", shown while the player stands by it) opens it; that button, with its bone price
-		/// and the bone count it shows for what costs bone.</summary>
-		public static void Boxes(Res_CreateQuest answer)
+		/// <summary>The HUD's picker button ("picker", shown while the player stands by a picker: a treasure box, a friend's
+		/// tombstone), whose tap opens it, with its bone price and the bone count it shows for what costs bone.</summary>
+		public static void PickerButton()
 		{
 			PlayerHUD hud = Object.FindObjectOfType<PlayerHUD>();
-			var quest = hud as QuestHUD;
-			if (quest != null)
+			dfPanel bone = Prefabs.Child<dfPanel>(hud.hud, "bone");
+			dfLabel count = Prefabs.Child<dfLabel>(bone.gameObject, "bone_count");
+			if (hud is QuestHUD)
 			{
-				quest.bone = Prefabs.Child<dfPanel>(hud.hud, "bone");
-				quest.bone_count = Prefabs.Child<dfLabel>(quest.bone.gameObject, "bone_count");
+				((QuestHUD)hud).bone = bone;
+				((QuestHUD)hud).bone_count = count;
+			}
+			else if (hud is DespairHUD)
+			{
+				((DespairHUD)hud).bone = bone;
+				((DespairHUD)hud).bone_count = count;
 			}
 			var button = Prefabs.Child<dfButton>(hud.hud, "picker");
 			Prefabs.Child<dfLabel>(button.gameObject, "bone");
 			Prefabs.Bind(button, "Click", hud, "OnTriggerHit");
 			hud.SetPickerButton(button);
+		}
 
+		/// <summary>The answer's treasure boxes, a few steps behind the player one after another to the left, each under the
+		/// picker whose button opens it.</summary>
+		public static void Boxes(Res_CreateQuest answer)
+		{
 			int number = 0;
 			foreach (SpawnItemBoxData data in answer.item_data)
 			{

@@ -424,7 +424,7 @@ namespace GameServer
 			Res_CreateDespair res = new Res_CreateDespair();
 			res.character_buff = account.Buffs;
 			res.object_data = new List<SpawnObjectData>();
-			res.comrade_data = new List<SpawnComradeData>();
+			res.comrade_data = Companions(account);
 			res.monster_data = Monsters(account, quest);
 			return res;
 		}
@@ -453,20 +453,33 @@ namespace GameServer
 			return res;
 		}
 
-		// A retry in the despair floor being played after a death, paid in gem: six times the gem item's price for each death
-		// so far.
+		// In the despair floor being played: a retry after a death, paid in gem (six times the gem item's price for each death
+		// so far), or a friend called from its tombstone, paid in bone (the call item's price; the bone left is the count).
 		ResponseBase DespairUseConsumable(Session session, Req_DespairUseConsumable req)
 		{
 			Account account = Character(session);
-			if (Playing(account) == null || data.Despair(account.PlayingQuest, account.PlayingQuestLevel) == null
-				|| req.use_type != (int)ItemType.RetryTicket || !PayRevival(account, 6))
+			if (Playing(account) == null || data.Despair(account.PlayingQuest, account.PlayingQuestLevel) == null)
+				return Refuse();
+			int call = req.use_type == (int)ItemType.BONEITEM ? GameData.Int(data.Item(FriendCall), "BuyPrice") : 0;
+			if (req.use_type == (int)ItemType.BONEITEM ? account.Bone < call : req.use_type != (int)ItemType.RetryTicket || !PayRevival(account, 6))
 				return Refuse();
 
+			account.Bone -= call;
 			Res_DespairUseConsumable res = new Res_DespairUseConsumable();
 			res.return_type = req.use_type;
-			res.remain_count = 0;
+			res.remain_count = req.use_type == (int)ItemType.BONEITEM ? account.Bone : 0;
 			res.remain_gem = account.Gem;
 			return res;
+		}
+
+		// The item whose price in bone calls a friend from its tombstone.
+		const int FriendCall = 96001;
+
+		// The friends who may be called from the level's tombstones: copies of the character's friends, "F1", "F2".
+		List<SpawnComradeData> Companions(Account account)
+		{
+			return account.Friends.Select(f => CharacterBySn(f.CharacterSn)).Where(o => o != null).Take(2)
+				.Select((o, i) => new SpawnComradeData { uid = "F" + (i + 1), spawner_type = SpawnerType.Companion, comrade_data = Copy(o) }).ToList();
 		}
 
 		ResponseBase FailDespair(Session session, Req_FailDespair req)

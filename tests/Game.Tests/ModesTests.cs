@@ -164,6 +164,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFriendCalledFromItsTombstoneForBoneJoinsTheDespairFight()
+		{
+			GameServer.Account raider = Raider();
+			raider.Friends.Add(new GameServer.Friend { CharacterSn = server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn });
+			Do("call CampMgr.ViewDespair");
+			person.Wait(2f);
+			Do("click Start");
+			person.Wait(3f);
+			Do("stick Move 0 -1");	// back to the tombstone
+			Do("stick Move 0 0");
+			Assert.Contains("bone #2: [sprite \"Icon_Bone\"]3", Commands.VisibleTexts());
+			Do("click picker");
+			Assert.Contains("label: Hero joins the fight.", Commands.VisibleTexts());
+			Assert.Equal(97, raider.Bone);
+		}
+
+		[Fact]
 		public void AWorldBossGradeRisesWithItsClearsAndGoesDownFreeOnceADayThenForGem()
 		{
 			Account.WorldBossClears[600001] = 2;	// a clear short of the next grade
