@@ -54,7 +54,7 @@ namespace Ire.Host
 			var mothers = new List<Mother>();
 			foreach (KeyValuePair<string, Type> monster in Modes.Monsters(GameMgr.response))
 			{
-				if (monster.Value == typeof(DespairCompanionSpawner))
+				if (monster.Value == typeof(DespairCompanionSpawner) || monster.Value == typeof(QuestCompanionSpawner))
 					Modes.Tomb(++tombs, monster.Key, monster.Value);
 				else
 					mothers.Add(Group(++group, monster.Key, monster.Value));

@@ -222,8 +222,9 @@ namespace Ire.Host
 		{
 			var monsters = new List<SpawnMonsterData>();
 			var bosses = new List<SpawnBossData>();
-			if (answer is Res_CreateQuest)
-				monsters = ((Res_CreateQuest)answer).monster_data;
+			if (answer is Res_CreateQuest)	// its monsters, and the friends to call from their tombstones
+				return ((Res_CreateQuest)answer).monster_data.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
+					.Concat((((Res_CreateQuest)answer).comrade_data ?? new List<SpawnComradeData>()).Select(c => new KeyValuePair<string, Type>(c.uid, typeof(QuestCompanionSpawner)))).ToList();
 			else if (answer is Res_CreateDungeon)
 			{
 				var dungeon = (Res_CreateDungeon)answer;
@@ -236,7 +237,7 @@ namespace Ire.Host
 			else if (answer is Res_CreateWorldboss)
 				bosses = ((Res_CreateWorldboss)answer).boss_data;
 			else if (answer is Res_CreateDespair)	// its monsters, and the friends to call from their tombstones
-				return Monsters(new Res_CreateQuest { monster_data = ((Res_CreateDespair)answer).monster_data })
+				return ((Res_CreateDespair)answer).monster_data.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
 					.Concat(((Res_CreateDespair)answer).comrade_data.Select(c => new KeyValuePair<string, Type>(c.uid, typeof(DespairCompanionSpawner)))).ToList();
 			else if (answer is Res_GuildRaidBossCreate)
 				bosses = ((Res_GuildRaidBossCreate)answer).boss_data;
@@ -256,15 +257,15 @@ namespace Ire.Host
 				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
 		}
 
-		// How far apart the tombstones stand, one after another behind the player.
-		const float TombBehind = 3.5f;
+		// How far apart the tombstones stand, one after another to the right of the player (the treasure boxes stand behind).
+		const float TombAside = 3.5f;
 
 		/// <summary>A friend's tombstone: a picker the player stands by (the HUD shows the call's bone price) and whose tap
 		/// calls the friend, whose copy then fights beside the player; the stone breaks.</summary>
 		public static void Tomb(int number, string uid, Type spawnerType)
 		{
 			var go = new GameObject("Tomb" + number);
-			go.transform.position = new Vector3(0f, 0f, -TombBehind * number);
+			go.transform.position = new Vector3(TombAside * number, 0f, 0f);
 			go.AddComponent<SphereCollider>().radius = 1.5f;
 			Picker picker = go.AddComponent<Picker>();
 			var spawner = (Spawner)Prefabs.Child(go, "Spawner", spawnerType);

@@ -10,7 +10,8 @@ namespace GameServer
 	{
 		// A quest is open when it has no previous quest or the account cleared that one. Its level (engine data) holds one
 		// monster spawner per monster of the quest's row, "M1", "M2", ...; the n-th monster carries the n-th drop item (0:
-		// none), and the drop items past the monsters' lie in treasure boxes, "B1", ..., one each.
+		// none), and the drop items past the monsters' lie in treasure boxes, "B1", ..., one each; an altar quest's level holds
+		// the friends' tombstones.
 		ResponseBase CreateQuest(Session session, Req_CreateQuest req)
 		{
 			Account account = Character(session);
@@ -31,7 +32,7 @@ namespace GameServer
 			res.character_buff = account.Buffs;
 			res.item_data = new List<SpawnItemBoxData>();
 			res.object_data = new List<SpawnObjectData>();
-			res.comrade_data = new List<SpawnComradeData>();
+			res.comrade_data = (string)quest["QuestType"] == "eQuest_Altar" ? Companions(account) : new List<SpawnComradeData>();
 			res.monster_data = Monsters(account, quest);
 			List<int> drops = GameData.Ints(quest, "DropItems");
 			for (int i = res.monster_data.Count; i < drops.Count; i++)
@@ -98,8 +99,16 @@ namespace GameServer
 		ResponseBase UseConsumable(Session session, Req_UseConsumable req)
 		{
 			Account account = Character(session);
-			if (account == null || account.PlayingQuest == 0 || req.use_type != (int)ItemType.REVIVAL)
+			if (account == null || account.PlayingQuest == 0 || (req.use_type != (int)ItemType.REVIVAL && req.use_type != (int)ItemType.Summon))
 				return Refuse();
+			if (req.use_type == (int)ItemType.Summon)	// a friend called from its tombstone, for the call item's bone
+			{
+				int call = GameData.Int(data.Item(FriendCall), "BuyPrice");
+				if (account.Bone < call)
+					return Refuse();
+				account.Bone -= call;
+				return new Res_UseConsumable { return_type = req.use_type, remain_count = account.Bone, remain_gold = account.Gold, remain_gem = account.Gem };
+			}
 
 			switch ((TradeType)req.trade_type)
 			{

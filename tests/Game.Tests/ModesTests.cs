@@ -172,9 +172,24 @@ namespace Game.Tests
 			person.Wait(2f);
 			Do("click Start");
 			person.Wait(3f);
-			Do("stick Move 0 -1");	// back to the tombstone
+			Do("stick Move 1 0");	// to the tombstone
 			Do("stick Move 0 0");
 			Assert.Contains("bone #2: [sprite \"Icon_Bone\"]3", Commands.VisibleTexts());
+			Do("click picker");
+			Assert.Contains("label: Hero joins the fight.", Commands.VisibleTexts());
+			Assert.Equal(97, raider.Bone);
+		}
+
+		[Fact]
+		public void AFriendCalledFromItsTombstoneForBoneJoinsTheAltarQuest()
+		{
+			GameServer.Account raider = Raider();
+			raider.Friends.Add(new GameServer.Friend { CharacterSn = server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn });
+			Do("call CampMgr.ViewAltar");
+			Do("click Start");
+			person.Wait(3f);
+			Do("stick Move 1 0");
+			Do("stick Move 0 0");
 			Do("click picker");
 			Assert.Contains("label: Hero joins the fight.", Commands.VisibleTexts());
 			Assert.Equal(97, raider.Bone);
