@@ -367,12 +367,7 @@ namespace GameServer
 		ResponseBase WorldbossLevelDown(Session session, Req_WorldbossLevelDown req)
 		{
 			Account account = Character(session);
-			int lowest;
-			if (account == null || !data.WorldBosses().TryGetValue(req.boss_index, out lowest))
-				return Refuse();
-			int grade;
-			if (!account.WorldBossGrades.TryGetValue(req.boss_index, out grade))
-				grade = lowest;
+			int lowest, grade = WorldBossGrade(account, req.boss_index, out lowest);
 			JsonNode row = data.WorldBoss(req.boss_index, grade);
 			JsonNode quest = data.Quest(req.boss_index, grade);
 			if (grade <= lowest || row == null || quest == null)

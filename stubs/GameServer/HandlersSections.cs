@@ -130,19 +130,26 @@ namespace GameServer
 		ResponseBase GetWorldboss(Session session, Req_GetWorldboss req)
 		{
 			Account account = Character(session);
-			int lowest;
-			if (account == null || !data.WorldBosses().TryGetValue(req.boss_index, out lowest))
+			int lowest, grade = WorldBossGrade(account, req.boss_index, out lowest);
+			if (grade == 0)
 				return Refuse();
 
-			int grade;
-			if (!account.WorldBossGrades.TryGetValue(req.boss_index, out grade))
-				grade = lowest;
 			Res_GetWorldboss res = new Res_GetWorldboss();
 			res.boss_grade = (byte)grade;
 			res.boss_top_grade = (byte)Math.Max(grade, Lookup(account.WorldBossTopGrades, req.boss_index));
 			res.clear_count = Lookup(account.WorldBossClears, req.boss_index);
 			res.remain_free_level_down_sec = FreeLevelDownSec(account, req.boss_index);
 			return res;
+		}
+
+		// The grade the character fights the boss at (its lowest until clears raise it), and that lowest; 0 for no character
+		// or no such boss.
+		int WorldBossGrade(Account account, int boss, out int lowest)
+		{
+			int grade;
+			if (account == null || !data.WorldBosses().TryGetValue(boss, out lowest))
+				return lowest = 0;
+			return account.WorldBossGrades.TryGetValue(boss, out grade) ? grade : lowest;
 		}
 
 		// Seconds from now to the start of next Monday.
