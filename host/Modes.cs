@@ -217,14 +217,20 @@ namespace Ire.Host
 			return answer != null && kinds.TryGetValue(answer.GetType(), out kind) ? kind : kinds[typeof(Res_CreateQuest)];
 		}
 
-		/// <summary>The monsters and bosses of the create answer in the stage being played: UID and spawner.</summary>
+		/// <summary>The monsters, bosses and friends' tombstones of the create answer in the stage being played: UID and spawner.</summary>
 		public static List<KeyValuePair<string, Type>> Monsters(object answer)
 		{
 			var monsters = new List<SpawnMonsterData>();
 			var bosses = new List<SpawnBossData>();
-			if (answer is Res_CreateQuest)	// its monsters, and the friends to call from their tombstones
-				return ((Res_CreateQuest)answer).monster_data.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
-					.Concat((((Res_CreateQuest)answer).comrade_data ?? new List<SpawnComradeData>()).Select(c => new KeyValuePair<string, Type>(c.uid, typeof(QuestCompanionSpawner)))).ToList();
+			// the friends to call from their tombstones, and the spawner that calls them
+			var friends = new List<SpawnComradeData>();
+			Type friend = null;
+			if (answer is Res_CreateQuest)
+			{
+				monsters = ((Res_CreateQuest)answer).monster_data;
+				friends = ((Res_CreateQuest)answer).comrade_data ?? friends;
+				friend = typeof(QuestCompanionSpawner);
+			}
 			else if (answer is Res_CreateDungeon)
 			{
 				var dungeon = (Res_CreateDungeon)answer;
@@ -236,9 +242,12 @@ namespace Ire.Host
 				bosses = ((Res_CreateCrack)answer).boss_data;
 			else if (answer is Res_CreateWorldboss)
 				bosses = ((Res_CreateWorldboss)answer).boss_data;
-			else if (answer is Res_CreateDespair)	// its monsters, and the friends to call from their tombstones
-				return ((Res_CreateDespair)answer).monster_data.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
-					.Concat(((Res_CreateDespair)answer).comrade_data.Select(c => new KeyValuePair<string, Type>(c.uid, typeof(DespairCompanionSpawner)))).ToList();
+			else if (answer is Res_CreateDespair)
+			{
+				monsters = ((Res_CreateDespair)answer).monster_data;
+				friends = ((Res_CreateDespair)answer).comrade_data;
+				friend = typeof(DespairCompanionSpawner);
+			}
 			else if (answer is Res_GuildRaidBossCreate)
 				bosses = ((Res_GuildRaidBossCreate)answer).boss_data;
 			else if (answer is Res_CreateBloodmemory)
@@ -254,7 +263,8 @@ namespace Ire.Host
 			else if (answer is Res_CreateSalvation)	// the corrupt: a copy of the player hunted
 				return new List<KeyValuePair<string, Type>> { new KeyValuePair<string, Type>(((Res_CreateSalvation)answer).corrupt_data.uid, typeof(CorruptSpawner)) };
 			return monsters.Select(m => new KeyValuePair<string, Type>(m.uid, typeof(MonsterSpawner)))
-				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner)))).ToList();
+				.Concat(bosses.Select(b => new KeyValuePair<string, Type>(b.uid, typeof(BossSpawner))))
+				.Concat(friends.Select(c => new KeyValuePair<string, Type>(c.uid, friend))).ToList();
 		}
 
 		// How far apart the tombstones stand, one after another to the right of the player (the treasure boxes stand behind).

@@ -85,23 +85,13 @@ namespace GameServer
 		// The monster row of that index (defaultdata's SystemData_Monster), or null.
 		public JsonNode Monster(int index)
 		{
-			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Monster"))
-			{
-				if ((int?)row["Index"] == index)
-					return row;
-			}
-			return null;
+			return Find("defaultdata.telrenix", "SystemData_Monster", "Index", index);
 		}
 
 		// The item row of that index (defaultdata's SystemData_Item), or null.
 		public JsonNode Item(int index)
 		{
-			foreach (JsonNode row in Rows("defaultdata.telrenix", "SystemData_Item"))
-			{
-				if ((int?)row["Index"] == index)
-					return row;
-			}
-			return null;
+			return Find("defaultdata.telrenix", "SystemData_Item", "Index", index);
 		}
 
 		// An int field of an item row (0 when absent), and its category and type.

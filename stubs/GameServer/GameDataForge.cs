@@ -60,6 +60,7 @@ namespace GameServer
 			return level;
 		}
 
+		// The first row of a bundle's table whose field holds that value, or null.
 		JsonNode Find(string bundle, string asset, string field, int value)
 		{
 			foreach (JsonNode row in Rows(bundle, asset))

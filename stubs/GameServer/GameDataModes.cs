@@ -8,13 +8,13 @@ namespace GameServer
 		// The dungeon row of that index (dungeon.telrenix's SystemData_Dungeon), or null.
 		public JsonNode Dungeon(int index)
 		{
-			return BundleRow("dungeon.telrenix", "SystemData_Dungeon", index);
+			return Find("dungeon.telrenix", "SystemData_Dungeon", "Index", index);
 		}
 
 		// The time crack row of that index (crack.10birds's SystemData_Crack), or null.
 		public JsonNode Crack(int index)
 		{
-			return BundleRow("crack.10birds", "SystemData_Crack", index);
+			return Find("crack.10birds", "SystemData_Crack", "Index", index);
 		}
 
 		// The world boss row of that index and grade (worldboss.10birds's SystemData_WorldBoss, which the boss's level loads), or null.
@@ -57,17 +57,6 @@ namespace GameServer
 			foreach (JsonNode row in Rows("despair.telrenix", "SystemData_Despair"))
 			{
 				if ((int?)row["QuestIndex"] == quest && (int?)row["QuestLevel"] == level)
-					return row;
-			}
-			return null;
-		}
-
-		// The row of that Index of a bundle's table, or null.
-		JsonNode BundleRow(string bundle, string asset, int index)
-		{
-			foreach (JsonNode row in Rows(bundle, asset))
-			{
-				if ((int?)row["Index"] == index)
 					return row;
 			}
 			return null;

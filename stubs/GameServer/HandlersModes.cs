@@ -453,13 +453,10 @@ namespace GameServer
 		ResponseBase DespairUseConsumable(Session session, Req_DespairUseConsumable req)
 		{
 			Account account = Character(session);
-			if (Playing(account) == null || data.Despair(account.PlayingQuest, account.PlayingQuestLevel) == null)
-				return Refuse();
-			int call = req.use_type == (int)ItemType.BONEITEM ? GameData.Int(data.Item(FriendCall), "BuyPrice") : 0;
-			if (req.use_type == (int)ItemType.BONEITEM ? account.Bone < call : req.use_type != (int)ItemType.RetryTicket || !PayRevival(account, 6))
+			if (Playing(account) == null || data.Despair(account.PlayingQuest, account.PlayingQuestLevel) == null
+				|| !(req.use_type == (int)ItemType.BONEITEM ? PayFriendCall(account) : req.use_type == (int)ItemType.RetryTicket && PayRevival(account, 6)))
 				return Refuse();
 
-			account.Bone -= call;
 			Res_DespairUseConsumable res = new Res_DespairUseConsumable();
 			res.return_type = req.use_type;
 			res.remain_count = req.use_type == (int)ItemType.BONEITEM ? account.Bone : 0;
@@ -469,6 +466,16 @@ namespace GameServer
 
 		// The item whose price in bone calls a friend from its tombstone.
 		const int FriendCall = 96001;
+
+		// Pays a friend's call from its tombstone; false when short of bone.
+		bool PayFriendCall(Account account)
+		{
+			int call = GameData.Int(data.Item(FriendCall), "BuyPrice");
+			if (account.Bone < call)
+				return false;
+			account.Bone -= call;
+			return true;
+		}
 
 		// The friends who may be called from the level's tombstones: copies of the character's friends, "F1", "F2".
 		List<SpawnComradeData> Companions(Account account)

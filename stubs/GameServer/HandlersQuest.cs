@@ -102,13 +102,9 @@ namespace GameServer
 			if (account == null || account.PlayingQuest == 0 || (req.use_type != (int)ItemType.REVIVAL && req.use_type != (int)ItemType.Summon))
 				return Refuse();
 			if (req.use_type == (int)ItemType.Summon)	// a friend called from its tombstone, for the call item's bone
-			{
-				int call = GameData.Int(data.Item(FriendCall), "BuyPrice");
-				if (account.Bone < call)
-					return Refuse();
-				account.Bone -= call;
-				return new Res_UseConsumable { return_type = req.use_type, remain_count = account.Bone, remain_gold = account.Gold, remain_gem = account.Gem };
-			}
+				return PayFriendCall(account)
+					? new Res_UseConsumable { return_type = req.use_type, remain_count = account.Bone, remain_gold = account.Gold, remain_gem = account.Gem }
+					: Refuse();
 
 			switch ((TradeType)req.trade_type)
 			{
