@@ -163,11 +163,18 @@ namespace Game.Tests
 			Assert.Contains("labelTicket: [sprite \"Icon_DespairTryCount\"] 3 / 3", Commands.VisibleTexts());
 		}
 
-		[Fact]
-		public void AFriendCalledFromItsTombstoneForBoneJoinsTheDespairFight()
+		// Raider (see Raider), with Hero for a friend: a tombstone of Hero's copy stands in Raider's levels.
+		GameServer.Account RaiderFriendOfHero()
 		{
 			GameServer.Account raider = Raider();
 			raider.Friends.Add(new GameServer.Friend { CharacterSn = server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn });
+			return raider;
+		}
+
+		[Fact]
+		public void AFriendCalledFromItsTombstoneForBoneJoinsTheDespairFight()
+		{
+			GameServer.Account raider = RaiderFriendOfHero();
 			Do("call CampMgr.ViewDespair");
 			person.Wait(2f);
 			Do("click Start");
@@ -183,8 +190,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFriendCalledFromItsTombstoneForBoneJoinsTheAltarQuest()
 		{
-			GameServer.Account raider = Raider();
-			raider.Friends.Add(new GameServer.Friend { CharacterSn = server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn });
+			GameServer.Account raider = RaiderFriendOfHero();
 			Do("call CampMgr.ViewAltar");
 			Do("click Start");
 			person.Wait(3f);
