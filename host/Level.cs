@@ -118,8 +118,8 @@ namespace Ire.Host
 			return mother;
 		}
 
-		// The HUD: its panels, and the virtual pad a person plays with (attacks, evade, guard, potion), each control's
-		// script bound to the pad's binding.
+		// The HUD: its panels, and the virtual pad a person plays with (attacks, evade, guard, potion, lock-on, skill with
+		// its cooldown), each control's script bound to the pad's binding.
 		static void Hud()
 		{
 			var root = new GameObject("HUD");
@@ -134,6 +134,15 @@ namespace Ire.Host
 			Pad<VirtualAttack>(hud.mobile, "Evade", binding).command = Command.Evade;
 			Pad<VirtualGuard>(hud.mobile, "Guard", binding).command = Command.Guard;
 			Child<dfLabel>(Pad<VirtualItem>(hud.mobile, "Portion", binding).gameObject, "count");
+			Pad<VirtualTargeting>(hud.mobile, "Targeting", binding);
+			var skill = Pad<VirtualSkill>(hud.mobile, "Skill1", binding).gameObject.AddComponent<Cooltime>();
+			skill.command = Command.Skill1;
+			skill.cover = Child<dfSprite>(skill.gameObject, "cooltime");
+
+			// the toasts the game scene's code shows, one under another
+			hud.toasts = Panel(root, "toasts");
+			hud.toast = hud.toasts.gameObject.AddComponent<ToastController>();
+			hud.toast.panel = hud.toasts;
 
 			// the damage number's slide
 			hud.damage = Child<dfLabel>(hud.hud, "damage");
@@ -203,6 +212,8 @@ namespace Ire.Host
 				ReviveParts(template.GetComponent<RevivePopup>());
 			else if (path == "UI/HUD/RewardItem")
 				RewardItem(template);
+			else if (path == "UI/HUD/ToastText")
+				Child<dfLabel>(template, "toast");
 			else if (path == "UI/HUD/ComboList")
 				template.AddComponent<dfLabel>();
 			else if (path == "Entity/DropItem")

@@ -265,7 +265,7 @@ namespace Ire.Host
 				string line;
 				if (!string.IsNullOrEmpty(text))
 					line = ": " + text;
-				else if (tap || control is dfTextbox || control is dfCheckbox || control is dfTabstrip || control is dfSlider)
+				else if (tap || control is dfTextbox || control is dfCheckbox || control is dfTabstrip || control is dfSlider || Partly(control))
 					line = " (" + control.GetType().Name + State(control) + ")";
 				else
 					continue;
@@ -300,10 +300,17 @@ namespace Ire.Host
 			return true;
 		}
 
-		// What a slider or a checkbox is set to.
+		// A sprite partly filled, as a cooldown's cover is.
+		static bool Partly(dfControl control)
+		{
+			return control is dfSprite sprite && sprite.FillAmount < 1f;
+		}
+
+		// What a slider or a checkbox is set to, and how full a partly filled sprite is.
 		static string State(dfControl control)
 		{
 			if (control is dfSlider slider) return " " + slider.Value.ToString(CultureInfo.InvariantCulture);
+			if (Partly(control)) return " " + ((dfSprite)control).FillAmount.ToString("0.00", CultureInfo.InvariantCulture);
 			if (control is dfCheckbox box) return box.IsChecked ? " on" : " off";
 			return "";
 		}

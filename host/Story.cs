@@ -70,12 +70,6 @@ namespace Ire.Host
 			hud.conversation.panel.IsVisible = false;
 			hud.conversation.speech = Prefabs.Child<dfLabel>(hud.conversation.panel.gameObject, "speech");
 
-			// the pad's lock-on and skill buttons, which the prologue teaches
-			var binding = hud.mobile.GetComponent<VirtualPadBinding>();
-			Prefabs.Child<dfButton>(hud.mobile, "Targeting").gameObject.AddComponent<VirtualTargeting>().binding = binding;
-			var skill = Prefabs.Child<dfButton>(hud.mobile, "Skill1");
-			Prefabs.Child<dfSprite>(skill.gameObject, "Joystick");
-			skill.gameObject.AddComponent<VirtualSkill>().binding = binding;
 			return gm;
 		}
 

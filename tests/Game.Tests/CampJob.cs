@@ -16,7 +16,12 @@ namespace Game.Tests
 		protected readonly Commands person;
 		protected readonly string url;
 
-		protected CampJob()
+		protected CampJob() : this("1")
+		{
+		}
+
+		// The character made with the create screen's weapon tab (1 the SMG, 2 the pistols, ...).
+		protected CampJob(string weapon)
 		{
 			Directory.CreateDirectory(folder);
 			server.StateFile = Path.Combine(folder, "server.json");
@@ -25,7 +30,7 @@ namespace Game.Tests
 			Scenes.Start(url, folder);
 			person.Wait(3f);
 			person.Call("CreateCharacterGUI.SetName", "Hero");
-			person.Call("CreateCharacterGUI.SelectWeapon", "1");
+			person.Call("CreateCharacterGUI.SelectWeapon", weapon);
 			person.Call("CreateCharacterGUI.Create");
 			person.Wait(5f);
 			Assert.Equal("Camp", SceneManager.GetActiveScene().name);

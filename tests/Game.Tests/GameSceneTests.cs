@@ -104,19 +104,64 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSkillButtonStartsItsCooldown()
+		{
+			StartQuest();
+			Assert.Contains("Targeting (dfButton) [tap]", Commands.VisibleTexts());
+			Do("click Skill1");
+
+			Assert.Contains(Commands.VisibleTexts(), line => line.StartsWith("cooltime (dfSprite 0.9"));
+			Assert.False(PlayerHUD.Instance.CheckCooltime(Command.Skill1));
+		}
+
+		[Fact]
 		public void TheGoblinsKillThePlayerWhoRevivesWithAPotion()
 		{
+			// too little gem for the revive's gem price
+			Account.Gem = 5;
+			Scenes.Start(url, folder);
+			person.Wait(3f);
+			person.Call("UpdateGUI.TabToContinue");
+			person.Wait(3f);
 			StartQuest();
 			for (int i = 0; i < 90 && !screen.ToString().Contains("popup REVIVE"); i++)
 				person.Wait(1f);
 			person.Wait(1f);
 			Assert.Contains("gold_price: [sprite \"Icon_Gold\"]Free", Commands.VisibleTexts());
+			Do("click gem_button");
+			Assert.Contains("toast: You do not have enough gems.", Commands.VisibleTexts());
 
 			Do("click gold_button");
 			person.Wait(2f);
 			Assert.Equal(0, Account.PlayingRevivePotions);
 			Assert.Equal(1, Account.PlayingRevivals);
 			Assert.Contains("Attack1 (dfButton) [tap]", Commands.VisibleTexts());
+		}
+	}
+
+	// A quest won with a ranged weapon: the pistols' shots, projectiles that fly at what they face.
+	[Collection("Engine")]
+	public class PistolsTests : CampJob
+	{
+		public PistolsTests() : base("2")
+		{
+		}
+
+		[Fact]
+		public void ShootingTheGoblinsWinsTheQuest()
+		{
+			Do("call CampMgr.ViewAltar");
+			Do("click Start");
+			person.Wait(4f);
+			for (int i = 0; i < 40 && Commands.VisibleTexts().Contains("Attack1 (dfButton) [tap]"); i++)
+			{
+				Do("click Attack1");
+				person.Wait(0.5f);
+			}
+			person.Wait(10f);
+
+			Assert.Contains("popup QUESTSUCCESS", screen.ToString());
+			Assert.True(server.Handlers.Accounts.Single().ClearedQuest(21001, 1));
 		}
 	}
 }
