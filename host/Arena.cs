@@ -38,6 +38,12 @@ namespace Ire.Host
 		static readonly string[] FriendshipLevels = { "250000", "250001" };
 		static readonly string[] DeathmatchLevels = { "250003", "250004" };
 
+		/// <summary>Whether the scene is a match level, which holds the arena's objects alone (not a quest's level).</summary>
+		public static bool MatchLevel(string scene)
+		{
+			return FriendshipLevels.Contains(scene) || DeathmatchLevels.Contains(scene);
+		}
+
 		public static void Build(string scene)
 		{
 			if (scene == "Init")

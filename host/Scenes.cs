@@ -87,7 +87,8 @@ namespace Ire.Host
 				Root<CollectBooksMgr>("CollectBooksMgr");
 				return;
 			default:
-				Level.Build(scene);
+				if (!Arena.MatchLevel(scene))
+					Level.Build(scene);
 				break;
 			}
 			Root<dfPanel>("PopupPanel");

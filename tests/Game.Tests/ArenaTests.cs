@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Ire;
@@ -13,8 +14,13 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class ArenaTests : CampJob
 	{
+		// Standard error once a match starts: nothing the game's scripts raise or log lands there.
+		readonly TextWriter stderr = Console.Error;
+		readonly StringWriter errors = new StringWriter();
+
 		public override void Dispose()
 		{
+			Console.SetError(stderr);
 			Environment.SetEnvironmentVariable("IRE_ARENA_SERVERS", null);
 			base.Dispose();
 		}
@@ -135,21 +141,30 @@ namespace Game.Tests
 			Assert.Contains(Commands.VisibleTexts(), t => t.EndsWith(": Hero: hello ****"));
 		}
 	
-		[Fact]
-		public void AMatchAloneWaitsForTheOtherPlayerAndLeavesAfterItsMinute()
+		// A quick match's room, then its countdown's end (it needs even teams: a second player, which never arrives here):
+		// the match level loads with the mode's match manager.
+		T Match<T>(string mode) where T : NetMatchMgr
 		{
 			Lobby();
-			Do("click btFriendship");
-			// the countdown's end (it needs even teams: a second player, which never arrives here)
+			Do("click " + mode);
+			Console.SetError(errors);
 			var room = UnityEngine.Object.FindObjectOfType<HUDState_ArenaRoom>();
 			typeof(HUDState_ArenaRoom).GetMethod("OnNextScene", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(room, new object[] { null });
 			Do("wait 3");
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		[Fact]
+		public void AMatchAloneWaitsForTheOtherPlayerAndLeavesAfterItsMinute()
+		{
+			Match<FriendShipMatchMgr>("btFriendship");
 			Assert.Equal("250000", SceneManager.GetActiveScene().name);
 			Assert.Contains("== popup PVPWAIT: Waiting for the other players... 60", screen.ToString());
 
 			Do("wait 60");
 			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
 			Assert.True(PhotonNetwork.inRoom);
+			Assert.Equal(string.Empty, errors.ToString());
 		}
 	
 		[Fact]
