@@ -58,21 +58,30 @@ namespace Ire.Host
 				Section(camp.arena);
 			}
 			else if (FriendshipLevels.Contains(scene))
-				Match<FriendShipMatchMgr, PvPHUD>(1);
+				Match<FriendShipMatchMgr, PvPHUD>(1, Points);
 			else if (DeathmatchLevels.Contains(scene))
-				Match<DeathMatchMgr, DeathmatchHUD>(3);
+				Match<DeathMatchMgr, DeathmatchHUD>(3, States);
 		}
 
-		// A match level: the camera, the mode's HUD with its chat, the teams' spawners and the mode's match manager (whose own
-		// placeholder is the local player's spawner). The player's figure (Player/<type>/Player) is not built here, so no
-		// local player spawns and the camera is a plain one: its CameraMan would follow that player.
-		static void Match<TMgr, THud>(int seats) where TMgr : NetMatchMgr where THud : PlayerHUD
+		// A match level: the camera (a plain one), the floor, the mode's HUD with its chat, the round's title, the damage number
+		// and the achievement panels, the mode's own HUD parts, the teams' spawners and the mode's match manager (whose own
+		// placeholder is the local player's spawner).
+		static void Match<TMgr, THud>(int seats, Action<THud> parts) where TMgr : NetMatchMgr where THud : PlayerHUD
 		{
 			var camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
+			Level.Ground();
 			new GameObject("ChatUI").AddComponent<ChatUI>();	// the chat the HUD holds
-			new GameObject("PlayerHUD").AddComponent<THud>();
+			THud hud = new GameObject("PlayerHUD").AddComponent<THud>();
+			Prefabs.Child<dfLabel>(hud.titlePanel.gameObject, "Title");	// the round's title
+			// the damage number's slide, and the achievement panels' texts
+			hud.damage = Prefabs.Child<dfLabel>(hud.hud, "damage");
+			hud.tween = hud.damage.gameObject.AddComponent<dfTweenGroup>();
+			hud.tween.Tweens.Add(hud.damage.gameObject.AddComponent<dfTweenVector3>());
+			foreach (dfPanel panel in new[] { hud.achievementPanel, hud.dailyAchievementPanel, hud.subAchievementPanel })
+				Prefabs.Child<dfLabel>(panel.gameObject, "Label");
+			parts(hud);
 			var blue = new NetPlayerSpawner[seats];
 			var red = new NetPlayerSpawner[seats];
 			for (int i = 0; i < seats; i++)
@@ -83,6 +92,61 @@ namespace Ire.Host
 			var manager = new GameObject("GameMgr").AddComponent<TMgr>();
 			manager.blueTeamSpawners = blue;
 			manager.redTeamSpawners = red;
+		}
+
+		// The friendship HUD's round points: two a side.
+		static void Points(PvPHUD hud)
+		{
+			hud.myPoint = new[] { Prefabs.Child<dfSprite>(hud.hud, "myPoint1"), Prefabs.Child<dfSprite>(hud.hud, "myPoint2") };
+			hud.enemyPoint = new[] { Prefabs.Child<dfSprite>(hud.hud, "enemyPoint1"), Prefabs.Child<dfSprite>(hud.hud, "enemyPoint2") };
+		}
+
+		// The deathmatch HUD's player states, three blue then three red: each the player's helmet icon and the dead mark.
+		static void States(DeathmatchHUD hud)
+		{
+			hud.timer.gameObject.AddComponent<dfTweenVector3>();	// the last seconds' pulse
+			hud.states = new dfSprite[6];
+			for (int i = 0; i < hud.states.Length; i++)
+			{
+				hud.states[i] = Prefabs.Child<dfSprite>(hud.hud, "state" + (i + 1));
+				Prefabs.Child<dfSprite>(hud.states[i], "icon");
+				Prefabs.Child<dfSprite>(hud.states[i], "dead");
+			}
+		}
+
+		/// <summary>
+		/// The match's popups: the friendship round's end, whose title tween's end starts its count to the next round, and the
+		/// deathmatch end with its parts.
+		/// </summary>
+		public static void Prefab(string path, GameObject template)
+		{
+			PvPRoundEnd roundEnd = template.GetComponent<PvPRoundEnd>();
+			if (path == "UI/PVPROUNDENDPopup")
+				Prefabs.Bind(roundEnd.clearTween, "TweenCompleted", roundEnd, "StartTime");
+			else if (path == "UI/DEATHMATCHENDPopup")
+				EndParts(template.GetComponent<DeathmatchEnd>());
+		}
+
+		// The deathmatch end popup: its tweens' ends that go on to the score and the best players; the best players' (most
+		// points, most assists, fewest deaths) names and numbers, and the list of all players: its title row, then three rows of
+		// the player's team and three of the other one.
+		static void EndParts(DeathmatchEnd popup)
+		{
+			Prefabs.Bind(popup.clearTween, "TweenCompleted", popup, "EndClearTween");
+			Prefabs.Bind(popup.scoreTween, "TweenCompleted", popup, "EndScoreTween");
+			foreach (dfPanel best in new[] { popup.mvp, popup.bp1, popup.bp2 })
+			{
+				Prefabs.Child<dfLabel>(best, "Name");
+				Prefabs.Child<dfLabel>(best, "Point");
+			}
+			var list = Prefabs.Child<dfPanel>(popup.allPlay, "list");
+			Prefabs.Child<dfPanel>(list, "title");
+			for (int i = 1; i <= 6; i++)
+			{
+				var row = Prefabs.Child<dfPanel>(list, "row" + i);
+				foreach (string column in new[] { "Nickname", "Kill", "Death", "Assist", "Point" })
+					Prefabs.Child<dfLabel>(row, column);
+			}
 		}
 
 		// The list panel's script, and its row prefab: name, ping and the button that goes to the arena.

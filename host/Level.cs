@@ -75,7 +75,7 @@ namespace Ire.Host
 		}
 
 		// The level's floor, on the "ground" layer the game's ground contact looks for.
-		static void Ground()
+		internal static void Ground()
 		{
 			var ground = new GameObject("Ground");
 			ground.layer = LayerMask.NameToLayer("ground");
@@ -219,6 +219,7 @@ namespace Ire.Host
 			template.layer = LayerMask.NameToLayer("player");
 			GameObject model = Body(template, PlayerAnimation(weaponType));
 			template.AddComponent<Stamina>();
+			template.AddComponent<PhotonView>();	// a match gives it the player's view id (RPC_SpawnLocalPlayer)
 			Animate(model, template.AddComponent<PlayerController>(), "Player", weaponType);
 			Reach(model, "Weapon_R", 1.2f);
 		}

@@ -26,6 +26,7 @@ namespace Ire.Host
 			Level.Prefab(path, template);
 			Modes.Prefab(path, template);
 			Story.Prefab(path, template);
+			Arena.Prefab(path, template);
 		}
 
 		// The folders of the game's pictures (textures); everything else a path names is a prefab.

@@ -154,6 +154,13 @@ namespace Game.Tests
 			return UnityEngine.Object.FindObjectOfType<T>();
 		}
 
+		// What the master sends the player once all have loaded and spawned: its seat (blue 1), then the start.
+		static void Start(NetMatchMgr match)
+		{
+			match.RPC_SpawnLocalPlayer(0, TeamType.Blue);
+			match.RPC_StartQuest(PhotonNetwork.time);
+		}
+
 		[Fact]
 		public void AMatchAloneWaitsForTheOtherPlayerAndLeavesAfterItsMinute()
 		{
@@ -164,6 +171,39 @@ namespace Game.Tests
 			Do("wait 60");
 			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
 			Assert.True(PhotonNetwork.inRoom);
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+	
+		[Fact]
+		public void AFriendshipMatchWonInTwoRoundsEndsWithTheArenaCoinsTheServerGave()
+		{
+			var match = Match<FriendShipMatchMgr>("btFriendship");
+			Start(match);
+			Do("wait 10");
+			// each round the opponent falls (its figure, not here, tells the manager of its death; then its client sends the
+			// word of it): the round's result shows, and its count starts the next round
+			match.OnPlayerDie(null, null);
+			match.photonView.RPC("RPC_OnEndPlayerDie", PhotonTargets.All, (PhotonPlayer)null);
+			Do("wait 25");
+			Assert.Contains("== popup PVPROUNDEND: Hero | 1 | 0", screen.ToString());
+			Assert.Equal(2, match.CurRound);
+			match.OnPlayerDie(null, null);
+			match.photonView.RPC("RPC_OnEndPlayerDie", PhotonTargets.All, (PhotonPlayer)null);
+			Do("wait 6");
+			Assert.Contains("== popup PVPEND: Victory | 10 arena coins | Hero | 2 | 0 | Round 1 | Round 2 | Victory | Victory", screen.ToString());
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+
+		[Fact]
+		public void ADeathmatchWonOnPointsEndsWithTheArenaCoinsTheServerGave()
+		{
+			var match = Match<DeathMatchMgr>("btDeathMatch");
+			Start(match);
+			Do("wait 10");
+			// the opponent's client tells of the player's first kill (2 points); the match's five minutes end
+			match.photonView.RPC("RPC_SendMatchEvent", PhotonTargets.AllViaServer, PhotonNetwork.player, MatchEvent.FirstKill);
+			Do("wait 300");
+			Assert.Contains("== popup DEATHMATCHEND: Hero | 0 | 0 | 0 | 2 | Victory | 10 arena coins | 2 | 0", screen.ToString());
 			Assert.Equal(string.Empty, errors.ToString());
 		}
 	
