@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Ire;
@@ -13,8 +14,13 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class ArenaTests : CampJob
 	{
+		// Standard error once a match starts: nothing the game's scripts raise or log lands there.
+		readonly TextWriter stderr = Console.Error;
+		readonly StringWriter errors = new StringWriter();
+
 		public override void Dispose()
 		{
+			Console.SetError(stderr);
 			Environment.SetEnvironmentVariable("IRE_ARENA_SERVERS", null);
 			base.Dispose();
 		}
@@ -135,21 +141,70 @@ namespace Game.Tests
 			Assert.Contains(Commands.VisibleTexts(), t => t.EndsWith(": Hero: hello ****"));
 		}
 	
-		[Fact]
-		public void AMatchAloneWaitsForTheOtherPlayerAndLeavesAfterItsMinute()
+		// A quick match's room, then its countdown's end (it needs even teams: a second player, which never arrives here):
+		// the match level loads with the mode's match manager.
+		T Match<T>(string mode) where T : NetMatchMgr
 		{
 			Lobby();
-			Do("click btFriendship");
-			// the countdown's end (it needs even teams: a second player, which never arrives here)
+			Do("click " + mode);
+			Console.SetError(errors);
 			var room = UnityEngine.Object.FindObjectOfType<HUDState_ArenaRoom>();
 			typeof(HUDState_ArenaRoom).GetMethod("OnNextScene", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(room, new object[] { null });
 			Do("wait 3");
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		// What the master sends the player once all have loaded and spawned: its seat (blue 1), then the start.
+		static void Start(NetMatchMgr match)
+		{
+			match.RPC_SpawnLocalPlayer(0, TeamType.Blue);
+			match.RPC_StartQuest(PhotonNetwork.time);
+		}
+
+		[Fact]
+		public void AMatchAloneWaitsForTheOtherPlayerAndLeavesAfterItsMinute()
+		{
+			Match<FriendShipMatchMgr>("btFriendship");
 			Assert.Equal("250000", SceneManager.GetActiveScene().name);
 			Assert.Contains("== popup PVPWAIT: Waiting for the other players... 60", screen.ToString());
 
 			Do("wait 60");
 			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
 			Assert.True(PhotonNetwork.inRoom);
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+	
+		[Fact]
+		public void AFriendshipMatchWonInTwoRoundsEndsWithTheArenaCoinsTheServerGave()
+		{
+			var match = Match<FriendShipMatchMgr>("btFriendship");
+			Start(match);
+			Do("wait 10");
+			// each round the opponent falls (its figure, not here, tells the manager of its death; then its client sends the
+			// word of it): the round's result shows, and its count starts the next round
+			match.OnPlayerDie(null, null);
+			match.photonView.RPC("RPC_OnEndPlayerDie", PhotonTargets.All, (PhotonPlayer)null);
+			Do("wait 25");
+			Assert.Contains("== popup PVPROUNDEND: Hero | 1 | 0", screen.ToString());
+			Assert.Equal(2, match.CurRound);
+			match.OnPlayerDie(null, null);
+			match.photonView.RPC("RPC_OnEndPlayerDie", PhotonTargets.All, (PhotonPlayer)null);
+			Do("wait 6");
+			Assert.Contains("== popup PVPEND: Victory | 10 arena coins | Hero | 2 | 0 | Round 1 | Round 2 | Victory | Victory", screen.ToString());
+			Assert.Equal(string.Empty, errors.ToString());
+		}
+
+		[Fact]
+		public void ADeathmatchWonOnPointsEndsWithTheArenaCoinsTheServerGave()
+		{
+			var match = Match<DeathMatchMgr>("btDeathMatch");
+			Start(match);
+			Do("wait 10");
+			// the opponent's client tells of the player's first kill (2 points); the match's five minutes end
+			match.photonView.RPC("RPC_SendMatchEvent", PhotonTargets.AllViaServer, PhotonNetwork.player, MatchEvent.FirstKill);
+			Do("wait 300");
+			Assert.Contains("== popup DEATHMATCHEND: Hero | 0 | 0 | 0 | 2 | Victory | 10 arena coins | 2 | 0", screen.ToString());
+			Assert.Equal(string.Empty, errors.ToString());
 		}
 	
 		[Fact]
