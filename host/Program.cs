@@ -11,7 +11,7 @@ namespace Ire.Host
 	/// <summary>
 	/// The start. Options: --server URL (or IRE_SERVER), --data-folder DIR (or IRE_DATA_FOLDER) for the
 	/// player's saved data. Reads commands from standard input, one a line:
-	///   call Component.Method [args...] | click NAME [n] | drag NAME value | type NAME text | look | wait seconds | quit
+	///   call Component.Method [args...] | click NAME [n] | drag NAME value | type NAME text[\n for Enter] | look | wait seconds | quit
 	/// </summary>
 	public static class Program
 	{
@@ -193,8 +193,8 @@ namespace Ire.Host
 			control.OnMouseMove(moved);
 		}
 
-		/// <summary>Types the text into the visible text box of that name, as a person does: a tap, then the text in place of what it held;
-		/// "keyboard" types it on the on-screen keyboard the game opens next.</summary>
+		/// <summary>Types the text into the visible text box of that name, as a person does: a tap, then the text in place of what it held,
+		/// and Enter (the box's submit) when the text ends in \n; "keyboard" types it on the on-screen keyboard the game opens next.</summary>
 		public void TypeText(string name, string text)
 		{
 			if (name == "keyboard")
@@ -205,7 +205,10 @@ namespace Ire.Host
 			dfTextbox box = VisibleControls().OfType<dfTextbox>().FirstOrDefault(c => c.name == name);
 			if (box == null || !box.DoClick())
 				throw new Exception("no visible text box " + name);
-			box.Text = text;
+			bool enter = text.EndsWith("\\n");
+			box.Text = enter ? text.Substring(0, text.Length - 2) : text;
+			if (enter)
+				box.OnSubmit();
 		}
 
 		static bool IsBlank(Type type)

@@ -12,8 +12,7 @@ namespace Game.Tests
 		public void ASentMessageShowsInItsChannelOnlyAndComesBackWithIt()
 		{
 			Do("call ChatUI.Open");
-			Do("call ChatUI.SetText \"hello camp\"");
-			Do("call ChatUI.Send");
+			Do("type input \"hello camp\\n\"");
 			Assert.Contains("Hero : hello camp", Messages());
 
 			Do("call ChatUI.ChangeChannel KR_2");
