@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,8 +15,11 @@ namespace Ire.Host
 	{
 		public const string BundleVersion = "1.0.0";
 
-		/// <summary>Sets the engine up (scene list, builder, data folders) and loads the first scene.</summary>
-		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null)
+		/// <summary>
+		/// Sets the engine up (scene list, builder, data folders) and loads the first scene. The chat service keeps its
+		/// channels beside the game server's accounts (serverState; by default server.json in the persistent folder).
+		/// </summary>
+		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null, string serverState = null)
 		{
 			Engine.Reset();
 			// A start is a new launch: the game's settings are read again from the data folder (InitGUI).
@@ -24,6 +28,8 @@ namespace Ire.Host
 				Engine.PersistentFolder = persistentFolder;
 			if (dataFolder != null)
 				Engine.DataFolder = dataFolder;
+			serverState = Path.GetFullPath(serverState ?? Path.Combine(Engine.PersistentFolder, "server.json"));
+			SendBird.SendBirdClient.ChannelsFile = Path.Combine(Path.GetDirectoryName(serverState), "chat.json");
 			ServerUrl = serverUrl + "," + Arena.Servers;
 			Engine.SceneNames = Enum.GetValues(typeof(SCENE_ID)).Cast<SCENE_ID>()
 				.Where(id => id >= 0).OrderBy(id => (int)id)

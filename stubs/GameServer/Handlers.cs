@@ -192,7 +192,10 @@ namespace GameServer
 			Handler handler;
 			ResponseBase response = type != null && table.TryGetValue(type, out handler) ? handler(session, request) : Refuse();
 			if (stateFile != null)
+			{
 				System.IO.File.WriteAllText(stateFile, JsonSerializer.Serialize(accounts, options));
+				ChatMembers();
+			}
 
 			if (response.GetType() != typeof(ResponseBase))
 				return PurePacket.Create(response);

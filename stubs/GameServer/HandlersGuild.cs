@@ -1,7 +1,9 @@
 // Stand-in for the game's server: guilds (create, list, search, join, info, notice, extend, attend, donate, rewards, members, grades, leave, disband) and the guild raid's screen (info, summon, members, contribution, reward, close).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using BMNet;
 
@@ -32,6 +34,31 @@ namespace GameServer
 		IEnumerable<Guild> Guilds()
 		{
 			return accounts.Values.Select(a => a.Guild).Where(g => g != null);
+		}
+
+		// The guilds' members as last put in their chat channels.
+		string chatMembers;
+
+		// Each guild's group channel of the chat service ("guild_" and its number) holds the guild's members (their
+		// characters' numbers, the chat's user ids), as the game server has the service keep them: in the chat
+		// service's file beside the accounts (chat.json), when they changed.
+		void ChatMembers()
+		{
+			Dictionary<string, string[]> members = Guilds().Distinct().ToDictionary(g => "guild_" + g.GuildSn, g => g.Members.Select(m => m.CharacterSn.ToString()).ToArray());
+			string now = JsonSerializer.Serialize(members);
+			if (now == chatMembers)
+				return;
+			chatMembers = now;
+			string file = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(stateFile)), "chat.json");
+			JsonObject channels = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)).AsObject() : new JsonObject();
+			foreach (string url in members.Keys.Concat(channels.Select(c => c.Key).Where(k => k.StartsWith("guild_"))).Distinct().ToList())
+			{
+				if (channels[url] == null)
+					channels[url] = new JsonObject { ["Name"] = "Guild", ["Messages"] = new JsonArray() };
+				string[] sns;
+				channels[url]["Members"] = new JsonArray((members.TryGetValue(url, out sns) ? sns : new string[0]).Select(sn => (JsonNode)sn).ToArray());
+			}
+			File.WriteAllText(file, channels.ToJsonString());
 		}
 
 		string GuildName(Account account)

@@ -1,5 +1,6 @@
-// Stand-in for SendBird.BaseChannel (SendBird SDK): a chat channel kept in memory, with the messages sent to it.
+// Stand-in for SendBird.BaseChannel (SendBird SDK): a chat channel of the local service, with the messages sent to it.
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 
 namespace SendBird
 {
@@ -54,7 +55,32 @@ namespace SendBird
 
 			UserMessage sent = new UserMessage(++lastMessageId, Url, SendBirdClient.CurrentUser, message, data, customType);
 			messages.Add(sent);
+			SendBirdClient.Keep(this, kept => kept["Messages"].AsArray().Add(new JsonObject
+			{
+				["Id"] = sent.messageId, ["Sender"] = sent.Sender.UserId, ["Nickname"] = sent.Sender.Nickname,
+				["Message"] = message, ["Data"] = data, ["CustomType"] = customType,
+			}));
 			SendBirdClient.Dispatch(delegate { handler(sent, null); });
+		}
+
+		/// <summary>The messages the service's file keeps (none if it has no such channel).</summary>
+		internal virtual void Read(JsonNode kept)
+		{
+			messages.Clear();
+			if (kept == null)
+				return;
+			foreach (JsonNode m in kept["Messages"].AsArray())
+			{
+				User sender = new User((string)m["Sender"]) { Nickname = (string)m["Nickname"] };
+				messages.Add(new UserMessage((long)m["Id"], Url, sender, (string)m["Message"], (string)m["Data"], (string)m["CustomType"]));
+				lastMessageId = System.Math.Max(lastMessageId, (long)m["Id"]);
+			}
+		}
+
+		/// <summary>The channel as the service's file keeps it, before its messages.</summary>
+		internal virtual JsonObject Write()
+		{
+			return new JsonObject { ["Name"] = Name, ["Messages"] = new JsonArray() };
 		}
 	}
 }

@@ -1,5 +1,7 @@
-// Stand-in for SendBird.GroupChannel (SendBird SDK): a members-only channel (the guild's); the game server has the service put a guild's members in it, which the local service stands for by making the user's channel when the user first looks for it.
+// Stand-in for SendBird.GroupChannel (SendBird SDK): a members-only channel (the guild's); the game server has the service put a guild's members in it (the service's ChannelsFile).
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
 
 namespace SendBird
 {
@@ -7,8 +9,11 @@ namespace SendBird
 	{
 		public delegate void GroupChannelLeaveHandler(SendBirdException e);
 
-		/// <summary>The group channels the current user is a member of.</summary>
-		internal static readonly List<GroupChannel> myChannels = new List<GroupChannel>();
+		/// <summary>The service's group channels, by URL.</summary>
+		internal static readonly SortedDictionary<string, GroupChannel> channels = new SortedDictionary<string, GroupChannel>();
+
+		/// <summary>The users (by id) in the channel.</summary>
+		internal readonly List<string> members = new List<string>();
 
 		GroupChannel(string url, string name) : base(url, name)
 		{
@@ -19,11 +24,16 @@ namespace SendBird
 			return true;
 		}
 
-		// The channel the game server had the service put the current user in (the game asks for it once in a guild).
-		internal static void Join(User user)
+		// The channel of that URL, as the service made it.
+		internal static GroupChannel Find(string url, string name)
 		{
-			if (myChannels.Count == 0 && user != null)
-				myChannels.Add(new GroupChannel("guild_" + user.UserId, "Guild"));
+			GroupChannel channel;
+			if (!channels.TryGetValue(url, out channel))
+			{
+				channel = new GroupChannel(url, name);
+				channels.Add(url, channel);
+			}
+			return channel;
 		}
 
 		public static GroupChannelListQuery CreateMyGroupChannelListQuery()
@@ -33,8 +43,30 @@ namespace SendBird
 
 		public void Leave(GroupChannelLeaveHandler handler)
 		{
-			myChannels.Remove(this);
+			SendBirdClient.Load();
+			members.Remove(SendBirdClient.CurrentUser.UserId);
+			SendBirdClient.Keep(this, kept => kept["Members"] = Members());
 			SendBirdClient.Dispatch(delegate { handler(null); });
+		}
+
+		internal override void Read(JsonNode kept)
+		{
+			base.Read(kept);
+			members.Clear();
+			if (kept != null)
+				members.AddRange(kept["Members"].AsArray().Select(m => (string)m));
+		}
+
+		internal override JsonObject Write()
+		{
+			JsonObject kept = base.Write();
+			kept["Members"] = Members();
+			return kept;
+		}
+
+		JsonArray Members()
+		{
+			return new JsonArray(members.Select(m => (JsonNode)m).ToArray());
 		}
 	}
 }

@@ -21,9 +21,9 @@ namespace SendBird
 			List<GroupChannel> page = new List<GroupChannel>();
 			if (hasNext)
 			{
-				GroupChannel.Join(SendBirdClient.CurrentUser);
-				foreach (GroupChannel channel in GroupChannel.myChannels)
-					if (IncludeEmpty || channel.messages.Count > 0)
+				SendBirdClient.Load();
+				foreach (GroupChannel channel in GroupChannel.channels.Values)
+					if (channel.members.Contains(SendBirdClient.CurrentUser.UserId) && (IncludeEmpty || channel.messages.Count > 0))
 						page.Add(channel);
 			}
 			hasNext = false;

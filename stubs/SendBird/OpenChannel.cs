@@ -27,13 +27,21 @@ namespace SendBird
 
 		public static void GetChannel(string channelUrl, OpenChannelGetHandler handler)
 		{
+			OpenChannel channel = Find(channelUrl);
+			SendBirdClient.Load();
+			SendBirdClient.Dispatch(delegate { handler(channel, null); });
+		}
+
+		// The channel of that URL, opened if it is new.
+		internal static OpenChannel Find(string channelUrl)
+		{
 			OpenChannel channel;
 			if (!channels.TryGetValue(channelUrl, out channel))
 			{
 				channel = new OpenChannel(channelUrl);
 				channels.Add(channelUrl, channel);
 			}
-			SendBirdClient.Dispatch(delegate { handler(channel, null); });
+			return channel;
 		}
 
 		public void Enter(OpenChannelEnterHandler handler)

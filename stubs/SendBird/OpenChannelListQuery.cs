@@ -16,6 +16,7 @@ namespace SendBird
 		public void Next(OpenChannelListQueryResultHandler handler)
 		{
 			List<OpenChannel> page = new List<OpenChannel>();
+			SendBirdClient.Load();
 			if (hasNext)
 				page.AddRange(OpenChannel.channels.Values);
 			hasNext = false;

@@ -1,7 +1,10 @@
-// Stand-in for SendBird.SendBirdClient (SendBird SDK): the local chat service; connecting succeeds, and callbacks run on the Unity dispatcher (or at once without one).
+// Stand-in for SendBird.SendBirdClient (SendBird SDK): the local chat service; connecting succeeds, callbacks run on the Unity dispatcher (or at once without one), and the channels are kept in ChannelsFile.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 namespace SendBird
@@ -45,6 +48,13 @@ namespace SendBird
 		static readonly Queue<System.Action> dispatchQueue = new Queue<System.Action>();
 
 		public static event Action<string> Log;
+
+		/// <summary>
+		/// The file the service keeps its channels in, by URL: each one's name, messages and, for a group channel, its
+		/// members (the game server puts a guild's members in its channel there), so that another run or device sees
+		/// them. The host sets it; null keeps them in this run's memory.
+		/// </summary>
+		public static string ChannelsFile;
 
 		public static User CurrentUser
 		{
@@ -126,6 +136,41 @@ namespace SendBird
 					dispatchQueue.Dequeue()();
 				yield return null;
 			}
+		}
+
+		/// <summary>The channels as the file keeps them, into the service's channels (the same objects the game holds).</summary>
+		internal static void Load()
+		{
+			if (ChannelsFile == null)
+				return;
+			JsonObject kept = Kept();
+			foreach (KeyValuePair<string, JsonNode> pair in kept)
+			{
+				if (pair.Value["Members"] != null)
+					GroupChannel.Find(pair.Key, (string)pair.Value["Name"]);
+				else
+					OpenChannel.Find(pair.Key);
+			}
+			foreach (BaseChannel channel in OpenChannel.channels.Values.Concat<BaseChannel>(GroupChannel.channels.Values))
+				channel.Read(kept[channel.Url]);
+		}
+
+		/// <summary>Changes what the file keeps of a channel (made as the channel is, if the file has none yet).</summary>
+		internal static void Keep(BaseChannel channel, Action<JsonObject> change)
+		{
+			if (ChannelsFile == null)
+				return;
+			JsonObject kept = Kept();
+			JsonObject node = kept[channel.Url] as JsonObject;
+			if (node == null)
+				kept[channel.Url] = node = channel.Write();
+			change(node);
+			File.WriteAllText(ChannelsFile, kept.ToJsonString());
+		}
+
+		static JsonObject Kept()
+		{
+			return File.Exists(ChannelsFile) ? JsonNode.Parse(File.ReadAllText(ChannelsFile)).AsObject() : new JsonObject();
 		}
 
 		internal static void Dispatch(System.Action callback)

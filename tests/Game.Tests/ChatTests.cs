@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Ire.Host;
 using Xunit;
@@ -25,6 +26,25 @@ namespace Game.Tests
 			Assert.Contains("channelName: KR_1", Commands.VisibleTexts());
 			Assert.Contains("Hero : hello camp", Messages());
 			Assert.DoesNotContain("second channel", Messages());
+		}
+
+		[Fact]
+		public void ASecondDeviceShowsWhatTheFirstSaid()
+		{
+			Do("call ChatUI.Open");
+			Do("type input \"hello camp\\n\"");
+
+			// a second device: its own data folder, the same server accounts (and the chat's channels beside them)
+			string second = Path.Combine(folder, "second");
+			Directory.CreateDirectory(second);
+			Scenes.Start(url, second, null, server.StateFile);
+			person.Wait(3f);
+			person.Call("CreateCharacterGUI.SetName", "Nova");
+			person.Call("CreateCharacterGUI.SelectWeapon", "1");
+			person.Call("CreateCharacterGUI.Create");
+			person.Wait(5f);
+			Do("call ChatUI.Open");
+			Assert.Contains("Hero : hello camp", Messages());
 		}
 
 		// The chat window's lines, as the screen shows them.
