@@ -11,7 +11,8 @@ namespace Ire.Host
 	/// <summary>
 	/// The start. Options: --server URL (or IRE_SERVER), --data-folder DIR (or IRE_DATA_FOLDER) for the
 	/// player's saved data, --server-state FILE (or IRE_SERVER_STATE) for where the game server keeps its accounts
-	/// (the chat service keeps its channels beside them). Reads commands from standard input, one a line:
+	/// (the chat service keeps its channels beside them), --google-player ID (or IRE_GOOGLE_PLAYER) for the Google Play
+	/// player the device signs in as (none: not signed in). Reads commands from standard input, one a line:
 	///   call Component.Method [args...] | click NAME [n] | drag NAME value | type NAME text[\n for Enter] | look | wait seconds | quit
 	/// </summary>
 	public static class Program
@@ -28,6 +29,7 @@ namespace Ire.Host
 			var console = new Commands(Console.Out);
 			Engine.SceneLoaded += name => Console.WriteLine("== scene " + name);
 			Engine.PageOpened += page => Console.WriteLine("== page " + page);
+			GooglePlayConnection.Player = Option(args, "--google-player", "IRE_GOOGLE_PLAYER");
 			Scenes.Start(server, folder, null, Option(args, "--server-state", "IRE_SERVER_STATE"));
 			console.Settle();
 			string line;

@@ -7,7 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
 	// A job's try from the camp: the game server in-process, a new device's character "Hero" created
-	// through the start's own screens, and a person's commands (Commands) whose output is kept.
+	// through the start's own screens (signed in to Google Play as googlePlayer, if given), and a person's commands
+	// (Commands) whose output is kept.
 	public abstract class CampJob : IDisposable
 	{
 		protected readonly GameServer.Server server = new GameServer.Server();
@@ -16,8 +17,9 @@ namespace Game.Tests
 		protected readonly Commands person;
 		protected readonly string url;
 
-		protected CampJob()
+		protected CampJob(string googlePlayer = null)
 		{
+			GooglePlayConnection.Player = googlePlayer;
 			Directory.CreateDirectory(folder);
 			server.StateFile = Path.Combine(folder, "server.json");
 			url = server.Start(0);
@@ -34,6 +36,7 @@ namespace Game.Tests
 		public virtual void Dispose()
 		{
 			server.Stop();
+			GooglePlayConnection.Player = null;
 			Directory.Delete(folder, true);
 		}
 

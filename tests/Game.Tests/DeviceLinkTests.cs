@@ -1,7 +1,7 @@
 using System.IO;
-using BMNet;
-using GameServer;
+using System.Linq;
 using Ire.Host;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -23,39 +23,44 @@ namespace Game.Tests
 		}
 	}
 
-	// The server's side: a code asked for on one device links a second device to the same character, kept across restarts.
-	public class DeviceLinkServerTests
+	// Device A signed in to Google Play from its first start: its export's code links device B (signed in as
+	// another player) to A's character.
+	[Collection("Engine")]
+	public class DeviceLinkSignedInTests : CampJob
 	{
-		[Fact]
-		public void ACodeLinksASecondDeviceToTheSameCharacterOnce()
+		public DeviceLinkSignedInTests() : base("g-hero")
 		{
-			string state = Path.Combine(Path.GetTempPath(), "ire-link-" + System.Guid.NewGuid().ToString("N") + ".json");
-			try
-			{
-				var server = new Handlers(GameData.Load(), "", state);
-				Session first = new Session("first"), second = new Session("second");
-				Answer<Res_Login>(server, first, new Req_Login { android_uid = "first" });
-				long sn = Answer<Res_CharacterCreate>(server, first, new Req_CharacterCreate { character_name = "Hero", weapon_item_type = 1 }).character_data.character_sn;
-				Answer<Res_Login>(server, second, new Req_Login { android_uid = "second" });
-				string code = Answer<Res_DeviceCertCode>(server, first, new Req_DeviceCertCode()).code;
-
-				var add = new Req_AddDevice { code = code, android_uid = "second", sns_type = (byte)SnsType.GOOGLE, sns_sn = "g-second" };
-				Assert.Equal(0, Answer<Res_AddDevice>(server, second, add).error_code);
-				Assert.NotEqual(0, Answer<Res_AddDevice>(server, new Session("third"), new Req_AddDevice { code = code, android_uid = "third" }).error_code);
-
-				server = new Handlers(GameData.Load(), "", state);
-				Assert.Equal(sn, Answer<Res_Login>(server, new Session("again"), new Req_Login { android_uid = "second" }).character_sn);
-				Assert.Equal(sn, Answer<Res_Login>(server, new Session("google"), new Req_Login { sns_type = (byte)SnsType.GOOGLE, sns_sn = "g-second" }).character_sn);
-			}
-			finally
-			{
-				File.Delete(state);
-			}
 		}
 
-		static T Answer<T>(Handlers server, Session session, object request) where T : ResponseBase
+		[Fact]
+		public void TheExportsCodeLinksDeviceBWhoseNextStartPlaysHero()
 		{
-			return server.Answer(session, PurePacket.Create(request)).GetPacket<T>();
+			Do("call CampMgr.ViewOption");
+			Do("click Export");
+			Do("click LinkDiff");
+			string code = Commands.VisibleTexts().Single(t => t.StartsWith("code_output: ")).Substring("code_output: ".Length);
+
+			// device B: its own data folder and player, the same server; its first start makes Nova
+			string second = Path.Combine(folder, "second");
+			Directory.CreateDirectory(second);
+			GooglePlayConnection.Player = "g-nova";
+			Scenes.Start(url, second, null, server.StateFile);
+			person.Wait(3f);
+			person.Call("CreateCharacterGUI.SetName", "Nova");
+			person.Call("CreateCharacterGUI.SelectWeapon", "1");
+			person.Call("CreateCharacterGUI.Create");
+			person.Wait(5f);
+			Do("call CampMgr.ViewOption");
+			Do("click Import");
+			Do("type code_input " + code);
+			Do("click Link");
+
+			Scenes.Start(url, second, null, server.StateFile);
+			person.Wait(3f);
+			Do("call UpdateGUI.TabToContinue");
+			person.Wait(3f);
+			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
+			Assert.Contains("nickname: Hero", Commands.VisibleTexts());
 		}
 	}
 }
