@@ -10,8 +10,10 @@ namespace Ire.Host
 {
 	/// <summary>
 	/// The start. Options: --server URL (or IRE_SERVER), --data-folder DIR (or IRE_DATA_FOLDER) for the
-	/// player's saved data. Reads commands from standard input, one a line:
-	///   call Component.Method [args...] | click NAME [n] | drag NAME value | type NAME text | look | wait seconds | quit
+	/// player's saved data, --server-state FILE (or IRE_SERVER_STATE) for where the game server keeps its accounts
+	/// (the chat service keeps its channels beside them), --google-player ID (or IRE_GOOGLE_PLAYER) for the Google Play
+	/// player the device signs in as (none: not signed in). Reads commands from standard input, one a line:
+	///   call Component.Method [args...] | click NAME [n] | drag NAME value | type NAME text[\n for Enter] | look | wait seconds | quit
 	/// </summary>
 	public static class Program
 	{
@@ -27,7 +29,8 @@ namespace Ire.Host
 			var console = new Commands(Console.Out);
 			Engine.SceneLoaded += name => Console.WriteLine("== scene " + name);
 			Engine.PageOpened += page => Console.WriteLine("== page " + page);
-			Scenes.Start(server, folder);
+			GooglePlayConnection.Player = Option(args, "--google-player", "IRE_GOOGLE_PLAYER");
+			Scenes.Start(server, folder, null, Option(args, "--server-state", "IRE_SERVER_STATE"));
 			console.Settle();
 			string line;
 			while ((line = Console.ReadLine()) != null && !Engine.QuitRequested)
@@ -193,8 +196,8 @@ namespace Ire.Host
 			control.OnMouseMove(moved);
 		}
 
-		/// <summary>Types the text into the visible text box of that name, as a person does: a tap, then the text in place of what it held;
-		/// "keyboard" types it on the on-screen keyboard the game opens next.</summary>
+		/// <summary>Types the text into the visible text box of that name, as a person does: a tap, then the text in place of what it held,
+		/// and Enter (the box's submit) when the text ends in \n; "keyboard" types it on the on-screen keyboard the game opens next.</summary>
 		public void TypeText(string name, string text)
 		{
 			if (name == "keyboard")
@@ -205,7 +208,10 @@ namespace Ire.Host
 			dfTextbox box = VisibleControls().OfType<dfTextbox>().FirstOrDefault(c => c.name == name);
 			if (box == null || !box.DoClick())
 				throw new Exception("no visible text box " + name);
-			box.Text = text;
+			bool enter = text.EndsWith("\\n");
+			box.Text = enter ? text.Substring(0, text.Length - 2) : text;
+			if (enter)
+				box.OnSubmit();
 		}
 
 		static bool IsBlank(Type type)

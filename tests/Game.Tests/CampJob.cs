@@ -20,9 +20,11 @@ namespace Game.Tests
 		{
 		}
 
-		// The character made with the create screen's weapon tab (1 the SMG, 2 the pistols, ...).
-		protected CampJob(string weapon)
+		// The character made with the create screen's weapon tab (1 the SMG, 2 the pistols, ...), on a device signed in
+		// to Google Play as the player named (none: not signed in).
+		protected CampJob(string weapon, string googlePlayer = null)
 		{
+			GooglePlayConnection.Player = googlePlayer;
 			Directory.CreateDirectory(folder);
 			server.StateFile = Path.Combine(folder, "server.json");
 			url = server.Start(0);
@@ -39,6 +41,7 @@ namespace Game.Tests
 		public virtual void Dispose()
 		{
 			server.Stop();
+			GooglePlayConnection.Player = null;
 			Directory.Delete(folder, true);
 		}
 
