@@ -74,6 +74,7 @@ namespace Game.Tests
 			Assert.Contains("You need 30 more amber", screen.ToString());
 			Do("click OK");
 			Assert.IsType<Shop>(CampMgr.Instance.CurSection);
+			Assert.True(Shows("Amber pack")); // its product (128700), on its tab
 		}
 
 		[Fact]
