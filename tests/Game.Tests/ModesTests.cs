@@ -141,7 +141,7 @@ namespace Game.Tests
 			Load<SystemData_Despair>("despair.telrenix", rows => SystemDataMgr.Instance.DespairMgr.Initialize(rows.data));
 			DespairUIMgr floors = Singleton<DespairUIMgr>.Instance;
 			floors.curTicketCount = 1;
-			floors.CreateStage(0, SystemDataMgr.Instance.DespairMgr.dataList[500001][0]);
+			floors.CreateStage(0, SystemDataMgr.Instance.DespairMgr.dataList[1][0]);
 			person.Wait(4f);
 			Fight(40);
 			Assert.Contains("popup DESPAIRSUCCESS", screen.ToString());
