@@ -356,10 +356,7 @@ namespace Ire.Host
 		static void Gauge(GameObject template)
 		{
 			template.AddComponent<dfPanel>();
-			var gauge = template.AddComponent<MonsterGauge>();
-			gauge.hp = Child<dfProgressBar>(template, "hp");
-			gauge.title = Child<dfLabel>(template, "title");
-			gauge.damage = Child<dfLabel>(template, "damage");
+			template.AddComponent<MonsterGauge>();	// its parts: the blanks its fields get, named after them
 		}
 
 		// The quest success popup's parts: the three sub quests, the list of reward items, its retry (the popup's OK)

@@ -306,7 +306,8 @@ namespace Ire.Host
 
 		/// <summary>
 		/// A plunder's groups: the seal stone's is the key one, standing beyond the defenders; each defender's group is not
-		/// (the defenders fight on their own), and each defender that falls breaks one of the stone's shields.
+		/// (the defenders fight on their own), and each defender that falls breaks one of the stone's shields; nor is a summoned
+		/// friend's, whose copy fights beside the player.
 		/// </summary>
 		// How far beyond the defenders the stone stands (its group still sees the player from the start).
 		const float StoneDistance = 4f;
@@ -322,6 +323,11 @@ namespace Ire.Host
 			foreach (Mother group in groups.Where(g => g != stoneGroup))
 			{
 				group.is_key = false;
+				if (group.GetComponentInChildren<PlunderCompanionSpawner>() != null)
+				{
+					group.InAttackDistance = new ComponentBinding[0];	// a summoned friend, who fights beside the player from the start
+					continue;
+				}
 				group.DestroySpawner = new[] { new ComponentBinding { component = stone, method = "OnDieDefender" } };
 				attack.Add(new ComponentBinding { component = group, method = "InAttack" });
 			}
@@ -387,12 +393,7 @@ namespace Ire.Host
 			if (path == "UI/HUD/PlunderHP" || path == "UI/HUD/ComradeHP")
 			{
 				template.AddComponent<dfPanel>();
-				MonsterGauge gauge = path == "UI/HUD/PlunderHP" ? (MonsterGauge)template.AddComponent<PlunderGauge>() : template.AddComponent<ComradeGauge>();
-				gauge.hp = Prefabs.Child<dfProgressBar>(template, "hp");
-				gauge.title = Prefabs.Child<dfLabel>(template, "title");
-				gauge.damage = Prefabs.Child<dfLabel>(template, "damage");
-				if (gauge is ComradeGauge)
-					((ComradeGauge)gauge).guild = Prefabs.Child<dfLabel>(template, "guild");
+				template.AddComponent(path == "UI/HUD/PlunderHP" ? typeof(PlunderGauge) : typeof(ComradeGauge));	// its parts: its fields' blanks
 			}
 			// The dungeon's and despair's revive popups: their button that revives for gem.
 			if (path == "UI/DUNGEONREVIVEPopup" || path == "UI/DESPAIRREVIVEPopup")

@@ -271,7 +271,7 @@ namespace Ire.Host
 				string line;
 				if (!string.IsNullOrEmpty(text))
 					line = ": " + text;
-				else if (tap || control is dfTextbox || control is dfCheckbox || control is dfTabstrip || control is dfSlider || Partly(control))
+				else if (tap || control is dfTextbox || control is dfCheckbox || control is dfTabstrip || control is dfSlider || control is dfProgressBar || Partly(control))
 					line = " (" + control.GetType().Name + State(control) + ")";
 				else
 					continue;
@@ -312,10 +312,11 @@ namespace Ire.Host
 			return control is dfSprite sprite && sprite.FillAmount < 1f;
 		}
 
-		// What a slider or a checkbox is set to, and how full a partly filled sprite is.
+		// What a slider or a checkbox is set to, and how full a gauge (an HP bar) or a partly filled sprite is.
 		static string State(dfControl control)
 		{
 			if (control is dfSlider slider) return " " + slider.Value.ToString(CultureInfo.InvariantCulture);
+			if (control is dfProgressBar bar) return " " + bar.Value.ToString("0.##", CultureInfo.InvariantCulture);
 			if (Partly(control)) return " " + ((dfSprite)control).FillAmount.ToString("0.00", CultureInfo.InvariantCulture);
 			if (control is dfCheckbox box) return box.IsChecked ? " on" : " off";
 			return "";

@@ -22,8 +22,10 @@ namespace Ire.Host
 		public static void Start(string serverUrl, string persistentFolder, string dataFolder = null, string serverState = null)
 		{
 			Engine.Reset();
-			// A start is a new launch: the game's settings are read again from the data folder (InitGUI).
+			// A start is a new launch: the game's settings are read again from the data folder (InitGUI), and the friends
+			// are the next login's, asked for again.
 			GameCore.IsInitialized = false;
+			Player.Instance.ClearFriends();
 			if (persistentFolder != null)
 				Engine.PersistentFolder = persistentFolder;
 			if (dataFolder != null)

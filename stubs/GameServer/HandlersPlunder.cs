@@ -51,7 +51,9 @@ namespace GameServer
 			Account account = Character(session);
 			Account target = accounts.Values.FirstOrDefault(a => a.HasCharacter && a.CharacterSn == req.target_character_sn);
 			DateTime now = Account.Clock();
-			if (account == null || target == null || target == account)
+			// the friends summoned, who can't be summoned again for a day
+			List<Friend> summoned = account == null || req.friends == null ? new List<Friend>() : req.friends.Select(account.FindFriend).ToList();
+			if (account == null || target == null || target == account || summoned.Any(f => f == null || f.SummonDate > now))
 				return Refuse();
 
 			if (req.is_retake)
@@ -78,6 +80,8 @@ namespace GameServer
 			}
 			account.Fighting = req.expedition_index;
 			account.Retaking = req.is_retake;
+			foreach (Friend friend in summoned)
+				friend.SummonDate = now.AddDays(1);
 
 			Res_PlunderCreate res = new Res_PlunderCreate();
 			res.expedition_index = req.expedition_index;
@@ -87,6 +91,9 @@ namespace GameServer
 			res.comrade_data = new List<SpawnComradeData>();
 			for (int i = 1; i <= Defenders; i++)
 				res.comrade_data.Add(new SpawnComradeData { uid = "D" + i, spawner_type = SpawnerType.Corrupt, comrade_data = Copy(target) });
+			// and the friends' copies, who fight beside the player
+			for (int i = 0; i < summoned.Count; i++)
+				res.comrade_data.Add(new SpawnComradeData { uid = "F" + (i + 1), spawner_type = SpawnerType.Companion, comrade_data = Copy(CharacterBySn(summoned[i].CharacterSn)) });
 			return res;
 		}
 

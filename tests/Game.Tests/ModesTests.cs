@@ -40,10 +40,23 @@ namespace Game.Tests
 			return server.Handlers.Accounts.Single(a => a.CharacterName == "Raider");
 		}
 
-		// Raider plunders Hero's catacomb: the fight's level is loaded.
+		// Raider much stronger than Hero: at level 50 with the Reaper SMG (the camp read again, as after a restart), and
+		// Hero's friend.
+		GameServer.Account Veteran()
+		{
+			GameServer.Account raider = RaiderFriendOfHero();
+			raider.Exp = 113200;
+			raider.Inventory.Single(i => i.item_state == 1).item_index = 10031;
+			Do("call CampMgr.Restart");
+			Do("call UpdateGUI.TabToContinue");
+			person.Wait(3f);
+			return raider;
+		}
+
+		// Raider plunders Hero's catacomb, with Hero summoned as a friend: the fight's level is loaded.
 		GameServer.Account Plunder()
 		{
-			GameServer.Account raider = Raider();
+			GameServer.Account raider = Veteran();
 			Do("call CampMgr.GoToWorld");
 			Do("call CampMgr.ViewPlunder");
 			Do("click Search 2");
@@ -244,19 +257,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APlunderWonOnceItsDefendersFallAndItsSealStoneBreaks()
+		public void APlunderWonByPlayOnceItsDefendersFallAndItsSealStoneBreaks()
 		{
 			GameServer.Account raider = Plunder();
-			ComradeController[] defenders = UnityEngine.Object.FindObjectsOfType<ComradeController>();
-			Assert.Equal(new[] { "Hero", "Hero", "Hero" }, defenders.Select(c => c.Comrade_Name));
+			Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<ComradeController>().Length);	// three defenders, the friend
 			Assert.Contains("label: Hero defends the building.", Commands.VisibleTexts());
-			person.Wait(1f);
-			HP player = UnityEngine.Object.FindObjectOfType<PlayerController>().HP;
-			Assert.True(player.health < player.maxHealth);	// they fight
-			foreach (ComradeController defender in defenders)	// copies as strong as the player, three to one: felled here
-				defender.HP.KillMySelf();
-			person.Wait(1f);
-			Do("stick Move 0 1");	// up to the seal stone, its shields broken
+			Assert.Contains("hp #3 (dfProgressBar 1)", Commands.VisibleTexts());	// a defender's gauge
+			Assert.True(raider.Friends.Single().SummonDate > DateTime.Now);
+			Fight(30);	// the defenders fall, each breaking a shield of the seal stone
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<ComradeController>().Where(c => c.TeamType != TeamType.Blue));
+			Do("stick Move 0 1");	// up to the seal stone
 			person.Wait(2f);
 			Do("stick Move 0 0");
 			Fight(60);
@@ -265,17 +275,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ASalvationHuntWonOnceTheCopyOfTheOtherPlayerFalls()
+		public void ASalvationHuntWonByPlayOnceTheCopyOfTheOtherPlayerFalls()
 		{
-			GameServer.Account raider = Raider();
+			GameServer.Account raider = Veteran();
 			Do("call CampMgr.ViewSalvation");
 			person.Wait(2f);
 			Assert.Contains("Name: Hero", Commands.VisibleTexts());
 			Do("click Start");
 			person.Wait(4f);
-			ComradeController corrupt = UnityEngine.Object.FindObjectOfType<ComradeController>();
-			Assert.Equal("Hero", corrupt.Comrade_Name);
-			corrupt.HP.KillMySelf();	// a copy as strong as the player: felled here
+			Assert.Equal("Hero", UnityEngine.Object.FindObjectOfType<ComradeController>().Comrade_Name);
+			Fight(60);
 			person.Wait(4f);
 			Assert.Contains("popup SALVATIONSUCCESS: Hero | +100", screen.ToString());
 			Assert.True(raider.Hunted[server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn]);
