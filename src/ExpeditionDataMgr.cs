@@ -8,12 +8,20 @@ namespace Ire
 	public class ExpeditionDataMgr
 	{
 		private List<SDataExpedition> dataList = new List<SDataExpedition>();
+		// 기본 데이터의 테이블: 약탈 레벨이 읽은 테이블을 지우면(Clear) 캠프는 이것으로 돌아간다
+		private SDataExpedition[] defaults;
 
 		public void Initialize(SDataExpedition[] data)
 		{
 			dataList.Clear();
 			if (data != null)
 				dataList.AddRange(data);
+		}
+
+		public void InitializeDefault(SDataExpedition[] data)
+		{
+			defaults = data;
+			Initialize(data);
 		}
 
 		public SDataExpedition Find(int index, int level)
@@ -23,7 +31,7 @@ namespace Ire
 
 		public void Clear()
 		{
-			dataList.Clear();
+			Initialize(defaults);
 		}
 	}
 }

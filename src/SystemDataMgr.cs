@@ -152,7 +152,7 @@ namespace Ire
 			if (guild_raid_reward != null) GuildRaidRewardMgr.Initialize(guild_raid_reward.data);
 
 			var expedition = Load<SystemData_Expedition>("SystemData_Expedition");
-			if (expedition != null) ExpeditionMgr.Initialize(expedition.data);
+			if (expedition != null) ExpeditionMgr.InitializeDefault(expedition.data);
 
 			var worldboss = Load<SystemData_WorldBoss>("SystemData_WorldBoss");
 			if (worldboss != null) WorldBossMgr.InitializeDefault(worldboss.data);

@@ -241,6 +241,14 @@ namespace Game.Tests
 			person.Wait(3f);
 			Assert.Contains("popup PLUNDERFAIL", screen.ToString());
 			Assert.Equal(0, raider.Fighting);
+
+			Do("click OK");	// back to the camp: its buildings and their plunder prices as at the start
+			person.Wait(3f);
+			Do("call CampMgr.GoToWorld");
+			Do("call CampMgr.ViewPlunder");
+			Assert.Contains("mine_price: [sprite \"Icon_Gold\"]50 ", Commands.VisibleTexts());
+			Do("click Search");
+			Assert.Contains("Name: Hero", Commands.VisibleTexts());
 		}
 
 		[Fact]
