@@ -16,12 +16,14 @@ namespace GameServer
 
 		// Plunder, the attacker's side: the character (its number) whose building of each kind it plunders, the loot
 		// it takes there (what the building had made when the plunder began) and, once the fight is won, when the held
-		// run ends; the building fought for now (0: none) and whether that fight retakes the character's own building.
+		// run ends; the building fought for now (0: none), whether that fight retakes the character's own building and
+		// when its time runs out.
 		public Dictionary<int, long> PlunderTargets = new Dictionary<int, long>();
 		public Dictionary<int, int> PlunderLoots = new Dictionary<int, int>();
 		public Dictionary<int, DateTime> PlunderEnds = new Dictionary<int, DateTime>();
 		public int Fighting;
 		public bool Retaking;
+		public DateTime FightEnds;
 		// Plunder, the defender's side: who plunders each of the character's buildings, and what they take.
 		public Dictionary<int, long> Invaders = new Dictionary<int, long>();
 		public Dictionary<int, int> Taken = new Dictionary<int, int>();

@@ -321,6 +321,7 @@ namespace GameServer
 			// no bloody day runs.
 			if (account.Expeditions.Count == 0)
 				account.Expeditions = data.FirstExpeditions();
+			EndLeftFights(Account.Clock());
 			res.expedition_list = account.RunExpeditions(Account.Clock());
 			res.worldboss_list = new List<WorldBossDataRow>();
 			foreach (int boss in data.WorldBosses().Keys)

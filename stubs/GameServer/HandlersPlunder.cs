@@ -19,6 +19,7 @@ namespace GameServer
 		{
 			Account account = Character(session);
 			DateTime now = Account.Clock();
+			EndLeftFights(now);
 			ExpeditionInfo own = account == null ? null : Building(account, req.expedition_index, now);
 			JsonNode row = own == null ? null : data.Expedition(own.expedition_index, own.expedition_level);
 			if (row == null || account.PlunderTargets.ContainsKey(req.expedition_index)
@@ -51,8 +52,12 @@ namespace GameServer
 			Account account = Character(session);
 			Account target = accounts.Values.FirstOrDefault(a => a.HasCharacter && a.CharacterSn == req.target_character_sn);
 			DateTime now = Account.Clock();
+			EndLeftFights(now);
 			if (account == null || target == null || target == account)
 				return Refuse();
+			// a new fight: the one the character left before it ended without a result
+			if (account.Fighting != 0)
+				Fail(account);
 
 			if (req.is_retake)
 			{
@@ -78,6 +83,7 @@ namespace GameServer
 			}
 			account.Fighting = req.expedition_index;
 			account.Retaking = req.is_retake;
+			account.FightEnds = now.AddSeconds(GameData.Int(data.Quest(req.expedition_index, 1), "LimitTime"));
 
 			Res_PlunderCreate res = new Res_PlunderCreate();
 			res.expedition_index = req.expedition_index;
@@ -176,10 +182,19 @@ namespace GameServer
 		ResponseBase PlunderFail(Session session, Req_PlunderFail req)
 		{
 			Account account = Character(session);
-			int index = account == null ? 0 : account.Fighting;
-			if (index == 0)
+			if (account == null || account.Fighting == 0)
 				return Refuse();
 
+			Fail(account);
+			Res_PlunderFail res = new Res_PlunderFail();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			return res;
+		}
+
+		// The character's fight is lost (as above).
+		void Fail(Account account)
+		{
+			int index = account.Fighting;
 			Account target = account.Retaking ? null : Target(account, index);
 			if (target != null)
 			{
@@ -191,9 +206,16 @@ namespace GameServer
 				account.EndPlunder(index);
 			}
 			account.Fighting = 0;
-			Res_PlunderFail res = new Res_PlunderFail();
-			res.achieve_update_datas = new List<MyAchievementData>();
-			return res;
+		}
+
+		// A fight left without a result (the game quit during it) counts as lost once its time is past.
+		void EndLeftFights(DateTime now)
+		{
+			foreach (Account account in accounts.Values)
+			{
+				if (account.Fighting != 0 && account.FightEnds <= now)
+					Fail(account);
+			}
 		}
 
 		// The owner of a plundered building, once its run has ended, collects what the invader left of its output; the
@@ -226,6 +248,7 @@ namespace GameServer
 		{
 			Account account = Character(session);
 			DateTime now = Account.Clock();
+			EndLeftFights(now);
 			ExpeditionInfo own = account == null ? null : Building(account, req.expedition_index, now);
 			Account invader = own == null ? null : Invader(account, req.expedition_index);
 			if (invader == null)

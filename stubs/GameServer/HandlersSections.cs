@@ -37,6 +37,7 @@ namespace GameServer
 			if (account == null)
 				return Refuse();
 
+			EndLeftFights(Account.Clock());
 			Res_GetPlunder res = new Res_GetPlunder();
 			res.plunder_massage = account.PlunderMessage;
 			res.plunder = Plunders(account, Account.Clock());

@@ -195,6 +195,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APlunderFightLeftWithoutAResultIsLostOnceItsTimeIsPast()
+		{
+			PlunderHerosCatacomb();	// the game quits during the fight: nothing is sent
+			StartDevice(folder);
+			Do("call CatacombTaskViewer.ViewSection");
+			Assert.Contains("toast: Someone is plundering this building.", Commands.VisibleTexts());
+
+			Pass(TimeSpan.FromMinutes(36));	// the fight's 5 minutes are past
+			Do("call CatacombTaskViewer.ViewSection");
+			Assert.Contains("title: Catacomb Lv.1", Commands.VisibleTexts());
+			Assert.Equal(0, Raider.Fighting);
+			Raider.Bone += 50;
+			StartDevice(raiderFolder);
+			Do("call CampMgr.ViewPlunder");
+			Do("click Search 2");
+			Assert.Contains("Name: Hero", Commands.VisibleTexts());
+		}
+
+		[Fact]
 		public void ThePlunderersTauntShowsToThePlunderedOwnerWhoCanRetake()
 		{
 			StartDevice(raiderFolder);
