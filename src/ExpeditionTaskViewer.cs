@@ -186,6 +186,10 @@ namespace Ire
 		void OnGiveReward<T>(T data)
 		{
 			CampMgr.Instance.AddToast(Util.LocalizedContentsString("ALREADYRETURNINVADER"));
+
+			// 침입자가 떠난 건물을 새 정보로 다시 보여준다
+			Clear();
+			Init();
 		}
 
 		public override void ViewSection()

@@ -14,7 +14,8 @@ namespace GameServer
 		const int EcoBuyStep = 40;
 
 		// Collects a finished run: the mine pays its gold, the catacomb its bone, the refinery its item, the temple and
-		// the gate of eco their buff, each as the building's level in the data says; then the next run starts.
+		// the gate of eco their buff, each as the building's level in the data says (less what an invader took of the
+		// run); then the next run starts.
 		ResponseBase ExpeditionEnd(Session session, Req_ExpeditionEnd req)
 		{
 			Account account = Character(session);
@@ -25,7 +26,10 @@ namespace GameServer
 				return Refuse();
 
 			Res_ExpeditionEnd res = new Res_ExpeditionEnd();
-			int amount = GameData.Int(row, "RewardAmount");
+			int taken;
+			account.Taken.TryGetValue(req.index, out taken);
+			account.Taken.Remove(req.index);
+			int amount = Math.Max(0, GameData.Int(row, "RewardAmount") - taken);
 			switch (GameData.ExpeditionTypeOf(row))
 			{
 			case ExpeditionType.MINE:

@@ -218,8 +218,8 @@ namespace GameServer
 			}
 		}
 
-		// The owner of a plundered building, once its run has ended, collects what the invader left of its output; the
-		// invader is gone and the next run starts.
+		// The owner of a plundered building, once its run has ended, has it back: the invader is gone, and the building's
+		// run, ended, is collected as any other (what the invader took is kept off it).
 		ResponseBase PlunderDefenderEnd(Session session, Req_PlunderDefenderEnd req)
 		{
 			Account account = Character(session);
@@ -228,15 +228,9 @@ namespace GameServer
 			if (own == null || own.expedition_status != Plundered || own.remain_sec > 0)
 				return Refuse();
 
-			JsonNode row = data.Expedition(own.expedition_index, own.expedition_level);
-			int taken;
-			account.Taken.TryGetValue(req.expedition_index, out taken);
-			Output(account, row, Math.Max(0, GameData.Int(row, "RewardAmount") - taken));
 			account.Invaders.Remove(req.expedition_index);
-			account.Taken.Remove(req.expedition_index);
 			own.expedition_status = Owned;
 			own.plunder_name = string.Empty;
-			account.StartRun(own, GameData.Int(row, "PlayTime"), now);
 
 			Res_PlunderDefenderEnd res = new Res_PlunderDefenderEnd();
 			res.expedition = own;

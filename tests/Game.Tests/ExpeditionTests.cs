@@ -182,9 +182,14 @@ namespace Game.Tests
 
 			GameServer.Account.Clock = () => DateTime.Now.AddHours(1);	// the run's end: the owner may collect first
 			StartDevice(folder);
+			Assert.Contains("invader: Raider", Commands.VisibleTexts());
 			Do("call CatacombTaskViewer.GetReward");
 			Assert.Contains("toast: The invader has left: what remained is yours again.", Commands.VisibleTexts());
+			Assert.DoesNotContain("invader: Raider", Commands.VisibleTexts());
+			Do("call CatacombTaskViewer.GetReward");	// the run's rest
+			Do("wait 1");
 			Assert.Equal(GameServer.Account.StartBone + 50, Hero.Bone);
+			Assert.Contains("bone: 150", Commands.VisibleTexts());
 			Assert.Equal(0, Hero.Building(2).expedition_status);
 
 			StartDevice(raiderFolder);
