@@ -257,7 +257,7 @@ namespace Game.Tests
 			GameServer.Account raider = Plunder();
 			ComradeController[] defenders = UnityEngine.Object.FindObjectsOfType<ComradeController>();
 			Assert.Equal(new[] { "Hero", "Hero", "Hero" }, defenders.Select(c => c.Comrade_Name));
-			Assert.Contains("label: Hero defends the building.", Commands.VisibleTexts());
+			Assert.Contains("label: Hero's corrupt copy stands against you.", Commands.VisibleTexts());
 			person.Wait(1f);
 			HP player = UnityEngine.Object.FindObjectOfType<PlayerController>().HP;
 			Assert.True(player.health < player.maxHealth);	// they fight
