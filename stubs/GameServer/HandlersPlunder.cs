@@ -19,6 +19,7 @@ namespace GameServer
 		{
 			Account account = Character(session);
 			DateTime now = Account.Clock();
+			EndLeftFights(now);
 			ExpeditionInfo own = account == null ? null : Building(account, req.expedition_index, now);
 			JsonNode row = own == null ? null : data.Expedition(own.expedition_index, own.expedition_level);
 			if (row == null || account.PlunderTargets.ContainsKey(req.expedition_index)
@@ -51,10 +52,14 @@ namespace GameServer
 			Account account = Character(session);
 			Account target = accounts.Values.FirstOrDefault(a => a.HasCharacter && a.CharacterSn == req.target_character_sn);
 			DateTime now = Account.Clock();
+			EndLeftFights(now);
 			// the friends summoned, who can't be summoned again for a day
 			List<Friend> summoned = account == null || req.friends == null ? new List<Friend>() : req.friends.Select(account.FindFriend).ToList();
 			if (account == null || target == null || target == account || summoned.Any(f => f == null || f.SummonDate > now))
 				return Refuse();
+			// a new fight: the one the character left before it ended without a result
+			if (account.Fighting != 0)
+				Fail(account);
 
 			if (req.is_retake)
 			{
@@ -80,6 +85,7 @@ namespace GameServer
 			}
 			account.Fighting = req.expedition_index;
 			account.Retaking = req.is_retake;
+			account.FightEnds = now.AddSeconds(GameData.Int(data.Quest(req.expedition_index, 1), "LimitTime"));
 			foreach (Friend friend in summoned)
 				friend.SummonDate = now.AddDays(1);
 
@@ -183,10 +189,19 @@ namespace GameServer
 		ResponseBase PlunderFail(Session session, Req_PlunderFail req)
 		{
 			Account account = Character(session);
-			int index = account == null ? 0 : account.Fighting;
-			if (index == 0)
+			if (account == null || account.Fighting == 0)
 				return Refuse();
 
+			Fail(account);
+			Res_PlunderFail res = new Res_PlunderFail();
+			res.achieve_update_datas = new List<MyAchievementData>();
+			return res;
+		}
+
+		// The character's fight is lost (as above).
+		void Fail(Account account)
+		{
+			int index = account.Fighting;
 			Account target = account.Retaking ? null : Target(account, index);
 			if (target != null)
 			{
@@ -198,13 +213,20 @@ namespace GameServer
 				account.EndPlunder(index);
 			}
 			account.Fighting = 0;
-			Res_PlunderFail res = new Res_PlunderFail();
-			res.achieve_update_datas = new List<MyAchievementData>();
-			return res;
 		}
 
-		// The owner of a plundered building, once its run has ended, collects what the invader left of its output; the
-		// invader is gone and the next run starts.
+		// A fight left without a result (the game quit during it) counts as lost once its time is past.
+		void EndLeftFights(DateTime now)
+		{
+			foreach (Account account in accounts.Values)
+			{
+				if (account.Fighting != 0 && account.FightEnds <= now)
+					Fail(account);
+			}
+		}
+
+		// The owner of a plundered building, once its run has ended, has it back: the invader is gone, and the building's
+		// run, ended, is collected as any other (what the invader took is kept off it).
 		ResponseBase PlunderDefenderEnd(Session session, Req_PlunderDefenderEnd req)
 		{
 			Account account = Character(session);
@@ -213,15 +235,9 @@ namespace GameServer
 			if (own == null || own.expedition_status != Plundered || own.remain_sec > 0)
 				return Refuse();
 
-			JsonNode row = data.Expedition(own.expedition_index, own.expedition_level);
-			int taken;
-			account.Taken.TryGetValue(req.expedition_index, out taken);
-			Output(account, row, Math.Max(0, GameData.Int(row, "RewardAmount") - taken));
 			account.Invaders.Remove(req.expedition_index);
-			account.Taken.Remove(req.expedition_index);
 			own.expedition_status = Owned;
 			own.plunder_name = string.Empty;
-			account.StartRun(own, GameData.Int(row, "PlayTime"), now);
 
 			Res_PlunderDefenderEnd res = new Res_PlunderDefenderEnd();
 			res.expedition = own;
@@ -233,6 +249,7 @@ namespace GameServer
 		{
 			Account account = Character(session);
 			DateTime now = Account.Clock();
+			EndLeftFights(now);
 			ExpeditionInfo own = account == null ? null : Building(account, req.expedition_index, now);
 			Account invader = own == null ? null : Invader(account, req.expedition_index);
 			if (invader == null)

@@ -182,9 +182,14 @@ namespace Game.Tests
 
 			GameServer.Account.Clock = () => DateTime.Now.AddHours(1);	// the run's end: the owner may collect first
 			StartDevice(folder);
+			Assert.Contains("invader: Raider", Commands.VisibleTexts());
 			Do("call CatacombTaskViewer.GetReward");
 			Assert.Contains("toast: The invader has left: what remained is yours again.", Commands.VisibleTexts());
+			Assert.DoesNotContain("invader: Raider", Commands.VisibleTexts());
+			Do("call CatacombTaskViewer.GetReward");	// the run's rest
+			Do("wait 1");
 			Assert.Equal(GameServer.Account.StartBone + 50, Hero.Bone);
+			Assert.Contains("bone: 150", Commands.VisibleTexts());
 			Assert.Equal(0, Hero.Building(2).expedition_status);
 
 			StartDevice(raiderFolder);
@@ -192,6 +197,25 @@ namespace Game.Tests
 			Assert.Contains("Name: Hero", Commands.VisibleTexts());
 			Do("click Get");
 			Assert.Equal(GameServer.Account.StartBone, Raider.Bone);	// the search's 50, then the loot's 50
+		}
+
+		[Fact]
+		public void APlunderFightLeftWithoutAResultIsLostOnceItsTimeIsPast()
+		{
+			PlunderHerosCatacomb();	// the game quits during the fight: nothing is sent
+			StartDevice(folder);
+			Do("call CatacombTaskViewer.ViewSection");
+			Assert.Contains("toast: Someone is plundering this building.", Commands.VisibleTexts());
+
+			Pass(TimeSpan.FromMinutes(36));	// the fight's 5 minutes are past
+			Do("call CatacombTaskViewer.ViewSection");
+			Assert.Contains("title: Catacomb Lv.1", Commands.VisibleTexts());
+			Assert.Equal(0, Raider.Fighting);
+			Raider.Bone += 50;
+			StartDevice(raiderFolder);
+			Do("call CampMgr.ViewPlunder");
+			Do("click Search 2");
+			Assert.Contains("Name: Hero", Commands.VisibleTexts());
 		}
 
 		[Fact]

@@ -254,6 +254,14 @@ namespace Game.Tests
 			person.Wait(3f);
 			Assert.Contains("popup PLUNDERFAIL", screen.ToString());
 			Assert.Equal(0, raider.Fighting);
+
+			Do("click OK");	// back to the camp: its buildings and their plunder prices as at the start
+			person.Wait(3f);
+			Do("call CampMgr.GoToWorld");
+			Do("call CampMgr.ViewPlunder");
+			Assert.Contains("mine_price: [sprite \"Icon_Gold\"]50 ", Commands.VisibleTexts());
+			Do("click Search");
+			Assert.Contains("Name: Hero", Commands.VisibleTexts());
 		}
 
 		[Fact]
@@ -261,7 +269,7 @@ namespace Game.Tests
 		{
 			GameServer.Account raider = Plunder();
 			Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<ComradeController>().Length);	// three defenders, the friend
-			Assert.Contains("label: Hero defends the building.", Commands.VisibleTexts());
+			Assert.Contains("label: Hero's corrupt copy stands against you.", Commands.VisibleTexts());
 			Assert.Contains("hp #3 (dfProgressBar 1)", Commands.VisibleTexts());	// a defender's gauge
 			Assert.True(raider.Friends.Single().SummonDate > DateTime.Now);
 			Fight(30);	// the defenders fall, each breaking a shield of the seal stone
