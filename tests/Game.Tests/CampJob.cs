@@ -45,6 +45,21 @@ namespace Game.Tests
 			Directory.Delete(folder, true);
 		}
 
+		// A second device: its own data folder, the same server accounts (and the chat's channels beside them); its first
+		// start makes the named character.
+		protected string SecondDevice(string name)
+		{
+			string second = Path.Combine(folder, "second");
+			Directory.CreateDirectory(second);
+			Scenes.Start(url, second, null, server.StateFile);
+			person.Wait(3f);
+			person.Call("CreateCharacterGUI.SetName", name);
+			person.Call("CreateCharacterGUI.SelectWeapon", "1");
+			person.Call("CreateCharacterGUI.Create");
+			person.Wait(5f);
+			return second;
+		}
+
 		// Runs a person's command line (call, click, look, wait), then a second of frames.
 		protected void Do(string line)
 		{

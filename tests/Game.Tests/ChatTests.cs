@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Ire.Host;
 using Xunit;
@@ -34,15 +33,7 @@ namespace Game.Tests
 			Do("call ChatUI.Open");
 			Do("type input \"hello camp\\n\"");
 
-			// a second device: its own data folder, the same server accounts (and the chat's channels beside them)
-			string second = Path.Combine(folder, "second");
-			Directory.CreateDirectory(second);
-			Scenes.Start(url, second, null, server.StateFile);
-			person.Wait(3f);
-			person.Call("CreateCharacterGUI.SetName", "Nova");
-			person.Call("CreateCharacterGUI.SelectWeapon", "1");
-			person.Call("CreateCharacterGUI.Create");
-			person.Wait(5f);
+			SecondDevice("Nova");
 			Do("call ChatUI.Open");
 			Assert.Contains("Hero : hello camp", Messages());
 		}

@@ -40,16 +40,9 @@ namespace Game.Tests
 			Do("click LinkDiff");
 			string code = Commands.VisibleTexts().Single(t => t.StartsWith("code_output: ")).Substring("code_output: ".Length);
 
-			// device B: its own data folder and player, the same server; its first start makes Nova
-			string second = Path.Combine(folder, "second");
-			Directory.CreateDirectory(second);
+			// device B, signed in as its own player, makes Nova
 			GooglePlayConnection.Player = "g-nova";
-			Scenes.Start(url, second, null, server.StateFile);
-			person.Wait(3f);
-			person.Call("CreateCharacterGUI.SetName", "Nova");
-			person.Call("CreateCharacterGUI.SelectWeapon", "1");
-			person.Call("CreateCharacterGUI.Create");
-			person.Wait(5f);
+			string second = SecondDevice("Nova");
 			Do("call CampMgr.ViewOption");
 			Do("click Import");
 			Do("type code_input " + code);

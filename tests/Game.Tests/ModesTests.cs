@@ -273,7 +273,7 @@ namespace Game.Tests
 			Assert.Contains("hp #3 (dfProgressBar 1)", Commands.VisibleTexts());	// a defender's gauge
 			Assert.True(raider.Friends.Single().SummonDate > DateTime.Now);
 			Fight(30);	// the defenders fall, each breaking a shield of the seal stone
-			Assert.Empty(UnityEngine.Object.FindObjectsOfType<ComradeController>().Where(c => c.TeamType != TeamType.Blue));
+			Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ComradeController>(), c => c.TeamType != TeamType.Blue);
 			Do("stick Move 0 1");	// up to the seal stone
 			person.Wait(2f);
 			Do("stick Move 0 0");
