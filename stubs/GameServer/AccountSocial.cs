@@ -1,6 +1,7 @@
 // Stand-in for the game's server: an account's friends, the friend requests it was sent, and its guild (the guild itself is kept on its master's account), as the server keeps them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GameServer
 {
@@ -21,6 +22,13 @@ namespace GameServer
 		public Friend FindFriend(long characterSn)
 		{
 			return Friends.Find(f => f.CharacterSn == characterSn);
+		}
+
+		// The friends a fight summons (their character numbers), or null when one is not a friend or can't be summoned yet.
+		public List<Friend> Summonable(List<long> characterSns, DateTime now)
+		{
+			List<Friend> summoned = (characterSns ?? new List<long>()).Select(FindFriend).ToList();
+			return summoned.Any(f => f == null || f.SummonDate > now) ? null : summoned;
 		}
 	}
 

@@ -245,9 +245,8 @@ namespace GameServer
 			Account account = Character(session);
 			JsonNode quest = data.Quest(req.crack_index, req.crack_level);
 			CrackData open = account == null ? null : OwnCrack(account, req.crack_index);
-			List<Friend> summoned = account == null || req.friends == null ? new List<Friend>() : req.friends.Select(account.FindFriend).ToList();
-			if (open == null || data.Crack(req.crack_index) == null || quest == null || summoned.Count > CrackMembers
-				|| summoned.Any(f => f == null || f.SummonDate > Account.Clock()))
+			List<Friend> summoned = account == null ? null : account.Summonable(req.friends, Account.Clock());
+			if (open == null || data.Crack(req.crack_index) == null || quest == null || summoned == null || summoned.Count > CrackMembers)
 				return Refuse();
 			account.Cracks.Remove(open);
 			account.CrackEnds.Remove(CrackKey(open));
@@ -419,7 +418,7 @@ namespace GameServer
 			Res_CreateDespair res = new Res_CreateDespair();
 			res.character_buff = account.Buffs;
 			res.object_data = new List<SpawnObjectData>();
-			res.comrade_data = Companions(account);
+			res.comrade_data = Companions(account.Friends);
 			res.monster_data = Monsters(account, quest);
 			return res;
 		}
@@ -477,10 +476,11 @@ namespace GameServer
 			return true;
 		}
 
-		// The friends who may be called from the level's tombstones: copies of the character's friends, "F1", "F2".
-		List<SpawnComradeData> Companions(Account account)
+		// The friends who fight beside the player (called from the level's tombstones, or summoned to a plunder): copies of
+		// them, "F1", "F2".
+		List<SpawnComradeData> Companions(IEnumerable<Friend> friends)
 		{
-			return account.Friends.Select(f => CharacterBySn(f.CharacterSn)).Where(o => o != null).Take(2)
+			return friends.Select(f => CharacterBySn(f.CharacterSn)).Where(o => o != null).Take(2)
 				.Select((o, i) => new SpawnComradeData { uid = "F" + (i + 1), spawner_type = SpawnerType.Companion, comrade_data = Copy(o) }).ToList();
 		}
 

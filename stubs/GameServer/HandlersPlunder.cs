@@ -54,8 +54,8 @@ namespace GameServer
 			DateTime now = Account.Clock();
 			EndLeftFights(now);
 			// the friends summoned, who can't be summoned again for a day
-			List<Friend> summoned = account == null || req.friends == null ? new List<Friend>() : req.friends.Select(account.FindFriend).ToList();
-			if (account == null || target == null || target == account || summoned.Any(f => f == null || f.SummonDate > now))
+			List<Friend> summoned = account == null ? null : account.Summonable(req.friends, now);
+			if (account == null || target == null || target == account || summoned == null)
 				return Refuse();
 			// a new fight: the one the character left before it ended without a result
 			if (account.Fighting != 0)
@@ -98,8 +98,7 @@ namespace GameServer
 			for (int i = 1; i <= Defenders; i++)
 				res.comrade_data.Add(new SpawnComradeData { uid = "D" + i, spawner_type = SpawnerType.Corrupt, comrade_data = Copy(target) });
 			// and the friends' copies, who fight beside the player
-			for (int i = 0; i < summoned.Count; i++)
-				res.comrade_data.Add(new SpawnComradeData { uid = "F" + (i + 1), spawner_type = SpawnerType.Companion, comrade_data = Copy(CharacterBySn(summoned[i].CharacterSn)) });
+			res.comrade_data.AddRange(Companions(summoned));
 			return res;
 		}
 

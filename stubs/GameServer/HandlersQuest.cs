@@ -32,7 +32,7 @@ namespace GameServer
 			res.character_buff = account.Buffs;
 			res.item_data = new List<SpawnItemBoxData>();
 			res.object_data = new List<SpawnObjectData>();
-			res.comrade_data = (string)quest["QuestType"] == "eQuest_Altar" ? Companions(account) : new List<SpawnComradeData>();
+			res.comrade_data = (string)quest["QuestType"] == "eQuest_Altar" ? Companions(account.Friends) : new List<SpawnComradeData>();
 			res.monster_data = Monsters(account, quest);
 			List<int> drops = GameData.Ints(quest, "DropItems");
 			for (int i = res.monster_data.Count; i < drops.Count; i++)

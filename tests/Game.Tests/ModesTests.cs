@@ -112,7 +112,6 @@ namespace Game.Tests
 		[Fact]
 		public void ATimeCrackOpenedForGemFromItsListIsWonForItsRewards()
 		{
-			Player.Instance.ClearFriends();	// those an earlier test's player left in this process
 			Do("call CampMgr.ViewCrack");
 			person.Wait(1f);
 			Do("click Summon");
