@@ -1879,6 +1879,7 @@ namespace Ire
             BMNet.Res_Login res_login_pak;
             BMNet.Res_GetMyCharacterData res_get_character_pak;
             BMNet.Res_UpdateRegistrationId res_update_registration_id_pak;
+            BMNet.Res_OptionControl res_option_control_pak;
             BMNet.Res_CharacterCreate res_create_character_pak;
             BMNet.Res_GetInventoryData res_get_inventory_pak;
             BMNet.Res_PremiumShopBuyItem res_premiumshop_buy_pak;
@@ -2082,6 +2083,10 @@ namespace Ire
                 case PACKET_ID.PROTOCOL_UPDATE_REGISTRATION_ID_RES:
                     res_update_registration_id_pak = purePacket.GetPacket<Res_UpdateRegistrationId>();
                     receiver(res_update_registration_id_pak);
+                    break;
+                case PACKET_ID.PROTOCOL_OPTION_CONTROL_RES:
+                    res_option_control_pak = purePacket.GetPacket<Res_OptionControl>();
+                    receiver(res_option_control_pak);
                     break;
                 case PACKET_ID.PROTOCOL_DEVICE_CERT_CODE_RES:
                     res_cert_code = purePacket.GetPacket<Res_DeviceCertCode>();

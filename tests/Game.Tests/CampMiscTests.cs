@@ -41,6 +41,9 @@ namespace Game.Tests
 			Do("drag bgm 0.3");
 			Do("click useVibrate");
 			Do("click allPush");
+			Do("click close");
+			Do("call CampMgr.ViewOption");
+			Assert.Contains("allPush (dfCheckbox off) [tap]", Commands.VisibleTexts());
 			Do("click KR");
 			Assert.Contains("== popup TWO: Settings | The change applies after a restart. Restart now?", screen.ToString());
 			Do("call Popup.OnOK");
