@@ -230,14 +230,14 @@ namespace GameServer
 		ResponseBase Login(Session session, Req_Login req)
 		{
 			string key = req.sns_type != (byte)SnsType.OWN && !string.IsNullOrEmpty(req.sns_sn) ? "sns:" + req.sns_sn : "device:" + req.android_uid;
-			Account account;
-			if (!accounts.TryGetValue(key, out account))
+			Account account = ByKey(key);
+			if (account == null)
 			{
 				account = new Account(key);
 				accounts.Add(key, account);
 			}
 			session.Account = account;
-			online.Add(key);
+			online.Add(account.DeviceKey);
 
 			Res_Login res = new Res_Login();
 			res.character_sn = account.CharacterSn;

@@ -1,4 +1,6 @@
 // Stand-in for the game's server: moving an account to another device (a code asked for on the account's device, given in on the other).
+using System.Collections.Generic;
+using System.Linq;
 using BMNet;
 
 namespace GameServer
@@ -38,23 +40,29 @@ namespace GameServer
 			return new Res_AddDevice();
 		}
 
+		// The key logs into the account from now on; the device's former account is kept under its own key.
 		void Link(Account account, string key)
 		{
-			accounts[key] = account;
-			if (key != account.DeviceKey && !account.LinkedKeys.Contains(key))
+			foreach (Account other in accounts.Values)
+				other.LinkedKeys.Remove(key);
+			if (key != account.DeviceKey)
 				account.LinkedKeys.Add(key);
 		}
 
-		// The accounts as kept: a linked key names the same account as the key it was linked to.
+		// The account a login's key plays: the one it was linked to, else the one made under it.
+		Account ByKey(string key)
+		{
+			Account account = accounts.Values.FirstOrDefault(a => a.LinkedKeys.Contains(key));
+			return account != null || accounts.TryGetValue(key, out account) ? account : null;
+		}
+
+		// The accounts as kept: each once, under its own key (an older file kept it under its linked keys too).
 		void LinkDevices()
 		{
-			foreach (Account account in new System.Collections.Generic.List<Account>(accounts.Values))
+			foreach (KeyValuePair<string, Account> pair in accounts.ToList())
 			{
-				if (accounts.TryGetValue(account.DeviceKey, out Account owner) && owner == account)
-				{
-					foreach (string key in account.LinkedKeys)
-						accounts[key] = account;
-				}
+				if (pair.Key != pair.Value.DeviceKey)
+					accounts.Remove(pair.Key);
 			}
 		}
 	}

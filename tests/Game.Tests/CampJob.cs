@@ -49,7 +49,7 @@ namespace Game.Tests
 		// start makes the named character.
 		protected string SecondDevice(string name)
 		{
-			string second = Path.Combine(folder, "second");
+			string second = Path.Combine(folder, name);
 			Directory.CreateDirectory(second);
 			Scenes.Start(url, second, null, server.StateFile);
 			person.Wait(3f);

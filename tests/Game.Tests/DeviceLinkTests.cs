@@ -54,6 +54,15 @@ namespace Game.Tests
 			person.Wait(3f);
 			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
 			Assert.Contains("nickname: Hero", Commands.VisibleTexts());
+
+			// a third player is recommended Hero once, and Nova, kept, with her own number
+			GooglePlayConnection.Player = "g-cara";
+			SecondDevice("Cara");
+			Do("call CampMgr.ViewFriends");
+			var recommended = Commands.VisibleTexts();
+			Assert.Single(recommended, "Name: [color #E5BD80]Hero[/color]");
+			Assert.Contains("Name #2: [color #E5BD80]Nova[/color]", recommended);
+			Assert.Equal(3, server.Handlers.Accounts.Select(a => a.CharacterSn).Distinct().Count());
 		}
 	}
 }
