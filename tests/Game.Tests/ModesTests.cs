@@ -96,11 +96,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ADungeonOpenedForGemIsPlayedStageByStageToItsSuccess()
+		public void ADungeonOpenedForGemAtLevelFiftyIsPlayedStageByStageToItsSuccess()
 		{
-			Load<SystemData_Dungeon>("dungeon.telrenix", rows => SystemDataMgr.Instance.DungeonMgr.Initialize(rows.data));
-			Choose(CampMgr.Instance.dungeon.dungeonGuide, "dungeon", SystemDataMgr.Instance.DungeonMgr.Find(300001));
-			Do("call DungeonGuide.CreateDungeonByGem");
+			Account.Exp = 113200;	// level 50: the dungeon's fifth grade
+			Do("call CampMgr.Restart");
+			Do("call UpdateGUI.TabToContinue");
+			person.Wait(3f);
+			Do("call CampMgr.ViewDungeon");
+			Do("click Dungeon1");
+			Do("click gemButton");
 			Do("click OK");
 			person.Wait(4f);
 			Assert.Equal(90, Account.Gem);
