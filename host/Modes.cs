@@ -450,6 +450,9 @@ namespace Ire.Host
 			}
 			if (Has(popup, "rewardTween") && popup.GetType().GetMethod("StartReward") != null)
 				Prefabs.Bind((Component)Get(popup, "rewardTween"), "TweenCompleted", popup, "StartReward");
+			// the plunder's: its rewards' tween counts the loot up, whose end lets the buttons be tapped
+			if (Has(popup, "rewardTween") && popup.GetType().GetMethod("IncreaseReward") != null)
+				Prefabs.Bind((Component)Get(popup, "rewardTween"), "TweenCompleted", popup, "IncreaseReward");
 		}
 
 		static bool Has(Popup popup, string field)

@@ -279,6 +279,11 @@ namespace Game.Tests
 			Fight(60);
 			Assert.Contains("popup PLUNDERSUCCESS", screen.ToString());
 			Assert.True(raider.PlunderEnds.ContainsKey(raider.PlunderTargets.Keys.Single()));
+
+			person.Wait(3f);
+			Do("click OK");	// once the loot is counted up: back to the camp
+			person.Wait(3f);
+			Assert.Equal("Camp", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		}
 
 		[Fact]
