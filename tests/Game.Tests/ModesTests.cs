@@ -175,11 +175,12 @@ namespace Game.Tests
 			Assert.Contains("labelTicket: [sprite \"Icon_DespairTryCount\"] 3 / 3", Commands.VisibleTexts());
 		}
 
-		// Raider (see Raider), with Hero for a friend: a tombstone of Hero's copy stands in Raider's levels.
+		// Raider (see Raider), with Hero (and any other player made before) for friends: a tombstone of Hero's copy stands in
+		// Raider's levels.
 		GameServer.Account RaiderFriendOfHero()
 		{
 			GameServer.Account raider = Raider();
-			raider.Friends.Add(new GameServer.Friend { CharacterSn = server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn });
+			raider.Friends.AddRange(server.Handlers.Accounts.Where(a => a != raider).Select(a => new GameServer.Friend { CharacterSn = a.CharacterSn }));
 			return raider;
 		}
 
@@ -284,6 +285,17 @@ namespace Game.Tests
 			Do("click OK");	// once the loot is counted up: back to the camp
 			person.Wait(3f);
 			Assert.Equal("Camp", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void APlunderWithTwoFriendsSummonedSeesItsThreeDefendersFall()
+		{
+			Do("call CampMgr.GoToWorld");	// Hero's buildings' first runs start
+			SecondDevice("Ally");	// a third player: Raider's second friend
+			Plunder();
+			Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<ComradeController>().Length);	// three defenders, the two friends
+			Fight(30);
+			Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ComradeController>(), c => c.TeamType != TeamType.Blue);
 		}
 
 		[Fact]
