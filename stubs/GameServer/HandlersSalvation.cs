@@ -98,14 +98,10 @@ namespace GameServer
 			return res;
 		}
 
-		// The league's ranking: its characters by the salvation points won, each with its hunts won and lost.
-		ResponseBase SalvationRankList(Session session, Req_SalvationRankList req)
+		// A league's ranking: its characters who hunted, by the salvation points won, each with its hunts won and lost.
+		List<SalvationRankData> SalvationRanks(int league)
 		{
-			if (Character(session) == null)
-				return Refuse();
-
-			Res_SalvationRankList res = new Res_SalvationRankList();
-			res.rank_list = accounts.Values.Where(a => a.CharacterSn != 0 && a.SalvationLeague == req.league_type).OrderByDescending(a => a.SalvationPoint)
+			return accounts.Values.Where(a => a.CharacterSn != 0 && a.SalvationLeague == league && a.Hunted.Count > 0).OrderByDescending(a => a.SalvationPoint)
 				.Select((a, i) => new SalvationRankData
 				{
 					rank = i + 1,
@@ -117,6 +113,15 @@ namespace GameServer
 					win_count = a.Hunted.Values.Count(won => won),
 					lose_count = a.Hunted.Values.Count(won => !won),
 				}).ToList();
+		}
+
+		ResponseBase SalvationRankList(Session session, Req_SalvationRankList req)
+		{
+			if (Character(session) == null)
+				return Refuse();
+
+			Res_SalvationRankList res = new Res_SalvationRankList();
+			res.rank_list = SalvationRanks(req.league_type);
 			return res;
 		}
 	}

@@ -44,7 +44,8 @@ namespace GameServer
 			return res;
 		}
 
-		// The character's league; the season runs to the end of the week; no rank yet; the corrupt players to hunt.
+		// The character's league; the season runs to the end of the week; its row of the league's ranking (none before its
+		// first hunt); the corrupt players to hunt.
 		ResponseBase GetSalvationList(Session session, Req_GetSalvationList req)
 		{
 			Account account = Character(session);
@@ -54,7 +55,7 @@ namespace GameServer
 			Res_GetSalvationList res = new Res_GetSalvationList();
 			res.league_type = account.SalvationLeague;
 			res.remain_season_end_sec = SecondsToWeekEnd(DateTime.Now);
-			res.my_rank = null;
+			res.my_rank = SalvationRanks(account.SalvationLeague).FirstOrDefault(r => r.character_sn == account.CharacterSn);
 			res.salvation_data = SalvationTargets(account);
 			return res;
 		}

@@ -313,11 +313,12 @@ namespace Game.Tests
 			Assert.Contains("popup SALVATIONSUCCESS: Hero | +100", screen.ToString());
 			Assert.True(raider.Hunted[server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn]);
 
-			// the league's ranking puts the hunter first, with its hunt won
+			// the salvation screen's own record, and the league's ranking, put the hunter first with its hunt won
 			person.Wait(6f);
 			Do("click Cancel");
 			person.Wait(4f);
 			Do("call CampMgr.ViewSalvation");
+			Assert.Contains("record: 1 won, 0 lost", Commands.VisibleTexts());
 			Do("click rank");
 			Assert.Equal(new[] { "Rank: 1", "Name #2: [color #E5BD80]Raider[/color]", "Record: 1 won, 0 lost", "Point: Faith 1" },
 				Commands.VisibleTexts().SkipWhile(t => t != "Rank: 1").Take(4));
