@@ -21,6 +21,7 @@ namespace Ire
 				this.revive = GameMgr.game_data.RevivePotion;
 
                 Res_CreateSalvation res = GameMgr.response as Res_CreateSalvation;
+				this.target = new SalvationData { character_sn = res.corrupt_data.comrade_data.character_sn, character_name = res.corrupt_data.comrade_data.character_name };
 				// 동료 소환
 				var spawners = FindObjectsOfType<Spawner>();
 				for (int i = 0, size = spawners.Length; i < size; ++i)

@@ -80,11 +80,14 @@ namespace GameServer
 			return res;
 		}
 
-		// The hunt lost: the target is hunted, unwon.
+		// The hunt lost: the target is hunted, unwon. Sent with no hunt being played (the client's way out of a refused
+		// retry), the game has already ended, which takes the client back to the camp.
 		ResponseBase FailSalvation(Session session, Req_FailSalvation req)
 		{
 			Account account = Character(session);
 			Account target = account == null ? null : CharacterBySn(account.Hunting);
+			if (account != null && target == null)
+				return new ResponseBase { error_code = (int)SERVER_ERROR.GAME_ALREADY_END };
 			if (target == null || !Lose(account))
 				return Refuse();
 

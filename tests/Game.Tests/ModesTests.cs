@@ -313,9 +313,10 @@ namespace Game.Tests
 			Assert.Contains("popup SALVATIONSUCCESS: Hero | +100", screen.ToString());
 			Assert.True(raider.Hunted[server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn]);
 
-			// the salvation screen's own record, and the league's ranking, put the hunter first with its hunt won
+			// OK retries the hunt just won: refused (Hero is hunted this season), back to the camp; the salvation screen's own
+			// record, and the league's ranking, put the hunter first with its hunt won
 			person.Wait(6f);
-			Do("click Cancel");
+			Do("click OK");
 			person.Wait(4f);
 			Do("call CampMgr.ViewSalvation");
 			Assert.Contains("record: 1 won, 0 lost", Commands.VisibleTexts());
