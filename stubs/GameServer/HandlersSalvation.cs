@@ -80,11 +80,14 @@ namespace GameServer
 			return res;
 		}
 
-		// The hunt lost: the target is hunted, unwon.
+		// The hunt lost: the target is hunted, unwon. Sent with no hunt being played (the client's way out of a refused
+		// retry), the game has already ended, which takes the client back to the camp.
 		ResponseBase FailSalvation(Session session, Req_FailSalvation req)
 		{
 			Account account = Character(session);
 			Account target = account == null ? null : CharacterBySn(account.Hunting);
+			if (account != null && target == null)
+				return new ResponseBase { error_code = (int)SERVER_ERROR.GAME_ALREADY_END };
 			if (target == null || !Lose(account))
 				return Refuse();
 
@@ -98,14 +101,10 @@ namespace GameServer
 			return res;
 		}
 
-		// The league's ranking: its characters by the salvation points won, each with its hunts won and lost.
-		ResponseBase SalvationRankList(Session session, Req_SalvationRankList req)
+		// A league's ranking: its characters who hunted, by the salvation points won, each with its hunts won and lost.
+		List<SalvationRankData> SalvationRanks(int league)
 		{
-			if (Character(session) == null)
-				return Refuse();
-
-			Res_SalvationRankList res = new Res_SalvationRankList();
-			res.rank_list = accounts.Values.Where(a => a.CharacterSn != 0 && a.SalvationLeague == req.league_type).OrderByDescending(a => a.SalvationPoint)
+			return accounts.Values.Where(a => a.CharacterSn != 0 && a.SalvationLeague == league && a.Hunted.Count > 0).OrderByDescending(a => a.SalvationPoint)
 				.Select((a, i) => new SalvationRankData
 				{
 					rank = i + 1,
@@ -117,6 +116,15 @@ namespace GameServer
 					win_count = a.Hunted.Values.Count(won => won),
 					lose_count = a.Hunted.Values.Count(won => !won),
 				}).ToList();
+		}
+
+		ResponseBase SalvationRankList(Session session, Req_SalvationRankList req)
+		{
+			if (Character(session) == null)
+				return Refuse();
+
+			Res_SalvationRankList res = new Res_SalvationRankList();
+			res.rank_list = SalvationRanks(req.league_type);
 			return res;
 		}
 	}

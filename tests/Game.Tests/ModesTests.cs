@@ -179,11 +179,12 @@ namespace Game.Tests
 			Assert.Contains("labelTicket: [sprite \"Icon_DespairTryCount\"] 3 / 3", Commands.VisibleTexts());
 		}
 
-		// Raider (see Raider), with Hero for a friend: a tombstone of Hero's copy stands in Raider's levels.
+		// Raider (see Raider), with Hero (and any other player made before) for friends: a tombstone of Hero's copy stands in
+		// Raider's levels.
 		GameServer.Account RaiderFriendOfHero()
 		{
 			GameServer.Account raider = Raider();
-			raider.Friends.Add(new GameServer.Friend { CharacterSn = server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn });
+			raider.Friends.AddRange(server.Handlers.Accounts.Where(a => a != raider).Select(a => new GameServer.Friend { CharacterSn = a.CharacterSn }));
 			return raider;
 		}
 
@@ -283,6 +284,22 @@ namespace Game.Tests
 			Fight(60);
 			Assert.Contains("popup PLUNDERSUCCESS", screen.ToString());
 			Assert.True(raider.PlunderEnds.ContainsKey(raider.PlunderTargets.Keys.Single()));
+
+			person.Wait(3f);
+			Do("click OK");	// once the loot is counted up: back to the camp
+			person.Wait(3f);
+			Assert.Equal("Camp", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void APlunderWithTwoFriendsSummonedSeesItsThreeDefendersFall()
+		{
+			Do("call CampMgr.GoToWorld");	// Hero's buildings' first runs start
+			SecondDevice("Ally");	// a third player: Raider's second friend
+			Plunder();
+			Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<ComradeController>().Length);	// three defenders, the two friends
+			Fight(30);
+			Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ComradeController>(), c => c.TeamType != TeamType.Blue);
 		}
 
 		[Fact]
@@ -300,11 +317,13 @@ namespace Game.Tests
 			Assert.Contains("popup SALVATIONSUCCESS: Hero | +100", screen.ToString());
 			Assert.True(raider.Hunted[server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn]);
 
-			// the league's ranking puts the hunter first, with its hunt won
+			// OK retries the hunt just won: refused (Hero is hunted this season), back to the camp; the salvation screen's own
+			// record, and the league's ranking, put the hunter first with its hunt won
 			person.Wait(6f);
-			Do("click Cancel");
+			Do("click OK");
 			person.Wait(4f);
 			Do("call CampMgr.ViewSalvation");
+			Assert.Contains("record: 1 won, 0 lost", Commands.VisibleTexts());
 			Do("click rank");
 			Assert.Equal(new[] { "Rank: 1", "Name #2: [color #E5BD80]Raider[/color]", "Record: 1 won, 0 lost", "Point: Faith 1" },
 				Commands.VisibleTexts().SkipWhile(t => t != "Rank: 1").Take(4));
