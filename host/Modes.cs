@@ -448,11 +448,12 @@ namespace Ire.Host
 				if (Has(popup, tween) && popup.GetType().GetMethod("StartFade") != null)
 					Prefabs.Bind((Component)Get(popup, tween), "TweenCompleted", popup, "StartFade");
 			}
-			if (Has(popup, "rewardTween") && popup.GetType().GetMethod("StartReward") != null)
-				Prefabs.Bind((Component)Get(popup, "rewardTween"), "TweenCompleted", popup, "StartReward");
-			// the plunder's: its rewards' tween counts the loot up, whose end lets the buttons be tapped
-			if (Has(popup, "rewardTween") && popup.GetType().GetMethod("IncreaseReward") != null)
-				Prefabs.Bind((Component)Get(popup, "rewardTween"), "TweenCompleted", popup, "IncreaseReward");
+			// the rewards' tween goes on to their count (the plunder's IncreaseReward, whose end lets the buttons be tapped)
+			foreach (string count in new[] { "StartReward", "IncreaseReward" })
+			{
+				if (Has(popup, "rewardTween") && popup.GetType().GetMethod(count) != null)
+					Prefabs.Bind((Component)Get(popup, "rewardTween"), "TweenCompleted", popup, count);
+			}
 		}
 
 		static bool Has(Popup popup, string field)
