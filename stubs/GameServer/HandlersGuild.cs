@@ -44,7 +44,7 @@ namespace GameServer
 		// service's file beside the accounts (chat.json), when they changed.
 		void ChatMembers()
 		{
-			Dictionary<string, string[]> members = Guilds().Distinct().ToDictionary(g => "guild_" + g.GuildSn, g => g.Members.Select(m => m.CharacterSn.ToString()).ToArray());
+			Dictionary<string, string[]> members = Guilds().ToDictionary(g => "guild_" + g.GuildSn, g => g.Members.Select(m => m.CharacterSn.ToString()).ToArray());
 			string now = JsonSerializer.Serialize(members);
 			if (now == chatMembers)
 				return;
