@@ -82,10 +82,11 @@ namespace GameServer
 		// The server's clock (a try may set it forward to pass a day).
 		public static Func<DateTime> Clock = () => DateTime.Now;
 
-		// Attendance days and the returning-player gift step, and the day of the last login.
+		// Attendance days and the returning-player gift step, and the day and time of the last login.
 		public int AttendCount;
 		public int LeteCount;
 		public DateTime LastLoginDay;
+		public DateTime LastLogin;
 
 		// The code another device gives in to log into this account (empty while none is asked for), and the
 		// keys of the devices (or SNS ids) that were linked to it so.

@@ -237,6 +237,7 @@ namespace GameServer
 				accounts.Add(key, account);
 			}
 			session.Account = account;
+			account.LastLogin = Account.Clock();
 			online.Add(account.DeviceKey);
 
 			Res_Login res = new Res_Login();

@@ -32,7 +32,7 @@ namespace GameServer
 			friend.guild_name = GuildName(other);
 			friend.guild_emblem = GuildEmblem(other);
 			friend.isLogin = online.Contains(other.DeviceKey);
-			friend.last_login_date = other.LastLoginDay.ToUniversalTime();
+			friend.last_login_date = other.LastLogin.ToUniversalTime();
 			friend.summon_date = summonDate.ToUniversalTime();
 			friend.request_sn = requestSn;
 			return friend;

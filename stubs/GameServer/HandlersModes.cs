@@ -123,8 +123,8 @@ namespace GameServer
 			foreach (int stage in account.PlayingStages)
 			{
 				JsonNode quest = data.Quest(stage, account.PlayingDungeonLevel);
-				res.get_gold += GameData.Int(quest, "Gold");
-				res.get_exp += GameData.Int(quest, "EXP");
+				res.get_gold += Paid(account, quest, "Gold");
+				res.get_exp += Paid(account, quest, "EXP");
 			}
 			account.Gold += res.get_gold;
 			account.Exp += res.get_exp;
@@ -209,17 +209,27 @@ namespace GameServer
 			return account == null || account.PlayingQuest == 0 ? null : data.Quest(account.PlayingQuest, account.PlayingQuestLevel);
 		}
 
-		// The mode's quest won: its gold and exp go to the account and the drops picked up to the inventory (those got come
-		// back); the quest ends.
-		List<InventoryData> Win(Account account, JsonNode quest, List<ItemData> picked, out int gold, out long exp)
+		// The mode's quest won: its gold and exp go to the account (cut as its guide shows them, where it has one) and the
+		// drops picked up to the inventory (those got come back); the quest ends.
+		List<InventoryData> Win(Account account, JsonNode quest, List<ItemData> picked, out int gold, out long exp, bool guided = false)
 		{
 			List<InventoryData> got = PickedDrops(account, picked);
-			gold = GameData.Int(quest, "Gold");
-			exp = GameData.Int(quest, "EXP");
+			gold = guided ? Paid(account, quest, "Gold") : GameData.Int(quest, "Gold");
+			exp = guided ? Paid(account, quest, "EXP") : GameData.Int(quest, "EXP");
 			account.Gold += gold;
 			account.Exp += exp;
 			account.PlayingQuest = 0;
 			return got;
+		}
+
+		// A quest's Gold or EXP as its guide shows it to the character: 10% less for each level more than 5 above the quest's
+		// RecommendLevel, at most 90% less.
+		int Paid(Account account, JsonNode quest, string field)
+		{
+			int over = data.Level(account.Exp) - GameData.Int(quest, "RecommendLevel") - 5;
+			float revise = over <= 0 ? 0f : -Math.Min(over * 0.1f, 0.9f);
+			float value = GameData.Int(quest, field);
+			return (int)Math.Floor(value + value * revise);
 		}
 
 		// The items got, as the success answers list them.
@@ -272,7 +282,7 @@ namespace GameServer
 
 			Res_SuccessCrack res = new Res_SuccessCrack();
 			res.achieve_update_datas = new List<MyAchievementData>();
-			res.total_remain_items = Win(account, quest, req.items_drop, out res.get_gold, out res.get_exp);
+			res.total_remain_items = Win(account, quest, req.items_drop, out res.get_gold, out res.get_exp, true);
 			res.get_items_drop = Got(res.total_remain_items);
 			res.get_quest_Items = new List<ItemData>();
 			res.clear_rank = (int)ClearRankType.S;
@@ -350,7 +360,7 @@ namespace GameServer
 
 			Res_SuccessWorldboss res = new Res_SuccessWorldboss();
 			res.achieve_update_datas = new List<MyAchievementData>();
-			res.total_remain_items = Win(account, quest, req.items_drop, out res.get_gold, out res.get_exp);
+			res.total_remain_items = Win(account, quest, req.items_drop, out res.get_gold, out res.get_exp, true);
 			res.get_items_drop = Got(res.total_remain_items);
 			res.get_quest_Items = new List<ItemData>();
 			res.clear_rank = req.isdamage ? (int)ClearRankType.A : (int)ClearRankType.S;

@@ -155,11 +155,23 @@ namespace GameServer
 				ExpeditionInfo building = Building(target, index, now);
 				building.expedition_status = Plundered;
 				account.PlunderEnds[index] = now.AddSeconds(building.remain_sec);
+				// the building's run is held to its end: its whole output is the loot, as the plunder screen counts it
+				account.PlunderLoots[index] = target.Taken[index] = GameData.Int(data.Expedition(index, building.expedition_level), "RewardAmount");
 				res.expedition_level = building.expedition_level;
 				res.defender_character_name = target.CharacterName;
 				res.isplunder = true;
 			}
 			res.remain_count = RemainCount(account, index);
+			// what the player holds of that resource after the win, which the popup counts up to (a refinery's item with it)
+			JsonNode row = data.Expedition(index, res.expedition_level);
+			if (GameData.ExpeditionTypeOf(row) == ExpeditionType.REFINERY)
+			{
+				int item = GameData.Int(row, "RewardIndex");
+				res.get_item = account.Inventory.FirstOrDefault(i => i.item_index == item) ?? new InventoryData { item_index = item };
+				res.get_count = account.Inventory.Where(i => i.item_index == item).Sum(i => i.item_count);
+			}
+			else
+				res.get_count = res.remain_count;
 			account.Fighting = 0;
 			return res;
 		}

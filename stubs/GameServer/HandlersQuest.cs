@@ -79,8 +79,8 @@ namespace GameServer
 				}
 			}
 
-			res.get_gold = GameData.Int(quest, "Gold");
-			res.get_exp = GameData.Int(quest, "EXP");
+			res.get_gold = Paid(account, quest, "Gold");
+			res.get_exp = Paid(account, quest, "EXP");
 			account.Gold += res.get_gold;
 			account.Exp += res.get_exp;
 			res.clear_rank = req.isdamage ? (int)ClearRankType.A : (int)ClearRankType.S;

@@ -76,6 +76,7 @@ namespace GameServer
 			res.get_fame = SalvationWinPoint;
 			res.reward_fame = account.SalvationPoint;
 			res.remain_exp = account.Exp;
+			res.my_rank = SalvationRank(account);
 			res.salvation_data = SalvationTargets(account);
 			return res;
 		}
@@ -97,8 +98,15 @@ namespace GameServer
 			res.achieve_update_datas = new List<MyAchievementData>();
 			res.character_name = target.CharacterName;
 			res.item_index = HeadItem(target);
+			res.my_rank = SalvationRank(account);
 			res.salvation_data = SalvationTargets(account);
 			return res;
+		}
+
+		// The character's rank in its league (0 before its first hunt), which prices its next hunt.
+		int SalvationRank(Account account)
+		{
+			return SalvationRanks(account.SalvationLeague).FindIndex(r => r.character_sn == account.CharacterSn) + 1;
 		}
 
 		// A league's ranking: its characters who hunted, by the salvation points won, each with its hunts won and lost.

@@ -173,7 +173,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AWonPlunderGivesTheAttackerTheLootAndTheOwnerWhatIsLeft()
+		public void AWonPlunderGivesTheAttackerTheHeldRunsOutputAndTheOwnerItsBuildingBack()
 		{
 			PlunderHerosCatacomb();
 			Assert.NotEqual("Camp", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);	// on its way to the fight
@@ -186,17 +186,17 @@ namespace Game.Tests
 			Do("call CatacombTaskViewer.GetReward");
 			Assert.Contains("toast: The invader has left: what remained is yours again.", Commands.VisibleTexts());
 			Assert.DoesNotContain("invader: Raider", Commands.VisibleTexts());
-			Do("call CatacombTaskViewer.GetReward");	// the run's rest
+			Do("call CatacombTaskViewer.GetReward");	// the run, all of it the invader's: its next run starts
 			Do("wait 1");
-			Assert.Equal(GameServer.Account.StartBone + 50, Hero.Bone);
-			Assert.Contains("bone: 150", Commands.VisibleTexts());
+			Assert.Equal(GameServer.Account.StartBone, Hero.Bone);
 			Assert.Equal(0, Hero.Building(2).expedition_status);
 
 			StartDevice(raiderFolder);
 			Do("call CampMgr.ViewPlunder");
 			Assert.Contains("Name: Hero", Commands.VisibleTexts());
+			Assert.Contains("Reward: [sprite \"Icon_CATACOMB\"] 100", Commands.VisibleTexts());
 			Do("click Get");
-			Assert.Equal(GameServer.Account.StartBone, Raider.Bone);	// the search's 50, then the loot's 50
+			Assert.Equal(GameServer.Account.StartBone + 50, Raider.Bone);	// the search's 50, then what the line showed
 		}
 
 		[Fact]

@@ -104,6 +104,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AGoblinSeizedFromBehindIsHurtByTheBackAttack()
+		{
+			StartQuest();
+			MonsterController goblin = UnityEngine.Object.FindObjectsOfType<MonsterController>().First(m => m.IsBackAttackable);
+			PlayerController player = UnityEngine.Object.FindObjectOfType<PlayerController>();
+			player.CachedTransform.position = goblin.CachedTransform.position - goblin.CachedTransform.forward;
+			player.CachedTransform.forward = goblin.CachedTransform.forward;
+			float health = goblin.HP.health;
+			Do("click Attack1");	// the seize, its blow and its end
+			Assert.True(goblin.HP.health < health);
+			Assert.Null(player.BackAttackTo);
+		}
+
+		[Fact]
 		public void TheSkillButtonStartsItsCooldown()
 		{
 			StartQuest();

@@ -110,7 +110,7 @@ namespace Game.Tests
 			Assert.Equal(90, Account.Gem);
 			Fight(40);
 			Assert.Contains("popup DUNGEONSUCCESS", screen.ToString());
-			Assert.Equal(1250, Account.Gold);
+			Assert.Equal(1150, Account.Gold);	// the two stages' 100 and 150, 40% less at 9 levels past their RecommendLevel
 		}
 
 		[Fact]
@@ -286,9 +286,19 @@ namespace Game.Tests
 			Assert.True(raider.PlunderEnds.ContainsKey(raider.PlunderTargets.Keys.Single()));
 
 			person.Wait(3f);
+			Assert.Contains("item: Bonex" + raider.Bone, Commands.VisibleTexts());	// counted up to what the player holds
 			Do("click OK");	// once the loot is counted up: back to the camp
 			person.Wait(3f);
 			Assert.Equal("Camp", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+			// the held run ends: Get pays what the building's line shows, the catacomb's whole output
+			GameServer.Account.Clock = () => DateTime.Now.AddHours(2);
+			Do("call CampMgr.GoToWorld");
+			Do("call CampMgr.ViewPlunder");
+			Assert.Contains("Reward: [sprite \"Icon_CATACOMB\"] 100", Commands.VisibleTexts());
+			int bone = raider.Bone;
+			Do("click Get");
+			Assert.Equal(bone + 100, raider.Bone);
 		}
 
 		[Fact]
