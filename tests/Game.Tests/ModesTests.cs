@@ -325,6 +325,7 @@ namespace Game.Tests
 			Fight(60);
 			person.Wait(4f);
 			Assert.Contains("popup SALVATIONSUCCESS: Hero | +100", screen.ToString());
+			Assert.Equal(5, UnityEngine.Object.FindObjectOfType<SalvationMgr>().price);	// the next hunt's, at rank 1
 			Assert.True(raider.Hunted[server.Handlers.Accounts.Single(a => a.CharacterName == "Hero").CharacterSn]);
 
 			// OK retries the hunt just won: refused (Hero is hunted this season), back to the camp; the salvation screen's own

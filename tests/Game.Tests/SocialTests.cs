@@ -72,6 +72,7 @@ namespace Game.Tests
 			Nova();
 			Do("call CampMgr.ViewFriends");
 			Assert.Contains("Name: [color #E5BD80]Hero[/color]", Commands.VisibleTexts());	// recommended
+			Assert.Contains(Commands.VisibleTexts(), t => t.StartsWith("Time: ") && t.EndsWith(" s ago"));	// logged in just now
 
 			Do("type nickname Nobody");
 			Do("click search");
