@@ -168,7 +168,7 @@ namespace GameServer
 			{
 				int item = GameData.Int(row, "RewardIndex");
 				res.get_item = account.Inventory.FirstOrDefault(i => i.item_index == item) ?? new InventoryData { item_index = item };
-				res.get_count = account.Inventory.Where(i => i.item_index == item).Sum(i => i.item_count);
+				res.get_count = Count(account, item);
 			}
 			else
 				res.get_count = res.remain_count;
