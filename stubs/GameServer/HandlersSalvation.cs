@@ -103,10 +103,17 @@ namespace GameServer
 			return res;
 		}
 
+		// The character's row of its league's ranking, or null before its first hunt.
+		SalvationRankData OwnSalvationRank(Account account)
+		{
+			return SalvationRanks(account.SalvationLeague).FirstOrDefault(r => r.character_sn == account.CharacterSn);
+		}
+
 		// The character's rank in its league (0 before its first hunt), which prices its next hunt.
 		int SalvationRank(Account account)
 		{
-			return SalvationRanks(account.SalvationLeague).FindIndex(r => r.character_sn == account.CharacterSn) + 1;
+			SalvationRankData own = OwnSalvationRank(account);
+			return own == null ? 0 : own.rank;
 		}
 
 		// A league's ranking: its characters who hunted, by the salvation points won, each with its hunts won and lost.

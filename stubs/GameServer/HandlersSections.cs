@@ -55,7 +55,7 @@ namespace GameServer
 			Res_GetSalvationList res = new Res_GetSalvationList();
 			res.league_type = account.SalvationLeague;
 			res.remain_season_end_sec = SecondsToWeekEnd(DateTime.Now);
-			res.my_rank = SalvationRanks(account.SalvationLeague).FirstOrDefault(r => r.character_sn == account.CharacterSn);
+			res.my_rank = OwnSalvationRank(account);
 			res.salvation_data = SalvationTargets(account);
 			return res;
 		}
