@@ -104,7 +104,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AGoblinSeizedFromBehindIsHurtByTheBackAttack()
+		public void AGoblinSeizedFromBehindIsHurtByTheBackAttackAndTheQuestIsWonOnceItIsLetGo()
 		{
 			StartQuest();
 			MonsterController goblin = UnityEngine.Object.FindObjectsOfType<MonsterController>().First(m => m.IsBackAttackable);
@@ -115,6 +115,11 @@ namespace Game.Tests
 			Do("click Attack1");	// the seize, its blow and its end
 			Assert.True(goblin.HP.health < health);
 			Assert.Null(player.BackAttackTo);
+			// let go, the goblins fight on and fall
+			for (int i = 0; i < 10; i++)
+				Do("click Attack1");
+			person.Wait(10f);
+			Assert.Contains("popup QUESTSUCCESS", screen.ToString());
 		}
 
 		[Fact]
