@@ -16,7 +16,8 @@ namespace Ire.Host
 	public static class Modes
 	{
 		/// <summary>The camp's mode screens: the dungeon guide's buttons that open the dungeon for gem or a key, each with
-		/// its price label, and its rewards' labels; the world boss screen's start button; the despair screen's floor slot.</summary>
+		/// its price label, and its rewards' labels; the other guides' rewards and time limit; the world boss screen's start
+		/// button; the despair screen's floor slot.</summary>
 		public static void Build(string scene)
 		{
 			if (scene == "DespairUI")
@@ -35,6 +36,10 @@ namespace Ire.Host
 			Prefabs.Bind(guide.itemButton, "Click", guide, "CreateDungeonByItem");
 			Prefabs.Child<dfLabel>(guide.dungeonInfo.gameObject, "Exp");
 			Prefabs.Child<dfLabel>(guide.dungeonInfo.gameObject, "Gold");
+			// the altar's, the crack's and the world boss's guides: what a win pays and the time limit
+			foreach (dfPanel info in new[] { camp.altar.guide.questInfo, camp.crack.questInfo, camp.worldBoss.questInfo })
+				foreach (string part in new[] { "Exp", "Gold", "LimitTime" })
+					Prefabs.Child<dfLabel>(info, part);
 			Prefabs.Bind(camp.worldBoss.start, "Click", camp.worldBoss, "CreateWorldboss");
 			Prefabs.Bind(Prefabs.Child<dfButton>(camp.worldBoss.panel, "levelDown"), "Click", camp.worldBoss, "LevelDown");
 			Crack(camp.crack);
