@@ -40,7 +40,7 @@ namespace GameServer
 				break;
 			case ExpeditionType.REFINERY:
 				List<InventoryData> came = GiveItem(account, GameData.Int(row, "RewardIndex"), amount);
-				res.get_item = came.Count > 0 ? came[0] : null;
+				res.get_item = came.Count > 0 ? came[0] : new InventoryData { item_index = GameData.Int(row, "RewardIndex") };
 				break;
 			case ExpeditionType.GateOfEco:
 				account.EcoBuys = 0;
