@@ -11,7 +11,7 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class ExpeditionTests : CampJob
 	{
-		const int Mine = 1, Temple = 4, GateOfEco = 5, TempleBuff = 225, EcoBuff = 101;
+		const int Mine = 1, Refinery = 3, Temple = 4, GateOfEco = 5, TempleBuff = 225, EcoBuff = 101;
 
 		public ExpeditionTests()
 		{
@@ -197,6 +197,28 @@ namespace Game.Tests
 			Assert.Contains("Reward: [sprite \"Icon_CATACOMB\"] 100", Commands.VisibleTexts());
 			Do("click Get");
 			Assert.Equal(GameServer.Account.StartBone + 50, Raider.Bone);	// the search's 50, then what the line showed
+		}
+
+		[Fact]
+		public void ARefineryRunAnInvaderTookWhollyIsCollectedWithoutAnError()
+		{
+			Hero.Taken[Refinery] = 1;	// all of the level's one item
+			Pass(TimeSpan.FromHours(1));
+			TextWriter stderr = Console.Error;
+			StringWriter errors = new StringWriter();
+			Console.SetError(errors);
+			try
+			{
+				Do("call RefineryTaskViewer.GetReward");
+				Do("wait 2");
+			}
+			finally
+			{
+				Console.SetError(stderr);
+			}
+			Assert.Equal("", errors.ToString());
+			Assert.Equal(0, Hero.Building(Refinery).expedition_status);
+			Assert.DoesNotContain(Hero.Inventory, i => i.item_index == 96101);
 		}
 
 		[Fact]

@@ -104,6 +104,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheAltarsGuideShowsWhatAWinPaysAtTheCharactersLevel()
+		{
+			Account.Exp = 4900;	// level 12: 60% less than at Goblin Camp's RecommendLevel 1
+			Do("call CampMgr.Restart");
+			Do("call UpdateGUI.TabToContinue");
+			person.Wait(3f);
+			Do("call CampMgr.ViewAltar");
+			Do("click Guide");
+
+			Assert.Contains("Exp: 19", Commands.VisibleTexts());
+			Assert.Contains("Gold: 79", Commands.VisibleTexts());
+			Assert.Contains("LimitTime: 00:05:00", Commands.VisibleTexts());
+		}
+
+		[Fact]
 		public void AGoblinSeizedFromBehindIsHurtByTheBackAttackAndTheQuestIsWonOnceItIsLetGo()
 		{
 			StartQuest();
