@@ -250,7 +250,7 @@ namespace Ire.Host
 			else if (answer is Res_CreateDespair)
 			{
 				monsters = ((Res_CreateDespair)answer).monster_data;
-				friends = ((Res_CreateDespair)answer).comrade_data;
+				friends = ((Res_CreateDespair)answer).comrade_data ?? friends;
 				friend = typeof(DespairCompanionSpawner);
 			}
 			else if (answer is Res_GuildRaidBossCreate)
