@@ -95,6 +95,9 @@ namespace Ire {
 
 			var item_data = SystemDataMgr.Instance.ItemMgr.Find(item.item_index, false);
 
+			if (item_data.Ability == null)
+				return ability;
+
 			ability.Force += Mathf.FloorToInt(item_data.Ability.TcForce * item.transcendence_level);
 			ability.AttackPower += Mathf.FloorToInt(item_data.Ability.TcAttackPower * item.transcendence_level);
 			ability.ElementPower += Mathf.FloorToInt(item_data.Ability.TcElementPower * item.transcendence_level);
