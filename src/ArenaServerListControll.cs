@@ -32,14 +32,17 @@ namespace Ire
 				}
 			}
 
-			yield return new WaitForSeconds(0.1f);
-
-			// order list arena servers by ping value
-			listArenaServer.Sort((ArenaServerState a, ArenaServerState b) =>
-								  a.ping > b.ping ? 1 : a.ping < b.ping ? -1 : 0);
-			for(int i = 0; i < listArenaServer.Count; ++i)
+			while(true)
 			{
-				listArenaServer[i].panel.ZOrder		= i;
+				yield return new WaitForSeconds(0.1f);
+
+				// order list arena servers by ping value
+				listArenaServer.Sort((ArenaServerState a, ArenaServerState b) =>
+									  a.ping > b.ping ? 1 : a.ping < b.ping ? -1 : 0);
+				for(int i = 0; i < listArenaServer.Count; ++i)
+				{
+					listArenaServer[i].panel.ZOrder		= i;
+				}
 			}
 		}
 
