@@ -348,7 +348,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                 return (int)STATUS.IDLE;
 
             AnimatorStateInfo stateInfo = aiController.CharacterAnimation.animator.GetCurrentAnimatorStateInfo(0);
-            float speed = animator.GetFloat("Speed");
+            float speed = aiController.CharacterAnimation.animator.GetFloat("Speed");
 
             if ((stateInfo.fullPathHash == BM_BehaviorTree.idle_State) && (speed == 0))
             {
@@ -399,7 +399,7 @@ namespace BehaviorDesigner.Runtime.Tasks
             {
                 statusEnum = STATUS.GUARD;
             }
-            else if(behaviorTree.IsGazing)
+            else if(aiController.behaviorTree != null && aiController.behaviorTree.IsGazing)
             {
                 statusEnum = STATUS.GAZE;
             }
