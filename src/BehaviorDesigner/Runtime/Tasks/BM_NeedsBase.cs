@@ -224,7 +224,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                         return true;
                     }
                 }
-                if (determine.CompareValue(CurrentloopCount))
+                if (Needs == NeedsNumeric.LOOP_COUNT && determine.CompareValue(CurrentloopCount))
                 {
                     return true;
                 }
@@ -238,7 +238,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                         return true;
                     }
                 }
-                if (determine2.CompareValue(CurrentloopCount))
+                if (Needs2 == NeedsNumeric.LOOP_COUNT && determine2.CompareValue(CurrentloopCount))
                 {
                     return true;
                 }
@@ -252,7 +252,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                         return true;
                     }
                 }
-                if (determine3.CompareValue(CurrentloopCount))
+                if (Needs3 == NeedsNumeric.LOOP_COUNT && determine3.CompareValue(CurrentloopCount))
                 {
                     return true;
                 }
@@ -266,7 +266,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                         return true;
                     }
                 }
-                if (determine4.CompareValue(CurrentloopCount))
+                if (Needs4 == NeedsNumeric.LOOP_COUNT && determine4.CompareValue(CurrentloopCount))
                 {
                     return true;
                 }
@@ -280,7 +280,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                         return true;
                     }
                 }
-                if (determine5.CompareValue(CurrentloopCount))
+                if (Needs5 == NeedsNumeric.LOOP_COUNT && determine5.CompareValue(CurrentloopCount))
                 {
                     return true;
                 }
@@ -294,7 +294,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                         return true;
                     }
                 }
-                if (determine6.CompareValue(CurrentloopCount))
+                if (Needs6 == NeedsNumeric.LOOP_COUNT && determine6.CompareValue(CurrentloopCount))
                 {
                     return true;
                 }
@@ -308,7 +308,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                         return true;
                     }
                 }
-                if (determine7.CompareValue(CurrentloopCount))
+                if (Needs7 == NeedsNumeric.LOOP_COUNT && determine7.CompareValue(CurrentloopCount))
                 {
                     return true;
                 }
@@ -322,7 +322,7 @@ namespace BehaviorDesigner.Runtime.Tasks
                         return true;
                     }
                 }
-                if (determine8.CompareValue(CurrentloopCount))
+                if (Needs8 == NeedsNumeric.LOOP_COUNT && determine8.CompareValue(CurrentloopCount))
                 {
                     return true;
                 }
