@@ -135,9 +135,10 @@ namespace BehaviorDesigner.Runtime.Tasks {
 		}
 
 		public override void OnEnd(){
+			bool rotated = motionTimer != null;
 			motionTimer = null;
 			base.OnEnd ();
-			if (customAngleTarget != 0) {
+			if (rotated && customAngleTarget != 0) {
 				aiController.CachedTransform.Rotate (0, -customAngleTarget, 0);
 			}
 		}
