@@ -97,6 +97,7 @@ namespace Ire
                         }
                         WebController.Instance.ClearQueue();
                         loader = null;
+                        is_sending = false;
                     }
 
                     yield return loader;
