@@ -131,6 +131,14 @@ public class BonusResetConfirm : MonoBehaviour
 
 	private void SetMaterialData(dfControl control, SDataItem item, InventoryData inven, int need_amount, int use_amount)
 	{
+		if (item == null)
+		{
+			control.IsVisible = false;
+			return;
+		}
+
+		control.IsVisible = true;
+
 		if (inven == null)
 		{
 			Color32 grade_color = Util.GetItemGradeColor(item.Grade);
@@ -628,7 +636,7 @@ public class BonusResetConfirm : MonoBehaviour
 
 			if (mi.Index == cur_material.Index)
 			{
-				required = mi.Value;
+				required = target.item_index != mi.Index ? mi.Value : mi.Value + 1;
 				break;
 			}
 		}
