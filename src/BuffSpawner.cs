@@ -42,7 +42,7 @@ namespace Ire
         {
             if (GameCore.IsInitialized)
             {
-                if (Player.Instance.Bone < 0)
+                if (Player.Instance.Bone <= 0)
                 {
                     PlayerHUD.Instance.AddToast(Util.LocalizedContentsString("SHORTAGEBONE"));
                     return;
