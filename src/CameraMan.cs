@@ -208,6 +208,9 @@ namespace Ire
     {
       UpdateListener();
 
+      if (player == null)
+        return;
+
       UpdateRainEffect();
 
       if (enabled == false || (player != null && player.HP.IsAlive == false))
