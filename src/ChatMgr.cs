@@ -209,8 +209,9 @@ namespace Ire
 
 			if (IsConnected() == false)
 			{
-				foreach (var e in chatChannels)
-					EnterOpenChannel(e.Key);
+				var public_url = channelsURL[(int)ChannelType.Public];
+				if (!string.IsNullOrEmpty(public_url))
+					EnterOpenChannel(public_url);
 				var chat_ui = ChatUI.Instance;
 				if (chat_ui != null)
 					chat_ui.ConnectionState();
@@ -328,7 +329,7 @@ namespace Ire
 				return;
 			ChatChannel chat_channel = GetChatChannel(channel_type);
 			var channel_url = channelsURL[(int)channel_type];
-			if (chatChannels.ContainsKey(channel_url))
+			if (!string.IsNullOrEmpty(channel_url) && chatChannels.ContainsKey(channel_url))
 				chatChannels.Remove(channel_url);
 			channelsURL[(int)channel_type] = string.Empty;
 
