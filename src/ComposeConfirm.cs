@@ -1442,7 +1442,7 @@ namespace Ire
         {
             composeCurCounts += 10;
 
-            while (ChangeComposeCount() == false)
+            while (ChangeComposeCount() == false && composeCurCounts > 1)
             {
                 composeCurCounts -= 1;
             }
