@@ -163,9 +163,12 @@ namespace Ire
 				gameObject.layer = LayerMask.NameToLayer("nightmare");
 			}
 
-			elementType = weapon.Ability.ElementType;
-			abnormalType = weapon.Ability.AbnormalType;
-			guardLevel = weapon.Ability.GuardLevel;
+			if(null != weapon)
+			{
+				elementType = weapon.Ability.ElementType;
+				abnormalType = weapon.Ability.AbnormalType;
+				guardLevel = weapon.Ability.GuardLevel;
+			}
 			backAttackable = true;	// 배어택을 시스템적으로 허용할 것인가?
 
 
@@ -1130,7 +1133,7 @@ namespace Ire
 		{
 			// 파워 업
 			float force = (ability.Force * (1f + ability.GetSkillValue(SkillType.HighForce) * 0.0001f));
-			float teamCount = gm.GetTeamNum(teamType);
+			float teamCount = (null != gm) ? gm.GetTeamNum(teamType) : 1f;
 			if(teamCount > 1)
 			{
 				return (force * (1f / teamCount));			
