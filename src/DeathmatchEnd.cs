@@ -71,7 +71,7 @@ public class DeathmatchEnd : Popup
 		}
 		else
 		{
-			if (blue_score > red_score)
+			if (blue_score >= red_score)
 			{
 				result.Text = Util.LocalizedNameString("MATCHLOSE");
 			}
