@@ -261,7 +261,7 @@ namespace Ire
         // 유저 죽었을 시 호출부
         public void OnUserDie(MatchPlayer match, MoveController controller, Affect affect, int point)
         {
-            bool isTeam = mgr.IsMyTeam(match.GetTeamType());
+            bool isTeam = match != null && mgr.IsMyTeam(match.GetTeamType());
             if (match != null)
             {
                 dfSprite state = null;
