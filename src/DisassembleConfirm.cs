@@ -191,6 +191,11 @@ namespace Ire
         public void ViewInfo<T>(T data)
         {
             DisassembleInventoryData inven_data = data as DisassembleInventoryData;
+            if (inven_data == null)
+            {
+                CampMgr.Instance.ItemInformation(data);
+                return;
+            }
             CampMgr.Instance.ItemInformation(inven_data.InvenData);
         }
 
