@@ -255,7 +255,6 @@ namespace Ire {
         }
 
         public void Close() {
-            tab = null;
             panel.Hide();
         }
     }
