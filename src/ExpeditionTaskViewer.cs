@@ -108,7 +108,8 @@ namespace Ire
 			while (RemainSec() > 0)
 			{
 				// 진행 중.
-				timer.Text = Util.ConvertSimpleTimeString(RemainSec());
+				if(timer != null)
+					timer.Text = Util.ConvertSimpleTimeString(RemainSec());
 				yield return new WaitForSeconds(1);
 			}
 
