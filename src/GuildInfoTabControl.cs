@@ -55,7 +55,7 @@ namespace Ire
             guildMaster.Text = string.Format(Util.LocalizedContentsString("GUILDMASTER"), guild.master_name);
             guildMembers.Text = string.Format(Util.LocalizedContentsString("GUILDMEMBER"), guild.member_count, guild.limit_count);
             guildNotice.Text = guild.notice;
-            SDataGuildLevel level = SystemDataMgr.Instance.GuildLevelMgr.Find(1);
+            SDataGuildLevel level = SystemDataMgr.Instance.GuildLevelMgr.Find(guild.guild_lev);
             guildCoin.Text = Util.AppendString(Util.ConvertNumberForm(guild.coin)," / ",Util.ConvertNumberForm(level.LimitGuildCoin));
             if(guild.rank_no > 0)
             {
@@ -85,7 +85,7 @@ namespace Ire
         private void OnCloseCalculate()
         {
             BMNet.Res_GuildInfo guild = GuildGUI.Instance.Guild;
-            SDataGuildLevel level = SystemDataMgr.Instance.GuildLevelMgr.Find(1);
+            SDataGuildLevel level = SystemDataMgr.Instance.GuildLevelMgr.Find(guild.guild_lev);
             guildCoin.Text = Util.AppendString(Util.ConvertNumberForm(guild.coin), " / ", Util.ConvertNumberForm(level.LimitGuildCoin));
             guildPoint.Text = Util.AppendString('(', Util.ConvertNumberForm(guild.fame), ')');
         }
