@@ -133,6 +133,7 @@ namespace Ire
             summonName.Text = Util.LocalizedNameString(raid.RaidIndex.ToString());
             summonStory.Text = Util.LocalizedContentsString(raid.RaidIndex.ToString());
             summonButton.IsEnabled = true;
+            summonButton.IsVisible = true;
             summonDescription.IsVisible = false;
             summonTimer.IsVisible = false;
             if (timer != null)
