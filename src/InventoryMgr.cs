@@ -488,6 +488,7 @@ namespace Ire
         public void EquipItem(long sn)
         {
             InventoryData item = FindEquipmentItem(sn);
+            if (item == null) return;
             SDataItem data = SystemDataMgr.Instance.ItemMgr.Find(item.item_index);
             EquipSlot slot = Util.GetEquipSlot(data.Type);
             UnEquipItem(slot);
