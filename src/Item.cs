@@ -273,17 +273,17 @@ namespace Ire
         newRow.WindResist = !string.IsNullOrEmpty(v[i][13]) ? System.Convert.ToInt32(v[i][13]) : 0;
         newRow.ElectronicResist = !string.IsNullOrEmpty(v[i][14]) ? System.Convert.ToInt32(v[i][14]) : 0;
         newRow.DarknessResist = !string.IsNullOrEmpty(v[i][15]) ? System.Convert.ToInt32(v[i][15]) : 0;
-        newRow.TcForce = !string.IsNullOrEmpty(v[i][16]) ? System.Convert.ToSingle(v[i][16]) : 0f;
-        newRow.TcAttackPower = !string.IsNullOrEmpty(v[i][17]) ? System.Convert.ToSingle(v[i][17]) : 0f;
-        newRow.TcElementPower = !string.IsNullOrEmpty(v[i][18]) ? System.Convert.ToSingle(v[i][18]) : 0f;
-        newRow.TcAbnormalPower = !string.IsNullOrEmpty(v[i][19]) ? System.Convert.ToSingle(v[i][19]) : 0f;
-        newRow.TcCriticalRate = !string.IsNullOrEmpty(v[i][20]) ? System.Convert.ToSingle(v[i][20]) : 0f;
-        newRow.TcStability = !string.IsNullOrEmpty(v[i][21]) ? System.Convert.ToSingle(v[i][21]) : 0f;
-        newRow.TcDefensePower = !string.IsNullOrEmpty(v[i][22]) ? System.Convert.ToSingle(v[i][22]) : 0f;
-        newRow.TcFireResist = !string.IsNullOrEmpty(v[i][23]) ? System.Convert.ToSingle(v[i][23]) : 0f;
-        newRow.TcWindResist = !string.IsNullOrEmpty(v[i][24]) ? System.Convert.ToSingle(v[i][24]) : 0f;
-        newRow.TcElectronicResist = !string.IsNullOrEmpty(v[i][25]) ? System.Convert.ToSingle(v[i][25]) : 0f;
-        newRow.TcDarknessResist = !string.IsNullOrEmpty(v[i][26]) ? System.Convert.ToSingle(v[i][26]) : 0f;
+        newRow.TcForce = !string.IsNullOrEmpty(v[i][16]) ? System.Convert.ToSingle(v[i][16], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcAttackPower = !string.IsNullOrEmpty(v[i][17]) ? System.Convert.ToSingle(v[i][17], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcElementPower = !string.IsNullOrEmpty(v[i][18]) ? System.Convert.ToSingle(v[i][18], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcAbnormalPower = !string.IsNullOrEmpty(v[i][19]) ? System.Convert.ToSingle(v[i][19], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcCriticalRate = !string.IsNullOrEmpty(v[i][20]) ? System.Convert.ToSingle(v[i][20], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcStability = !string.IsNullOrEmpty(v[i][21]) ? System.Convert.ToSingle(v[i][21], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcDefensePower = !string.IsNullOrEmpty(v[i][22]) ? System.Convert.ToSingle(v[i][22], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcFireResist = !string.IsNullOrEmpty(v[i][23]) ? System.Convert.ToSingle(v[i][23], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcWindResist = !string.IsNullOrEmpty(v[i][24]) ? System.Convert.ToSingle(v[i][24], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcElectronicResist = !string.IsNullOrEmpty(v[i][25]) ? System.Convert.ToSingle(v[i][25], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        newRow.TcDarknessResist = !string.IsNullOrEmpty(v[i][26]) ? System.Convert.ToSingle(v[i][26], System.Globalization.CultureInfo.InvariantCulture) : 0f;
 
         this.rowList.Add(newRow);
       }
