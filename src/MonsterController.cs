@@ -905,7 +905,7 @@ public class MonsterController : AIController
 
 	protected void ShakeCameraOnDie(Affect_Damage affect)
 	{
-		if (affect.Creator.CompareTag("Player"))
+		if (affect.Creator != null && affect.Creator.CompareTag("Player"))
 		{
 			float shake = 0.0f;
 
