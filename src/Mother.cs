@@ -159,6 +159,8 @@ namespace Ire
 						respawnList.Clear();
 					}
 				}
+				if (respawnList.Count > 0)
+					RespawnQueue.Enqueue(respawnList.ToArray());
 				respawnList = null;
 			}
 			
