@@ -731,12 +731,16 @@ namespace Ire
                             break;
 
                         default:
-                            return null;
+                            break;
                     }
 
                     if (action != null)
                     {
                         action.Init(this, hit_target, action_data);
+                    }
+                    else
+                    {
+                        Object.Destroy(projectile);
                     }
 
                     return action;
@@ -1529,7 +1533,7 @@ namespace Ire
 
                         // nearest target check
                         {
-                            float wings_dot = Vector3.Dot(cachedTransform.forward, target_tr.position - cachedTransform.position);
+                            float wings_dot = Vector3.Dot(cachedTransform.forward, (target_tr.position - cachedTransform.position).normalized);
                             if (wings_dot > backAttackCos)
                             {
                                 float back_dot = Vector3.Dot(cachedTransform.forward, target_tr.forward);

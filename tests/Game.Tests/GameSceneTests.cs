@@ -131,7 +131,7 @@ namespace Game.Tests
 			Assert.True(goblin.HP.health < health);
 			Assert.Null(player.BackAttackTo);
 			// let go, the goblins fight on and fall
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < 20 && Commands.VisibleTexts().Contains("Attack1 (dfButton) [tap]"); i++)
 				Do("click Attack1");
 			person.Wait(10f);
 			Assert.Contains("popup QUESTSUCCESS", screen.ToString());
