@@ -583,7 +583,7 @@ namespace Ire
                     return true;
                 }
             }
-            else if (myMatchPlayer.GetTeamType() == team_type)
+            else if (myMatchPlayer != null && myMatchPlayer.GetTeamType() == team_type)
             {
                 return true;
             }
