@@ -204,9 +204,11 @@ namespace Ire
                 gameObject.layer = LayerMask.NameToLayer("nightmare");                
             }
 
-            elementType = weapon.Ability.ElementType;
-            abnormalType = weapon.Ability.AbnormalType;
-            guardLevel = weapon.Ability.GuardLevel;
+            if ( weapon != null ) {
+                elementType = weapon.Ability.ElementType;
+                abnormalType = weapon.Ability.AbnormalType;
+                guardLevel = weapon.Ability.GuardLevel;
+            }
             
             backAttackable = true;
             ability = AbilityCalculator.GetAbility(equippedItems);
