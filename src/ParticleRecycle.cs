@@ -144,7 +144,7 @@ public class ParticleRecycle : MonoBehaviour
 				// Start() 가 실행되어야 하는 경우가 있음
 				MethodInfo mi = type.GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 				if (mi != null)
-					type.InvokeMember("Start" , BindingFlags.InvokeMethod | BindingFlags.NonPublic | BindingFlags.Public, null, behaviour, null);
+					type.InvokeMember("Start" , BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, behaviour, null);
 			}
 		}
 	}
