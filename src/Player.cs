@@ -452,7 +452,7 @@ namespace Ire
 		public MyQuestData GetQuestRank(int index)
 		{
 			var quests_count = quests.Count;
-			for (byte i = 0; i < quests_count; i++)
+			for (int i = 0; i < quests_count; i++)
 			{
 				MyQuestData data = quests[i];
 				if (data.quest_index == index)
