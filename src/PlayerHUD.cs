@@ -610,12 +610,9 @@ namespace Ire
 		{
 			ClearHUD();
 
-			InventoryData equip_weapon = Player.Instance.InvenMgr.GetEquippedItem(EquipSlot.Weapons); //플레이어가 장착한 무기.
-			SDataItem equip = SystemDataMgr.Instance.ItemMgr.Find(equip_weapon.item_index, false); //장비정보를 가져온다.
-
 			SDataLocalize data = null; //title 이랑 contents 가져옴.
 
-			switch(equip.Type) //장비의 타입에 따라서...
+			switch(weapon_type) //장비의 타입에 따라서...
 			{
 			case BMNet.ItemType.DUAL:
 				data = SystemDataMgr.Instance.LocalizeMgr.Find("DUALCOMBO");
@@ -849,7 +846,7 @@ namespace Ire
 		{
 			virtual_control[key] = control;
 
-			if(GameCore.IsInitialized && GameMgr.game_data.QuestType == QuestType.Observer)
+			if(GameCore.IsInitialized && GameMgr.game_data != null && GameMgr.game_data.QuestType == QuestType.Observer)
 				control.IsVisible = false;
 		}
 
