@@ -287,7 +287,7 @@ namespace Ire
 				if (friends_control.ContainsKey(friend.character_sn))
 					continue;
 
-				bool is_summon = ((friend.summon_date.ToLocalTime() <= now) ? true : false);
+				bool is_summon = ((friend.summon_date <= now) ? true : false);
 				dfControl item = friends_list.AddPrefab(prefab);
 				item.AllowSignalEvents = false;
 				for (int j = 0, j_max = item.Controls.Count; j < j_max; ++j)
