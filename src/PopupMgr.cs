@@ -98,6 +98,7 @@ namespace Ire
         {
             panel = null;
             curPopup = null;
+            popupsQueue.Clear();
 
             wait = 0;
 
@@ -194,6 +195,9 @@ namespace Ire
 
         public static void CancelWaitForLoading()
         {
+            if (wait == 0)
+                return;
+
             if (SceneMgr.Instance.CurScene.scene == SCENE_ID.Scene_Game)
             {
                 wait--;
