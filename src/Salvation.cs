@@ -439,7 +439,7 @@ namespace Ire
 		{
 			match = (data as SalvationData);
 			SDataItem sDataItem = SystemDataMgr.Instance.ItemMgr.Find(96002);
-			int buyPrice = sDataItem.BuyPrice;
+			int buyPrice = price;
 			if (Player.Instance.Bone < buyPrice)
 			{
 				Popup popup = PopupMgr.AddPopup(PopupType.ONE);
@@ -499,7 +499,7 @@ namespace Ire
 					CampMgr.Instance.Close();
 					break;
 				}
-				if (remain_league < 120)
+				if (remain_league <= 120)
 				{
 					yield return (object)new WaitForSeconds(1f);
 					remain_league--;
