@@ -540,6 +540,10 @@ namespace Ire
 
                 if(inven_data.InvenData.item_state == 0 && (int)idata.SellType != -1 && idata.Grade <= 5)
 				{
+					int sale					= inven_data.ItemData.SellPrice * (inven_data.InvenData.item_count - inven_data.SellAmount);
+					if(Player.Instance.Gold + sum + sale > 9999999)
+						continue;
+
 					dfControl control			= null;
                     if(!target_controls.TryGetValue(inven_data, out control))
                     {
@@ -548,7 +552,7 @@ namespace Ire
 					++sell_amount;
 					}
 
-					sum							+= inven_data.ItemData.SellPrice * (inven_data.InvenData.item_count - inven_data.SellAmount);
+					sum							+= sale;
 					inven_data.SellAll();
 					SetListData(inven_data, control, true);
 				}
