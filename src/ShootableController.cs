@@ -315,9 +315,9 @@ namespace Ire
 
     protected virtual void Fire()
     {
-      targetController = null;
-
       ActionBase ar = CreateAction(curAction);
+
+      targetController = null;
 
       // 미사일이 vfx 형태로 바뀌면서 프로젝타일이 없어졌습니다.
       // 그래서 아래의 루틴이 예외로 에러를 발생시키고 있었습니다.
@@ -351,7 +351,7 @@ namespace Ire
 
     public override ActionBase CreateAction(SDataAction action_data)
     {
-      Transform t_template = projectileDummy.transform;
+      Transform t_template = projectileDummy != null ? projectileDummy.transform : null;
       if (t_template != null)
       {
         Transform t = Instantiate(t_template, t_template.position, t_template.rotation) as Transform;
@@ -387,6 +387,7 @@ namespace Ire
             ar = t.gameObject.AddComponent<FloorAction>();
             break;
           default:
+            Destroy(t.gameObject);
             return null;
           }
 
