@@ -267,7 +267,7 @@ namespace Ire
         {
             string format = Util.LocalizedContentsString("EXTINCTIONMILEAGE");
             TimeSpan time = TimeSpan.FromSeconds(remain_sec);
-            while (time.TotalHours == 0 && remain_sec > 0)
+            while (remain_sec > 0)
             {
                 mileageTimer.Text = string.Format(format, Util.ConvertDetailCutTimeString(time));
                 if (time.Minutes > 1)
@@ -325,7 +325,7 @@ namespace Ire
             retrievePrefab = null;
             remain_sec = 0;
 
-            StopCoroutine(CheckMileageTime());
+            StopAllCoroutines();
             SystemDataMgr.Instance.PremiumMgr.Clear();
             SystemDataMgr.Instance.PackageMgr.Clear();
 
