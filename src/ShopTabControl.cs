@@ -341,7 +341,7 @@ namespace Ire
         {
             DateTime local_time = time.ToLocalTime();
             TimeSpan span = local_time - DateTime.Now;
-            if (span.TotalHours > 0)
+            if (span.TotalSeconds <= 0)
             {
                 label.Text = string.Format(format, Util.ConvertDetailCutTimeString(span));
             }
