@@ -79,7 +79,7 @@ namespace Ire
                                     {
                                         dfControl reward = cc.Controls[j];
 
-                                        if(reward.name.Contains("Reward"))
+                                        if(reward.name.Contains("Reward") && rewardIndex < packges.Count)
                                         {
                                             SDataPackage package = packges[rewardIndex];
                                             SDataItem sItem = SystemDataMgr.Instance.ItemMgr.Find(package.ItemIndex);
@@ -156,7 +156,7 @@ namespace Ire
                                     {
                                         dfControl reward = cc.Controls[j];
 
-                                        if(reward.name.Contains("Reward"))
+                                        if(reward.name.Contains("Reward") && rewardIndex < packges.Count)
                                         {
                                             SDataPackage package = packges[rewardIndex];
                                             SDataItem sItem = SystemDataMgr.Instance.ItemMgr.Find(package.ItemIndex);
