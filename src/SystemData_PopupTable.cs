@@ -30,9 +30,9 @@ namespace Ire
         {
             Row row = new Row();
             row.Type                                    = parse[i][0];
-            row.Delay                                   = string.IsNullOrEmpty(parse[i][1])   == false   ? Convert.ToSingle(parse[i][1])    : 0;
-            row.Duration                                = string.IsNullOrEmpty(parse[i][2])   == false   ? Convert.ToSingle(parse[i][2])    : 0;
-            row.Fade                                    = string.IsNullOrEmpty(parse[i][3])   == false   ? Convert.ToSingle(parse[i][3])    : 0;
+            row.Delay                                   = string.IsNullOrEmpty(parse[i][1])   == false   ? Convert.ToSingle(parse[i][1], System.Globalization.CultureInfo.InvariantCulture)    : 0;
+            row.Duration                                = string.IsNullOrEmpty(parse[i][2])   == false   ? Convert.ToSingle(parse[i][2], System.Globalization.CultureInfo.InvariantCulture)    : 0;
+            row.Fade                                    = string.IsNullOrEmpty(parse[i][3])   == false   ? Convert.ToSingle(parse[i][3], System.Globalization.CultureInfo.InvariantCulture)    : 0;
             rowList.Add(row);
         }
 
