@@ -143,7 +143,7 @@ namespace Ire
 						GameObject prefab = GetListPrefab();
 						list = panel.AddPrefab( prefab );	// 리스트 컨트롤 추가
 						list.AllowSignalEvents = false;
-						controls.Add( list );
+						controls[i] = list;
 						prefab = null;
 					}
 					
