@@ -11,7 +11,7 @@ namespace Ire
 		{
 			get
 			{
-				if( index != -1 )
+				if( index != -1 && controls != null )
 					return controls[ index ];
 				else
 					return null;
