@@ -76,7 +76,7 @@ namespace Ire
                     base.OnTriggerStay(collider);
                     return;
                 }
-                if (this.reset)
+                if (this.reset && !base.IsInvoking("StartInTrigger"))
                 {
                     base.CancelInvoke("StartInTrigger");
                 }
