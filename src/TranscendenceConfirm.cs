@@ -266,6 +266,7 @@ namespace Ire
 				if(new_item.Exp == 0)
 				{
 					max_upgrade = true;
+					next_level = true;
 					return upgrade_item.Exp;
 				}
 				
