@@ -152,7 +152,7 @@ namespace Ire
                     }
                 }
             }
-            if (inven != null && inven.item_count >= need_amount)
+            if (item == null || (inven != null && inven.item_count >= need_amount))
             {
                 //재료를 가지고 있으면 구매버튼 숨기기
                 this.buy.IsVisible = false;
@@ -254,8 +254,8 @@ namespace Ire
                         CampMgr.Instance.AddToast(Util.LocalizedContentsString("SHORTAGEMATERIAL"));
                         return;
                     }
-                    WebController.Instance.UpgradeBonusSkill(this.target, have_materials, (int)this.skill_data.Type, this.OnUpgradeBonusSkill<object>);
                 }
+                WebController.Instance.UpgradeBonusSkill(this.target, have_materials, (int)this.skill_data.Type, this.OnUpgradeBonusSkill<object>);
             }
         }
         void OnUpgradeBonusSkill<T>(T data)
