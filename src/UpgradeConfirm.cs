@@ -300,6 +300,7 @@ namespace Ire
 
             exp += item_exp;
             max_upgrade = false;
+            next_level = false;
 
             while (upgrade_item.UpgradeExp <= exp)
             {
