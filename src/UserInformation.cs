@@ -88,7 +88,7 @@ namespace Ire
                 }
             }
 
-            SDataItem weapon_data = SystemDataMgr.Instance.ItemMgr.Find(weapon.item_index, false);
+            SDataItem weapon_data = weapon != null ? SystemDataMgr.Instance.ItemMgr.Find(weapon.item_index, false) : null;
 
             for(int i = ability.Controls.Count, j = 0; j < i; j++) {
                 dfLabel label = ability.Controls[j] as dfLabel;
@@ -122,7 +122,7 @@ namespace Ire
                         label.Text = Util.ConvertNumberForm(AbilityCalculator.GetAttackPower(character_ability));
                         break;
                     case "ElementValue" :
-                        ElementType element_type = weapon_data.Ability.ElementType;
+                        ElementType element_type = weapon_data != null ? weapon_data.Ability.ElementType : ElementType.None;
                         if(element_type == ElementType.None) {
                             label.Text = "-";
                         }
@@ -131,7 +131,7 @@ namespace Ire
                         }
                         break;
                     case "AbnormalValue" :
-                        AbnormalType abnormal_type = weapon_data.Ability.AbnormalType;
+                        AbnormalType abnormal_type = weapon_data != null ? weapon_data.Ability.AbnormalType : AbnormalType.None;
                         if(abnormal_type == AbnormalType.None) {
                             label.Text = "-";
                         }
