@@ -868,14 +868,21 @@ namespace Ire
 			if (bytes == null || bytes.Length == 0)
 				return null;
 
-			JsonObject json = JsonNode.Parse(Encoding.UTF8.GetString(bytes)) as JsonObject;
-			if (json == null)
-				return null;
+			try
+			{
+				JsonObject json = JsonNode.Parse(Encoding.UTF8.GetString(bytes)) as JsonObject;
+				if (json == null)
+					return null;
 
-			Type type = Type.GetType((string)json["type"]);
-			if (type == null || json["data"] == null)
+				Type type = Type.GetType((string)json["type"]);
+				if (type == null || json["data"] == null || type.Assembly != typeof(Util).Assembly)
+					return null;
+				return json["data"].Deserialize(type, SaveDataMgr.SerializeOptions);
+			}
+			catch (Exception)
+			{
 				return null;
-			return json["data"].Deserialize(type, SaveDataMgr.SerializeOptions);
+			}
 		}
 		#endregion
 	}
