@@ -436,6 +436,7 @@ namespace Ire
             free_sec = result.remain_free_grade_down_sec;
             
             StartCoroutine(CheckFreeDown());
+            StartCoroutine(CheckTimeBonus());
             Init();
         }
         #endregion
