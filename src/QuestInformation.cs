@@ -167,7 +167,7 @@ namespace Ire
                                         dfControl reward = contrnol.Controls[j];
 
                                         // Reward 콘트롤만 처리
-                                        if (!reward.name.Contains("Reward"))
+                                        if (!reward.name.Contains("Reward") || use_index >= package_data.Count)
                                             continue;
 
                                         SDataPackage data = package_data[use_index];
@@ -247,7 +247,7 @@ namespace Ire
                                         dfControl reward = contrnol.Controls[j];
 
                                         // Reward 콘트롤만 처리
-                                        if (!reward.name.Contains("Reward"))
+                                        if (!reward.name.Contains("Reward") || use_index >= package_data.Count)
                                             continue;
 
                                         SDataPackage data = package_data[use_index];
