@@ -688,8 +688,8 @@ namespace Ire
 
             if (values.Length == 3)
             {
-                float duration = Convert.ToSingle(values[0]);
-                float distance = Convert.ToSingle(values[1]);
+                float duration = Convert.ToSingle(values[0], System.Globalization.CultureInfo.InvariantCulture);
+                float distance = Convert.ToSingle(values[1], System.Globalization.CultureInfo.InvariantCulture);
                 bool target = Convert.ToBoolean(values[2]);
 
                 owner.ZoomInCamera(duration, distance, target);
@@ -702,7 +702,7 @@ namespace Ire
 
             if (values.Length == 1)
             {
-                float duration = Convert.ToSingle(values[0]);
+                float duration = Convert.ToSingle(values[0], System.Globalization.CultureInfo.InvariantCulture);
 
                 owner.ZoomOutCamera(duration);
             }
@@ -1086,9 +1086,9 @@ namespace Ire
             {
                 Vector3 move = Vector3.zero;
 
-                move.x = Convert.ToSingle(values[0]);
-                move.y = Convert.ToSingle(values[1]);
-                move.z = Convert.ToSingle(values[2]);
+                move.x = Convert.ToSingle(values[0], System.Globalization.CultureInfo.InvariantCulture);
+                move.y = Convert.ToSingle(values[1], System.Globalization.CultureInfo.InvariantCulture);
+                move.z = Convert.ToSingle(values[2], System.Globalization.CultureInfo.InvariantCulture);
 
                 MoveTo(owner.CachedTransform.TransformDirection(move));
             }
