@@ -56,7 +56,7 @@ public class SystemData_PremiumShopTable {
                 row.BuyIndex = !string.IsNullOrEmpty(data[i][3]) ? System.Convert.ToInt32(data[i][3]) : 0;
             }
             {
-                row.BuyPrice = !string.IsNullOrEmpty(data[i][4]) ? System.Convert.ToSingle(data[i][4]) : 0.0f;
+                row.BuyPrice = !string.IsNullOrEmpty(data[i][4]) ? System.Convert.ToSingle(data[i][4], System.Globalization.CultureInfo.InvariantCulture) : 0.0f;
             }
             {
                 row.Category = data[i][5];
