@@ -101,6 +101,7 @@ namespace Ire
             ar = go.AddComponent<SuddenDeathAction>();
             break;
           default:
+            Destroy(go);
             return null;
           }
 
