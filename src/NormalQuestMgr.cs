@@ -140,7 +140,7 @@ namespace Ire
 
         protected override void StartQuest()
         {
-            if (game_data != null)
+            if (GameCore.IsInitialized == false && game_data != null)
             {
                 playerSpawner.PlayStartAnimation();
             }
