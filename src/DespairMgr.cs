@@ -113,7 +113,7 @@ namespace Ire
 
 		protected override void StartQuest()
 		{
-			if (game_data != null)
+			if (!GameCore.IsInitialized && game_data != null)
 			{
 				playerSpawner.PlayStartAnimation();
 			}
