@@ -38,6 +38,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StonesTakenBackBelowTheNextStepUpgradeAndTheScreenShowsWhatIsLeft()
+		{
+			Barracks(10021, 1, 96201, 3);
+			Forge("upgradeButton");
+			Do("click UpgradeItem(Clone)");
+			Do("click UpgradeItem(Clone)");
+			Do("call UpgradeConfirm.AllRemove");
+			Do("click UpgradeItem(Clone)");
+			Do("click upgrade");
+			Assert.True(Shows("OwnCount: 0 / 2"));	// the screen shows what is left
+			Assert.Equal(60, Held(10021).item_exp);
+		}
+
+		[Fact]
 		public void AShardGoesIntoASlotOpenedWithGemAndComesBackOut()
 		{
 			Barracks(10021, 1, 30001, 1);
@@ -145,6 +159,19 @@ namespace Game.Tests
 			Assert.True(Shows("Transcendence complete"));
 			Assert.Equal(1, Held(10021).transcendence_level);
 			Assert.Equal(900, Account.Gold);
+		}
+
+		[Fact]
+		public void TranscendingToTheLastLevelInOneStepShowsItsCompletion()
+		{
+			Account.AddItem(10021, 0, 1).transcendence_level = 1;
+			Barracks(10021, 1, 10021, 1);
+			Forge("transcendenceButton");
+			Do("click TranscendenceList(Clone)");
+			Do("click TranscendenceList(Clone) 2");
+			Do("click transcend");
+			Do("click OK");
+			Assert.True(Shows("Transcendence complete"));
 		}
 	}
 }

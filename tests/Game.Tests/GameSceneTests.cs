@@ -138,6 +138,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AGoblinCloseBehindIsABackAttacksTarget()
+		{
+			StartQuest();
+			MonsterController goblin = UnityEngine.Object.FindObjectsOfType<MonsterController>().First(m => m.IsBackAttackable);
+			PlayerController player = UnityEngine.Object.FindObjectOfType<PlayerController>();
+			player.CachedTransform.position = goblin.CachedTransform.position - goblin.CachedTransform.forward * 0.7f;
+			player.CachedTransform.forward = goblin.CachedTransform.forward;
+			Assert.Same(goblin, player.FindBackAttackTarget());
+		}
+
+		[Fact]
 		public void TheSkillButtonStartsItsCooldown()
 		{
 			StartQuest();

@@ -106,6 +106,8 @@ namespace Game.Tests
 			Do("click Armor");
 			Do("click InventoryItem(Clone)");
 			Do("click disassemble_button");
+			Do("click Icon 2");	// the reward's information
+			Assert.True(Shows("name_label: [color #FFFFFF]Scrap metal"));
 			Do("click disassemble");
 			Do("call Popup.OnOK");
 			person.Wait(2f);
