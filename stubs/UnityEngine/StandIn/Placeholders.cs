@@ -27,7 +27,7 @@ namespace UnityEngine.StandIn
 			bool makeObjects = c.gameObject.m_PlaceholderDepth < MaxDepth;
 			foreach (FieldInfo f in Serialization.InstanceFields(c.GetType()))
 			{
-				if (!Serialization.IsSerialized(f) || (object)f.GetValue(c) != null)
+				if (!Serialization.IsSerialized(f) || f.GetValue(c) != null)
 					continue;
 				Type t = f.FieldType;
 				object value;
