@@ -22,7 +22,7 @@ namespace GameServer
 			DateTime now = Account.Clock();
 			ExpeditionInfo building = account == null ? null : Building(account, req.index, now);
 			JsonNode row = building == null ? null : data.Expedition(building.expedition_index, building.expedition_level);
-			if (row == null || building.remain_sec > 0 || building.expedition_status != 0)
+			if (row == null || building.remain_sec > 0 || building.expedition_status != Owned)
 				return Refuse();
 
 			Res_ExpeditionEnd res = new Res_ExpeditionEnd();
