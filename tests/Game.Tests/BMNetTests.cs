@@ -18,11 +18,11 @@ namespace Game.Tests
 			PurePacket sent = PurePacket.Deserialize(PurePacket.Create(req).Serialize());
 			Assert.Equal(PACKET_ID.PROTOCOL_QUEST_SUCCESS_REQ, (PACKET_ID)sent.pid);
 			Assert.Equal(typeof(Req_SuccessQuest), PurePacket.GetPacketType(sent.pid));
-			Req_SuccessQuest req2 = sent.GetPacket<Req_SuccessQuest>();
-			Assert.Equal(5, req2.add_reward_gold);
-			Assert.Equal(new bool[] { true, false, true }, req2.quest);
-			Assert.Equal(77, req2.items_drop[0].inven_sn);
-			Assert.Equal(4, req2.achieve_update_datas[0].count);
+			Req_SuccessQuest receivedReq = sent.GetPacket<Req_SuccessQuest>();
+			Assert.Equal(5, receivedReq.add_reward_gold);
+			Assert.Equal(new bool[] { true, false, true }, receivedReq.quest);
+			Assert.Equal(77, receivedReq.items_drop[0].inven_sn);
+			Assert.Equal(4, receivedReq.achieve_update_datas[0].count);
 
 			InventoryData item = new InventoryData { inven_sn = 5, item_index = 2001 };
 			item.items_skill = new List<SkillData> { new SkillData { skill_index = (int)SkillType.HP, skill_point = 7 } };
@@ -31,12 +31,12 @@ namespace Game.Tests
 
 			PurePacket answer = PurePacket.Deserialize(PurePacket.Create(res).Serialize());
 			Assert.Equal(PACKET_ID.PROTOCOL_GET_INVENTORY_DATAS_RES, (PACKET_ID)answer.pid);
-			Res_GetInventoryData res2 = answer.GetPacket<Res_GetInventoryData>();
-			Assert.Equal(3, res2.inven_index);
-			Assert.Equal(2001, res2.inven_data[0].item_index);
-			Assert.Equal(SkillType.HP, (SkillType)res2.inven_data[0].items_skill[0].skill_index);
-			Assert.Equal(7, res2.inven_data[0].items_skill[0].skill_point);
-			Assert.True(res2.inven_data[0].items_socket[0].isfree);
+			Res_GetInventoryData receivedRes = answer.GetPacket<Res_GetInventoryData>();
+			Assert.Equal(3, receivedRes.inven_index);
+			Assert.Equal(2001, receivedRes.inven_data[0].item_index);
+			Assert.Equal(SkillType.HP, (SkillType)receivedRes.inven_data[0].items_skill[0].skill_index);
+			Assert.Equal(7, receivedRes.inven_data[0].items_skill[0].skill_point);
+			Assert.True(receivedRes.inven_data[0].items_socket[0].isfree);
 		}
 
 		[Fact]

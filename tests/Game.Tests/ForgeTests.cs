@@ -68,7 +68,7 @@ namespace Game.Tests
 			Do("click OK");
 			Assert.Equal(0, Held(10021).items_socket.Single().socket_index);
 			Assert.Equal(1, Held(30001).item_count);
-			Assert.Equal(100 - 10 - 4, Account.Gem);
+			Assert.Equal(GameServer.Account.StartGem - 10 - 4, Account.Gem);
 		}
 
 		[Fact]
