@@ -163,7 +163,7 @@ namespace Ire
         {
             var prefab = ResourcesMgr.LoadResource("UI/Camp/BloodMemoryRankList") as GameObject;
 
-            bool c = false;
+            bool mine_listed = false;
             if (ranks != null)
             {
                 rankers.Sort(SortByRank);
@@ -174,7 +174,7 @@ namespace Ire
 
                     if (rank.character_sn == mine.character_sn)
                     {
-                        c = true;
+                        mine_listed = true;
                     }
 
                     var control = ranks.AddPrefab(prefab);
@@ -183,7 +183,7 @@ namespace Ire
                 }
             }
 
-            if (!c)
+            if (!mine_listed)
             {
                 var control = ranks.AddPrefab(prefab);
                 control.AllowSignalEvents = false;

@@ -456,9 +456,9 @@ namespace Ire
       Vector3 offset = GetOffset();
 
       float wantedRotationAngle = mainCameraTransform.eulerAngles.y;
-      float wantedHeight = player.CachedTransform.eulerAngles.y;
+      float playerAngle = player.CachedTransform.eulerAngles.y;
 
-      float currentRotationAngle = Mathf.LerpAngle(wantedRotationAngle, wantedHeight, Time.deltaTime * damping);
+      float currentRotationAngle = Mathf.LerpAngle(wantedRotationAngle, playerAngle, Time.deltaTime * damping);
 
       Quaternion currentRotation = Quaternion.Euler(0, currentRotationAngle, 0);
 

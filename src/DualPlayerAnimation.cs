@@ -388,9 +388,9 @@ namespace Ire
 
         void GuardTo(Vector3 dir)
         {
-            bool guarding = animator.IsInTransition(0);
+            bool inTransition = animator.IsInTransition(0);
 
-            if (guarding)
+            if (inTransition)
                 return;
 
             curCommand = Command.Guard;
