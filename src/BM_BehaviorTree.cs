@@ -576,7 +576,7 @@ public class BM_BehaviorTree : BehaviorDesigner.Runtime.BehaviorTree
 		List<MoveController> hostiles = SearchAllEnemies(distance);
 		if (hostiles != null && hostiles.Count > 0)
 		{
-			return GlobalParser.TakeRandom((List<MoveController>)hostiles, 1)[0];
+			return GlobalParser.TakeRandom(hostiles, 1)[0];
 		}
 		else
 			return null;

@@ -66,7 +66,7 @@ namespace Ire
                 SDataPremiumShop data = SystemDataMgr.Instance.PremiumMgr.Find(info.Index);            //기획서 설정값
 
                 //리스트 추가
-                dfControl control = list.AddPrefab(item) as dfControl;
+                dfControl control = list.AddPrefab(item);
                 control.AllowSignalEvents = false;
 
                 int child_size = control.Controls.Count;

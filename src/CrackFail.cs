@@ -28,7 +28,7 @@ namespace Ire
 
         protected override void SetPopupContents()
         {
-            remainTime = (float)popupData.duration;
+            remainTime = popupData.duration;
             format = Util.LocalizedContentsString("EndGameTimer");
             timer.Text = string.Format(format, Mathf.RoundToInt(remainTime));
             fail.IsVisible = false;

@@ -144,7 +144,7 @@ namespace Ire
 		private void OnViewPlayer<T>(T data){
 			Res_GetOtherCharacterData response = data as Res_GetOtherCharacterData;
 			
-			user = response.character_data as OtherCharacterData;
+			user = response.character_data;
 			
 			ViewPlayerInfo ();
 		}

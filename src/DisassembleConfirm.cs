@@ -88,7 +88,7 @@ namespace Ire
             this.invens = new List<DisassembleInventoryData>();
             this.sum = 0;
             int disassemble_idx = target_data.DisassembleRewardIndex;
-            List<BMNet.InventoryData> inven_list = Player.Instance.InvenMgr.GetOwnItemsByCategory((BMNet.ItemCategory)target_data.Category);
+            List<BMNet.InventoryData> inven_list = Player.Instance.InvenMgr.GetOwnItemsByCategory(target_data.Category);
             int loop = inven_list.Count;
             for (int i = 0; i < loop; i++)
             {

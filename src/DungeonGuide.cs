@@ -130,7 +130,7 @@ namespace Ire
 						switch(v){
 						case 0:
 							dfTextureSprite icon = control as dfTextureSprite;
-							SDataMonster monsterData = SystemDataMgr.Instance.MonsterMgr.Find(m) as SDataMonster;
+							SDataMonster monsterData = SystemDataMgr.Instance.MonsterMgr.Find(m);
 							icon.Texture = ResourcesMgr.LoadResource(Util.AppendString("UI/Monster/", monsterData.Icon)) as Texture2D;
 							icon.Tooltip = Util.LocalizedTooltipString(monsterData.Localize.ToString());
 							break;
