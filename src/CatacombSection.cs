@@ -7,8 +7,7 @@ namespace Ire
     {
         protected override ExpeditionTaskViewer GetViewer()
         {
-            var viewer = UnityEngine.Object.FindObjectOfType<CatacombTaskViewer>();
-            return viewer;
+            return UnityEngine.Object.FindObjectOfType<CatacombTaskViewer>();
         }
 
         public override string GetBackground()

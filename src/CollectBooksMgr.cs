@@ -465,8 +465,7 @@ namespace Ire
             labelMainAmountCount.Text = Util.sb.AppendFormat("{0} / {1}", nTotalCount, nMaxCount).ToString();
             Util.sb.Remove(0, Util.sb.Length);
             
-            string buff_text = Util.sb.AppendFormat(Util.LocalizedContentsString("COLLECTIONBOOKBUFF"), nMaxCount, nBuffLevel + 1).ToString();
-            labelMainBuffLevel.Text = buff_text;
+            labelMainBuffLevel.Text = Util.sb.AppendFormat(Util.LocalizedContentsString("COLLECTIONBOOKBUFF"), nMaxCount, nBuffLevel + 1).ToString();
             Util.sb.Remove(0, Util.sb.Length);
             
             progressAmount.MinValue = 50 * nBuffLevel;

@@ -46,8 +46,7 @@ namespace BehaviorDesigner.Runtime.Tasks
 		}
 
 		bool IsThereAnyone( Vector3 pos ){
-			bool isSomeone = false;
-			return isSomeone;
+			return false;
 		}
 
 		MoveInfo WhereToGo(){
