@@ -468,7 +468,7 @@ namespace Ire
             labelMainBuffLevel.Text = Util.sb.AppendFormat(Util.LocalizedContentsString("COLLECTIONBOOKBUFF"), nMaxCount, nBuffLevel + 1).ToString();
             Util.sb.Remove(0, Util.sb.Length);
             
-            progressAmount.MinValue = 50 * nBuffLevel;
+            progressAmount.MinValue = nBuffAmountCount * nBuffLevel;
             progressAmount.MaxValue = nMaxCount;
             progressAmount.Value = nTotalCount;
         }

@@ -544,7 +544,7 @@ namespace Ire
         {
             end = false;
             int count = 0;
-            int max = 5 * stepline;
+            int max = step * stepline;
             while (count < max)
             {
                 dfControl control = own.AddPrefab(this.prefab);
@@ -563,7 +563,7 @@ namespace Ire
                 scroll_max += y_size;
             }
 
-            scroll_max /= 3;
+            scroll_max /= stepline;
             scroll_max -= own.Height - (own.ScrollPadding.top + own.ScrollPadding.bottom) + (own.FlowPadding.top + own.FlowPadding.bottom) + 1f;
             //스크롤 최대 = 아이템 갯수 * 높이 - 영영
         }

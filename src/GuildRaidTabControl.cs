@@ -691,7 +691,7 @@ namespace Ire
         public void CloseRaidBoss()
         {
             SDataGuildRaidReward reward = SystemDataMgr.Instance.GuildRaidRewardMgr.Find(raid.RewardIndex);
-            if ((packet.raid_type == 2) && 
+            if (((GuildRaidType)packet.raid_type == GuildRaidType.COMPLETE) && 
                 packet.getrewad == false && 
                 packet.attack_point >= reward.RewardCondition_Group5)
                 WebController.Instance.GetGuildRaidReward(packet.raid_boss_index, (System.Byte)curDifficulty, OnGetGuildRaidReward);
