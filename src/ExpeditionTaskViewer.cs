@@ -134,7 +134,7 @@ namespace Ire
 					WebController.Instance.EndExpedition(task.expedition_index, OnRewardExpedition);
 				}
 			}
-			else if (this.task.expedition_status == 2)
+			else if (this.task.expedition_status == (int)BMNet.ExpeditionStatus.RUN_ATTACKED)
 			{
 				WebController.Instance.GivePlunderReward(task, OnGiveReward);
 			}
