@@ -623,7 +623,7 @@ namespace Ire
                 // 짝수일 때
                 if ((list.Count % 2) == 0)
                 {
-                    int caculate = (int)(nDirection * ((list[i].Width / 2) + (list[i].Width * ((int)(i / 2)))));
+                    int caculate = (int)(nDirection * ((list[i].Width / 2) + (list[i].Width * (i / 2))));
                     nDirection *= -1;
 
                     list[i].RelativePosition = new Vector3(halfX + (caculate * 0.8f), list[i].RelativePosition.y, list[i].RelativePosition.z);
@@ -632,7 +632,7 @@ namespace Ire
                 // 홀수일 때
                 else
                 {
-                    int caculate = (i == 0) ? 0 : (int)(nDirection * (list[i].Width * ((int)((i + 1) / 2))));
+                    int caculate = (i == 0) ? 0 : (int)(nDirection * (list[i].Width * ((i + 1) / 2)));
                     nDirection *= -1;
 
                     list[i].RelativePosition = new Vector3(halfX + (caculate * 0.8f), list[i].RelativePosition.y, list[i].RelativePosition.z);
