@@ -23,8 +23,8 @@ public class Dummy : MonoBehaviour {
 	// dummy 하위의 오브젝트 삭제
 	public void ClearChild() {
 		Transform t = transform;
-		int tmp = t.childCount;
-		for (int i=0; i<tmp; ++i) {
+		int child_count = t.childCount;
+		for (int i=0; i<child_count; ++i) {
 			DestroyObject( t.GetChild(i).gameObject);
 		}
 		t.DetachChildren();
