@@ -80,7 +80,7 @@ namespace Ire
 		private IEnumerator LoadSalvationData()
 		{
 			string data_key = "salvation.10birds";
-			yield return (object)ResourcesMgr.LoadAssetBundle(data_key);
+			yield return ResourcesMgr.LoadAssetBundle(data_key);
 			SystemData_CorruptHunt salvation = (ResourcesMgr.GetAssetBundle(data_key, "SystemData_CorruptHunt") as SystemData_CorruptHunt);
 			SystemDataMgr.Instance.CorruptHuntMgr.Initialize(salvation.data);
 			ResourcesMgr.UnloadAssetBundle(data_key);
@@ -100,10 +100,10 @@ namespace Ire
 					int j = 0;
 					for (int count = dfControl.Controls.Count; j < count; j++)
 					{
-						dfControl dfControl2 = dfControl.Controls[j];
-						if (string.Equals(dfControl2.name, "Reward"))
+						dfControl child = dfControl.Controls[j];
+						if (string.Equals(child.name, "Reward"))
 						{
-							dfLabel dfLabel = dfControl2 as dfLabel;
+							dfLabel dfLabel = child as dfLabel;
 							switch (i)
 							{
 							case 0:
@@ -206,7 +206,7 @@ namespace Ire
 
 		private void SetMatchList(List<SalvationData> list)
 		{
-			bool flag = CampMgr.Instance.IsTutorial;
+			bool tutorial = CampMgr.Instance.IsTutorial;
 			for (int i = 0; i < 3; i++)
 			{
 				SalvationData salvationData = null;
@@ -242,81 +242,81 @@ namespace Ire
 					int j = 0;
 					for (int count = dfControl.Controls.Count; j < count; j++)
 					{
-						dfControl dfControl2 = dfControl.Controls[j];
-						switch (dfControl2.name)
+						dfControl child = dfControl.Controls[j];
+						switch (child.name)
 						{
 						case "Name":
 						{
-							dfLabel dfLabel5 = dfControl2 as dfLabel;
-							dfLabel5.Text = salvationData.character_name;
+							dfLabel nameLabel = child as dfLabel;
+							nameLabel.Text = salvationData.character_name;
 							break;
 						}
 						case "Profile":
 						{
-							dfSprite dfSprite = dfControl2 as dfSprite;
+							dfSprite dfSprite = child as dfSprite;
 							SDataItem sDataItem = SystemDataMgr.Instance.ItemMgr.Find(salvationData.head_item_index);
 							dfSprite.SpriteName = sDataItem.IconName;
 							break;
 						}
 						case "Reward":
 						{
-							dfLabel dfLabel4 = dfControl2 as dfLabel;
-							dfLabel4.Text = Util.AppendString(Util.LocalizedNameString("SALVATION"), ' ', salvationData.win_point);
+							dfLabel rewardLabel = child as dfLabel;
+							rewardLabel.Text = Util.AppendString(Util.LocalizedNameString("SALVATION"), ' ', salvationData.win_point);
 							break;
 						}
 						case "Message":
-							dfControl2.IsVisible = false;
+							child.IsVisible = false;
 							break;
 						case "Start":
 							if (!salvationData.isplay)
 							{
-								dfControl2.IsVisible = true;
-								ButtonDataBinding component = dfControl2.GetComponent<ButtonDataBinding>();
+								child.IsVisible = true;
+								ButtonDataBinding component = child.GetComponent<ButtonDataBinding>();
 								component.data = salvationData;
 								component.click_binding = StartSalvation;
-								dfLabel dfLabel2 = dfControl2.Controls[0] as dfLabel;
-								dfLabel2.Text = Util.AppendString(Util.SpriteMarkup("Icon_Bone"), price);
+								dfLabel priceLabel = child.Controls[0] as dfLabel;
+								priceLabel.Text = Util.AppendString(Util.SpriteMarkup("Icon_Bone"), price);
 								if (Player.Instance.Bone >= price)
 								{
-									dfLabel2.Color = new Color32(byte.MaxValue, (byte)194, (byte)29, byte.MaxValue);
+									priceLabel.Color = new Color32(byte.MaxValue, (byte)194, (byte)29, byte.MaxValue);
 								}
 								else
 								{
-									dfLabel2.Color = Color.red;
+									priceLabel.Color = Color.red;
 								}
-								if (flag)
+								if (tutorial)
 								{
-									CampMgr.Instance.PlayTutorialOverlay(dfControl2);
-									flag = false;
+									CampMgr.Instance.PlayTutorialOverlay(child);
+									tutorial = false;
 								}
 							}
 							else
 							{
-								dfControl2.IsVisible = false;
+								child.IsVisible = false;
 							}
 							break;
 						case "Success":
 							if (salvationData.iswin)
 							{
-								dfControl2.IsVisible = true;
+								child.IsVisible = true;
 							}
 							else
 							{
-								dfControl2.IsVisible = false;
+								child.IsVisible = false;
 							}
 							break;
 						case "Fail":
 							if (!salvationData.isplay)
 							{
-								dfControl2.IsVisible = false;
+								child.IsVisible = false;
 							}
 							else if (salvationData.iswin)
 							{
-								dfControl2.IsVisible = false;
+								child.IsVisible = false;
 							}
 							else
 							{
-								dfControl2.IsVisible = true;
+								child.IsVisible = true;
 							}
 							break;
 						}
@@ -369,18 +369,18 @@ namespace Ire
 				int j = 0;
 				for (int count2 = dfControl.Controls.Count; j < count2; j++)
 				{
-					dfControl dfControl2 = dfControl.Controls[j];
-					switch (dfControl2.name)
+					dfControl child = dfControl.Controls[j];
+					switch (child.name)
 					{
 					case "Name":
 					{
-						dfLabel dfLabel5 = dfControl2 as dfLabel;
-						dfLabel5.Text = ((!string.IsNullOrEmpty(salvationRankData.guild_name)) ? Util.AppendString(Util.SpriteMarkup(Util.GetGuildEmblem(salvationRankData.guild_emblem)), "[color #658CFF][", salvationRankData.guild_name, "][/color] ", "\n[color #E5BD80]", salvationRankData.character_name, "[/color]") : Util.AppendString("[color #E5BD80]", salvationRankData.character_name, "[/color]"));
+						dfLabel nameLabel = child as dfLabel;
+						nameLabel.Text = ((!string.IsNullOrEmpty(salvationRankData.guild_name)) ? Util.AppendString(Util.SpriteMarkup(Util.GetGuildEmblem(salvationRankData.guild_emblem)), "[color #658CFF][", salvationRankData.guild_name, "][/color] ", "\n[color #E5BD80]", salvationRankData.character_name, "[/color]") : Util.AppendString("[color #E5BD80]", salvationRankData.character_name, "[/color]"));
 						break;
 					}
 					case "RankIcon":
 					{
-						dfSprite dfSprite = dfControl2 as dfSprite;
+						dfSprite dfSprite = child as dfSprite;
 						switch (salvationRankData.rank)
 						{
 						case 1:
@@ -400,32 +400,32 @@ namespace Ire
 					}
 					case "Rank":
 					{
-						dfLabel dfLabel4 = dfControl2 as dfLabel;
-						dfLabel4.Text = ((salvationRankData.rank > 100) ? "-" : salvationRankData.rank.ToString());
+						dfLabel rankLabel = child as dfLabel;
+						rankLabel.Text = ((salvationRankData.rank > 100) ? "-" : salvationRankData.rank.ToString());
 						break;
 					}
 					case "Record":
 					{
-						dfLabel dfLabel3 = dfControl2 as dfLabel;
+						dfLabel recordLabel = child as dfLabel;
 						if (salvationRankData.loop_count == 0)
 						{
-							dfLabel3.Text = string.Format(Util.LocalizedContentsString("WINLOSE"), salvationRankData.win_count, salvationRankData.lose_count);
+							recordLabel.Text = string.Format(Util.LocalizedContentsString("WINLOSE"), salvationRankData.win_count, salvationRankData.lose_count);
 						}
 						else
 						{
-							dfLabel3.Text = ((!salvationRankData.iswin) ? string.Format(Util.LocalizedContentsString("STREAKWINLOSE"), salvationRankData.win_count, salvationRankData.lose_count, salvationRankData.loop_count) : string.Format(Util.LocalizedNameString("STREAKWINLOSE"), salvationRankData.win_count, salvationRankData.lose_count, salvationRankData.loop_count));
+							recordLabel.Text = ((!salvationRankData.iswin) ? string.Format(Util.LocalizedContentsString("STREAKWINLOSE"), salvationRankData.win_count, salvationRankData.lose_count, salvationRankData.loop_count) : string.Format(Util.LocalizedNameString("STREAKWINLOSE"), salvationRankData.win_count, salvationRankData.lose_count, salvationRankData.loop_count));
 						}
 						break;
 					}
 					case "Point":
 					{
-						dfLabel dfLabel2 = dfControl2 as dfLabel;
-						dfLabel2.Text = Util.AppendString(Util.LocalizedNameString("SALVATION"), ' ', salvationRankData.total_point);
+						dfLabel pointLabel = child as dfLabel;
+						pointLabel.Text = Util.AppendString(Util.LocalizedNameString("SALVATION"), ' ', salvationRankData.total_point);
 						break;
 					}
 					case "Info":
 					{
-						ButtonDataBinding component = dfControl2.GetComponent<ButtonDataBinding>();
+						ButtonDataBinding component = child.GetComponent<ButtonDataBinding>();
 						component.data = salvationRankData;
 						component.click_binding = ViewRankerInfo;
 						break;
@@ -438,9 +438,7 @@ namespace Ire
 		private void StartSalvation<T>(T data)
 		{
 			match = (data as SalvationData);
-			SDataItem sDataItem = SystemDataMgr.Instance.ItemMgr.Find(96002);
-			int buyPrice = price;
-			if (Player.Instance.Bone < buyPrice)
+			if (Player.Instance.Bone < price)
 			{
 				Popup popup = PopupMgr.AddPopup(PopupType.ONE);
 				SDataLocalize sDataLocalize = SystemDataMgr.Instance.LocalizeMgr.Find("SHORTAGEBONE");
@@ -501,12 +499,12 @@ namespace Ire
 				}
 				if (remain_league <= 120)
 				{
-					yield return (object)new WaitForSeconds(1f);
+					yield return new WaitForSeconds(1f);
 					remain_league--;
 					continue;
 				}
 				int delay = remain_league - 120;
-				yield return (object)new WaitForSeconds((float)delay);
+				yield return new WaitForSeconds((float)delay);
 				remain_league -= delay;
 			}
 		}
