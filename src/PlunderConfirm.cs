@@ -204,11 +204,11 @@ namespace Ire
 							break;
 						case "Summon":
 							friends_control.Add(data.character_sn, co);
-							dfButton doit = co as dfButton;
-							doit.Text = is_summon == false ? Util.LocalizedNameString("CANNOTSUMMON") : Util.LocalizedNameString("SUMMONFRIENDS");
-							doit.PressedSprite = doit.HoverSprite = doit.FocusSprite = doit.BackgroundSprite = "Button_Button_Green";
-							doit.IsInteractive = is_summon;
-							doit.IsEnabled = is_summon;
+							dfButton button = co as dfButton;
+							button.Text = is_summon == false ? Util.LocalizedNameString("CANNOTSUMMON") : Util.LocalizedNameString("SUMMONFRIENDS");
+							button.PressedSprite = button.HoverSprite = button.FocusSprite = button.BackgroundSprite = "Button_Button_Green";
+							button.IsInteractive = is_summon;
+							button.IsEnabled = is_summon;
 							ButtonDataBinding binding = co.GetComponent<ButtonDataBinding>();
 							binding.data = data;
 							binding.click_binding = SelectFriend;
@@ -257,18 +257,18 @@ namespace Ire
 				{
 					summon_friends.Add(packet.character_sn);
 
-					dfButton doit = friends_control [packet.character_sn] as dfButton;
-					doit.Text = Util.LocalizedNameString("SUMMONCANCEL");
-					doit.PressedSprite = doit.HoverSprite = doit.FocusSprite = doit.BackgroundSprite = "Button_Button_Red";
+					dfButton button = friends_control [packet.character_sn] as dfButton;
+					button.Text = Util.LocalizedNameString("SUMMONCANCEL");
+					button.PressedSprite = button.HoverSprite = button.FocusSprite = button.BackgroundSprite = "Button_Button_Red";
 				}
 			}
 			else
 			{
 				summon_friends.Remove(packet.character_sn);
 
-				dfButton doit = friends_control [packet.character_sn] as dfButton;
-				doit.Text = Util.LocalizedNameString("SUMMONFRIENDS");
-				doit.PressedSprite = doit.HoverSprite = doit.FocusSprite = doit.BackgroundSprite = "Button_Button_Green";
+				dfButton button = friends_control [packet.character_sn] as dfButton;
+				button.Text = Util.LocalizedNameString("SUMMONFRIENDS");
+				button.PressedSprite = button.HoverSprite = button.FocusSprite = button.BackgroundSprite = "Button_Button_Green";
 			}
 		}
 

@@ -515,26 +515,26 @@ namespace Ire
             }
             else
             {
-                float num = Vector3.Dot(to, forward);
-                float num2 = Vector3.Dot(to, right);
-                float num3 = 0.8f;
-                float num4 = 1f - num3;
-                if (num > num3)
+                float forwardDot = Vector3.Dot(to, forward);
+                float rightDot = Vector3.Dot(to, right);
+                float ratioCenter = 0.8f;
+                float ratioSide = 1f - ratioCenter;
+                if (forwardDot > ratioCenter)
                 {
                     base.cmdDirection = Vector3.zero;
                     base.curCommand = Command.ForwardStep;
                 }
-                else if (num < -num3)
+                else if (forwardDot < -ratioCenter)
                 {
                     base.cmdDirection = Vector3.zero;
                     base.curCommand = Command.BackStep;
                 }
-                else if (num2 < -num4)
+                else if (rightDot < -ratioSide)
                 {
                     base.cmdDirection = Vector3.zero;
                     base.curCommand = Command.LeftStep;
                 }
-                else if (num2 > num4)
+                else if (rightDot > ratioSide)
                 {
                     base.cmdDirection = Vector3.zero;
                     base.curCommand = Command.RightStep;
@@ -544,8 +544,8 @@ namespace Ire
 
         private void GuardTo(Vector3 dir)
         {
-            bool flag = base.animator.IsInTransition(0);
-            if (!flag)
+            bool inTransition = base.animator.IsInTransition(0);
+            if (!inTransition)
             {
                 base.curCommand = Command.Guard;
             }
