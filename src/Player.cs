@@ -295,8 +295,7 @@ namespace Ire
 		{
 			get
 			{
-				var check = attendance != 0 ? true : false;
-				return check;
+				return attendance != 0 ? true : false;
 			}
 		}
 
@@ -304,8 +303,7 @@ namespace Ire
 		{
 			get
 			{
-				var check = letegift > 7 ? false : true;
-				return check;
+				return letegift > 7 ? false : true;
 			}
 		}
 
