@@ -194,7 +194,7 @@ public class MonsterController : AIController
 	{
 		if (gm != null)
 		{
-			if ((TeamType)teamType == TeamType.Team1)
+			if (teamType == TeamType.Team1)
 			{
 				gm.RemovePlayer(this);
 			}

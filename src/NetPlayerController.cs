@@ -873,7 +873,7 @@ namespace Ire
 
             float numplayer = gm.GetTeamNum(teamType);
             if ( numplayer > 1 ) {
-                return  force * (1.0f / (float)numplayer);
+                return  force * (1.0f / numplayer);
             }
 
             return force;

@@ -44,7 +44,7 @@ namespace Ire
 			{
 				SDataItem item = items[i];
 
-				switch ( (ItemType)item.Type )
+				switch ( item.Type )
 				{
 				case ItemType.SwordOneHand:
 				case ItemType.SwordTwoHand:

@@ -172,7 +172,7 @@ namespace Ire
 
 				SDataItem item = SystemDataMgr.Instance.ItemMgr.Find(inven.item_index);
 
-				switch ( (ItemType)item.Type )
+				switch ( item.Type )
 				{
 				case ItemType.SwordOneHand:
 				case ItemType.SwordTwoHand:
@@ -225,7 +225,7 @@ namespace Ire
 				invenData.item_index = item.Index;
 				this.items.Add(invenData);
 
-				switch ( (ItemType)item.Type )
+				switch ( item.Type )
 				{
 				case ItemType.SwordOneHand:
 				case ItemType.SwordTwoHand:

@@ -104,7 +104,7 @@ namespace Ire
                 faith.Text = Util.AppendString('+', Util.ConvertNumberForm(p.get_fame));
             }
 
-            long before_exp = (long) (Player.Instance.EXP - p.get_exp - p.reward_exp);
+            long before_exp = Player.Instance.EXP - p.get_exp - p.reward_exp;
             SDataPlayer from_data = SystemDataMgr.Instance.PlayerMgr.FindByExp(before_exp);
             expValue.MinValue = 0;
             expValue.MaxValue = from_data.End_Exp + 1 - from_data.Start_Exp;

@@ -116,7 +116,7 @@ namespace Ire
                         if (SkillType.None != type)
                         {
                             SDataSkill data = SystemDataMgr.Instance.PlayerSkillMgr.FindSkill(type);
-                            icon.SpriteName = (data as SDataSkill).IconName;
+                            icon.SpriteName = data.IconName;
                         }
                         break;
                     case "Description":
@@ -165,7 +165,7 @@ namespace Ire
                         if (SkillType.None != type)
                         {
                             SDataSkill data = SystemDataMgr.Instance.PlayerSkillMgr.FindSkill(type);
-                            icon.SpriteName = (data as SDataSkill).IconName;
+                            icon.SpriteName = data.IconName;
                         }
                         break;
                     case "Description":
@@ -210,7 +210,7 @@ namespace Ire
             Color32 item_grade_color;
             if (null != shard)
             {
-                skill_point = shard.Lookup.SkillPoints[0] as SDataItemLookup.SkillPoint;
+                skill_point = shard.Lookup.SkillPoints[0];
                 item_grade_color = Util.GetItemGradeColor(shard.Grade);
             }
             else
@@ -275,7 +275,7 @@ namespace Ire
         {
             for (byte i = 0; i < 3; ++i)
             {
-                SDataItemLookup.SkillPoint skill_point = item_data.Lookup.SkillPoints[i] as SDataItemLookup.SkillPoint;
+                SDataItemLookup.SkillPoint skill_point = item_data.Lookup.SkillPoints[i];
                 if (SkillType.None != skill_point.Type)
                 {
                     if (ItemCategory.Weapon == item_data.Category || ItemCategory.Armor == item_data.Category)

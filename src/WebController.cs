@@ -110,7 +110,7 @@ namespace Ire
         {
             Req_CheckVersion req = new Req_CheckVersion();
 
-            var core = GameObject.FindObjectOfType<GameCore>() as GameCore;
+            var core = GameObject.FindObjectOfType<GameCore>();
             req.version_string = core.bundleversion;
             req.device_uid = Util.GetAndroid_UID();
             req.os_type_I0_A1 = 1;
@@ -1781,7 +1781,7 @@ namespace Ire
             Req_GuildRaidBossEnd req = new Req_GuildRaidBossEnd();
 
             req.boss_index = index;
-            req.boss_level = (byte)level;
+            req.boss_level = level;
 
             StartCoroutine(bmWebClient.Send_AndWait<Req_GuildRaidBossEnd>(req, receiver));
         }
