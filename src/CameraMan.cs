@@ -213,7 +213,7 @@ namespace Ire
 
       UpdateRainEffect();
 
-      if (enabled == false || (player != null && player.HP.IsAlive == false))
+      if (enabled == false || player.HP.IsAlive == false)
       {
         ClearTargetMonster(true);
 
