@@ -74,11 +74,6 @@ namespace Ire
                 if (this.is_in)
                 {
                     base.OnTriggerStay(collider);
-                    return;
-                }
-                if (this.reset && !base.IsInvoking("StartInTrigger"))
-                {
-                    base.CancelInvoke("StartInTrigger");
                 }
             }
         }
