@@ -1054,6 +1054,11 @@ public class MonsterController : AIController
 			case "giant":
 				layers = 1 << LayerMask.NameToLayer("player") | 1 << LayerMask.NameToLayer("nightmare") | 1 << LayerMask.NameToLayer("fallen") | 1 << LayerMask.NameToLayer("fairy");
 				break;
+
+			// fairy tribe라면
+			case "fairy":
+				layers = 1 << LayerMask.NameToLayer("player") | 1 << LayerMask.NameToLayer("nightmare") | 1 << LayerMask.NameToLayer("fallen") | 1 << LayerMask.NameToLayer("giant");
+				break;
 		}
 
 		return layers;

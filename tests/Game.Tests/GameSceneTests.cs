@@ -149,6 +149,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void GoblinsOfTheFairyTribeAttackThePlayer()
+		{
+			StartQuest();
+			foreach (MonsterController goblin in UnityEngine.Object.FindObjectsOfType<MonsterController>())
+				goblin.gameObject.layer = UnityEngine.LayerMask.NameToLayer("fairy");	// as SetAbility places Tribe.Fairy
+			PlayerController player = UnityEngine.Object.FindObjectOfType<PlayerController>();
+			float health = player.HP.health;
+			person.Wait(15f);
+			Assert.True(player.HP.health < health);
+		}
+
+		[Fact]
 		public void TheSkillButtonStartsItsCooldown()
 		{
 			StartQuest();
