@@ -875,7 +875,8 @@ namespace Ire
 					return null;
 
 				Type type = Type.GetType((string)json["type"]);
-				if (type == null || json["data"] == null || type.Assembly != typeof(Util).Assembly)
+				Type element = type != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : type;
+				if (type == null || json["data"] == null || (element.Assembly != typeof(Util).Assembly && element.Assembly != typeof(InventoryData).Assembly))
 					return null;
 				return json["data"].Deserialize(type, SaveDataMgr.SerializeOptions);
 			}

@@ -195,6 +195,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnOpponentsSpawnMessageGivesItsSeatTheOpponentsEquipment()
+		{
+			var match = Match<FriendShipMatchMgr>("btFriendship");
+			Start(match);
+			// what the other client sends once its figure is spawned: its view, seat, name, level, equipment and buffs
+			var equipped = new List<BMNet.InventoryData> { new BMNet.InventoryData { item_index = 10001 }, new BMNet.InventoryData { item_index = 20003 } };
+			match.RPC_SpawnNetPlayer(PhotonNetwork.player.ID * 1000 + 2, 0, TeamType.Red, "Rival", 7, Util.ObjectToByteArray(equipped),
+				Util.ObjectToByteArray(new List<BMNet.CharacterBuff>()), 0, "");
+			Assert.Equal(20003, match.redTeamSpawners[0].GetHelmet());
+		}
+
+		[Fact]
 		public void ADeathmatchWonOnPointsEndsWithTheArenaCoinsTheServerGave()
 		{
 			var match = Match<DeathMatchMgr>("btDeathMatch");
